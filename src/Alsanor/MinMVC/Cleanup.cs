@@ -1,0 +1,10 @@
+using System;
+
+namespace Alsanor.MinMVC
+{
+	/// <summary>
+	/// Allowed on methods only. It has no members and holds no data.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public class Cleanup : Attribute { }
+}

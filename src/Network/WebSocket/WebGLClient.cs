@@ -1,0 +1,10 @@
+namespace Network.WebSocket
+{
+    /// <summary>
+    /// Has no members, so it holds no state and does nothing.
+    /// </summary>
+    public class WebGLClient
+    {
+    }
+
+}

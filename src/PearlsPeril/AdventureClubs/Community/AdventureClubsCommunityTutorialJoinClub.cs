@@ -1,0 +1,12 @@
+using Spine.Unity;
+using UnityEngine;
+
+namespace PearlsPeril.AdventureClubs.Community
+{
+	/// <summary>
+	/// Holds no logic.
+	/// </summary>
+	public class AdventureClubsCommunityTutorialJoinClub : MonoBehaviour
+	{
+	}
+}

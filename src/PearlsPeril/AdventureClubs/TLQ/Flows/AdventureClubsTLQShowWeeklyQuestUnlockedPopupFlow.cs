@@ -1,0 +1,21 @@
+using System.Collections;
+using PearlsPeril.Shared.PPAdapters;
+
+namespace PearlsPeril.AdventureClubs.TLQ.Flows
+{
+    /// <summary>
+    /// Finishes only when the popup destroys itself, after loading with show and unload flags set.
+    /// </summary>
+    public class AdventureClubsTLQShowWeeklyQuestUnlockedPopupFlow
+    {
+        public IEnumerator Execute()
+        {
+            var questUnlockedPopupRoutine = SceneManager.LoadSceneAndAwaitInitialization<AdventureClubsWeeklyQuestUnlockedPopupRoot>(
+                showAfterLoading: true,
+                unloadAfterUsage: true
+            );
+            yield return questUnlockedPopupRoutine;
+            yield return questUnlockedPopupRoutine.ReturnValue.onDestroyedSignal.Await();
+        }
+    }
+}

@@ -1,0 +1,94 @@
+using MinMVC;
+using PearlsPeril.Backend;
+using PearlsPeril.GameState;
+using PearlsPeril.GameStateServices;
+using PearlsPeril.Island;
+
+#pragma warning disable 0649, 0169
+
+namespace PearlsPeril.Backend
+{
+    /// <summary>
+    /// Turns island item events into IsoItemManager calls. One instance tracks a single starting
+    /// position for a move.
+    /// </summary>
+    public class IsoItemObserver
+    {
+        [Inject]
+        public IIsoBackendService backendService;
+        [Inject]
+        public IsoItemManager isoItemManager;
+
+        private IntVector2 startingPosition = IntVector2.zero;
+
+        public void HandleStateChanged(IsoItem item, IsoItemState lastState)
+        {
+            // This only fires when an item leaves Preview for a state other than Default. That is
+            // when a placed item gets created, and a cancelled preview never does.
+            if (lastState == IsoItemState.Preview && lastState != item.State && item.State != IsoItemState.Default)
+            {
+                isoItemManager.Create(item);
+            }
+        }
+
+        public void HandleUpgradeFinished(IsoItem item, bool isSpeedUp, bool isDiscounted)
+        {
+            SendFinishCall(item, isSpeedUp, isDiscounted);
+        }
+
+        public void HandleGridPositionChanged(IsoItem item, IntVector2 lastPosition)
+        {
+            // Preview moves and moves to the same cell are not sent.
+            if (item.State == IsoItemState.Preview || item.GridPosition == lastPosition)
+            {
+                return;
+            }
+            
+            // IntVector2.zero doubles as "no move in progress". This means a move that starts from
+            // the origin cell is not recorded as the start.
+            if (startingPosition == IntVector2.zero)
+            {
+                startingPosition = lastPosition;
+                // Subscribes only once per move sequence, so repeated drags do not stack handlers.
+                item.Selected += HandleItemSelected;
+            }
+
+            isoItemManager.Move(item, lastPosition);
+        }
+
+        private void HandleItemSelected(bool state, IsoItem item)
+        {
+            // Deselecting on a new cell ends the sequence and clears the marker. Deselecting back
+            // on the start cell keeps listening.
+            if (!state && item.GridPosition != startingPosition)
+            {
+                item.Selected -= HandleItemSelected;
+                startingPosition = IntVector2.zero;
+            }
+        }
+
+        public void HandleStored(IsoItem item)
+        {
+            isoItemManager.Store(item);
+        }
+
+        public void HandleSold(IsoItem item)
+        {
+            isoItemManager.Delete(item);
+        }
+
+        public void HandleFriendReward(IsoItem item)
+        {
+            // The collect call is made only when IsFriendReward is false.
+            if (!item.IsFriendReward)
+            {
+                isoItemManager.CollectFriendReward(item);
+            }
+        }
+
+        private void SendFinishCall(IsoItem item, bool instant, bool isDiscounted)
+        {
+            isoItemManager.Finish(item, isDiscounted, instant);
+        }
+    }
+}

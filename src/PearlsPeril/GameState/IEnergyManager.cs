@@ -1,0 +1,12 @@
+namespace PearlsPeril.GameState
+{
+    using Alsanor.Coroutines;
+
+    /// <summary>
+    /// Read-only energy count.
+    /// </summary>
+    public interface IEnergyManager
+    {
+        int CurrentEnergy { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace PearlsPeril.Island
+{
+    /// <summary>
+    /// Gives the preview type.
+    /// </summary>
+    public interface IPreviewIsoItemConfig
+    {
+        PreviewType PreviewType { get; }
+    }
+}

@@ -1,0 +1,18 @@
+using Alsanor.MinMVC;
+using PearlsPeril.Island.Tooltip;
+
+namespace PearlsPeril.Island.IsoItems
+{
+    public class IsoItemUpgradeTimerFinished
+    {
+        [Inject]
+        public IPanelInfoBubbleService panelInfoBubbleService;
+
+        public void Execute(IsoItem isoItem)
+        {
+            // The state is set first so the shown bubble reflects completion.
+            isoItem.State = IsoItemState.UpgradeComplete;
+            panelInfoBubbleService.ShowPanel(isoItem);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace PearlsPeril.Island
+{
+	public class NullPreviewIsoItemConfig : IPreviewIsoItemConfig
+	{
+		public NullPreviewIsoItemConfig()
+		{
+			PreviewType = PreviewType.Undefined;
+		}
+
+		public PreviewType PreviewType { get; private set; }
+	}
+}

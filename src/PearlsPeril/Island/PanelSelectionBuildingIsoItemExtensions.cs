@@ -1,0 +1,10 @@
+namespace PearlsPeril.Island
+{
+	public static class PanelSelectionBuildingIsoItemExtensions
+	{
+		public static bool IsPreview(this IsoItem item)
+		{
+			return item.State == IsoItemState.Preview;
+		}
+	}
+}

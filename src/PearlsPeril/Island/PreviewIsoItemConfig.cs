@@ -1,0 +1,12 @@
+namespace PearlsPeril.Island
+{
+	public class PreviewIsoItemConfig : IPreviewIsoItemConfig
+	{
+		public PreviewIsoItemConfig(PreviewType previewType)
+		{
+			PreviewType = previewType;
+		}
+
+		public PreviewType PreviewType { get; private set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace PearlsPeril.Shared
+{
+    public interface IFeaturesService
+    {
+        bool IsFeatureEnabled(FeatureType featureType);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PearlsPeril.Shared
+{
+    public interface IPopupConfiguration
+    {
+        PopupTweenConfig TweenConfig { get; }
+    }
+}

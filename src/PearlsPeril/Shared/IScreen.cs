@@ -1,0 +1,7 @@
+namespace PearlsPeril.Shared
+{
+    public interface IScreen
+    {
+        bool IsFullscreen { set; get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace PearlsPeril.Shared
+{
+    public enum LoginPlatform {
+        None,
+        Device,
+        Facebook
+    }
+}

@@ -1,0 +1,7 @@
+namespace PearlsPeril.Shared.Matcher
+{
+    public interface IMatcherStrategy
+    {
+        bool IsMatch(MatcherCriteria criteria);
+    }
+}

@@ -1,0 +1,9 @@
+namespace PearlsPeril.Shared
+{
+    public enum PPAchievementStatus
+    {
+        INCOMPLETE,
+        COMPLETE,
+        CLAIMED
+    }
+}

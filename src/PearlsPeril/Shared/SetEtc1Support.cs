@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace PearlsPeril.Shared {
+    public class SetEtc1Support : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace PearlsPeril.Shared.User
+{
+    public interface IUserResetProgression
+    {
+        void Execute();
+    }
+}
