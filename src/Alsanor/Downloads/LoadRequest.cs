@@ -189,7 +189,7 @@ namespace Alsanor.Downloads
 			}
 		}
 
-		public void Unload(bool unloadAllLoadedObjects)
+		public void Unload(bool unloadAllLoadedObjects = false)
 		{
 			// Each entry is unloaded and then unlinked from this request, leaving the other
 			// requests that share it registered.

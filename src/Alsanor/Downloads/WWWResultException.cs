@@ -33,7 +33,7 @@ namespace Alsanor.Downloads
 			{ "/achievement/claim", CreateAchievementException },
 		};
 
-		public WWWResultException (string url, string message) : base(url, message)
+		public WWWResultException (string url, string message) : base(url, message, null)
 		{
 		}
 

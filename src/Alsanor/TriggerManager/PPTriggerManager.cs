@@ -8,6 +8,7 @@ using PearlsPeril.Shared;
 using UnityEngine;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
+using JetBrains.Annotations;
 using Config = PearlsPeril.Config;
 
 namespace Alsanor.TriggerManager

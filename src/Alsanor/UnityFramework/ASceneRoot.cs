@@ -1,3 +1,4 @@
+using System.Collections;
 using PearlsPeril.Shared;
 using UnityEngine;
 using Alsanor.MinMVC;
@@ -22,9 +23,29 @@ namespace Alsanor.UnityFramework
 		public readonly PPSignal onDisabledSignal = new PPSignal();
 		public readonly PPSignal onBackButtonSignal = new PPSignal();
 
+		protected bool registeredFirst;
+
 		protected virtual void Awake()
 		{
 			((IContextInjector)Context).Inject(this);
+			registeredFirst = SceneManager.Register(this);
+			StartCoroutine(GoAfterServices());
+		}
+
+		IEnumerator GoAfterServices()
+		{
+			yield return ServiceLocator.InjectServices(this);
+			Go();
+			yield return GoRoutine();
+		}
+
+		protected virtual void Go()
+		{
+		}
+
+		protected virtual IEnumerator GoRoutine()
+		{
+			yield break;
 		}
 
 		/// <summary>
@@ -53,6 +74,7 @@ namespace Alsanor.UnityFramework
 			{
 				sceneManager.Unregister(this);
 			}
+			SceneManager.Unregister(this);
 
 			onDestroyedSignal.Dispatch();
 		}

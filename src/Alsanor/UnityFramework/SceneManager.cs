@@ -253,7 +253,7 @@ namespace Alsanor.UnityFramework
 			yield return sceneWoo;
 			// A root counts as ready only after it loads and its initialised signal has been
 			// dispatched.
-			yield return sceneWoo.ReturnValue.OnInitialisedSignal.Await();
+			yield return sceneWoo.ReturnValue.onInitialisedSignal.Await();
 			yield return (T)sceneWoo.ReturnValue;
 		}
 		private void AddCallback(Type sceneRootType, Action<ASceneRoot> setupCallback)

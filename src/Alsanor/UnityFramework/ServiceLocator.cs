@@ -185,9 +185,9 @@ namespace Alsanor.UnityFramework {
             foreach (FieldInfo field in waitForServiceFields) {
                 WaitForService waitForService = GetWaitForServiceAttribute(field);
 
-                // Recorded so WalkAwaiting can find cycles; CheckCircularReference is not called
-                // on this path.
+                // Recorded so WalkAwaiting can find cycles.
                 AddToAwaiting(injectIntoType, field.FieldType, waitForService.hasToBeInitialized);
+                CheckCircularReference(injectIntoType, field);
 
                 // Polls once per frame until the service exists and, if required, is initialized.
                 while (!HasInternal(field.FieldType, waitForService.hasToBeInitialized)) {

@@ -169,6 +169,7 @@ namespace Alsanor.UnityFramework
 				// The edge is recorded before waiting and removed after the field is set, so the
 				// awaiting graph only holds dependencies that are still pending.
 				AddToAwaiting(injectIntoType, field.FieldType, waitForService.hasToBeInitialized);
+				CheckCircularReference(injectIntoType, field);
 				// Fields are resolved one at a time in declaration order. onComplete runs only
 				// after every marked field is set.
 				while (!HasInternal(field.FieldType, waitForService.hasToBeInitialized))

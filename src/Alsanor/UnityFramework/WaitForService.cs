@@ -9,7 +9,7 @@ namespace Alsanor.UnityFramework
 	/// are initialized. This is usefull when a service initializer may return a Wooroutine when it is
 	/// finished and e.g. the scene initialization shouldn't take place until this service is available.
 	/// </summary>
-	[AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
 	public sealed class WaitForService : Attribute
 	{
 		/// <summary>

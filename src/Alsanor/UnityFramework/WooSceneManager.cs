@@ -79,12 +79,12 @@ namespace Alsanor.UnityFramework
 
 			// Concurrent loads of the same type share one routine instead of loading the scene
 			// twice.
-			if (false == scenesLoadingDictionary.ContainsKey(sceneRootType))
+			if (scenesLoadingDictionary.ContainsKey(sceneRootType))
 			{
-				scenesLoadingDictionary[sceneRootType] = LoadingSceneRoutine(sceneRootType, additively, returnExistingScene);
+				return AwaitRoutine(sceneRootType);
 			}
 
-			return scenesLoadingDictionary[sceneRootType];
+			return scenesLoadingDictionary[sceneRootType] = LoadingSceneRoutine(sceneRootType, additively, returnExistingScene);
 		}
 
 		/// <summary>
@@ -116,9 +116,9 @@ namespace Alsanor.UnityFramework
 			if (sceneRoot == null)
 			{
 				// The scene name comes from the root type name with the "Root" suffix removed.
-				yield return SceneManager.LoadSceneAsync(modifiedSceneName, loadAdditively ? LoadSceneMode.Additive : LoadSceneMode.Single);
+				yield return UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(modifiedSceneName, loadAdditively ? LoadSceneMode.Additive : LoadSceneMode.Single);
 				
-				Scene scene = SceneManager.GetSceneByName(sceneName);
+				Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName);
 				
 				var rootGameObjects = scene.GetRootGameObjects();
 				if (rootGameObjects.Any())
@@ -192,12 +192,17 @@ namespace Alsanor.UnityFramework
 
 		IEnumerator AwaitRoutine<T>() where T : ASceneRoot
 		{
-			while (false == sceneRootsDictionary.ContainsKey(typeof(T)))
+			return AwaitRoutine(typeof(T));
+		}
+
+		IEnumerator AwaitRoutine(Type type)
+		{
+			while (false == sceneRootsDictionary.ContainsKey(type))
 			{
 				yield return null;
 			}
 
-			yield return sceneRootsDictionary[typeof(T)];
+			yield return sceneRootsDictionary[type];
 		}
 
 		public AsyncOperation Unload<T>() where T : ASceneRoot
@@ -216,13 +221,13 @@ namespace Alsanor.UnityFramework
 		/// </summary>
 		public AsyncOperation Unload(string sceneName)
 		{
-			Scene scene = SceneManager.GetSceneByName(sceneName);
+			Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName);
 
 			if (scene.isLoaded)
 			{
 				UnregisterASceneRootsOfScene(scene);
 				
-				return SceneManager.UnloadSceneAsync(sceneName);
+				return UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(sceneName);
 			}
 
 			return null;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Alsanor.Utils {
+namespace Alsanor.Core.Utilities {
 	public class SDKHostUtil {
 
 		public static MonoBehaviour CreateHost(string name) {

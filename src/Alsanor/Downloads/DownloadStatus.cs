@@ -1,0 +1,8 @@
+namespace Alsanor.Downloads
+{
+	public class DownloadStatus
+	{
+		public bool isCached;
+		public string loadFromUrl;
+	}
+}

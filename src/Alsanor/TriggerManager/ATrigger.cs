@@ -1,0 +1,27 @@
+using UnityEngine;
+using Alsanor.Signals;
+
+namespace Alsanor.TriggerManager
+{
+	public abstract class ATrigger : MonoBehaviour
+	{
+		public readonly PPSignal CompletedSignal = new PPSignal();
+
+		public virtual bool IsPending
+		{
+			get { return true; }
+		}
+
+		public virtual bool IsFinal
+		{
+			get { return false; }
+		}
+
+		public virtual bool IncreasesCount
+		{
+			get { return true; }
+		}
+
+		public abstract void Trigger();
+	}
+}

@@ -1,0 +1,7 @@
+namespace Alsanor.UnityFramework
+{
+	public interface ISceneRoot
+	{
+		T GetComponentInChildren<T>();
+	}
+}

@@ -1,0 +1,11 @@
+using Alsanor.Signals;
+
+namespace Alsanor.UnityFramework
+{
+	public interface IService
+	{
+		AwaitSignal OnInitialisedSignal { get; }
+
+		void Reset();
+	}
+}
