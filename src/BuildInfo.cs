@@ -1,7 +1,7 @@
 using System;
 using PearlsPeril.Shared;
 using UnityEngine;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 public class BuildInfo {
 	private const string FILE_NAME = "Config/BuildInfo";

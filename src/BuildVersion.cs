@@ -2,7 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using PearlsPeril.Shared;
 using UnityEngine;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 public class BuildVersion {
     public const string VERSION_FILE_NAME = "Config/Version";

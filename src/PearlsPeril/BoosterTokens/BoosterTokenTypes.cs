@@ -3,7 +3,7 @@ using PearlsPeril.Shared;
 using PearlsPeril.Localization;
 using PearlsPeril.Resources;
 using UnityEngine;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 namespace PearlsPeril.BoosterTokens
 {

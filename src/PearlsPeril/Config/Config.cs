@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Alsanor.Core;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using Alsanor.Services.Config;
 using Alsanor.Zapi.Packs;
 using Alsanor.Coroutines;

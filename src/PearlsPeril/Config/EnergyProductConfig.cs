@@ -1,5 +1,5 @@
 using PearlsPeril.GameState;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 namespace PearlsPeril.Config
 {

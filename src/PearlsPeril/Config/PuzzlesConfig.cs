@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using PearlsPeril.Shared;
 using Alsanor.Core.Utilities;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 namespace PearlsPeril.Config
 {

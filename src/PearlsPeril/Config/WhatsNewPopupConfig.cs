@@ -4,7 +4,7 @@ using System.Linq;
 using PearlsPeril.GameState;
 using PearlsPeril.Island;
 using PearlsPeril.Shared;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using PearlsPeril.AbTesting;
 
 namespace PearlsPeril.Config {

@@ -1,4 +1,4 @@
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using PearlsPeril.Shared;
 
 namespace PearlsPeril.GameState

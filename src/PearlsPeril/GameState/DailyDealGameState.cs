@@ -1,4 +1,4 @@
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 namespace PearlsPeril.GameState
 {

@@ -1,6 +1,6 @@
 using PearlsPeril.Config;
 using PearlsPeril.Island;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 namespace PearlsPeril.GameState
 {

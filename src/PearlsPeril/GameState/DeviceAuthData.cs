@@ -1,4 +1,4 @@
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using UnityEngine;
 using PearlsPeril.Shared;
 

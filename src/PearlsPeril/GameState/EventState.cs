@@ -1,6 +1,6 @@
 using PearlsPeril.Config;
 using System.Collections.Generic;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using PearlsPeril.Shared;
 
 namespace PearlsPeril.GameState

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 namespace PearlsPeril.GameState
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using PearlsPeril.Island;
 using Alsanor.Broadcast;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 namespace PearlsPeril.GameState
 {

@@ -1,7 +1,7 @@
 using System;
 using PearlsPeril.AdventureClub;
 using System.Collections.Generic;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using PearlsPeril.HOScene;
 using PearlsPeril.Shared;
 using PearlsPeril.Shop;

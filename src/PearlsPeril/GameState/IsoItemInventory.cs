@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PearlsPeril.Island;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using System.Linq;
 
 namespace PearlsPeril.GameState

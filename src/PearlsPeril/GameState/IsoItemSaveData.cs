@@ -1,5 +1,5 @@
 using PearlsPeril.Island;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 namespace PearlsPeril.GameState
 {

@@ -5,7 +5,7 @@ using PearlsPeril.Logging;
 using PearlsPeril.Shared;
 using PearlsPeril.Shared.Notification;
 using PearlsPeril.XPromo;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using Alsanor.MinMVC;
 
 namespace PearlsPeril.GameState

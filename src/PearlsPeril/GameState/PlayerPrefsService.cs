@@ -9,7 +9,7 @@ using PearlsPeril.Shared;
 using PearlsPeril.Shared.Notification;
 using PearlsPeril.XPromo;
 using UnityEngine;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using Alsanor.Services.ErrorAnalytics;
 
 namespace PearlsPeril.GameState

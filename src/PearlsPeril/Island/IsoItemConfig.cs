@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using PearlsPeril.GameState;
 using UnityEngine;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 namespace PearlsPeril.Island
 {

@@ -3,7 +3,7 @@ using PearlsPeril.GameModes;
 using PearlsPeril.SceneBrowser;
 using UnityEngine;
 using UnityEngine.UI;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using Alsanor.Foundation.Json.NewSaveManager;
 
 namespace PearlsPeril.Island

@@ -8,7 +8,7 @@ namespace PearlsPeril.Shared
 	using Environment;
 	using Alsanor.Coroutines;
 	using Alsanor.Downloads;
-	using Alsanor.Foundation.Json;
+	using Newtonsoft.Json;
 	using Alsanor.MinMVC;
 	using Alsanor.Services.ErrorAnalytics;
 	using System.Collections;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Facebook.Unity;
 using PearlsPeril.GameState;
 using Alsanor.Services.ErrorAnalytics;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using Alsanor.PushLocalNotification.Data;
 
 namespace PearlsPeril.Shared {

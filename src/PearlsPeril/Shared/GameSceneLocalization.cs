@@ -2,7 +2,7 @@ namespace PearlsPeril.Shared
 {
     using System.Resources;
     using UnityEngine;
-    using Alsanor.Foundation.Json;
+    using Newtonsoft.Json;
 
     public class GameSceneLocalization
     {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using PearlsPeril.Shared;
 using System.Linq;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 
 namespace PearlsPeril.Tournament.Config
 {

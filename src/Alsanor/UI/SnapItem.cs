@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SnapItem : MonoBehaviour
+{
+	public bool isSnappable = true;
+}
