@@ -30,12 +30,12 @@ namespace MinMVC
     // -------------------------------------------------
     protected override void Register()
     {
-      view.Mediate = mediators.Mediate<IMediatedView>;
+      mediated.Mediate = mediators.Mediate<IMediatedView>;
     }
 
     protected override void Unregister()
     {
-      view.Mediate = null;
+      mediated.Mediate = null;
     }
   }
 

@@ -1,3 +1,5 @@
+using MinMVC;
+
 namespace Alsanor.MinMVC
 {
     /// <summary>

@@ -6,5 +6,5 @@ namespace Alsanor.MinMVC
 	/// Allowed on fields and properties. Access's summary pairs it with Inject.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
-	public class Inject : Attribute {}
+	public class InjectAttribute : Attribute {}
 }

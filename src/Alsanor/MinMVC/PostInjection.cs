@@ -6,5 +6,5 @@ namespace Alsanor.MinMVC
 	/// Allowed on methods only. It has no members and holds no data.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Method)]
-	public class PostInjection : Attribute { }
+	public class PostInjectionAttribute : Attribute { }
 }

@@ -1,0 +1,7 @@
+namespace Alsanor.Coroutines
+{
+	public interface ICancellationToken
+	{
+		bool IsCancellationRequested { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Alsanor.Signals
+{
+	public interface IBaseSignal
+	{
+		void RemoveAllListeners();
+	}
+}

@@ -1,0 +1,6 @@
+namespace MinMVC
+{
+	public interface ICommandCache
+	{
+	}
+}
