@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): the shortcut tweens on transforms and rect transforms, and kills by target.
+// Stand-in for DOTween (DG.Tweening): the shortcut tweens on transforms, rect transforms, canvas groups and sprites, and kills by target.
 using System;
 using System.Linq;
 using DG.Tweening.Core;
@@ -154,6 +154,19 @@ namespace DG.Tweening
 		public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
 		{
 			return ShortcutExtensions.Vector(target, () => target.anchoredPosition, v => target.anchoredPosition = v, endValue, duration, snapping);
+		}
+
+		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
+		{
+			return ShortcutExtensions.Float(target, () => target.alpha, a => target.alpha = a, endValue, duration, false);
+		}
+	}
+
+	public static class ShortcutExtensions43
+	{
+		public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
+		{
+			return ShortcutExtensions.Float(target, () => target.color.a, a => target.color = new Color(target.color.r, target.color.g, target.color.b, a), endValue, duration, false);
 		}
 	}
 }
