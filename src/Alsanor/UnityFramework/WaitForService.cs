@@ -1,5 +1,4 @@
 using System;
-using UnityEngine.Networking;
 
 namespace Alsanor.UnityFramework
 {
