@@ -1,0 +1,92 @@
+// Stand-in for the game's server: the adventure club routes, for the one club the player may create.
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class GameServerStandIn
+	{
+		JObject club;
+		int lastMessageId;
+
+		object Club(string route, JObject d)
+		{
+			var membership = (JObject)Player["adventure_clubs"];
+			int? myClub = (int?)membership["club_id"];
+			var messages = (JArray)club?["chat_messages"];
+			switch (route)
+			{
+				case "adventure_clubs/index":
+					return new { my_club_id = myClub, clubs = club == null ? new object[0] : new object[] { Summary() } };
+				case "adventure_clubs/show":
+					return club != null && (int)d["club_id"] == (int)club["club_id"] ? Show(myClub) : new { my_club_id = myClub, success = false };
+				case "adventure_clubs/create":
+					if (myClub != null) return new { status = 409, error = new { club = new[] { "already in a club" } } };
+					club = new JObject
+					{
+						["club_id"] = 1, ["current_members"] = 1, ["max_members"] = 30, ["head_id"] = playerId, ["activity"] = 0,
+						["current_challenge_score"] = 0, ["completed_challenges"] = 0, ["overall_contribution"] = 0,
+						["members"] = new JObject { [playerId] = new JObject { ["created_at"] = Now, ["badges"] = Player["badges"] } },
+						["chat_messages"] = new JArray(),
+					};
+					club.Merge(d["club"]);
+					membership["club_id"] = 1;
+					membership["club_created_at"] = Now;
+					return Show(1);
+				case "adventure_clubs/update":
+					if (club == null || myClub == null) return new { status = 404, error = new { club = new[] { "no such club" } } };
+					club.Merge(d["club"]);
+					return Show(myClub);
+				case "adventure_clubs/remove_member":
+					if ((string)d["user_id"] == playerId && myClub != null)
+					{
+						club = null;
+						membership["club_id"] = null;
+					}
+					return Ok;
+				case "adventure_clubs_chat/get_messages":
+				case "adventure_clubs_chat/post_message":
+					if (messages == null) return new { success = false, reason = "not in a club", my_club_id = myClub };
+					int posted = 0;
+					if (route.EndsWith("post_message"))
+					{
+						messages.Add(new JObject { ["id"] = ++lastMessageId, ["is_deleted"] = false, ["body"] = d["body"], ["sender_id"] = playerId, ["type"] = "user_message", ["timestamp"] = Now });
+						posted = lastMessageId;
+					}
+					var shown = d["before"] != null
+						? messages.Where(m => (int)m["timestamp"] < (int)d["before"])
+						: messages.Where(m => (int)m["timestamp"] > ((int?)d["after"] ?? 0) || (int)m["id"] == posted);
+					return new { success = true, chat_messages = shown.ToList(), my_club_id = myClub, limit = 50, is_head = true };
+				case "adventure_clubs_chat/delete_message":
+					var message = messages?.FirstOrDefault(m => (int)m["id"] == (int)d["id"]);
+					if (message == null) return new { success = false, my_club_id = myClub ?? 0 };
+					message["is_deleted"] = true;
+					return new { success = true, chat_message = message, my_club_id = myClub ?? 0, is_head = true };
+				case "adventure_clubs_requests/index":
+					return new { success = true, my_club_id = myClub, requests = new object[0] };
+				case "adventure_clubs_requests/accept":
+				case "adventure_clubs_requests/reject":
+					return new { success = true, my_club_id = myClub, results = (d["request_ids"] ?? new JArray()).ToDictionary(id => (string)id, id => false) };
+				case "adventure_clubs_requests/send_invites":
+					return new { success = true, my_club_id = myClub };
+			}
+			return route.StartsWith("adventure_clubs_quest") || route == "adventure_clubs/join" ? new { success = false, my_club_id = myClub } : Ok;
+		}
+
+		object Summary()
+		{
+			return new
+			{
+				club_id = club["club_id"], name = club["name"], crest_id = club["crest_id"], activity = club["activity"], current_members = club["current_members"],
+				max_members = club["max_members"], membership_mode = club["membership_mode"], completed_challenges = club["completed_challenges"],
+			};
+		}
+
+		object Show(int? myClub)
+		{
+			var shown = (JObject)club.DeepClone();
+			shown.Remove("chat_messages");
+			return new { my_club_id = myClub, success = true, club = shown };
+		}
+	}
+}

@@ -1,0 +1,228 @@
+// Stand-in for the game's server: HTTP on 127.0.0.1, one player's state in memory, plus the config and manifest it serves.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Web;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class GameServerStandIn
+	{
+		const string ConfigPath = "/config/config_patched.json";
+		const string ManifestPath = "/manifest.json";
+
+		readonly object gate = new object();
+		readonly JObject config = JObject.Parse(ServerData.Config);
+		readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
+		HttpListener listener;
+		JObject user;
+		string sessionId;
+		string playerId;
+		int createdAt;
+
+		public string Url { get; private set; }
+
+		public string Start()
+		{
+			for (int attempt = 0; listener == null; attempt++)
+			{
+				var probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				var candidate = new HttpListener();
+				candidate.Prefixes.Add($"http://127.0.0.1:{port}/");
+				try
+				{
+					candidate.Start();
+					listener = candidate;
+					Url = $"http://127.0.0.1:{port}";
+				}
+				catch (HttpListenerException) when (attempt < 5)
+				{
+					candidate.Close();
+				}
+			}
+			var own = listener;
+			new Thread(() => Serve(own)) { IsBackground = true }.Start();
+			return Url;
+		}
+
+		public void Stop()
+		{
+			listener?.Close();
+			listener = null;
+		}
+
+		void Serve(HttpListener own)
+		{
+			while (own.IsListening)
+			{
+				HttpListenerContext context;
+				try { context = own.GetContext(); }
+				catch (Exception) { return; }
+				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+			}
+		}
+
+		void Answer(HttpListenerContext context)
+		{
+			int status = 200;
+			string body;
+			try
+			{
+				var request = context.Request;
+				var form = HttpUtility.ParseQueryString(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd());
+				lock (gate) body = Route(request.HttpMethod, request.Url.AbsolutePath, form);
+			}
+			catch (Refusal refusal)
+			{
+				status = refusal.Status;
+				body = refusal.Message;
+			}
+			catch (Exception ex)
+			{
+				status = 500;
+				body = ex.Message;
+			}
+			try
+			{
+				var bytes = Encoding.UTF8.GetBytes(body);
+				context.Response.StatusCode = status;
+				context.Response.ContentType = "application/json";
+				context.Response.ContentLength64 = bytes.Length;
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			}
+			catch (Exception) { }
+		}
+
+		string Route(string method, string path, NameValueCollection form)
+		{
+			if (method == "GET")
+			{
+				if (path == ConfigPath) return ServerData.Config;
+				if (path == ManifestPath) return Manifest();
+				throw new Refusal(404, "no such file");
+			}
+			switch (path)
+			{
+				case "/android/bootstrap": return Bootstrap();
+				case "/android/init": return Init();
+				case "/android/setup": return Setup(form["user_id"], form["sig"]);
+				case "/android/fbinit": return FacebookInit(form["facebook_id"], form["dev_user_id"]);
+				case "/android/fbsetup": return Setup(form["facebook_id"], form["sig"]);
+			}
+			var parts = path.TrimStart('/').Split('/', 3);
+			if (parts.Length < 3 || !int.TryParse(parts[1], out _)) throw new Refusal(404, "no such route");
+			if (sessionId == null || parts[0] != sessionId) throw new Refusal(401, "invalid session");
+			var text = form["data"];
+			if (text != null && form["sig"] != Md5(text + sessionId)) throw new Refusal(400, "invalid signature");
+			var data = text == null ? new JObject() : JToken.Parse(text) as JObject ?? new JObject();
+			var reply = Session(parts[2], data, form);
+			return reply is string plain ? plain : JsonConvert.SerializeObject(reply);
+		}
+
+		string Manifest()
+		{
+			var entry = new { url = Url + ConfigPath, fileVersion = 1, fileSize = Encoding.UTF8.GetByteCount(ServerData.Config), crc = "" };
+			return JsonConvert.SerializeObject(new Dictionary<string, object[]> { [ConfigPath.TrimStart('/')] = new object[] { entry } });
+		}
+
+		string Bootstrap()
+		{
+			return JsonConvert.SerializeObject(new
+			{
+				min_version = "0.0.0",
+				patched_config_url = Url + ConfigPath,
+				polly_url = "ws" + Url.Substring(4) + "/polly",
+				magic_8_ball_host = Url,
+				sbs_manifest_primary_url = Url + ManifestPath,
+				sbs_manifest_secondary_url = Url + ManifestPath,
+				sbs_assets_fallback_host = new Uri(Url).Host,
+				use_old_authentication = false,
+				service_status = new Dictionary<string, Dictionary<string, string>>(),
+			});
+		}
+
+		string Init()
+		{
+			string id = (100001 + tokens.Count).ToString();
+			tokens[id] = Guid.NewGuid().ToString("N");
+			user = null;
+			return JsonConvert.SerializeObject(new { user_id = id, token = tokens[id] });
+		}
+
+		string FacebookInit(string facebookId, string deviceUserId)
+		{
+			if (string.IsNullOrEmpty(facebookId)) throw new Refusal(400, "facebook_id missing");
+			if (!tokens.ContainsKey(facebookId)) tokens[facebookId] = Guid.NewGuid().ToString("N");
+			int devicePrestige = user != null && deviceUserId != null && tokens.ContainsKey(deviceUserId) ? (int)user["prestige"] : 0;
+			return JsonConvert.SerializeObject(new { token = tokens[facebookId], dev_user_prestige = devicePrestige });
+		}
+
+		string Setup(string id, string sig)
+		{
+			if (string.IsNullOrEmpty(id)) throw new Refusal(400, "user id missing");
+			if (tokens.TryGetValue(id, out var token) && sig != Md5(id + "gnine" + token))
+			{
+				return JsonConvert.SerializeObject(new { error = "invalid_signature" });
+			}
+			playerId = id;
+			sessionId = Guid.NewGuid().ToString("N");
+			return JsonConvert.SerializeObject(new { session_id = sessionId });
+		}
+
+		object StartReply(NameValueCollection form)
+		{
+			var abTests = new JObject();
+			foreach (var pair in (form["abtest"] ?? "").Split('|', StringSplitOptions.RemoveEmptyEntries))
+			{
+				var keyValue = pair.Split(':', 2);
+				if (keyValue.Length == 2) abTests[keyValue[0]] = keyValue[1];
+			}
+			var player = Player;
+			int days = (Now - createdAt) / 86400;
+			player["server_time"] = Now;
+			player["days_since_install"] = days;
+			player["ab_tests"] = abTests;
+			return new JObject
+			{
+				["user"] = player, ["auto_sales"] = new JArray(), ["activity_segment"] = 0, ["ab_tests"] = abTests, ["buyer_segment"] = 0,
+				["days_since_install"] = days, ["last_purchase"] = 0, ["last_purchase_amount"] = 0, ["money_spent_total"] = 0,
+			};
+		}
+
+		JObject Player
+		{
+			get
+			{
+				if (user == null)
+				{
+					user = JObject.Parse(ServerData.NewPlayer);
+					createdAt = Now;
+				}
+				return user;
+			}
+		}
+
+		static int Now => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+		static string Md5(string text) => Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(text ?? "")));
+
+		class Refusal : Exception
+		{
+			public readonly int Status;
+
+			public Refusal(int status, string message) : base(message) { Status = status; }
+		}
+	}
+}

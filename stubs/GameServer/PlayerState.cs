@@ -1,0 +1,303 @@
+// Stand-in for the game's server: the session routes, which read the player's state and apply the writes to it.
+using System.Collections.Specialized;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class GameServerStandIn
+	{
+		const string Ok = "true";
+
+		object Session(string route, JObject d, NameValueCollection form)
+		{
+			var p = Player;
+			var items = (JArray)p["iso_items"];
+			var isoInventory = (JObject)p["iso_item_inventory"];
+			var buildingInventory = (JObject)p["building_inventory"];
+			switch (route)
+			{
+				case "game/start":
+					p["session_count"] = (int)p["session_count"] + 1;
+					return StartReply(form);
+				case "android/sync":
+					return StartReply(form);
+				case "scene/reset_progression":
+					p["badges_at_progression_reset"] = p["badges"];
+					p["progression_reset_at"] = Now;
+					return Ok;
+
+				case "iso/create":
+					Pay(ItemConfig(d["type_id"]));
+					items.Add(NewItem(d, d["type_id"]));
+					return Ok;
+				case "iso/move":
+					var moved = ItemAt(d);
+					moved["x"] = d["new_x"];
+					moved["y"] = d["new_y"];
+					return Ok;
+				case "iso/delete":
+					var deleted = ItemAt(d);
+					var deletedConfig = ItemConfig(deleted["type_id"]);
+					Add("coins", (int?)deletedConfig?["sales_revenue"] ?? 0);
+					Add("prestige", -PrestigeAt(deletedConfig, (int)deleted["level"]));
+					deleted.Remove();
+					return Ok;
+				case "iso/store":
+					Stash(ItemAt(d), isoInventory);
+					return Ok;
+				case "building/store":
+					Stash(items.First(item => (string)item["type_id"] == (string)d["id"]), buildingInventory);
+					return Ok;
+				case "iso/place":
+					return Place(Unstash(isoInventory, (int)d["index"]), d);
+				case "building/place":
+					var stored = (JArray)buildingInventory["items"];
+					return Place(Unstash(buildingInventory, stored.IndexOf(stored.First(item => (string)item["type_id"] == (string)d["id"]))), d);
+				case "rewardable_iso_item/place":
+					Count((JObject)p["rewardable_iso_inventory"]["items"], (string)d["item_id"], -1);
+					var rewarded = NewItem(d, d["item_id"]);
+					Add("prestige", PrestigeAt(ItemConfig(d["item_id"]), (int)rewarded["level"]));
+					items.Add(rewarded);
+					return Ok;
+				case "rewardable_iso_item/reward":
+					Count((JObject)p["rewardable_iso_inventory"]["items"], (string)d["item_id"], 1);
+					return Ok;
+				case "iso/sell":
+					var sold = Unstash(isoInventory, (int)d["index"]);
+					Add("prestige", -((int?)ItemConfig(sold["type_id"])?["prestige"] ?? 0));
+					return Ok;
+				case "iso/purchase":
+					isoInventory["purchased"] = (int)isoInventory["purchased"] + 1;
+					return Ok;
+				case "building/purchase":
+					buildingInventory["purchased"] = (int)buildingInventory["purchased"] + 1;
+					return Ok;
+				case "iso/unlock_inventory":
+					isoInventory["unlocked"] = true;
+					isoInventory["purchased"] = System.Math.Max((int)isoInventory["purchased"], 3);
+					return Ok;
+				case "building/unlock_inventory":
+					buildingInventory["unlocked"] = true;
+					return Ok;
+				case "iso/upgrade":
+					var upgrading = ItemAt(d);
+					upgrading["finished_at"] = Now + ((int?)ItemConfig(upgrading["type_id"])?["complete_timer"] ?? 0) / 1000;
+					return Ok;
+				case "iso/finish":
+				case "iso/instant_finish":
+					var finished = ItemAt(d);
+					var finishedConfig = ItemConfig(finished["type_id"]);
+					int level = (int)finished["level"];
+					if (IsUpgradeable(finishedConfig) && level < MaxLevel(finishedConfig))
+					{
+						finished["level"] = level + 1;
+						Add("prestige", PrestigeAt(finishedConfig, level + 1) - PrestigeAt(finishedConfig, level));
+					}
+					finished["finished_at"] = -1;
+					return Ok;
+				case "iso/contract_finish":
+					var contracted = ItemAt(d);
+					contracted["contract_finished_at"] = Now + ((int?)ItemConfig(contracted["type_id"])?["contract"]?["time"] ?? 0) / 1000;
+					return Ok;
+				case "iso/unlock_region":
+					var regions = (JArray)p["regions"];
+					int rx = (int)d["y"], ry = (int)d["x"];
+					while (regions.Count <= rx) regions.Add(new JArray());
+					var column = (JArray)regions[rx];
+					while (column.Count <= ry) column.Add(0);
+					column[ry] = 1;
+					var region = Section("definitions_regions")["regions"]?.FirstOrDefault(r => (int)r["x"] == (int)d["x"] && (int)r["y"] == (int)d["y"]);
+					Add("coins", -((int?)region?["coins"] ?? 0));
+					AddMaterial(1, -((int?)region?["materials"] ?? 0));
+					return Ok;
+				case "iso/deco_lite_tutorial_done":
+					SetFlag(12);
+					return Ok;
+				case "iso/new_island_regions_done":
+					SetFlag(10);
+					return Ok;
+
+				case "scene/start":
+				case "scene/highscores":
+				case "tournament/highscores":
+					return new { highscores = new object[0] };
+				case "scene/finish":
+					var scenes = (JArray)p["scenes"];
+					var scene = scenes.FirstOrDefault(s => (string)s["id"] == (string)d["scene_id"]);
+					if (scene == null) scenes.Add(scene = new JObject { ["id"] = d["scene_id"], ["hscore"] = 0, ["mastery"] = 0, ["clues"] = 0 });
+					scene["hscore"] = System.Math.Max((int)scene["hscore"], (int?)d["score"] ?? 0);
+					scene["mastery"] = System.Math.Max((int)scene["mastery"], (int?)d["mastery"] ?? 0);
+					p["scenes_played"] = (int)p["scenes_played"] + 1;
+					foreach (var reward in d["ho_rewards"] ?? new JArray()) Reward((string)reward["type"], (string)reward["subtype"], (int)reward["amount"]);
+					return Ok;
+				case "scene/unlock_chapter":
+					p["chapters_unlocked"] = (int)p["chapters_unlocked"] + 1;
+					p["unlock_chapter_at"] = null;
+					((JArray)p["viral_gate"]).Clear();
+					return Ok;
+				case "scene/start_chapter_timer":
+					var chapter = Section("definitions_chapters")["chapters"]?.FirstOrDefault(c => (string)c["id"] == (string)d["chapter_id"]);
+					p["unlock_chapter_at"] = (int)d["time"] + 3600 * ((int?)chapter?["unlock_wait_time_nofb"] ?? 0);
+					return Ok;
+				case "daily_puzzle/reward":
+					p["daily_puzzle"] = new JObject { ["scene_id"] = d["scene_id"], ["day"] = d["day"], ["last_completion"] = Now };
+					return Ok;
+				case "material/buy":
+					AddMaterial((int)d["id"], (int)d["amount"]);
+					return Ok;
+				case "collection/schedule_delivery":
+					p["collection_inventory"]["pending_delivery"] = new JObject { ["item_id"] = d["item_id"], ["delivery_at"] = Now + ((int?)Section("collections")["delivery_timer"] ?? 0) };
+					return Ok;
+				case "collection/deliver":
+					var collections = (JObject)p["collection_inventory"];
+					if (collections["pending_delivery"] is JObject pending) Count((JObject)collections["items"], (string)pending["item_id"], 1);
+					collections["pending_delivery"] = null;
+					return Ok;
+				case "achievement/claim":
+					((JArray)p["achievements"]).Add(d["achievement_id"]);
+					return Ok;
+				case "video_ad/reward_user":
+					Add((string)d["reward"], (int)d["amount"]);
+					return new { available = true };
+
+				case "purchase/booster_token":
+					Count((JObject)p["booster_token_inventory"], (string)d["item"], 1);
+					return Ok;
+				case "booster_tokens/activate":
+					if (!(bool)d["watched_ad"]) Count((JObject)p["booster_token_inventory"], (string)d["item"], -1);
+					p["active_tokens"][(string)d["item"]] = Now + ((int?)Section("booster_tokens")[(string)d["item"]]?["duration"] ?? 0);
+					return new { status = 200, success = true, active_tokens = p["active_tokens"] };
+				case "android/verify_receipt":
+					return new { success = false, old_receipt = false, reason = "receipt not verified", reservations = new object[0] };
+				case "gifts/claim":
+					return new { changes = new object(), error = "unknown code" };
+				case "tournament/finish_scene":
+					return new { video_ads_available = false };
+				case "tournament/reward":
+					return new { highscores = new object[0], position = 0, medals = new int[0] };
+
+				case "game/friends":
+					return new { friends = new object[0] };
+				case "game/visit_friend":
+					throw new Refusal(404, "unknown friend");
+				case "fb_request/prepare":
+					return new { data = new { created_at = Now, expire_at = 7 * 86400, sender = playerId, type = form["type"], spec = form["spec"], sig = Md5(form["type"] + form["spec"] + Now) } };
+				case "fb_request/create":
+					return new { status = "ok" };
+				case "fb_request/accept_all":
+					return new { changes = new { coins = 0, energy = 0, ticket = 0 } };
+			}
+			if (route.StartsWith("purchase/energy/")) return PurchaseEnergy(route.Split('/'));
+			if (route.StartsWith("adventure_clubs")) return Club(route, d);
+			return Ok;
+		}
+
+		object PurchaseEnergy(string[] parts)
+		{
+			var product = (Section("energy_products")[parts[2]] as JArray)?.FirstOrDefault(e => (string)e["id"] == parts[3]);
+			if (product == null) return new { status = 404, success = false, error = "unknown product" };
+			if (product["cost"] is JObject cost) Add((string)cost["currency"], -(int)cost["amount"]);
+			if (product["reward"] is JObject reward) Add((string)reward["currency"], (int)reward["amount"]);
+			if (product["duration"] != null) Player["energy"]["unlimited_to"] = Now + (int)product["duration"];
+			return new { status = 200, success = true };
+		}
+
+		JObject NewItem(JObject d, JToken typeId)
+		{
+			var itemConfig = ItemConfig(typeId);
+			bool upgradeable = IsUpgradeable(itemConfig);
+			int timer = (int?)itemConfig?["complete_timer"] ?? 0;
+			return new JObject
+			{
+				["x"] = d["x"], ["y"] = d["y"], ["type_id"] = (int)typeId, ["level"] = upgradeable ? -1 : MaxLevel(itemConfig),
+				["finished_at"] = timer > 0 && !upgradeable ? Now + timer / 1000 : -1, ["contract_finished_at"] = -1,
+			};
+		}
+
+		JObject ItemAt(JObject d)
+		{
+			var item = Player["iso_items"].FirstOrDefault(i => (int)i["x"] == (int)d["x"] && (int)i["y"] == (int)d["y"]);
+			return (JObject)item ?? throw new Refusal(400, $"no item at {d["x"]},{d["y"]}");
+		}
+
+		void Stash(JToken item, JObject inventory)
+		{
+			item.Remove();
+			((JArray)inventory["items"]).Add(item);
+		}
+
+		JObject Unstash(JObject inventory, int index)
+		{
+			var stored = (JArray)inventory["items"];
+			if (index < 0 || index >= stored.Count) throw new Refusal(400, $"no stored item {index}");
+			var item = (JObject)stored[index];
+			item.Remove();
+			return item;
+		}
+
+		string Place(JObject item, JObject d)
+		{
+			item["x"] = d["x"];
+			item["y"] = d["y"];
+			((JArray)Player["iso_items"]).Add(item);
+			return Ok;
+		}
+
+		void Pay(JToken itemConfig)
+		{
+			int cash = (int?)itemConfig?["cash"] ?? 0;
+			if (cash > 0) Add("cash", -cash);
+			else Add("coins", -((int?)itemConfig?["coins"] ?? 0));
+		}
+
+		void Reward(string type, string subtype, int amount)
+		{
+			var p = Player;
+			if (type == "currency") Add(subtype, amount);
+			else if (type == "material") AddMaterial((int?)((JArray)Section("definitions_materials")).FirstOrDefault(m => (string)m["name"] == subtype)?["id"] ?? 0, amount);
+			else if (type == "collection_item") Count((JObject)p["collection_inventory"]["items"], subtype.Substring("item_".Length), amount);
+			else if (type == "booster_token") Count((JObject)p["booster_token_inventory"], subtype, amount);
+		}
+
+		void Add(string currency, int amount)
+		{
+			var p = Player;
+			if (currency == "energy") p["energy"]["amount"] = (int)p["energy"]["amount"] + amount;
+			else if (currency != null && p[currency]?.Type == JTokenType.Integer) p[currency] = (int)p[currency] + amount;
+			if (currency == "prestige") p["max_prestige"] = System.Math.Max((int)p["max_prestige"], (int)p["prestige"]);
+		}
+
+		void AddMaterial(int id, int amount)
+		{
+			if (id == 0 || amount == 0) return;
+			var inventory = (JArray)Player["inventory"];
+			var entry = inventory.FirstOrDefault(e => (int)e["id"] == id);
+			if (entry == null) inventory.Add(entry = new JObject { ["cat"] = "material", ["id"] = id, ["amount"] = 0 });
+			entry["amount"] = (int)entry["amount"] + amount;
+		}
+
+		static void Count(JObject counts, string key, int amount)
+		{
+			int count = ((int?)counts[key] ?? 0) + amount;
+			if (count > 0) counts[key] = count;
+			else counts.Remove(key);
+		}
+
+		void SetFlag(int position) => Player["flags"] = (int)Player["flags"] | 1 << position - 1;
+
+		JToken Section(string name) => config[name]?["standard"] ?? new JObject();
+
+		JToken ItemConfig(JToken typeId) => (Section("definitions_iso_items") as JArray)?.FirstOrDefault(i => (string)i["id"] == (string)typeId);
+
+		static bool IsUpgradeable(JToken itemConfig) => (string)itemConfig?["category"] is "buildings" or "monuments";
+
+		static int MaxLevel(JToken itemConfig) => itemConfig?["level"] is JArray levels ? levels.Count - 1 : 0;
+
+		static int PrestigeAt(JToken itemConfig, int level)
+		{
+			if (level < 0 || itemConfig == null) return 0;
+			return itemConfig["level"] is JArray levels && level < levels.Count ? (int)levels[level]["prestige"] : (int?)itemConfig["prestige"] ?? 0;
+		}
+	}
+}

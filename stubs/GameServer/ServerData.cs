@@ -1,0 +1,85 @@
+// Stand-in for the game's server: the config it serves and the state of a new player.
+namespace GameServer
+{
+	static class ServerData
+	{
+		public const string Config = """
+		{
+			"definitions_materials": { "standard": [] },
+			"definitions_regions": { "standard": { "regions": [] } },
+			"definitions_iso_config": { "standard": {} },
+			"definitions_chapters": { "standard": { "chapters": [] } },
+			"definitions_scenes": { "standard": { "default_values": {}, "scenes": [ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] } ] } },
+			"collections": { "standard": { "rewards": [], "sets": [] } },
+			"monument_reward": { "standard": [] },
+			"scoring": { "standard": {} },
+			"booster_tokens": { "standard": {} },
+			"extra_rewards_android": { "standard": {} },
+			"events_android": { "standard": {} },
+			"mastery_modifier": { "standard": {} },
+			"definitions_iso_items": { "standard": [] },
+			"visit_reward": { "standard": [] },
+			"daily_puzzle_rewards": { "standard": [] },
+			"daily_puzzle_random_rewards": { "standard": { "small_random": {}, "big_random": {} } },
+			"journal_puzzle": { "standard": {} },
+			"energy_config": { "standard": { "default_energy_refill": 180, "max_energy": 100, "viral_cap": 150 } },
+			"packs": { "standard": { "packs": { "ticket": [], "unlimited_energy": [] }, "packs_frequency": {}, "building_timer_packs_frequency": {} } },
+			"fb_object_ids": { "standard": {} },
+			"missions_config": { "standard": [] },
+			"families": { "standard": {} },
+			"android_payment_bundles": { "standard": [] },
+			"tracking_config": { "standard": [] },
+			"iso_item_inventory": { "standard": { "requirements": [] } },
+			"building_inventory": { "standard": { "requirements": [] } },
+			"achievement_config": { "standard": [] },
+			"sales_view_config": { "standard": {} },
+			"rating_filter": { "standard": {} },
+			"video_ads_rewards": { "standard": {} },
+			"rewards_probabilities": { "standard": {} },
+			"video_ads_provider_config": { "standard": {} },
+			"video_ads_config": { "standard": {} },
+			"segments_config": { "standard": {} },
+			"interstitial": { "standard": {} },
+			"adjust": { "standard": { "platformSpecificConfig": {} } },
+			"popups_android": { "standard": {} },
+			"features": { "standard": [] },
+			"teasers": { "standard": {} },
+			"whats_new_popup": { "standard": {} },
+			"hints": { "standard": {} },
+			"tournament": { "standard": {} },
+			"tournament_scoring": { "standard": {} },
+			"theme": { "standard": {} },
+			"abtests": { "standard": {} },
+			"ellarix": { "standard": [] },
+			"ellarix_banner": { "standard": {} },
+			"energy_products": { "standard": { "regular": [], "two_for_one": [], "free": [], "unlimited": [], "video": [] } },
+			"shops": { "standard": {} },
+			"daily_deal_offers": { "standard": [] },
+			"buyer_segmentation": { "standard": {} }
+		}
+		""";
+
+		public const string NewPlayer = """
+		{
+			"viral_gate": [], "badges": 0, "coins": 1000, "cash": 20, "prestige": 0, "max_prestige": 0,
+			"ad_transactions": [], "tournament_ad_transactions": [], "booster_ad_transactions": [],
+			"flags": 0, "achievements": [], "mission": 0, "unlock_chapter_at": null, "session_count": 0,
+			"badges_at_progression_reset": 0, "scenes_played": 0, "chapters_unlocked": 0,
+			"energy": { "amount": 100, "next_refill_at": 0, "unlimited_to": 0, "last_token_purchased_at": 0 },
+			"inventory": [], "booster_token_inventory": {},
+			"scenes": [ { "id": "01-01-01", "hscore": 0, "mastery": 0, "clues": 0 } ],
+			"iso_item_inventory": { "items": [], "purchased": 0, "unlocked": false },
+			"building_inventory": { "items": [], "purchased": 0, "unlocked": false },
+			"progression_reset_at": null, "server_time": 0, "days_since_install": 0,
+			"collection_inventory": { "items": {}, "completions": {}, "rewards_claimed": [], "pending_delivery": null, "requested_collection_items": {} },
+			"rewardable_iso_inventory": { "items": {} },
+			"adventure_clubs": { "club_id": null, "prequest": false, "club_created_at": 0, "quest_rewards": {}, "tlq_unlocked": false },
+			"daily_puzzle": { "scene_id": null, "day": 0, "last_completion": 0 },
+			"tournament": { "hscore": 0, "id": null, "medals": [], "rounds": 0 },
+			"events": [], "ab_tests": {}, "video_ads": false, "tournament_video_ads": false, "booster_video_ads": false,
+			"active_tokens": {}, "daily_deals": { "last_purchased_at": 0 },
+			"regions": [ [ 1, 0, 0 ], [ 0, 0, 0 ], [ 0, 0, 0 ] ], "iso_items": []
+		}
+		""";
+	}
+}
