@@ -1,5 +1,5 @@
 using UnityEngine;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 
 public static class BlurHelper
 {

@@ -3,7 +3,7 @@ using Build.Versioning;
 using PearlsPeril.AdvScene;
 using PearlsPeril.GameState;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using PearlsPeril.Tracking;
 using PearlsPeril.VideoAds;
 using Alsanor.Coroutines;

@@ -1,5 +1,5 @@
 using PearlsPeril.Logging;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.Threading.Promises;

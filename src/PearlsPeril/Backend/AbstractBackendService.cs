@@ -9,7 +9,7 @@ using Alsanor.MinMVC;
 using PearlsPeril.Environment;
 using PearlsPeril.GameState;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 
 namespace PearlsPeril.Backend

@@ -4,7 +4,7 @@ using PearlsPeril.AdventureClubs;
 using PearlsPeril.GameState;
 using PearlsPeril.Island;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.Backend
 {

@@ -5,7 +5,7 @@ using PearlsPeril.VideoAds;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
 using PearlsPeril.AdsImpressions;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.BoosterTokens
 {

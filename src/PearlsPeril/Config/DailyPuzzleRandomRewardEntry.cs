@@ -1,5 +1,4 @@
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.Config
 {

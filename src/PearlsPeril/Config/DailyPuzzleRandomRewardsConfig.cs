@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.Config
 {

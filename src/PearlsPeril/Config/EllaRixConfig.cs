@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using PearlsPeril.Environment;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.Config
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.Config
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PearlsPeril.Environment;
 #if UNITY_ANDROID || UNITY_EDITOR
-using PearlsPeril.Shared.PPAdapters;
 #endif
 
 namespace PearlsPeril.Config

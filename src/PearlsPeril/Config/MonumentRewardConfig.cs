@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.Config
 {

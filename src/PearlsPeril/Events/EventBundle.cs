@@ -4,7 +4,7 @@ using PearlsPeril.Localization;
 using PearlsPeril.Logging;
 using TMPro;
 using UnityEngine;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using Alsanor.MinMVC;
 
 namespace PearlsPeril.Events

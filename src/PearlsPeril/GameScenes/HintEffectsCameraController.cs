@@ -1,4 +1,4 @@
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 
 namespace PearlsPeril.GameScenes

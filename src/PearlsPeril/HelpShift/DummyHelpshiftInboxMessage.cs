@@ -1,6 +1,6 @@
 using System;
 using Helpshift;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 using Time = PearlsPeril.Shared.PPAdapters.Time;
 

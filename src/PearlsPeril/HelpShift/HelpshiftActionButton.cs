@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Helpshift;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.HelpShift
 {

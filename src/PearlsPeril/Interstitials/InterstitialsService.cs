@@ -5,7 +5,7 @@ using PearlsPeril.Environment.Model;
 using PearlsPeril.GameState;
 using PearlsPeril.GameState.Model;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using PearlsPeril.Tracking;
 using PearlsPeril.EllaRix;
 using Alsanor.MinMVC;

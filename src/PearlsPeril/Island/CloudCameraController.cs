@@ -1,4 +1,3 @@
-using PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 
 namespace PearlsPeril.Island

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using Shared.Scripts.Rendering;
 using UnityEngine;
 using Alsanor.Services.ErrorAnalytics;

@@ -6,7 +6,7 @@ using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.MinMVC;

@@ -1,5 +1,4 @@
 using System.Collections;
-using PPAdapters;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.MinMVC;

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using PearlsPeril.Events;
 using PearlsPeril.Island;
 using PearlsPeril.SceneBrowser;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using Alsanor.Signals;
 
 namespace PearlsPeril.Tutorial

@@ -6,7 +6,7 @@ using PearlsPeril.Environment;
 using PearlsPeril.GameState;
 using PearlsPeril.Island;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using PearlsPeril.Tracking;
 using Alsanor.MinMVC;
 using Alsanor.Coroutines;

@@ -1,7 +1,7 @@
 using PearlsPeril.Localization;
 using PearlsPeril.MultiFriendSelector;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.Coroutines;

@@ -2,7 +2,6 @@ using System.Linq;
 using PearlsPeril.Config;
 using PearlsPeril.Island;
 using PearlsPeril.Localization;
-using PearlsPeril.Shared.PPAdapters;
 using PearlsPeril.Shop;
 using PearlsPeril.Tournament.Service;
 using PearlsPeril.Tracking;

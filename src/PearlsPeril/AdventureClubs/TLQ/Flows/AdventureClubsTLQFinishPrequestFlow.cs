@@ -2,7 +2,6 @@ using System.Collections;
 using PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks;
 using PearlsPeril.Backend;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.AdventureClubs.TLQ.Flows
 {

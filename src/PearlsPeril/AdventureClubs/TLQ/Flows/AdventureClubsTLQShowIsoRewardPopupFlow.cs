@@ -1,5 +1,5 @@
 using System.Collections;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using Alsanor.Signals;
 
 namespace PearlsPeril.AdventureClubs.TLQ.Flows

@@ -1,5 +1,5 @@
 using System.Collections;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.AdventureClubs.TLQ.Flows
 {

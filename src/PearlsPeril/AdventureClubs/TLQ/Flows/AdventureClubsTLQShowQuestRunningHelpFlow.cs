@@ -1,6 +1,6 @@
 using System.Collections;
 using PearlsPeril.AdventureClubs.Tutorial;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 
 namespace PearlsPeril.AdventureClubs.TLQ.Flows
