@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -30,30 +29,18 @@ namespace GameServer
 
 		public string Url { get; private set; }
 
-		public string Start()
+		/// Each request the game made, as "METHOD path status".
+		public event Action<string> Logged;
+
+		/// Listens at the base URL that the game's settings name (EnvironmentConfig.backendUrl).
+		public void Start(string url)
 		{
-			for (int attempt = 0; listener == null; attempt++)
-			{
-				var probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-				var candidate = new HttpListener();
-				candidate.Prefixes.Add($"http://127.0.0.1:{port}/");
-				try
-				{
-					candidate.Start();
-					listener = candidate;
-					Url = $"http://127.0.0.1:{port}";
-				}
-				catch (HttpListenerException) when (attempt < 5)
-				{
-					candidate.Close();
-				}
-			}
+			Url = url.TrimEnd('/');
+			listener = new HttpListener();
+			listener.Prefixes.Add(Url + "/");
+			listener.Start();
 			var own = listener;
 			new Thread(() => Serve(own)) { IsBackground = true }.Start();
-			return Url;
 		}
 
 		public void Stop()
@@ -93,6 +80,7 @@ namespace GameServer
 				status = 500;
 				body = ex.Message;
 			}
+			Logged?.Invoke(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + status);
 			try
 			{
 				var bytes = Encoding.UTF8.GetBytes(body);
