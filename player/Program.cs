@@ -1,14 +1,58 @@
 using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 namespace Player
 {
-    // The start: does Unity's part and no more.
-    public static class Program
-    {
-        public static int Main(string[] args)
-        {
-            Console.WriteLine("player: the engine stand-in is not built yet");
-            return 0;
-        }
-    }
+	/// Does Unity's part and no more: starts the game server's stand-in where the game's settings point, loads
+	/// scene 0 (Bootstrap) on the engine stand-in and runs frames, printing the engine's log. A line typed at the
+	/// console names a button of the loaded screens and presses it; "quit" ends.
+	public static class Program
+	{
+		public static void Main()
+		{
+			var server = new GameServerStandIn();
+			server.Logged += line => Console.WriteLine("[server] " + line);
+			server.Start((string)JObject.Parse(Resources.Load<TextAsset>("EnvironmentConfig").text)["backendUrl"]);
+			Engine.Logged += (message, type) => Console.WriteLine("[" + type + "] " + message);
+
+			var input = new BlockingCollection<string>();
+			new Thread(() =>
+			{
+				for (string line; (line = Console.ReadLine()) != null;)
+					input.Add(line.Trim());
+			}) { IsBackground = true }.Start();
+
+			SceneManager.LoadScene(0);
+			while (!Engine.QuitRequested)
+			{
+				Engine.Step();
+				if (input.TryTake(out string line) && line.Length > 0)
+				{
+					if (line == "quit")
+						break;
+					Press(line);
+				}
+				Thread.Sleep(16);
+			}
+			Engine.Broadcast("OnApplicationQuit", null);
+			server.Stop();
+		}
+
+		static void Press(string name)
+		{
+			var buttons = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().OfType<IPointerClickHandler>().Cast<MonoBehaviour>().ToList();
+			MonoBehaviour button = buttons.LastOrDefault(b => b.name == name);
+			if (button == null)
+				Console.WriteLine("No button named " + name + "; the screens show: " + string.Join(", ", buttons.Select(b => b.name).Distinct()));
+			else
+				ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		}
+	}
 }

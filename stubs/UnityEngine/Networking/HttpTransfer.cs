@@ -120,14 +120,14 @@ namespace UnityEngine
 			switch (e)
 			{
 				case HttpRequestException h when h.HttpRequestError == HttpRequestError.NameResolutionError:
-					return "Cannot resolve destination host";
+					return "Unable to resolve host";
 				case HttpRequestException h when h.HttpRequestError == HttpRequestError.ConnectionError:
-					return "Cannot connect to destination host";
+					return "failed to connect to host";
 				case HttpRequestException h when h.HttpRequestError == HttpRequestError.SecureConnectionError:
 					return "Unable to complete SSL connection";
 				case FileNotFoundException _:
 				case DirectoryNotFoundException _:
-					return "Cannot connect to destination host";
+					return "failed to connect to host";
 				case HttpRequestException _:
 				case IOException _:
 					return "Failed to receive data";
