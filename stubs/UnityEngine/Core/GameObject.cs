@@ -183,6 +183,8 @@ namespace UnityEngine
 
 		public bool CompareTag(string tag) { return this.tag == tag; }
 
+		public static GameObject FindGameObjectWithTag(string tag) { return Engine.AllGameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
+
 		public static GameObject Find(string name)
 		{
 			if (name.Contains("/"))

@@ -87,6 +87,8 @@ namespace UnityEngine
 			return current;
 		}
 
+		public Transform FindChild(string path) { return Find(path); }
+
 		public bool IsChildOf(Transform other)
 		{
 			for (Transform t = this; t != null; t = t.parentValue)

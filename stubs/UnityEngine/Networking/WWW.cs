@@ -51,6 +51,10 @@ namespace UnityEngine
 
 		public byte[] bytes { get { return transfer.body; } }
 
+		public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return (AudioClip)Placeholders.Asset(typeof(AudioClip), url); }
+
+		public AudioClip GetAudioClipCompressed(bool threeD, AudioType audioType) { return GetAudioClip(threeD, false, audioType); }
+
 		public string text { get { return transfer.text; } }
 
 		public AssetBundle assetBundle
