@@ -1,4 +1,3 @@
-using Substance.Settings;
 using UnityEngine;
 
 namespace Alsanor.Downloads

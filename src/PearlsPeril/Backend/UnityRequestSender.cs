@@ -11,7 +11,6 @@ using Alsanor.Coroutines;
 using Alsanor.Downloads;
 using Alsanor.MinMVC;
 using Alsanor.MinMVC.Base;
-using log4net.Filter;
 using Alsanor.PayloadAppender;
 using Alsanor.Services.ErrorAnalytics;
 using System.Text.RegularExpressions;

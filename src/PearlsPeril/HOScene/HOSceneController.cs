@@ -3,7 +3,6 @@ using UnityEngine;
 
 using PearlsPeril;
 using PearlsPeril.Shared;
-using Substance.Collections.Immutable;
 using Alsanor.Core.Dependencies;
 using Alsanor.Core.Extensions;
 using Alsanor.Signals;

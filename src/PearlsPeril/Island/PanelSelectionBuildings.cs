@@ -1,4 +1,3 @@
-using emotitron.Utilities.Networking;
 using PearlsPeril.GameState;
 using PearlsPeril.GameState.Energy;
 using PearlsPeril.Island.IsoItems;

@@ -1,4 +1,3 @@
-using emotitron.Utilities.Networking;
 using PearlsPeril.Island.IsoItems;
 using PearlsPeril.IsoItems;
 using PearlsPeril.Shared;

@@ -13,7 +13,6 @@ using Facebook.Unity;
 
 using GameState = PearlsPeril.GameState;
 using Tracking = PearlsPeril.Tracking;
-using MaterialUI;
 using PearlsPeril.Shared;
 using PearlsPeril.Localization;
 using PearlsPeril.UI;

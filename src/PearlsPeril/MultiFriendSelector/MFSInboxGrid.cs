@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Alsanor.UI;
 using System.Collections;
 using TMPro;
-using MaterialUI;
 using PearlsPeril.Backend;
 using PearlsPeril.Shared;
 using PearlsPeril.UI;

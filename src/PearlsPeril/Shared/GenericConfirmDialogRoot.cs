@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Unity.Linq;
 using PearlsPeril.Localization;
 using UnityEngine.Events;
 using Alsanor.Coroutines;

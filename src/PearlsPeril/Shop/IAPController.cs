@@ -8,7 +8,6 @@ using PearlsPeril.Environment;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Shared;
 using PearlsPeril.Tracking;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;

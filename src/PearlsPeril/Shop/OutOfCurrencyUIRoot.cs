@@ -2,7 +2,6 @@ using Shared.Scripts;
 using Shared.Scripts.DataStructures;
 using Shared.Scripts.GameState;
 using Shared.Scripts.UI;
-using Substance.Collections.Immutable;
 using System.Collections.Generic;
 using System.Linq;
 using PearlsPeril.Config;

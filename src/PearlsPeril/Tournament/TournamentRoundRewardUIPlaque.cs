@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Substance.Collections.Immutable;
 using PearlsPeril.GameState;
 using PearlsPeril.Shared;
 using PearlsPeril.Tournament.Config;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using Jacovone.AssetBundleMagic;
 using PearlsPeril.Tracking;
 using PearlsPeril.VideoAds;
 using UnityEngine;

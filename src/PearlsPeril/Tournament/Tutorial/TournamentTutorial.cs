@@ -1,4 +1,3 @@
-using Malee.List;
 using Newtonsoft.Json;
 using PearlsPeril.Island;
 using PearlsPeril.Shared;
