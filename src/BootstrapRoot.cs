@@ -46,7 +46,6 @@ using Alsanor.Services.Tracking;
 using Alsanor.Signals;
 using Alsanor.UnityFramework;
 
-using Journal = PearlsPeril.Journal.Journal;
 using SceneBrowserRoot = PearlsPeril.SceneBrowser.SceneBrowserRoot;
 
 public class BootstrapRoot : ABaseSceneRoot {
@@ -55,6 +54,7 @@ public class BootstrapRoot : ABaseSceneRoot {
 	const float DRAG_THRESHOLD_INCHES = 0.1f;
 	const int DEFAULT_DPI = 240;
 	static bool isRestarting = false;
+	bool maintenanceShown;
 	public PPSignal<float> onProgressChange = new PPSignal<float>();
 	public PPSignal onContextReady = new PPSignal();
 	public PPSignal onFinished = new PPSignal();
@@ -75,6 +75,8 @@ public class BootstrapRoot : ABaseSceneRoot {
 
 	private void Start() {
 		UnityEngine.Object.DontDestroyOnLoad(gameObject);
+		// The login screen shows the progress and starts Bootstrap().
+		PPAdapters.SceneManager.LoadScene<LoginRoot>(true);
 	}
 
 	void InitUnity() {
@@ -229,9 +231,9 @@ public class BootstrapRoot : ABaseSceneRoot {
 	public IEnumerator Bootstrap() {
 		TrackingCall("funnel__boostrap_start");
 		DispatchProgress(0.15f);
-		// Preboot can end early when maintenance is on. In that case bootstrap still goes on to
-		// the login step after the maintenance scene has been requested.
+		// Preboot ends early when maintenance is on; bootstrap then stops at the maintenance page.
 		yield return Preboot();
+		if (maintenanceShown) { yield break; }
 		onContextReady.Dispatch();
 		DispatchProgress(0.4f);
 		// The enumerator's last yielded value is the login response. Current is read only after
@@ -266,7 +268,7 @@ public class BootstrapRoot : ABaseSceneRoot {
 		}
 		Context.Get<FacebookService>().Init();
 
-		Context.Get<IGameService>().Authenticate();
+		Context.Get<IGameService>().Authenticate(null);
 		var lifecycleBehaviour = Context.Get<ILifeCycle>();
 		var playerPrefs = Context.Get<IPlayerPrefsService>();
 		lifecycleBehaviour.WillBecomeInactiveSignal.AddListener(playerPrefs.WillBecomeInactive);
@@ -287,6 +289,7 @@ public class BootstrapRoot : ABaseSceneRoot {
 		yield return Context.Get<ILocalizationService>().Load();
 		if(CheckForMaintainance())
 		{
+			maintenanceShown = true;
 			yield break;
 		}
 		// This is reached only when maintenance is off.
@@ -308,7 +311,7 @@ public class BootstrapRoot : ABaseSceneRoot {
 	{
 		if (needsForcedUpdate)
 		{
-			yield return PPAdapters.SceneManager.LoadScene<ForceUpdateUIRoot>();
+			yield return PPAdapters.SceneManager.LoadScene<ForceUpdateUIRoot>(true);
 		}
 	}
 
@@ -436,10 +439,10 @@ public class BootstrapRoot : ABaseSceneRoot {
 	{
 		// The loader scene is loaded before the island, so it covers the island while the island
 		// scene loads.
-		var loaderScene = PPAdapters.SceneManager.LoadScene<LoaderSceneUIRoot>();
+		var loaderScene = PPAdapters.SceneManager.LoadScene<LoaderSceneUIRoot>(true);
 		yield return loaderScene;
 
-		var islandScene = PPAdapters.SceneManager.LoadScene<IslandRoot>();
+		var islandScene = PPAdapters.SceneManager.LoadScene<IslandRoot>(true);
 		yield return islandScene;
 		TrackingCall("funnel__island_loading_done");
 	}

@@ -19,5 +19,14 @@ namespace PearlsPeril.Bootstrap {
         /// </summary>
         [Inject]
         public ILogs logs;
+
+        /// <summary>
+        /// Production logs warnings and errors only; every other environment logs everything.
+        /// Injected ILog fields then receive the game's logger.
+        /// </summary>
+        public void Execute(string sbsEnvironment) {
+            logs.Config.LogLevel = sbsEnvironment == Environment.SBSEnvironment.Production ? LogLevel.Warn : LogLevel.Trace;
+            context.RegisterInstance<ILog>(logs.Get("Game"));
+        }
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Alsanor.ZestEnvironment;
 using PearlsPeril.Shared;
 
 namespace PearlsPeril.Environment

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Alsanor.ZestEnvironment;
 
 namespace PearlsPeril.Environment
 {
@@ -8,7 +7,7 @@ namespace PearlsPeril.Environment
 	/// Wrapper around Environment Config
 	/// Emulation of Environment Settings in Editor
 	/// </summary>
-	public class EnvironmentModel : Alsanor.ZestEnvironment.IEnvironment
+	public class EnvironmentModel : IEnvironment
 	{
 		public EnvironmentModel ()
 		{

@@ -102,15 +102,12 @@ namespace PearlsPeril.Shared
         [Inject]
         public IMatcher matcher;
 
-        private FeaturesConfig featuresConfig;
-
         private FeaturesConfig FeaturesConfig
         {
             get
             {
-                // The config is loaded on first use and kept for the life of the service, so later
-                // config updates are not seen here.
-                return featuresConfig ?? (featuresConfig = configService.Get<FeaturesConfig>());
+                // Read on every use, so the A/B variant applied after login is seen here.
+                return configService.Get<FeaturesConfig>();
             }
         }
 

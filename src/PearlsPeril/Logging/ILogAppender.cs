@@ -1,0 +1,7 @@
+namespace PearlsPeril.Logging
+{
+	public interface ILogAppender
+	{
+		void Append(LogLevel level, string line);
+	}
+}
