@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using PearlsPeril.Shared;
-using Shared.Scripts.Adapters.Api;
-using Shared.Scripts.DI;
 using UnityEngine;
 using Alsanor.Signals;
 using PPAdapters = PearlsPeril.Shared.PPAdapters;
@@ -13,7 +11,7 @@ using PPAdapters = PearlsPeril.Shared.PPAdapters;
 /// Counts down against a caller-supplied clock. Remaining time is recomputed from that clock on
 /// each tick, so slow or skipped frames don't accumulate drift.
 /// </summary>
-public class UnityTimer {
+public partial class UnityTimer : IUnityTimer {
 
 	public class TimerBehaviour : MonoBehaviour {
 
@@ -159,16 +157,17 @@ public class UnityTimer {
 	/// <summary>
 	/// Starts timer of specified seconds using specified time source
 	/// </summary>
-	public void Start(int seconds, Func<DateTime> timeSource) {
+	public void Start(int seconds, Func<DateTime> timeSource = null) {
 		Start(TimeSpan.FromSeconds(seconds), timeSource);
 	}
 
 	/// <summary>
 	/// Starts timer of specified time span using specified time source
 	/// </summary>
-	public void Start(TimeSpan timeSpan, Func<DateTime> timeSource) {
+	public void Start(TimeSpan timeSpan, Func<DateTime> timeSource = null) {
 
-		_timeSource = timeSource;
+		_timeSource = timeSource ?? PPAdapters.Time.GetUtcNow;
+		duration = timeSpan;
 		// The finish time is fixed here. For example, now plus 90 s gives a finish at now+90 s,
 		// and a tick 30 s later reports 60 s left.
 		_finishedAt = _timeSource().Add(timeSpan);
@@ -265,6 +264,7 @@ public class UnityTimer {
 		if (_finished != null) {
 			_finished();
 		}
+		OnFinished.Dispatch();
 	}
 
 	void SendUpdated(TimeSpan ts) {
@@ -272,5 +272,6 @@ public class UnityTimer {
 		if (_updated != null) {
 			_updated(ts);
 		}
+		OnTick.Dispatch(ts);
 	}
 }

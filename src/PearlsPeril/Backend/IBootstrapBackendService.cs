@@ -23,7 +23,7 @@ namespace PearlsPeril.Backend
 		/// <summary>
 		/// retries is passed to the server with the request.
 		/// </summary>
-		Wooroutine<FacebookInitResponse> FacebookInit(string facebookId, string facebookToken, string deviceUserId, int retries);
+		Wooroutine<FacebookInitResponse> FacebookInit(string facebookId, string facebookToken, string deviceUserId, int retries = 0);
 
 		Wooroutine<StartResponseData> Start();
 

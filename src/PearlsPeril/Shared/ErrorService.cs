@@ -339,7 +339,7 @@ namespace PearlsPeril.Shared
 			if(playerPrefsService.FacebookAuth.hasAccount)
 			{
 				// Stores the current user id with the Facebook auth before logging out.
-				playerPrefsService.UpdateAuth(playerPrefsService.FacebookAuth, playerPrefsService.Auth.userId);
+				playerPrefsService.UpdateAuth(playerPrefsService.FacebookAuth, playerPrefsService.Auth.userId, null);
 				yield return authenticationService.Logout(false);
 			}
 		}
