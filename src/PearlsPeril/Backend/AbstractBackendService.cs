@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Logging;
+using PearlsPeril.Logging;
 using Alsanor.Coroutines;
 using Alsanor.Lambda.Control.Concurrent;
 using Alsanor.MinMVC;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Logging;
+using PearlsPeril.Logging;
 using PearlsPeril.AdventureClubs;
 using PearlsPeril.GameState;
 using PearlsPeril.Island;

@@ -69,7 +69,7 @@ namespace PearlsPeril.Config {
                 parameters[callConfig.action] = callConfig.action_name;
             }
 
-            // The id is looked up when gcs or guid is marked, but only guid writes a value.
+            // The id is looked up once for both gcs and guid.
             if (IsMarkedToTrack(callConfig.gcs) || IsMarkedToTrack(callConfig.guid)) {
                 if (gameService.IsAvailable && gameService.IsAuthenticated) {
                     var gameServiceId = gameService.UserIdentifier;
@@ -83,6 +83,10 @@ namespace PearlsPeril.Config {
 
                     if (IsMarkedToTrack(callConfig.guid)) {
                         parameters["guid"] = gameServiceId;    
+                    }
+
+                    if (IsMarkedToTrack(callConfig.gcs)) {
+                        parameters["gcs"] = gameServiceId;
                     }
                 }
             }
@@ -179,8 +183,7 @@ namespace PearlsPeril.Config {
                 parameters[TrackingParameters.MAGIC_8_BALL_ENERGY] = targetedOffersService.TargetedOfferId;
             }
             
-            if (IsMarkedToTrack(callConfig.rec)) {
-                // This reads game state directly, without the loaded check used above.
+            if (gameStateLoaded && IsMarkedToTrack(callConfig.rec)) {
                 int[][] regions = gameDataService.GameData.regions;
                 int fieldCount = 0;
                 for (int i = 0; i < regions.Length; i++) {

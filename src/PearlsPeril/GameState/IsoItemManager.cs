@@ -285,6 +285,23 @@ namespace PearlsPeril.GameState
             data.contract_finished_at = this.GetContractFinishedTimeStamp(isoItem);
         }
 
+        public void Store(IsoItem isoItem)
+        {
+            AddToInventory(isoItem);
+        }
+
+        public void CollectFriendReward(IsoItem isoItem)
+        {
+            var savedItem = this.GetSavedItem(isoItem.GridPosition);
+            if (savedItem != null) { savedItem.isFriendReward = false; }
+        }
+
+        public void Finish(IsoItem isoItem, bool isDiscounted, bool instant)
+        {
+            if (instant) { this.backendService.InstantFinish(isoItem, isDiscounted, null, null); }
+            else { this.backendService.Finish(isoItem, isDiscounted, null, null); }
+        }
+
         public void StartUpgrade(IsoItem isoItem, bool isPurchase)
         {
             this.backendService.Upgrade(isoItem, isPurchase);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Logging;
 using PearlsPeril.Logging;
 using PearlsPeril.Shared;
 using PearlsPeril.Shared.Notification;
@@ -137,7 +136,8 @@ namespace PearlsPeril.GameState
                 var info = data.settings = data.settings ?? new SettingsData();
                 info.musicOn = oldData.musicOn;
                 info.sfxOn = oldData.sfxOn;
-                info.zoomFactor = oldData.zoomFactor;
+                // The old scale has its default at 400, the new one at 0.5 within 0 to 1.
+                info.zoomFactor = Math.Min(1f, oldData.zoomFactor / 800f);
             });
 
             MigrateObject<ShopUnlockData_M1>(ShopUnlockData_M1.NAME, (oldData) =>
@@ -149,10 +149,7 @@ namespace PearlsPeril.GameState
 
             MigrateObject<PlayerData_M1>(userHashKey + PlayerData_M1.NAME, (oldData) =>
             {
-                // Unlike the other handlers, a newly created PlayerData is not assigned back to
-                // data.playerData. The copied values only persist when an object already exists
-                // there.
-                var info = data.playerData ?? new PlayerData();
+                var info = data.playerData = data.playerData ?? new PlayerData();
                 info.resetPopupSeen = oldData.resetPopupSeen;
                 info.hasSeenFacebookLoginPopup = oldData.hasSeenFacebookLoginPopup;
                 info.hasDeclinedFacebookPublishPermissions = oldData.hasDeclinedFacebookPublishPermissions;

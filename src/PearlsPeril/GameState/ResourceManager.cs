@@ -327,8 +327,7 @@ namespace PearlsPeril.GameState
 		}
 
 		/// <summary>
-		/// ENERGY is not read here, so energy amounts come out as 0 in checks. Unknown ids also
-		/// return 0.
+		/// Unknown ids return 0.
 		/// </summary>
 		int GetCurrencyAmount(int id)
 		{
@@ -338,6 +337,7 @@ namespace PearlsPeril.GameState
 				case CurrencyId.COINS: return gameData.coins;
 				case CurrencyId.BADGES: return gameData.badges;
 				case CurrencyId.PRESTIGE: return gameData.prestige;
+				case CurrencyId.ENERGY: return energyManager.CurrentEnergy;
 				default: return 0;
 			}
 		}
@@ -449,6 +449,9 @@ namespace PearlsPeril.GameState
 						gameData.badges += amount;
 						BadgesChanged(gameData.badges, amount);
 					}
+					break;
+				case CurrencyId.PRESTIGE:
+					Prestige += amount;
 					break;
 				// Energy goes through EnergyManager instead of the game data fields.
 				case CurrencyId.ENERGY:

@@ -157,7 +157,9 @@ namespace PearlsPeril.Localization
 
 		public CultureInfo GetCultureInfo()
 		{
-			return new CultureInfo(Language.ToTwoLetterIsoCode());
+			// Falls back to the invariant culture where the system knows no cultures.
+			var code = Language.ToTwoLetterIsoCode();
+			return CultureInfo.GetCultures(CultureTypes.NeutralCultures).FirstOrDefault(culture => culture.Name == code) ?? CultureInfo.InvariantCulture;
 		}
 
 		public string FormatNumber(int number)

@@ -15,7 +15,7 @@ using Alsanor.MinMVC;
 using Alsanor.Services.ErrorAnalytics;
 using Alsanor.UnityFramework;
 using Alsanor.UguiExtensions.UnityResources;
-using Logging;
+using PearlsPeril.Logging;
 
 namespace PearlsPeril.Shared
 {

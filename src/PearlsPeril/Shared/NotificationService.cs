@@ -10,6 +10,7 @@ using PearlsPeril.Utils;
 using UnityEngine;
 using Alsanor.MinMVC;
 using Alsanor.Notifications;
+using LogLevel = Alsanor.Notifications.LogLevel;
 
 namespace PearlsPeril.Shared
 {
