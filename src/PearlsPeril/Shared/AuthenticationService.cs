@@ -7,9 +7,7 @@ namespace PearlsPeril.Shared
     using System.Collections;
     using UnityEngine;
     using PearlsPeril.GameState;
-    using PearlsPeril.Analytics;
     using Alsanor.UnityFramework;
-    using Services.AdvancedAnalytics;
     using Alsanor.Services.ErrorAnalytics;
     using PearlsPeril.Localization;
     using PearlsPeril.Logging;
