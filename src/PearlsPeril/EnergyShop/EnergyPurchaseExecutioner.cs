@@ -77,9 +77,8 @@ namespace PearlsPeril.EnergyShop
 
         public void Purchase(IEnergyCardModel cardModel)
         {
-            // Unlimited cards are never processed here, so they send no backend request and grant
-            // nothing in this path.
-            if (!cardModel.IsPurchaseable || cardModel.ProductCardType == EnergyProductCardType.unlimited)
+            // Cards that cannot be bought send no backend request and grant nothing.
+            if (!cardModel.IsPurchaseable)
             {
                 return;
             }
@@ -87,6 +86,12 @@ namespace PearlsPeril.EnergyShop
             // The backend request runs asynchronously. The reward below is granted at once,
             // without waiting for the backend to succeed.
             wooroutineRunner.StartCoroutine(ExecutePurchaseRoutine(cardModel));
+
+            // The unlimited card's id is the booster token it buys.
+            if (cardModel.ProductCardType == EnergyProductCardType.unlimited)
+            {
+                resourceManager.AddResources(Resource.BoosterToken(cardModel.UniqueProductIdentifier(), 1));
+            }
 
             // Only cards with a reward grant resources and show the success screen.
             if (cardModel.Reward != Valuta.none)

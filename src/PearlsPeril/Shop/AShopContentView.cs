@@ -51,6 +51,7 @@ namespace PearlsPeril.Shop
                 viewToClone = views [i];
                 viewToClone.gameObject.SetActive (true);
                 viewToClone.Show (modelsCount [i], i);
+                viewToClone.clickedSignal.RemoveListener (productClickedSignal.Dispatch);
                 viewToClone.clickedSignal.AddListener (productClickedSignal.Dispatch);
             }
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using PearlsPeril.DailyDeals;
+using PearlsPeril.DailyDeals.UI.Markers;
 using PearlsPeril.Island;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;

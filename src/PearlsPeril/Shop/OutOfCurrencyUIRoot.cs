@@ -190,7 +190,7 @@ namespace PearlsPeril.Shop
             blockingPanel.UnblockInteraction();
             switch (result.state)
             {
-                case TransactionResult.State.Successful:
+                case TransactionResult.State.Success:
                     // First throws if the product bought is not one of the offers shown here, so
                     // results must belong to this popup's purchase.
                     var productVM = shownProductViewModels.First(p => p.config.id == result.productId);

@@ -228,6 +228,7 @@ namespace PearlsPeril.Shop
             popupPanel.SetActive(true);
             confirmationPanel.SetActive(false);
             loadingSpinner.SetActive(false);
+            paymentController.OnTransaction.RemoveListener(HandleTransactionResult);
             paymentController.OnTransaction.AddListener(HandleTransactionResult);
 
             if (iapModel.PaymentsDisabled)
@@ -329,7 +330,7 @@ namespace PearlsPeril.Shop
             switch (result.state){
                 // Bought is marked before the success scene loads; the sale closes only once that
                 // scene is initialised.
-                case TransactionResult.State.Successful:
+                case TransactionResult.State.Success:
                     salesManager.MarkTLOBought(product);
                     sceneManager
                         .LoadSceneAndAwaitInitialization<TLOPurchaseSuccessUIRoot>(true, deactivateCurrentScene: true)

@@ -1,6 +1,3 @@
-using PearlsPeril.Api.Config;
-using PearlsPeril.Utils;
-
 namespace PearlsPeril.XPromo
 {
     /// <summary>

@@ -1,0 +1,10 @@
+namespace PearlsPeril.CustomBanner
+{
+	public class PPCustomBannerFactory
+	{
+		public IPPCustomBannerManager Create()
+		{
+			return new global::CustomBanner.CustomBannerManager();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace PearlsPeril.VideoAds
+{
+	/// <summary>
+	/// The video ads that earn free tournament tickets.
+	/// </summary>
+	public interface ITournamentVideoAdsService : IFeatureVideoAdsService
+	{
+	}
+}
