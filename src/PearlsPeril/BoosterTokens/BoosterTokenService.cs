@@ -226,8 +226,8 @@ namespace PearlsPeril.BoosterTokens
 				gameStateService.GameData.active_tokens = responseRoutine.ReturnValue.active_tokens;
 				resourceManager.Pay(new Price(new[]
 				{
-					Resource.BoosterToken(resource.Id)
-				}));
+					Resource.BoosterToken(resource.Id, 1)
+				}), null, Tracking.TrackingSource.FROM_UNKOWN);
 				RestartRunningTimer();
 				if (BoosterTokenId.IsUnlimitedEnergy(resource))
 				{

@@ -95,8 +95,7 @@ namespace PearlsPeril.Interstitials {
 
 		public void Request()
 		{
-			// Called once from Init; nothing shown here requests a new ad after one is shown or
-			// fails.
+			// Called from Init and once an ad was shown, since a shown ad is spent.
 			MoPub.requestInterstitialAd(InterstitialAdUnit, string.Empty);
 		}
 
@@ -149,6 +148,8 @@ namespace PearlsPeril.Interstitials {
 			if (adUnitId.Equals(InterstitialAdUnit))
 			{
 				SaveInterstitialInfo();
+				isLoaded = false;
+				Request();
 				
 				trackingService.TrackAd("ads__interstitial_open", TrackingSource.ADS_FROM_INTERSTITIAL);
 			}

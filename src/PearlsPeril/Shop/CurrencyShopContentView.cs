@@ -98,7 +98,7 @@ namespace PearlsPeril.Shop
         private IEnumerator ShowPurchaseSuccess (string productId, CurrencyShopUIRoot currencyShopUiRoot)
         {
             var productToDisplay = displayedProducts.FirstOrDefault (x => x.config.id == productId);
-            return purchaseDialogues.ShowPurchaseSuccessDialogue (productId, productToDisplay.productImage);
+            return purchaseDialogues.ShowPurchaseSuccessDialogue (productId, productToDisplay?.productImage);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using PearlsPeril.EnergyShop;
-using PearlsPeril.Extensions;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Island;
 using PearlsPeril.Magic8Ball;

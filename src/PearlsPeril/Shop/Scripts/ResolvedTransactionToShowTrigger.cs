@@ -65,7 +65,7 @@ namespace PearlsPeril.Shop.Scripts
 			{
 				// Only the first reservation is used as the bonus; an empty list gives the default
 				// entry.
-				ResourceEntry bonus = transactionResult.reservations.FirstOrDefault();
+				ResourceEntry bonus = transactionResult.reservations?.FirstOrDefault() ?? new ResourceEntry();
 				DailyDealData dailyDeal = dailyDealController.RecreateDailyDeal(product, bonus.type, bonus.subtype, bonus.amount);
 				yield return showDailyDealPurchaseAnimation.Execute(dailyDeal);
 			}
