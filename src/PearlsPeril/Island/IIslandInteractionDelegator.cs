@@ -12,5 +12,6 @@ namespace PearlsPeril.Island
         /// </summary>
         void OnPostInjection();
 	    void HandleItemSelectedFromPanelInfoBubble(IsoItem isoItem);
+	    bool IsDraggingIsoItem { get; }
 	}
 }

@@ -12,7 +12,6 @@ namespace PearlsPeril.Island
 	/// </summary>
 	public class PanGroundBehaviour : ContextBehaviour, IDragHandler, IEndDragHandler, IBeginDragHandler
 	{
-		public IsoController isoController;
 		public Transform target;
 		private const float friction = 0.15f;
 		private const float epsilon = 0.001f;
@@ -21,7 +20,7 @@ namespace PearlsPeril.Island
 
 		public void OnDrag(PointerEventData eventData)
 		{
-			if (isoController.IsDraggingObject)
+			if (Context.Get<IIslandInteractionDelegator>().IsDraggingIsoItem)
 			{
 				return;
 			}
