@@ -1,8 +1,5 @@
-using emotitron.Utilities.Networking;
 using PearlsPeril.GameState;
-using PearlsPeril.GameState.Energy;
 using PearlsPeril.Island.IsoItems;
-using PearlsPeril.IsoItems;
 using PearlsPeril.Shared;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,4 @@
-using emotitron.Utilities.Networking;
 using PearlsPeril.Island.IsoItems;
-using PearlsPeril.IsoItems;
 using PearlsPeril.Shared;
 using UnityEngine;
 
