@@ -1,5 +1,5 @@
 using UnityEngine;
-using Alsanor.MinMVC;
+using PearlsPeril.Shared;
 
 namespace PearlsPeril.Island
 {

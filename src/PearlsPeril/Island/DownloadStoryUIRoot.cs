@@ -100,12 +100,12 @@ namespace PearlsPeril.Island {
         }
 
         protected override void OnEnable() {
-            OnBackButtonSignal.AddListener(HandleBackButton);
+            onBackButtonSignal.AddListener(HandleBackButton);
             base.OnEnable();
         }
 
         protected override void OnDisable() {
-            OnBackButtonSignal.RemoveListener(HandleBackButton);
+            onBackButtonSignal.RemoveListener(HandleBackButton);
             base.OnDisable();
         }
 

@@ -15,13 +15,13 @@ namespace PearlsPeril.Island
 
 		protected override void OnEnable()
 		{
-			OnBackButtonSignal.AddListener(DestroyPopup);
+			onBackButtonSignal.AddListener(DestroyPopup);
 			base.OnEnable();
 		}
 
 		protected override void OnDisable()
 		{
-			OnBackButtonSignal.RemoveListener(DestroyPopup);
+			onBackButtonSignal.RemoveListener(DestroyPopup);
 			base.OnDisable();
 		}
 

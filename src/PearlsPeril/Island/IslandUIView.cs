@@ -24,7 +24,6 @@ namespace PearlsPeril.Island
     using Alsanor.MinMVC;
     using Alsanor.SceneManager;
     using Alsanor.UguiExtensions.SpriteLibrary;
-    using MinMVC;
     using global::Shared.Scripts.DataStructures;
     using Shop;
     using TMPro;

@@ -35,7 +35,7 @@ namespace PearlsPeril.Island
 
         public static bool IsUpgradeable (this IsoItem item)
         {
-            return item.IsBuilding () || item.IsMonument ();
+            return item.IsBuilding || item.IsMonument;
         }
     }
 }

@@ -190,7 +190,7 @@ namespace PearlsPeril.Island
 				}
 				if (buildingInventory != null && buildingInventory.items.Find(i => i.type_id == building.IdAsInt) != null) {
 					// A building found in the inventory also gets its level 3 bundle.
-					bundlesToLoad.Add(GetBundleNameForItem(building, 3));
+					bundlesToLoad.Add(GetBundleNameForItem(building, building.GetMaxLevel()));
 				}
 			}
 			var monuments = configDict.Values.Where(i => i.IsMonument);
@@ -250,7 +250,7 @@ namespace PearlsPeril.Island
 			var assetNames = bundle
 				.GetAllAssetNames()
 				.Select(Path.GetFileName)
-				.Where(a => a.StartsWith(isoItemConfig.id));
+				.Where(a => a.StartsWith(isoItemConfig.id + "."));
 			foreach (var assetName in assetNames) {
 				var spriteMatch = rexSpriteName.Match(assetName);
 				// Assumes every matching asset name carries a level; a name without one makes
@@ -408,8 +408,8 @@ namespace PearlsPeril.Island
 			if (!offsetX.IsNullOrEmpty()) {
 				// float.Parse follows the current culture, so the decimal separator in names must
 				// match it.
-				result.x = float.Parse(offsetX);
-				result.y = float.Parse(offsetY);
+				result.x = float.Parse(offsetX, System.Globalization.CultureInfo.InvariantCulture);
+				result.y = float.Parse(offsetY, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			return result;
 		}

@@ -114,7 +114,7 @@ namespace PearlsPeril.Island
 
             // If no bytes are counted yet, 0/0 yields NaN in float division. Otherwise the ratio
             // is mapped into 0.5–1, e.g. 300 of 600 bytes gives 0.75.
-            var progress = (float) loadedBytes / loadBytes;
+            var progress = loadBytes == 0 ? 0f : (float) loadedBytes / loadBytes;
             view.HandleLoadProgressUpdate((progress / 2) + 0.5f);
         }
 

@@ -4,7 +4,7 @@ namespace PearlsPeril.Island
 	{
 		public static bool IsPreview(this IsoItem item)
 		{
-			return item.State == IsoItemState.Preview;
+			return item.IsInPreviewMode;
 		}
 	}
 }

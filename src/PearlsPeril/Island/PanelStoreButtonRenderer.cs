@@ -87,8 +87,7 @@ namespace PearlsPeril.Island
                 {
                     parameters = new GenericNotificationPopupParameters(
                         localizationService.GetText("popup.outofspace.title"),
-                        localizationService.GetText(
-                            localizationService.GetText("popup.outofspace.body.ios", new LocaParam("number", isoItems.BadgesLeftToUnlockNextSlot))),
+                        localizationService.GetText("popup.outofspace.body.ios", new LocaParam("number", isoItems.BadgesLeftToUnlockNextSlot)),
                         localizationService.GetText("popup.storage.tutorial.popup.nextstep"),
                         null,
                         GenericNotificationPopupParameters.WindowMode.Popup);
@@ -139,8 +138,7 @@ namespace PearlsPeril.Island
                 {
                     parameters = new GenericNotificationPopupParameters(
                         localizationService.GetText("popup.outofspace.title"),
-                        localizationService.GetText(
-                            localizationService.GetText("popup.outofspace.body.building", new LocaParam("number", isoItems.PrestigeLeftToUnlockNextSlot))),
+                        localizationService.GetText("popup.outofspace.body.building", new LocaParam("number", isoItems.PrestigeLeftToUnlockNextSlot)),
                         localizationService.GetText("popup.storage.tutorial.popup.nextstep"),
                         null,
                         GenericNotificationPopupParameters.WindowMode.Popup);

@@ -11,7 +11,7 @@ namespace PearlsPeril.Island.IsoItems
         public void Execute(IsoItem isoItem)
         {
             // The state is set first so the shown bubble reflects completion.
-            isoItem.State = IsoItemState.UpgradeComplete;
+            isoItem.State = isoItem.State == IsoItemState.UnderConstruction ? IsoItemState.ConstructionComplete : IsoItemState.UpgradeComplete;
             panelInfoBubbleService.ShowPanel(isoItem);
         }
     }

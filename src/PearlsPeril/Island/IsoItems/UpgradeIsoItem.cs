@@ -126,11 +126,11 @@ namespace PearlsPeril.Island.IsoItems
 
 			if (isInstant)
 			{
-				this.backendService.InstantFinish(isoItem, isDiscounted, upgradeRewardName);
+				this.backendService.InstantFinish(isoItem, isDiscounted, upgradeRewardName, null);
 			}
 			else
 			{
-				this.backendService.Finish(isoItem, isDiscounted, upgradeRewardName);
+				this.backendService.Finish(isoItem, isDiscounted, upgradeRewardName, null);
 			}
 		}
 
