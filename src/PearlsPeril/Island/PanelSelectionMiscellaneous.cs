@@ -1,5 +1,4 @@
 using PearlsPeril.Island.IsoItems;
-using PearlsPeril.IsoItems;
 using PearlsPeril.Shared;
 using UnityEngine;
 
