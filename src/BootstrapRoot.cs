@@ -187,6 +187,7 @@ public class BootstrapRoot : ABaseSceneRoot {
 			// The session end is tracked before the context is cleaned up, because the tracking
 			// service is fetched from that context.
 			trackingService.TrackSessionEnd();
+			Context.Get<ILifeCycle>().WillBecomeInactiveSignal.RemoveListener(Context.Get<IPlayerPrefsService>().WillBecomeInactive);
 			PPAdapters.Routines.PrepareForReset();
 			CoroutineRunner.Shutdown();
 			Context.CleanUp();
@@ -201,6 +202,7 @@ public class BootstrapRoot : ABaseSceneRoot {
 		// next to the new one.
 		DestroyScene<BootstrapRoot>();
 		DestroyScene<ErrorUIRoot>();
+		DestroyScene<DevOverlayRoot>();
 		PPAdapters.SceneManager.UnregisterAll();
 		// Passing true also unloads objects already loaded from the bundles, so nothing from the
 		// old session stays in memory before the reload.

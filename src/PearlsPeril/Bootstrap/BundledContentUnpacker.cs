@@ -14,7 +14,6 @@ using PearlsPeril.SceneBrowser;
 
 using Alsanor.Coroutines;
 using Alsanor.Downloads;
-using Alsanor.Logging;
 
 namespace PearlsPeril.Bootstrap {
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PearlsPeril.Logging;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.Notification;
 using PearlsPeril.XPromo;
 using Alsanor.Foundation.Json;
 using Alsanor.MinMVC;

@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PearlsPeril.BoosterTokens;
-using PearlsPeril.MapStateManagement;
-using PearlsPeril.Minigames.Common.Theme;
-using PearlsPeril.Offers.Offers;
-using PearlsPeril.Services.AdventureClub.Progression;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.Notification;
 using PearlsPeril.XPromo;
 using UnityEngine;
 using Alsanor.Foundation.Json;
