@@ -5,6 +5,7 @@ using Alsanor.Coroutines;
 using Alsanor.Downloads;
 using PearlsPeril.Shared;
 using UnityEngine.SceneManagement;
+using SceneManager = UnityEngine.SceneManagement.SceneManager;
 using Alsanor.Lambda.Control.Concurrent;
 using System.Linq;
 

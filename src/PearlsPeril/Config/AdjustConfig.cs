@@ -62,6 +62,8 @@ namespace PearlsPeril.Config
             public string watchedVideo;
 
             public string sceneEndChapterTwoFirstScene;
+
+            public string gained100PestigeInOneSession;
     }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PearlsPeril.Backend;
 using PearlsPeril.Config;
+using PearlsPeril.Environment;
 using PearlsPeril.GameService;
 using PearlsPeril.GameStateServices;
 using Alsanor.MinMVC;
@@ -20,6 +21,7 @@ namespace PearlsPeril.Shared
 		[Inject] public IGameStateService gameStateService;
 		[Inject] public IGeneralBackendService backendService;
 		[Inject] public IGameService gameService;
+		[Inject] public IEnvironment environment;
 		[Inject] public RewardService rewardService;
 		[Inject] public IContext context;
 
@@ -57,8 +59,20 @@ namespace PearlsPeril.Shared
 			context.Inject(achievement);
 			achievement.Init(groupId, config);
 			achievement.achievementCompleted.AddListener(Completed.Dispatch);
-			achievement.progressionChanged.AddListener(a => gameService.ReportProgressWithGameServiceId(a.Id, a.PercentageCompleted, null));
+			achievement.progressionChanged.AddListener(ReportProgress);
 			return achievement;
+		}
+
+		/// <summary>
+		/// Only achievements that the environment maps to a game service id are reported.
+		/// </summary>
+		private void ReportProgress(PPAchievement achievement)
+		{
+			var envAchievement = environment.Config.achievements.FirstOrDefault(e => e.globalId == achievement.Id);
+			if (envAchievement != null)
+			{
+				gameService.ReportProgressWithGameServiceId(envAchievement.gameServiceId, achievement.PercentageCompleted, null);
+			}
 		}
 
 		public List<PPAchievement> GetAchievementsFromGroup(int groupId)
