@@ -4,7 +4,7 @@ using PearlsPeril.Config;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Island;
-using PearlsPeril.Island.IsoShop;
+using JetBrains.Annotations;
 using PearlsPeril.Shared;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
