@@ -1,6 +1,5 @@
 using MinMVC;
 using PearlsPeril;
-using PearlsPeril.GameServices;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Island;

@@ -1,8 +1,5 @@
 using PearlsPeril.GameState;
-using PearlsPeril.Services;
 using PearlsPeril.Shop;
-using PearlsPeril.Shop.HardCurrency;
-using PearlsPeril.Shop.View.KillSwitch;
 using System.Collections.Generic;
 using System.Linq;
 using Alsanor.Coroutines;

@@ -5,7 +5,6 @@ using PearlsPeril.GameState;
 using PearlsPeril.Island;
 using PearlsPeril.Shared;
 using Alsanor.Foundation.Json;
-using PearlsPeril.AbTesting;
 
 namespace PearlsPeril.Config {
     public class WhatsNewPopupConfig : Dictionary<string, WhatsNewPopupConfigEntry> {

@@ -1,7 +1,4 @@
 using PearlsPeril.Cursor;
-using PearlsPeril.Graphics;
-using PearlsPeril.Utils;
-using PearlsPeril.Utils.GUI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -1,5 +1,4 @@
 using System;
-using PearlsPeril.AdventureClub;
 using System.Collections.Generic;
 using Alsanor.Foundation.Json;
 using PearlsPeril.HOScene;

@@ -6,7 +6,6 @@ using PearlsPeril.Config;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Island;
 using PearlsPeril.Logging;
-using PearlsPeril.Shared.UI;
 using PearlsPeril.Shop;
 using PearlsPeril.Tracking;
 using UnityEngine;

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using PearlsPeril.GameState;
 using PearlsPeril.Logging;
-using PearlsPeril.Utils;
 using Alsanor.MinMVC;
 using Alsanor.Notifications;
-using TrackingService = PearlsPeril.Tracking.TrackingService;
 
 namespace PearlsPeril.Shared
 {

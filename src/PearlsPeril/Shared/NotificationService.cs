@@ -6,7 +6,6 @@ using PearlsPeril.GameState;
 using PearlsPeril.Island;
 using PearlsPeril.Localization;
 using PearlsPeril.Logging;
-using PearlsPeril.Utils;
 using UnityEngine;
 using Alsanor.MinMVC;
 using Alsanor.Notifications;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using PearlsPeril.Island;
 using PearlsPeril.Config;
-using PearlsPeril.Island.SceneMastery;
-using PearlsPeril.GameState.SceneMastery;
 
 namespace PearlsPeril.Shared
 {
