@@ -1,4 +1,3 @@
-using CustomBanner;
 using PearlsPeril.AdventureClubs;
 using PearlsPeril.AdventureClubs.Chat;
 using PearlsPeril.AdventureClubs.TLQ;
@@ -11,7 +10,6 @@ using PearlsPeril.Environment;
 using PearlsPeril.GameScenes;
 using PearlsPeril.Logging;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.AppLinks;
 using PearlsPeril.GameState;
 using PearlsPeril.Puzzle;
 using PearlsPeril.GameStateServices;
