@@ -247,7 +247,7 @@ namespace PearlsPeril.AdvScene
 			} 
 
 			string chapterId = SceneService.GetChapterIdFromSceneId (CliffhangerSceneId);
-			ChapterConfig config = configService.Get<ChaptersConfig> ().GetConfig (chapterId);
+			ChapterConfigEntry config = configService.Get<ChaptersConfig> ().GetConfig (chapterId);
 			return config.cliffhanger_music;
 		}
 

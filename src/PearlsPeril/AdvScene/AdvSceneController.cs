@@ -406,7 +406,7 @@ namespace PearlsPeril.AdvScene
                     TriggerRemovable(advObject, MiniSceneController, model);
                     break;
                 case AdvObjectType.final:
-                    TriggerFinal();
+                    sceneCompleteSignal.Dispatch(false);
                     break;
             }
 

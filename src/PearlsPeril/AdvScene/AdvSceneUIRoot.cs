@@ -95,7 +95,7 @@ namespace PearlsPeril.AdvScene
 				sceneManager.Get<HOScenePauseUIRoot>().Show();
 			}
 			else {
-				sceneManager.LoadScene<PearlsPeril.Shared.QuitGameUIRoot>(true, backButtonEvents: null, popup: true);
+				sceneManager.LoadScene<PearlsPeril.Shared.QuitGameUIRoot>(true);
 			}
 		}
 

@@ -5,7 +5,7 @@ using PearlsPeril.Config;
 using PearlsPeril.GameState;
 using PearlsPeril.Shared;
 using PearlsPeril.DailyPuzzle;
-using Time = PearlsPeril.Shared.PPAdapters.Time;
+using static PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.DailyPuzzle
 {

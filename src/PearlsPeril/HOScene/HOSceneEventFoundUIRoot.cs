@@ -107,9 +107,8 @@ namespace PearlsPeril.HOScene
             // now with 30 earned gives 90.
             int pointsBeforeThisRound = pointsAfter - totalPoints;
 
-            // First milestone above the earlier points; the next line reads milestone without a
-            // null check.
-            EventConfigMilestone milestone = eventConfig.milestones.FirstOrDefault(m => pointsBeforeThisRound < m.points);
+            // First milestone above the earlier points, or the last one once all are passed.
+            EventConfigMilestone milestone = eventConfig.milestones.FirstOrDefault(m => pointsBeforeThisRound < m.points) ?? eventConfig.milestones.Last();
             // Clamped so the bar animates no further than this milestone.
             if (pointsAfter >= milestone.points)
             {

@@ -387,7 +387,7 @@ namespace PearlsPeril.HOScene
 
                 EventConfigMilestone completedMilestone = null;
                 EventConfigMilestone nextMilestone = null;
-                if (pointsAfterThisRound >= milestone.points)
+                if (milestone != null && pointsAfterThisRound >= milestone.points)
                 {
                     completedMilestone = milestone;
                     nextMilestone = eventConfig.milestones.FirstOrDefault(m => pointsAfterThisRound < m.points);

@@ -59,8 +59,8 @@ namespace PearlsPeril.HOScene
     {
       hintItem = null;
       model = sceneModel;
-      // Init runs again on each replay and adds this listener every time without removing the old
-      // one.
+      // Init runs again on each replay, so the listener is removed before it is added.
+      hintsService.ShowAutomatedHint.RemoveListener(OnShowAutomatedHint);
       hintsService.ShowAutomatedHint.AddListener(OnShowAutomatedHint);
     }
 

@@ -54,7 +54,7 @@ namespace PearlsPeril.HOScene
 		/// </summary>
 		public void Show(string sceneIdToBePlayed, bool forceHideEventIcon, HOSceneType sceneType)
 		{
-			if (sceneType == HOSceneType.NORMAL)
+			if (sceneType == HOSceneType.Default)
 			{
 				// The same flag decides the panel here and the event icon in SetupEventIcon, so
 				// both icons belong to whichever panel is visible.

@@ -112,7 +112,7 @@ namespace PearlsPeril.Prologue
             // A dictionary assigned in the inspector skips the localization download.
             if (localizationDict == null)
             {
-                string localizationFile = $"scenes/{sceneIdToLoad}.localization";
+                string localizationFile = GameSceneLoader.SceneLocalization(sceneIdToLoad);
                 var locaLoadRequest = ppDownloadService.LoadAssets(localizationFile.YieldOnItem(), true, false, AssetVersionMode.UseServerVersionPrimarily);
                 yield return locaLoadRequest;
                 if (locaLoadRequest.IsFailed)

@@ -142,6 +142,6 @@ namespace PearlsPeril.Prologue
         }
 
         private void HandleBackButton() =>
-            sceneManager.LoadScene<QuitGameUIRoot>(true, customValidityCheck: null, initializeImmediately: true);
+            sceneManager.LoadScene<QuitGameUIRoot>(true);
     }
 }

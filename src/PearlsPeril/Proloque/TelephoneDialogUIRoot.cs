@@ -131,6 +131,6 @@ namespace PearlsPeril.Proloque
         }
 
         private void HandleBackButton() =>
-            sceneManager.LoadScene<QuitGameUIRoot>(true, customValidityCheck: null, initializeImmediately: true);
+            sceneManager.LoadScene<QuitGameUIRoot>(true);
     }
 }

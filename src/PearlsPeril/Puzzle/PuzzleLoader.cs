@@ -82,7 +82,7 @@ namespace PearlsPeril.Puzzle
             }
 
             if (variation > variations)
-                variation = random.Next(1, variations);
+                variation = random.Next(1, variations + 1);
             
             yield return variation;
 

@@ -322,7 +322,7 @@ namespace PearlsPeril.Puzzle
         private IEnumerator LoadSceneMusic()
         {
             uid = AudioSystemHelper.GetUID(this);
-            SceneConfig puzzleSceneConfig = sceneService.GetSceneConfigFromSceneId(DayVo.sceneId);
+            SceneConfigEntry puzzleSceneConfig = sceneService.GetSceneConfigFromSceneId(DayVo.sceneId);
 
             musicFileName = puzzleSceneConfig.background_music;
             AudioEntry audioEntry = AudioSystemHelper.GetAudioEntry(musicFileName);

@@ -118,8 +118,9 @@ namespace PearlsPeril.SceneBrowser {
             thumbBtn.interactable = true;
             if (HasFoundClues(displayData)) {
                 journalButton.interactable = true;
-                // Adding the handler on every playable Init of a reused item stacks listeners, so
-                // one click can open the journal more than once.
+                // Removed first, so a reused item keeps one handler and a click opens the
+                // journal once.
+                journalButton.onClick.RemoveListener(HandleJournalButtonClicked);
                 journalButton.onClick.AddListener(HandleJournalButtonClicked);
             }
         }

@@ -153,8 +153,8 @@ namespace PearlsPeril.SceneBrowser {
         private void LoadIsland()
         {
             BlockInteraction();
-            sceneManager.LoadScene<LoaderSceneUIRoot>(additive: false);
-            sceneManager.LoadScene<IslandRoot>(additive: true);
+            sceneManager.LoadScene<LoaderSceneUIRoot>(false);
+            sceneManager.LoadScene<IslandRoot>(true);
         }
 
         private void HandlePlayHoScene(ASceneItem sceneItem)
@@ -163,7 +163,7 @@ namespace PearlsPeril.SceneBrowser {
 
             void loadHoScene()
             {
-                sceneManager.LoadScene<HOScene.HOSceneGameRoot>(additive: false, configure: (root) => root.sceneIdToLoad = sceneItem.sceneId);
+                sceneManager.LoadScene<HOScene.HOSceneGameRoot>(false, (root) => root.sceneIdToLoad = sceneItem.sceneId);
             }
         }
 
@@ -172,7 +172,7 @@ namespace PearlsPeril.SceneBrowser {
             TryDeductEnergyThenPlay(sceneItem, loadAdvScene);
 
             void loadAdvScene () {
-                sceneManager.LoadScene<AdvScene.AdvSceneGameRoot>(additive: false, configure: (root) => root.sceneIdToLoad = sceneItem.sceneId);
+                sceneManager.LoadScene<AdvScene.AdvSceneGameRoot>(false, (root) => root.sceneIdToLoad = sceneItem.sceneId);
             }
         }
 

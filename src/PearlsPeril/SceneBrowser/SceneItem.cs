@@ -46,8 +46,8 @@ namespace PearlsPeril.SceneBrowser
                 eventIcon.gameObject.SetActive(false);
             }
 
-            // A listener is added on every Init without removing old ones, so reusing the item
-            // stacks extra handlers.
+            // Removed first, so reusing the item keeps one handler.
+            shopBtn.onClick.RemoveListener(HandleShopButtonClicked);
             shopBtn.onClick.AddListener(HandleShopButtonClicked);
         }
 
@@ -59,8 +59,9 @@ namespace PearlsPeril.SceneBrowser
             SetupMasteryStatus(displayData.masteries);
 
             ItemFlipper itemFlipper = GetComponent<ItemFlipper>();
-            // This listener is also added every time the scene becomes playable. The leaderboard
-            // only loads once a flip has actually made it visible.
+            // Removed first, since the scene can become playable again on a reused item. The
+            // leaderboard only loads once a flip has actually made it visible.
+            itemFlipper.SignalHalfFlipped.RemoveListener(ItemFlipped);
             itemFlipper.SignalHalfFlipped.AddListener(ItemFlipped);
             leaderBoardBtn.gameObject.SetActive(true);
 

@@ -89,7 +89,7 @@ public class ChapterZeroSceneRoot : ABaseSceneRoot, IPointerClickHandler
         model = new AdvSceneHelper(adventureScene);
 
         AGameSceneController.CreateCollider(gameObject, adventureScene.width, adventureScene.height);
-        sceneCamera = AGameSceneController.CreateCamera(adventureScene.width, adventureScene.height, gameObject.layer);
+        sceneCamera = AGameSceneController.CreateCamera(adventureScene.width, adventureScene.height, gameObject.layer, "HO_SCENE_CAMERA");
 
         miniSceneController.Init(model, sceneCamera);
 

@@ -56,7 +56,7 @@ namespace PearlsPeril.Tutorial
             actionButton.GetComponent<RectTransform>().SetAsLastSibling();
             buttonMask.gameObject.SetActive(true);
 
-            yield return new ButtonClickAwaitSignal(blockerPanel).Await();
+            yield return new ButtonClickAwaitSignal(actionButton).Await();
             // Blocks further presses while the scene browser loads.
             actionButton.interactable = false;
             DeactivateAllMasks();
