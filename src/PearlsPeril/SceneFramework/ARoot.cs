@@ -3,7 +3,6 @@ using Alsanor.MinMVC;
 using PearlsPeril.Shared;
 using PearlsPeril.SceneFramework;
 using System.Collections;
-using PearlsPeril.Soomla;
 using Alsanor.Coroutines;
 using Alsanor.Services.ErrorAnalytics;
 using Logger = PearlsPeril.Logging.Logger;

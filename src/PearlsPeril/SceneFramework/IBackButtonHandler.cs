@@ -1,0 +1,7 @@
+namespace PearlsPeril.SceneFramework
+{
+	public interface IBackButtonHandler
+	{
+		void HandleBackButton();
+	}
+}
