@@ -8,13 +8,11 @@ using UnityEngine.Video;
 using PearlsPeril.Config;
 using Alsanor.Coroutines;
 using PearlsPeril.Localization;
-using PearlsPeril.Convenience;
 using PearlsPeril.Logging;
 using Alsanor.Downloads;
 using Alsanor.Lambda.Control.Concurrent;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
-using PearlsPeril.Convenience.UnityObjectPools;
 
 
 namespace PearlsPeril.AdvScene

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using Logging;
 using PearlsPeril.Shared;
 using UnityEngine;
 using Alsanor.Signals;

@@ -6,13 +6,11 @@ using PearlsPeril.Config;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;
 using TMPro;
-using Tutorial;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
 using Alsanor.UguiExtensions.SpriteLibrary;
-using Wooroutine;
 using Object = UnityEngine.Object;
 
 namespace PearlsPeril.DailyPuzzle

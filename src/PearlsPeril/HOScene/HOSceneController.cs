@@ -3,19 +3,13 @@ using UnityEngine;
 
 using PearlsPeril;
 using PearlsPeril.Shared;
-using Substance.Collections.Immutable;
-using Alsanor.Core.Dependencies;
-using Alsanor.Core.Extensions;
 using Alsanor.Signals;
 using Alsanor.Core.Utilities;
 
 using DG.Tweening;
-using Alsanor.Core.Vendor;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Alsanor.QA;
-using Logger = Alsanor.QA.Logger;
 
 namespace PearlsPeril.HOScene
 {

@@ -15,7 +15,6 @@ using PearlsPeril.SceneBrowser;
 using PearlsPeril.Shared;
 using PearlsPeril.Shop;
 using PearlsPeril.Tracking;
-using PearlsPeril.VirtualEconomy;
 using Shared.Audio;
 using TMPro;
 using UnityEngine;

@@ -2,6 +2,7 @@ using PearlsPeril.GameState;
 using TMPro;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
+using PearlsPeril.Shared;
 
 namespace PearlsPeril
 {

@@ -5,7 +5,6 @@ using PearlsPeril.SceneFramework;
 using System.Collections;
 using Alsanor.Coroutines;
 using Alsanor.Services.ErrorAnalytics;
-using Logger = PearlsPeril.Logging.Logger;
 
 namespace PearlsPeril.SceneFramework
 {

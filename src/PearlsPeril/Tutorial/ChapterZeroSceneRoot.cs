@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Logging;
 using PearlsPeril.AdvScene;
 using PearlsPeril.GameScenes;
 using PearlsPeril.Localization;
@@ -13,7 +12,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
-using EmberUtil;
 using Alsanor.Signals;
 using Random = System.Random;
 
