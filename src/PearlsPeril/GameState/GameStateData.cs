@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using PearlsPeril.HOScene;
 using PearlsPeril.Shared;
 using PearlsPeril.Shop;

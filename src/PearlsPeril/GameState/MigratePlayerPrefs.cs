@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using PearlsPeril.Logging;
 using PearlsPeril.Shared;
 using PearlsPeril.XPromo;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using Alsanor.MinMVC;
 
 namespace PearlsPeril.GameState

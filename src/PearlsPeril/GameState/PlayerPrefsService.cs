@@ -4,7 +4,7 @@ using PearlsPeril.BoosterTokens;
 using PearlsPeril.Shared;
 using PearlsPeril.XPromo;
 using UnityEngine;
-using Alsanor.Foundation.Json;
+using Newtonsoft.Json;
 using Alsanor.Services.ErrorAnalytics;
 
 namespace PearlsPeril.GameState

@@ -3,10 +3,8 @@ using Alsanor.MinMVC;
 using PearlsPeril.Shared;
 using PearlsPeril.SceneFramework;
 using System.Collections;
-using PearlsPeril.Soomla;
 using Alsanor.Coroutines;
 using Alsanor.Services.ErrorAnalytics;
-using Logger = PearlsPeril.Logging.Logger;
 
 namespace PearlsPeril.SceneFramework
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Logging;
 using PearlsPeril.AdvScene;
 using PearlsPeril.GameScenes;
 using PearlsPeril.Localization;
@@ -13,7 +12,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
-using EmberUtil;
 using Alsanor.Signals;
 using Random = System.Random;
 
@@ -89,7 +87,7 @@ public class ChapterZeroSceneRoot : ABaseSceneRoot, IPointerClickHandler
         model = new AdvSceneHelper(adventureScene);
 
         AGameSceneController.CreateCollider(gameObject, adventureScene.width, adventureScene.height);
-        sceneCamera = AGameSceneController.CreateCamera(adventureScene.width, adventureScene.height, gameObject.layer);
+        sceneCamera = AGameSceneController.CreateCamera(adventureScene.width, adventureScene.height, gameObject.layer, "HO_SCENE_CAMERA");
 
         miniSceneController.Init(model, sceneCamera);
 
