@@ -128,7 +128,7 @@ namespace PearlsPeril.AdventureClubs
 
             // Only a normal close triggers an immediate reconnect; abnormal closes wait for Start
             // or SendMessage. Stop closes normally, so it can also lead to a reconnect here.
-            if (eventArgs.Code.Equals(CloseStatusCode.Normal))
+            if (eventArgs.Code == (ushort)CloseStatusCode.Normal)
             {
                 webSocket.Connect();
             }

@@ -22,6 +22,7 @@ using PearlsPeril.SceneBrowser;
 using PearlsPeril.Tournament;
 using PearlsPeril.Tournament.UI.Rewards;
 using PearlsPeril.Tournament.UI.Views;
+using PearlsPeril.AdventureClubs.TLQ;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.States
 {

@@ -8,6 +8,7 @@ using UnityEngine.Events;
 using System.Linq;
 using PearlsPeril.Localization;
 using Shared.Audio;
+using PearlsPeril.AdventureClubs.TLQ;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.States
 {

@@ -9,6 +9,7 @@ using System.Collections;
 using Alsanor.MinMVC;
 using Alsanor.UnityFramework;
 using Alsanor.UnityFrameworkModules.Popup;
+using PearlsPeril.AdventureClubs.TLQ;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.States
 {
