@@ -8,6 +8,7 @@ using Alsanor.Coroutines;
 using Alsanor.Core.Utilities;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
+using Alsanor.UnityFramework;
 
 namespace PearlsPeril.AdventureClubs
 {

@@ -7,7 +7,6 @@ using Alsanor.Coroutines;
 using Alsanor.Signals;
 using Alsanor.UnityFramework;
 using PearlsPeril.Config;
-using PearlsPeril.DialogSystem;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Shared;
 using PearlsPeril.Tracking;

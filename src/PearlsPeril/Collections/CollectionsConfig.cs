@@ -1,4 +1,3 @@
-using PearlsPeril.Rest;
 using System.Collections.Generic;
 
 namespace PearlsPeril.Collections {

@@ -1,6 +1,5 @@
 using System;
 using PearlsPeril.Shared;
-using Shared.Game.Scripts.UIExtensions.UiTimer;
 using Shared.Scripts;
 using TMPro;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using PearlsPeril.Island;
 using PearlsPeril.Localization;
-using PearlsPeril.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,10 +8,6 @@ using Alsanor.MinMVC;
 using PearlsPeril.Config;
 using Alsanor.Signals;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.Scripts.Extensions;
-using PearlsPeril.VideoPlayer;
-using UI.ModalPopup;
-using static PearlsPeril.Island.ConfigIslandExtensions;
 
 namespace PearlsPeril.Collections
 {

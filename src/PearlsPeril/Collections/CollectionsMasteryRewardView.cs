@@ -2,13 +2,9 @@ using PearlsPeril.Collections;
 using PearlsPeril.Config;
 using PearlsPeril.Island;
 using PearlsPeril.Shared;
-using PearlsPeril.UI;
-using Shared.Scripts.Extensions;
-using UI.Navigation;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
-using static PearlsPeril.Island.ConfigIslandExtensions;
 
 namespace PearlsPeril.Collections
 {

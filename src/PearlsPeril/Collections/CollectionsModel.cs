@@ -4,7 +4,7 @@ using System.Linq;
 using PearlsPeril.Shared;
 using UnityEngine;
 using System;
-using Time = PearlsPeril.Shared.PPAdapters.Time;
+using static PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.Collections
 {

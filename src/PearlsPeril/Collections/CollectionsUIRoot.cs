@@ -4,8 +4,6 @@ using DG.Tweening;
 using DG.Tweening.Plugins.Options;
 using PearlsPeril.Island;
 using PearlsPeril.Shared;
-using PearlsPeril.VideoPlayer;
-using Shared.Scripts.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.MinMVC;

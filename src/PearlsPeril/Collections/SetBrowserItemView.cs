@@ -1,4 +1,3 @@
-using PearlsPeril.Shared.Scripts.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using PearlsPeril.Shared;
-using Shared.Scripts.Extensions;
-using UI.Navigation;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.MinMVC;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Alsanor.AssetManagement;
 using Alsanor.UnityFramework;
 
 namespace PearlsPeril.Leaderboard

@@ -5,8 +5,6 @@ using Alsanor.MinMVC;
 using UnityEngine.UI;
 using PearlsPeril.GameState;
 using Alsanor.Coroutines;
-using PearlsPeril.Networking;
-using PearlsPeril.Shared.Components;
 
 namespace PearlsPeril.MultiFriendSelector
 {

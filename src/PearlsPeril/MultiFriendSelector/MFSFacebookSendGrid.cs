@@ -1,4 +1,3 @@
-using Button = PearlsPeril.UI.Button;
 using Alsanor.UI;
 using Alsanor.Coroutines;
 
@@ -15,7 +14,6 @@ using GameState = PearlsPeril.GameState;
 using Tracking = PearlsPeril.Tracking;
 using PearlsPeril.Shared;
 using PearlsPeril.Localization;
-using PearlsPeril.UI;
 using Alsanor.MinMVC;
 using PearlsPeril.GameState;
 

@@ -7,7 +7,6 @@ using System.Collections;
 using TMPro;
 using PearlsPeril.Backend;
 using PearlsPeril.Shared;
-using PearlsPeril.UI;
 
 namespace PearlsPeril.MultiFriendSelector
 {

@@ -6,7 +6,6 @@ using PearlsPeril.Localization;
 using PearlsPeril.Shared;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
-using AlsanorStagingLog.Logging;
 
 namespace PearlsPeril.MultiFriendSelector
 {

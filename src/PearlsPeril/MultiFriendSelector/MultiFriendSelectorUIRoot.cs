@@ -8,8 +8,6 @@ namespace PearlsPeril.MultiFriendSelector
 	using UnityEngine.Events;
 	using Facebook.Unity;
 	using System;
-	using Alsanor.Lambda.Network;
-	using Alsanor.Lambda.Storage;
     using PearlsPeril.Localization;
 	using TMPro;
 

@@ -13,7 +13,6 @@ using PearlsPeril.Tournament.Shop;
 using PearlsPeril.Tournament.Tutorial;
 using PearlsPeril.Tracking;
 using PearlsPeril.Tutorial;
-using PearlsPeril.UI;
 using PearlsPeril.VideoAds;
 using System;
 using System.Collections;

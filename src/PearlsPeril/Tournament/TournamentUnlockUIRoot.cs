@@ -4,7 +4,6 @@ using Alsanor.Coroutines;
 using PearlsPeril.Shared;
 using DG.Tweening;
 using PearlsPeril.Tournament.Shop;
-using PearlsPeril.UI;
 
 namespace PearlsPeril.Tournament
 {

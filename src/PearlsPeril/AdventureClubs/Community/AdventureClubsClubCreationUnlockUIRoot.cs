@@ -1,8 +1,6 @@
 using MinMVC;
-using Plugins.PearlPeril;
 using UnityEngine;
 using UnityEngine.UI;
-using TransitionComplete = Plugins.PearlPeril.TransitionComplete;
 
 namespace PearlsPeril.AdventureClubs.Community {
 	/// <summary>

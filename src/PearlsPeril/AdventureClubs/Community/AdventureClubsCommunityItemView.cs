@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using PearlsPeril.AdventureClubs.Components;
-using PearlsPeril.AdventureClubs.Config;
 using PearlsPeril.AdventureClubs.Profile;
 using PearlsPeril.Config;
 using PearlsPeril.Island;

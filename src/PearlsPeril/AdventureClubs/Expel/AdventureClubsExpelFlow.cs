@@ -6,7 +6,6 @@ using PearlsPeril.Shared;
 using UnityEngine;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
-using Alsanor.MinMVC.Extensions;
 using Alsanor.Signals;
 using Alsanor.UnityFramework;
 

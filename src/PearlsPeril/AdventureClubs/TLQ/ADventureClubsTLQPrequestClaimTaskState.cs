@@ -3,7 +3,6 @@ using PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks;
 using PearlsPeril.AdventureClubs.TLQ.Flows;
 using PearlsPeril.Backend;
 using Alsanor.MinMVC;
-using Alsanor.MinMVC.Contexts;
 
 
 namespace PearlsPeril.AdventureClubs.TLQ

@@ -1,5 +1,4 @@
 using System.Collections;
-using PearlsPeril.AdventureClubs.TLQProgressBar;
 using PearlsPeril.Backend;
 using PearlsPeril.GameState;
 using PearlsPeril.Shared;
@@ -7,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
-using Alsanor.Signals.Extensions;
 using Alsanor.UguiExtensions.SpriteLibrary;
 
 namespace PearlsPeril.AdventureClubs.TLQ

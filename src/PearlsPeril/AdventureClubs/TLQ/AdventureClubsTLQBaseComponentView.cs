@@ -3,6 +3,7 @@ using DG.Tweening;
 using UnityEngine;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
+using PearlsPeril.Shared;
 
 namespace PearlsPeril.AdventureClubs.TLQ
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using PearlsPeril.AdventureClubs.TLQ.Flows;
 using PearlsPeril.Backend;
 using Alsanor.MinMVC;
-using Alsanor.MinMVC.Contexts;
 using Alsanor.Signals;
 
 

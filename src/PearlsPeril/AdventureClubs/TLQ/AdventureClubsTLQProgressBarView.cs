@@ -3,14 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using PearlsPeril.AdventureClubs.TLQProgressBar;
 using PearlsPeril.Backend;
 using PearlsPeril.Shared;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
-using Alsanor.Signals.Extensions;
-using Alsanor.SmartFoxExtensions;
 using Object = UnityEngine.Object;
 
 namespace PearlsPeril.AdventureClubs.TLQ

@@ -4,7 +4,6 @@ using PearlsPeril.AdventureClubs.TLQ.Components;
 using PearlsPeril.AdventureClubs.TLQ.Flows;
 using PearlsPeril.BoosterTokens;
 using PearlsPeril.Localization;
-using PearlsPeril.UI;
 using UnityEngine;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;

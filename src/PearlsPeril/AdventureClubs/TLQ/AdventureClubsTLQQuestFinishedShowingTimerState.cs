@@ -1,4 +1,3 @@
-using PearlsPeril.AdventureClubs.Backend.Components;
 using PearlsPeril.Backend;
 
 namespace PearlsPeril.AdventureClubs.TLQ

@@ -2,7 +2,6 @@ using System.Collections;
 using PearlsPeril.AdventureClubs.TLQ.Components;
 using PearlsPeril.AdventureClubs.TLQ.Flows;
 using PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks;
-using PearlsPeril.AdventureClubs.TLQ.Signals;
 using PearlsPeril.Backend;
 using UnityEngine;
 using Alsanor.Coroutines;

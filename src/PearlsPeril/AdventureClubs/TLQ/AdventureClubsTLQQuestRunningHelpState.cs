@@ -1,6 +1,5 @@
 using System.Collections;
 using PearlsPeril.AdventureClubs.TLQ.Flows;
-using PearlsPeril.UI;
 using UnityEngine;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;

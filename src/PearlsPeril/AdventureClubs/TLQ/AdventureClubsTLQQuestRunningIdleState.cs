@@ -1,7 +1,4 @@
 using System.Collections;
-using PearlsPeril.Asset;
-using PearlsPeril.AdventureClubs.Flows;
-using PearlsPeril.Object.Asset;
 using PearlsPeril.Shared;
 using UnityEngine;
 using Alsanor.MinMVC;

@@ -1,9 +1,6 @@
 using System.Collections;
-using PearlsPeril.AdventureClubs.Backend;
 using PearlsPeril.AdventureClubs.TLQ.Flows;
-using PearlsPeril.AdventureClubs.TLQ.Signals;
 using PearlsPeril.Backend;
-using PearlsPeril.SceneManagement;
 using UnityEngine;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;

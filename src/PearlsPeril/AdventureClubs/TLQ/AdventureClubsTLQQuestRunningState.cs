@@ -1,6 +1,4 @@
 using System.Collections;
-using PearlsPeril.AdventureClubs.Backend;
-using PearlsPeril.AdventureClubs.Backend.Components;
 using PearlsPeril.AdventureClubs.TLQ.Flows;
 using PearlsPeril.AdventureClubs.TLQ.Components;
 using PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks;

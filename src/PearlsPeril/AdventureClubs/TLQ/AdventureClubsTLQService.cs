@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using PearlsPeril.AdventureClubs.Tasks.Model;
 using PearlsPeril.Backend;
 using PearlsPeril.BoosterTokens;
 using PearlsPeril.GameState;

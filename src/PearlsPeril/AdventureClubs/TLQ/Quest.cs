@@ -1,4 +1,3 @@
-using PearlsPeril.AdventureClubs.GameData;
 using UnityEngine;
 
 namespace PearlsPeril.AdventureClubs.TLQ

@@ -10,7 +10,6 @@ using PearlsPeril.Tournament.Config;
 using PearlsPeril.Tracking;
 using UnityEngine;
 using Alsanor.Coroutines;
-using Alsanor.Core.Diagnostics;
 using Alsanor.MinMVC;
 
 namespace PearlsPeril.Tournament.Service

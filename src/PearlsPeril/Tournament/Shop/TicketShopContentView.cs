@@ -1,5 +1,4 @@
 using PearlsPeril.Shop;
-using PearlsPeril.Shop.Message;
 using UnityEngine;
 
 namespace PearlsPeril.Tournament.Shop

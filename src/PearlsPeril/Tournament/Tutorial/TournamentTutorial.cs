@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
-using Alsanor.Services.Analytics;
 using Alsanor.Signals;
 
 namespace PearlsPeril.Tournament.Tutorial {

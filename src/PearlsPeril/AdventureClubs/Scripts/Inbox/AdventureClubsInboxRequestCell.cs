@@ -1,4 +1,3 @@
-using Logging;
 using PearlsPeril.AdventureClubs.Components;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;
@@ -7,7 +6,6 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
 using Shared.Scripts.DataStructures;
-using PearlsPeril.Shared.Logging;
 using UnityEngine.Events;
 using Alsanor.Signals;
 

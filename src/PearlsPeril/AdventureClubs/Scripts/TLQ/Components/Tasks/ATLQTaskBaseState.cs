@@ -1,6 +1,5 @@
 using UnityEngine;
 using Alsanor.Coroutines;
-using Alsanor.Unity;
 using Alsanor.MinMVC;
 using PearlsPeril.Localization;
 using PearlsPeril.AdventureClubs.Scripts.TLQ;

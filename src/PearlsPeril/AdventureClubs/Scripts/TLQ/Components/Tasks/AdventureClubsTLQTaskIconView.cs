@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
+using PearlsPeril.Shared;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks
 {

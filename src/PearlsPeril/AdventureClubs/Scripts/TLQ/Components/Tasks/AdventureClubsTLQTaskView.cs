@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using Shared;
 using Shared.Audio;
-using Shared.Localization;
 using Stateless;
 using TMPro;
 using UnityEngine;
@@ -10,7 +9,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
-using Alsanor.Unity;
 using PearlsPeril.Shared;
 using Alsanor.UnityFramework;
 using Alsanor.Signals;
@@ -18,7 +16,6 @@ using PearlsPeril.AdventureClubs.Scripts.TLQ;
 using PearlsPeril.AdventureClubs.TLQ;
 using PearlsPeril.AdventureClubs.Scripts;
 using PearlsPeril.Backend;
-using PearlsPeril.Economy;
 using PearlsPeril.Localization;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks

@@ -6,7 +6,6 @@ using PearlsPeril.AdventureClubs.Scripts.TLQ;
 using PearlsPeril.AdventureClubs.TLQ;
 using PearlsPeril.AdventureClubs.Scripts;
 using PearlsPeril.Backend;
-using PearlsPeril.Economy;
 using Alsanor.MinMVC;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks

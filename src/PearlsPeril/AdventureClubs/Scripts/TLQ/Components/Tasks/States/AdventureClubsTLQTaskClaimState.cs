@@ -6,15 +6,9 @@ using PearlsPeril.AdventureClubs.TLQ;
 using PearlsPeril.AdventureClubs.Scripts.TLQ.Components;
 using PearlsPeril.AdventureClubs.Scripts;
 using PearlsPeril.Backend;
-using PearlsPeril.Shared.Navigation;
-using PearlsPeril.Economy.Managers;
-using PearlsPeril.Economy;
 using PearlsPeril.Localization;
-using PearlsPeril.Shared.InGameMessaging;
-using Alsanor.SignalRouter;
 using Alsanor.Signals;
 using Alsanor.UnityFramework;
-using PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Quest;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.States
 {

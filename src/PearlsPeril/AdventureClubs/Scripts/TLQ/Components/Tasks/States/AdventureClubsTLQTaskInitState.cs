@@ -3,7 +3,6 @@ using PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks;
 using PearlsPeril.AdventureClubs.TLQ;
 using PearlsPeril.AdventureClubs.Scripts;
 using PearlsPeril.Backend;
-using PearlsPeril.Economy;
 using PearlsPeril.Localization;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.States

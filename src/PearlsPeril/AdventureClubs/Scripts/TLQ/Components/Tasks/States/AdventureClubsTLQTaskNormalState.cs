@@ -1,7 +1,6 @@
 using DG.Tweening;
 using PearlsPeril.Backend;
 using PearlsPeril.Localization;
-using PearlsPeril.OfflineInteraction;
 using PearlsPeril.Shared;
 using Shared.Scripts.DataStructures;
 using System;
@@ -13,15 +12,12 @@ using Alsanor.Coroutines;
 using Alsanor.MinMVC;
 using Alsanor.UnityFramework;
 using UnityEngine.EventSystems;
-using Alsanor.UnityFrameworkModules.Popup;
 using Alsanor.Signals;
 using PearlsPeril.Island;
 using PearlsPeril.Collections;
 using PearlsPeril.Tournament.Service;
 using PearlsPeril.SceneBrowser;
 using PearlsPeril.Tournament;
-using PearlsPeril.Tournament.UI.Rewards;
-using PearlsPeril.Tournament.UI.Views;
 using PearlsPeril.AdventureClubs.TLQ;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.States

@@ -8,7 +8,6 @@ using System;
 using System.Collections;
 using Alsanor.MinMVC;
 using Alsanor.UnityFramework;
-using Alsanor.UnityFrameworkModules.Popup;
 using PearlsPeril.AdventureClubs.TLQ;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.States
