@@ -246,7 +246,8 @@ namespace PearlsPeril.Events
             if (ExpiredEventConfig != null)
             {
                 backendService.EventFinish(ExpiredEventConfig.id);
-                Cleanup();
+                ExpiredEventBundle?.Destroy();
+                ExpiredEventBundle = null;
                 ExpiredEventConfig = null;
             }
         }

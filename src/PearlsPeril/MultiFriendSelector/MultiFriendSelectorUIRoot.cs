@@ -23,7 +23,7 @@ namespace PearlsPeril.MultiFriendSelector
         [SerializeField] private GameObject contentSend;
         [SerializeField] private GameObject contentInbox;
 
-        [SerializeField] private MFSSendGrid sendGrid;
+        [SerializeField] private MFSFacebookSendGrid sendGrid;
 		
 		[SerializeField] private MFSInboxGrid inboxGrid;
 
@@ -84,7 +84,7 @@ namespace PearlsPeril.MultiFriendSelector
 			}
 		}
 
-        public void Init(FbRequestService.RequestType requestType, string forcedPlayerId = null, string spec = null)
+        public void Init(FacebookRequestService.RequestType requestType, string forcedPlayerId = null, string spec = null)
         {
 			// Without user data the send grid is left uninitialised. Go hides the content panel in
 			// that case.
@@ -116,8 +116,8 @@ namespace PearlsPeril.MultiFriendSelector
 				inboxGrid.Init(DataSource);
 				// Subscribed before the request is made, so the update it triggers reaches the
 				// indicator label.
-				facebookService.fbRequestService.updatedInbox.AddListener(OnInboxUpdated);
-				facebookService.fbRequestService.FbAppRequests(true);
+				facebookService.facebookRequestService.updatedInbox.AddListener(OnInboxUpdated);
+				facebookService.facebookRequestService.FbAppRequests(true);
 			}
 		}
 
@@ -177,7 +177,7 @@ namespace PearlsPeril.MultiFriendSelector
 			trackingService.Track("ui_usage__inbox_closed");
 
 			// Unhooked so the service no longer calls into this destroyed screen.
-			facebookService.fbRequestService.updatedInbox.RemoveListener(OnInboxUpdated);
+			facebookService.facebookRequestService.updatedInbox.RemoveListener(OnInboxUpdated);
 			sendButton.onClick.RemoveAllListeners();
 
 			base.OnDestroy();

@@ -59,7 +59,7 @@ namespace PearlsPeril.Tournament
 
 		[SerializeField] private HorizontalScrollRectSnap horizontalScrollSnap;
 
-		[SerializeField] private TournamentLeaderBoardPanel leaderboard;
+		[SerializeField] private TournamentLeaderboardPanel leaderboard;
 
 		[Inject] public TournamentService tournamentService;
 		[Inject] public LocalizationService localizationService;
