@@ -197,10 +197,10 @@ namespace PearlsPeril.AdventureClubs  {
                         return;
                     }
 
-                    switch((TypeSafeEnum)request.RequestType) {
+                    switch((int)request.RequestType) {
                         // A successful join moves the player to the My Club tab and closes the
                         // inbox. OnDisable then acknowledges the remaining requests.
-                        case TypeSafeEnum.JOIN_ACCEPT: {
+                        case AdventureClubRequestType.Enum.INVITE_REQUEST: {
                             AdventureClubsTabNavigation tabNavigation = sceneManager.Get<AdventureClubsUIRoot>().TabNavigation;
                             tabNavigation.UpdateVisibleTabs();
                             tabNavigation.SetActiveTab(AdventureClubTabType.MyClub);
@@ -209,7 +209,7 @@ namespace PearlsPeril.AdventureClubs  {
                             break;
                         }
                         // A successful invite accept only removes that row. The inbox stays open.
-                        case TypeSafeEnum.INVITE_ACCEPT: {
+                        case AdventureClubRequestType.Enum.JOIN_REQUEST: {
                             this.sortedAdventureClubRequests.Remove(request);
                             StartCoroutine(ReloadTable());
                             break;

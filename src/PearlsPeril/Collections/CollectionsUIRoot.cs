@@ -28,6 +28,7 @@ namespace PearlsPeril.Collections
 
         [Inject] public CollectionsController collectionsController;
         [Inject] public CollectionsModel collectionsModel;
+        [Inject] public CollectionsItemController collectionsItemController;
 
         protected override void Awake()
         {
@@ -43,6 +44,7 @@ namespace PearlsPeril.Collections
         {
             // Bundles must be loaded before any view asks the controller for sprites.
             yield return collectionsController.LoadUnlockedBundles();
+            collectionsItemController.InitializeItems();
 
             var loaderSceneUiRoot = sceneManager.Get<LoaderSceneUIRoot>();
             if (loaderSceneUiRoot)
@@ -105,6 +107,7 @@ namespace PearlsPeril.Collections
 
         void UpdateView()
         {
+            collectionsItemController.InitializeItems();
             collectionsSetView.UpdateSet();
             browser.UpdateProgression();
 

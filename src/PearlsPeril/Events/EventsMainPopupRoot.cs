@@ -1,4 +1,5 @@
 using System.Linq;
+using PearlsPeril.Config;
 using PearlsPeril.Localization;
 using PearlsPeril.SceneBrowser;
 using PearlsPeril.Tutorial;

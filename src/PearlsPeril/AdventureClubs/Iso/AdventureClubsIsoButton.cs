@@ -49,6 +49,7 @@ namespace PearlsPeril.AdventureClubs.Iso {
         public void ActivateButton(bool isVisible = true) {
             this.featureIsoButton.gameObject.SetActive(isVisible);
             // Each call adds another click listener. Start calls this once.
+            this.featureIsoButton.onButtonClick.RemoveListener(this.HandleButtonClick);
             this.featureIsoButton.onButtonClick.AddListener(this.HandleButtonClick);
         }
 

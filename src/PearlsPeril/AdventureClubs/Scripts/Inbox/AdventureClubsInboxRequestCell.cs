@@ -82,9 +82,9 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox
 			acceptButton.gameObject.SetActive(showActionButtons);
 			declineButton.gameObject.SetActive(showActionButtons);
 
-			switch (requestType)
+			switch ((int)requestType)
 			{
-				case AdventureClubRequestType.INVITE_REQUEST:
+				case AdventureClubRequestType.Enum.INVITE_REQUEST:
 					title = request.club_name;
 					description = localizationService.GetText("inbox.family.request.message.family_invite_name",
 						new LocaParam("name", senderSocialInfo.name),
@@ -93,7 +93,7 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox
 
 					ShowCrest(request.crest_id);
 					break;
-				case AdventureClubRequestType.INVITE_ACCEPT:
+				case AdventureClubRequestType.Enum.INVITE_ACCEPT:
 					title = localizationService.GetText("inbox.family.request.headline.family_invite_accept");
 					description = localizationService.GetText("inbox.family.request.message.family_invite_accept",
 						new LocaParam("first_name", senderSocialInfo.first_name)
@@ -103,7 +103,7 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox
 
 					ShowUserProfilePicture(senderSocialInfo);
 					break;
-				case AdventureClubRequestType.INVITE_FAILURE:
+				case AdventureClubRequestType.Enum.INVITE_FAILURE:
 					title = request.club_name;
 					description = localizationService.GetText("inbox.family.request.message.family_invite_failure",
 						new LocaParam("family_name", request.club_name)
@@ -113,7 +113,7 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox
 
 					ShowCrest(request.crest_id);
 					break;
-				case AdventureClubRequestType.INVITE_REJECT:
+				case AdventureClubRequestType.Enum.INVITE_REJECT:
 					title = senderSocialInfo.name;
 					description = localizationService.GetText("inbox.family.request.message.family_invite_reject",
 						new LocaParam("first_name", senderSocialInfo.first_name)
@@ -123,13 +123,13 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox
 
 					ShowUserProfilePicture(senderSocialInfo);
 					break;
-				case AdventureClubRequestType.JOIN_REQUEST:
+				case AdventureClubRequestType.Enum.JOIN_REQUEST:
 					title = senderSocialInfo.name;
 					description = localizationService.GetText("inbox.family.request.message.family_join");
 
 					ShowUserProfilePicture(senderSocialInfo);
 					break;
-				case AdventureClubRequestType.JOIN_ACCEPT:
+				case AdventureClubRequestType.Enum.JOIN_ACCEPT:
 					title = localizationService.GetText("inbox.family.request.headline.family_join_accept");
 					description = localizationService.GetText("inbox.family.request.message.family_join_accept",
 						new LocaParam("family_name", request.club_name)
@@ -139,7 +139,7 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox
 
 					ShowCrest(request.crest_id);
 					break;
-				case AdventureClubRequestType.JOIN_FAILURE:
+				case AdventureClubRequestType.Enum.JOIN_FAILURE:
 					title = senderSocialInfo.name;
 					description = localizationService.GetText("inbox.family.request.message.family_join_failure",
 						new LocaParam("first_name", senderSocialInfo.first_name)
@@ -149,7 +149,7 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox
 
 					ShowUserProfilePicture(senderSocialInfo);
 					break;
-				case AdventureClubRequestType.JOIN_REJECT:
+				case AdventureClubRequestType.Enum.JOIN_REJECT:
 					title = request.club_name;
 					description = localizationService.GetText("inbox.family.request.message.family_join_reject",
 						new LocaParam("family_name", request.club_name)
@@ -159,7 +159,7 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox
 
 					ShowCrest(request.crest_id);
 					break;
-				case AdventureClubRequestType.DISOWN:
+				case AdventureClubRequestType.Enum.DISOWN:
 					title = request.club_name;
 					description = localizationService.GetText("inbox.family.request.message.family_disown",
 						new LocaParam("family_name", request.club_name)

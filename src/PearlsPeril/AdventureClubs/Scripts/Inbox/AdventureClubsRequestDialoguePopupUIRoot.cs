@@ -124,14 +124,14 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox {
 
             // Other request types get only the header and the approved icon, with no description
             // or subject.
-            switch ((TypeSafeEnum)adventureClubsRequest.RequestType) {
-                case TypeSafeEnum.JOIN_ACCEPT: {
+            switch ((int)adventureClubsRequest.RequestType) {
+                case AdventureClubRequestType.Enum.INVITE_REQUEST: {
                     ShowDescription(localizationService.GetText("popup.families.ask_to_join.success_auto_open2"));
                     ShowClubName(this.adventureClubsRequest.club_name);
                     ShowCrest(this.adventureClubsRequest.crest_id);
                     break;
                 }
-                case TypeSafeEnum.INVITE_ACCEPT: {
+                case AdventureClubRequestType.Enum.JOIN_REQUEST: {
                     // Uses senderSocialInfo.first_name, which requires a matched sender profile.
                     ShowDescription(localizationService.GetText("inbox.family.request.message.family_invite_accept", new LocaParam("first_name", senderSocialInfo.first_name)));
                     ShowUserProfilePicture(this.senderSocialInfo);
@@ -145,13 +145,13 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox {
         private void ShowErrorState() {
             this.headerLabel.text = localizationService.GetText("popup.families.ask_to_join.failure.headline");
 
-            switch ((TypeSafeEnum)adventureClubsRequest.RequestType) {
-                case TypeSafeEnum.JOIN_ACCEPT: {
+            switch ((int)adventureClubsRequest.RequestType) {
+                case AdventureClubRequestType.Enum.INVITE_REQUEST: {
                     ShowDescription(localizationService.GetText("inbox.family.request.message.family_invite_failure", new LocaParam("family_name", adventureClubsRequest.club_name)));
                     ShowCrest(this.adventureClubsRequest.crest_id);
                     break;
                 }
-                case TypeSafeEnum.INVITE_ACCEPT: {
+                case AdventureClubRequestType.Enum.JOIN_REQUEST: {
                     ShowDescription(localizationService.GetText("inbox.family.request.message.family_join_failure", new LocaParam("first_name", senderSocialInfo.first_name)));
                     ShowUserProfilePicture(this.senderSocialInfo);
                     break;
