@@ -2,14 +2,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Logging;
+using PearlsPeril.Logging;
 using Alsanor.Coroutines;
 using Alsanor.Lambda.Control.Concurrent;
 using Alsanor.MinMVC;
 using PearlsPeril.Environment;
 using PearlsPeril.GameState;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 
 namespace PearlsPeril.Backend

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using Logging;
+using PearlsPeril.Logging;
 using PearlsPeril.AdventureClubs;
 using PearlsPeril.GameState;
 using PearlsPeril.Island;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.Backend
 {

@@ -4,8 +4,6 @@ using DG.Tweening;
 using DG.Tweening.Plugins.Options;
 using PearlsPeril.Island;
 using PearlsPeril.Shared;
-using PearlsPeril.VideoPlayer;
-using Shared.Scripts.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
@@ -30,6 +28,7 @@ namespace PearlsPeril.Collections
 
         [Inject] public CollectionsController collectionsController;
         [Inject] public CollectionsModel collectionsModel;
+        [Inject] public CollectionsItemController collectionsItemController;
 
         protected override void Awake()
         {
@@ -45,6 +44,7 @@ namespace PearlsPeril.Collections
         {
             // Bundles must be loaded before any view asks the controller for sprites.
             yield return collectionsController.LoadUnlockedBundles();
+            collectionsItemController.InitializeItems();
 
             var loaderSceneUiRoot = sceneManager.Get<LoaderSceneUIRoot>();
             if (loaderSceneUiRoot)
@@ -107,6 +107,7 @@ namespace PearlsPeril.Collections
 
         void UpdateView()
         {
+            collectionsItemController.InitializeItems();
             collectionsSetView.UpdateSet();
             browser.UpdateProgression();
 

@@ -1,5 +1,4 @@
 using System;
-using PearlsPeril.AdventureClub;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using PearlsPeril.HOScene;

@@ -15,7 +15,6 @@ using PearlsPeril.SceneBrowser;
 using PearlsPeril.Shared;
 using PearlsPeril.Shop;
 using PearlsPeril.Tracking;
-using PearlsPeril.VirtualEconomy;
 using Shared.Audio;
 using TMPro;
 using UnityEngine;
@@ -387,7 +386,7 @@ namespace PearlsPeril.HOScene
 
                 EventConfigMilestone completedMilestone = null;
                 EventConfigMilestone nextMilestone = null;
-                if (pointsAfterThisRound >= milestone.points)
+                if (milestone != null && pointsAfterThisRound >= milestone.points)
                 {
                     completedMilestone = milestone;
                     nextMilestone = eventConfig.milestones.FirstOrDefault(m => pointsAfterThisRound < m.points);

@@ -1,4 +1,3 @@
-using Button = PearlsPeril.UI.Button;
 using Alsanor.UI;
 using Alsanor.Coroutines;
 
@@ -13,10 +12,8 @@ using Facebook.Unity;
 
 using GameState = PearlsPeril.GameState;
 using Tracking = PearlsPeril.Tracking;
-using MaterialUI;
 using PearlsPeril.Shared;
 using PearlsPeril.Localization;
-using PearlsPeril.UI;
 using Alsanor.MinMVC;
 using PearlsPeril.GameState;
 

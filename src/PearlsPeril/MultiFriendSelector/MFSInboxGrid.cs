@@ -5,10 +5,8 @@ using System.Collections.Generic;
 using Alsanor.UI;
 using System.Collections;
 using TMPro;
-using MaterialUI;
 using PearlsPeril.Backend;
 using PearlsPeril.Shared;
-using PearlsPeril.UI;
 
 namespace PearlsPeril.MultiFriendSelector
 {

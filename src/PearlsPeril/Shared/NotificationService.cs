@@ -6,10 +6,10 @@ using PearlsPeril.GameState;
 using PearlsPeril.Island;
 using PearlsPeril.Localization;
 using PearlsPeril.Logging;
-using PearlsPeril.Utils;
 using UnityEngine;
 using Alsanor.MinMVC;
 using Alsanor.Notifications;
+using LogLevel = Alsanor.Notifications.LogLevel;
 
 namespace PearlsPeril.Shared
 {

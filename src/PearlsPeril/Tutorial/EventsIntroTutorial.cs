@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using PearlsPeril.Events;
 using PearlsPeril.Island;
 using PearlsPeril.SceneBrowser;
-using PearlsPeril.Shared.PPAdapters;
+using static PearlsPeril.Shared.PPAdapters;
 using Alsanor.Signals;
 
 namespace PearlsPeril.Tutorial
@@ -56,7 +56,7 @@ namespace PearlsPeril.Tutorial
             actionButton.GetComponent<RectTransform>().SetAsLastSibling();
             buttonMask.gameObject.SetActive(true);
 
-            yield return new ButtonClickAwaitSignal(blockerPanel).Await();
+            yield return new ButtonClickAwaitSignal(actionButton).Await();
             // Blocks further presses while the scene browser loads.
             actionButton.interactable = false;
             DeactivateAllMasks();
