@@ -1,6 +1,6 @@
 using System;
 using MinMVC;
-using Alsanor.LitJSON;
+using Newtonsoft.Json;
 using PearlsPeril.Config;
 using PearlsPeril.GameState;
 using PearlsPeril.Shared;

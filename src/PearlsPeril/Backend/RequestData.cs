@@ -294,6 +294,26 @@ namespace PearlsPeril.Backend
 		}
 	}
 
+	public class PackPurchaseData : IDataTemplate
+	{
+		public int id;
+
+		public PackPurchaseData(int id)
+		{
+			this.id = id;
+		}
+	}
+
+	public class BuildingStoreRequestData<T> : IDataTemplate
+	{
+		public T id;
+
+		public BuildingStoreRequestData(T id)
+		{
+			this.id = id;
+		}
+	}
+
 	public class BoosterTokenPurchaseData : IDataTemplate
 	{
 		public string item;

@@ -44,6 +44,7 @@ using PearlsPeril.XPromo;
 using Shared.Audio;
 using UnityEngine;
 using Alsanor.MinMVC;
+using MinMVC;
 using Alsanor.UnityFramework;
 using Alsanor.Core.DeviceInfo;
 using Alsanor.Coroutines;

@@ -4,8 +4,6 @@ using UnityEngine;
 
 using Alsanor.Core;
 using Newtonsoft.Json;
-using Alsanor.Services.Config;
-using Alsanor.Zapi.Packs;
 using Alsanor.Coroutines;
 
 

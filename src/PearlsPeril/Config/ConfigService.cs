@@ -1,7 +1,6 @@
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
 using Alsanor.UnityFramework;
-using Alsanor.Foundation.IO;
 using Alsanor.Downloads;
 using PearlsPeril.Shared;
 using System.IO;

@@ -3,7 +3,6 @@ using PearlsPeril.Shop;
 using System.Collections.Generic;
 using System.Linq;
 using Alsanor.Coroutines;
-using Alsanor.Zapi.Packs;
 
 namespace PearlsPeril.Config
 {

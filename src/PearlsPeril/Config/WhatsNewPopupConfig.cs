@@ -4,12 +4,7 @@ using System.Linq;
 using PearlsPeril.GameState;
 using PearlsPeril.Island;
 using PearlsPeril.Shared;
-<<<<<<< HEAD
-using Alsanor.Foundation.Json;
-=======
 using Newtonsoft.Json;
-using PearlsPeril.AbTesting;
->>>>>>> gameplay
 
 namespace PearlsPeril.Config {
     public class WhatsNewPopupConfig : Dictionary<string, WhatsNewPopupConfigEntry> {

@@ -47,6 +47,18 @@ namespace PearlsPeril.Shared
 			return remove ? list.RemoveAndGetAt(index) : list[index];
 		}
 
+		public static T RandomElementAt<T>(this IEnumerable<T> source)
+		{
+			var list = source.ToList();
+			return list.RandomElement(false);
+		}
+
+		public static List<T> AddElements<T>(this List<T> list, params T[] items)
+		{
+			list.AddRange(items);
+			return list;
+		}
+
 		public static T RemoveAndGetAt<T>(this IList<T> list, int index)
 		{
 			T item = list[index];

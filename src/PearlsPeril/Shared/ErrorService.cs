@@ -251,13 +251,13 @@ namespace PearlsPeril.Shared
 			// Gameplay is frozen while the dialog is shown; timeScale goes back to 1 only after
 			// the button is pressed.
 			UnityEngine.Time.timeScale = 0f;
-			var sceneLoadRoutine = sceneManager.LoadSceneAndAwaitInitialization<GenericNotificationPopupRoot>(loadingScreenOverride: true, hideSplashMode: true);
+			var sceneLoadRoutine = sceneManager.LoadSceneAndAwaitInitialization<GenericNotificationPopupRoot>();
 			sceneLoadRoutine.OnComplete += routine => {
 				var popup = routine.ReturnValue;
-				var parameters = new GenericNotificationPopupParameters(title: localizationService.GetText(titleKey),
-				                                                        text: localizationService.GetText(descKey),
-				                                                        buttonText: localizationService.GetText(buttonKey),
-				                                                        mode: GenericNotificationPopupParameters.WindowMode.Dialog);
+				var parameters = new GenericNotificationPopupParameters(titleText: localizationService.GetText(titleKey),
+				                                                        bodyText: localizationService.GetText(descKey),
+				                                                        leftButtonText: localizationService.GetText(buttonKey),
+				                                                        windowMode: GenericNotificationPopupParameters.WindowMode.Dialog);
 				popup.Show(parameters);
 				// Clearing the flag on any button releases the wait loop below and any popup
 				// queued at the top.
@@ -278,7 +278,7 @@ namespace PearlsPeril.Shared
 			const string fileName = "locale/general.localization";
 			var language = localizationService.DetermineLanguage();
 			// The bundled version is tried first, so text is still found with no network.
-			var request = ppDownloadService.LoadAssets(fileName.YieldOnItem(), lazyErrorHandling: false, tryBundledVersionOnWWWError: true, mode: AssetVersionMode.UseBundledVersionPrimarily);
+			var request = ppDownloadService.LoadAssets(fileName.YieldOnItem(), cacheData: true, forceReload: false, versionMode: AssetVersionMode.UseBundledVersionPrimarily);
 			yield return request;
 
 			Dictionary<string, string> dict;
@@ -325,7 +325,7 @@ namespace PearlsPeril.Shared
 		{
 			trackingService.TrackError("error_popup", "debug popup");
 
-			var errorPopup = sceneManager.LoadSceneAndAwaitInitialization<ErrorUIRoot>(loadingScreenOverride: true, hideSplashMode: true);
+			var errorPopup = sceneManager.LoadSceneAndAwaitInitialization<ErrorUIRoot>();
 			yield return errorPopup;
 
 			errorPopup.ReturnValue.errorPanel.Show(pex);

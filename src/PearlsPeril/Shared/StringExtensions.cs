@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace PearlsPeril.Shared
 {
@@ -7,6 +8,11 @@ namespace PearlsPeril.Shared
 		public static bool IsNullOrEmpty(this string value)
 		{
 			return string.IsNullOrEmpty(value);
+		}
+
+		public static string SplitCamelCase(this string value)
+		{
+			return Regex.Replace(value, "(?<=[a-z0-9])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])", " ");
 		}
 
 		/// <summary>
