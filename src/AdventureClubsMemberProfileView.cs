@@ -1,3 +1,4 @@
+using PearlsPeril.Island;
 using System;
 using PearlsPeril.AdventureClubs;
 using PearlsPeril.AdventureClubs.Components;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Alsanor.UnityFramework;
 
 /// <summary>
 /// Pushes its handler while enabled, so the back button destroys this object.

@@ -1,3 +1,4 @@
+using PearlsPeril.Island;
 using PearlsPeril.DailyPuzzle;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;

@@ -89,7 +89,8 @@ public class DebugMiscView : ContextBehaviour
         // and server message.
         throw new WWWErrorException(
             "https://game-live.example/session_000000/38/iso/instant_finish",
-            "not enough cash - current: 2 required: 4"
+            "not enough cash - current: 2 required: 4",
+            null
         );
     }
 

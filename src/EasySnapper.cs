@@ -2,13 +2,12 @@ using PearlsPeril.Logging;
 using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
 using UnityEngine.UI;
-using Alsanor.Threading.Promises;
 
 [RequireComponent(typeof(ScrollRect))]
 public class EasySnapper : MonoBehaviour
 {
     private ScrollRect scrollRect;
-    private readonly ILog log = Logs.Get<EasySnapper>();
+    private readonly ILog log = PearlsPeril.Shared.PPAdapters.Logs.Get<EasySnapper>();
 
     void Awake()
     {

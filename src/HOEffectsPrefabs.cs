@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using DG.Tweening;
 using PearlsPeril;
-using Alsanor.Server;
 using Alsanor.Signals;
 
 /// <summary>

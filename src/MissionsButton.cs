@@ -39,7 +39,7 @@ public class MissionsButton : MonoBehaviour
             missionProgressionText.gameObject.SetActive(false);
             missionCompleteImage.SetActive(true);
         }
-        else if (mission.Status == MissionStatus.ACTIVE)
+        else if (mission.Status == MissionStatus.INCOMPLETE)
         {
             missionProgressionText.gameObject.SetActive(true);
             missionCompleteImage.SetActive(false);

@@ -24,4 +24,8 @@ public static class SceneExtensions
         }
         return null;
     }
+
+    private static Transform[] GetChildren(this Transform transform) {
+        return Enumerable.Range(0, transform.childCount).Select(transform.GetChild).ToArray();
+    }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
+using Alsanor.UnityFramework;
 
 
 namespace PearlsPeril

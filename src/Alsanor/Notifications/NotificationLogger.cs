@@ -10,9 +10,16 @@ namespace Alsanor.Notifications
 
 	public static class NotificationLogger
 	{
+		public static LogLevel LogLevel = LogLevel.Debug;
+
+		public static event System.Action<LogLevel, string> LogHandler;
+
 		public static void Log(LogLevel level, string message)
 		{
-			UnityEngine.Debug.Log("[Notifications] " + level + ": " + message);
+			if (level >= LogLevel && LogHandler != null)
+			{
+				LogHandler(level, message);
+			}
 		}
 	}
 }

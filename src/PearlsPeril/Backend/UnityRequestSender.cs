@@ -9,8 +9,6 @@ using UnityEngine.Networking;
 using Alsanor.Coroutines;
 using Alsanor.Downloads;
 using Alsanor.MinMVC;
-using Alsanor.MinMVC.Base;
-using Alsanor.PayloadAppender;
 using Alsanor.Services.ErrorAnalytics;
 using System.Text.RegularExpressions;
 using PearlsPeril.Logging;

@@ -2,6 +2,7 @@ using System;
 using PearlsPeril.Logging;
 using UnityEngine;
 using Alsanor.Core.Utilities;
+using Alsanor.Utils;
 
 /// <summary>
 /// Configuration for all log files.

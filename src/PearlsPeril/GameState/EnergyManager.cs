@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using PearlsPeril.Config;
 using System;
 using Alsanor.MinMVC;
-using Alsanor.Utilities.Extensions;
-using Alsanor.Utilities;
 using PearlsPeril.Shop;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Shared;

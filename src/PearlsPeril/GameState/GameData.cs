@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PearlsPeril.Island;
-using Alsanor.Broadcast;
 using Newtonsoft.Json;
 
 namespace PearlsPeril.GameState

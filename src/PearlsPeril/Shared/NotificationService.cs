@@ -8,6 +8,7 @@ using PearlsPeril.Localization;
 using PearlsPeril.Logging;
 using UnityEngine;
 using Alsanor.MinMVC;
+using Alsanor.UnityFramework;
 using Alsanor.Notifications;
 using LogLevel = Alsanor.Notifications.LogLevel;
 
