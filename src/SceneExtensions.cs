@@ -25,6 +25,10 @@ public static class SceneExtensions
         return null;
     }
 
+    public static string GetScenePath(this Transform transform) {
+        return transform.parent == null ? transform.name : transform.parent.GetScenePath() + "/" + transform.name;
+    }
+
     private static Transform[] GetChildren(this Transform transform) {
         return Enumerable.Range(0, transform.childCount).Select(transform.GetChild).ToArray();
     }

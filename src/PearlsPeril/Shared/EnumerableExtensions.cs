@@ -59,6 +59,29 @@ namespace PearlsPeril.Shared
 			return list;
 		}
 
+		public static void AddRangeElementsIfNotAlreadyPresent<T>(this List<T> list, IEnumerable<T> items)
+		{
+			foreach (T item in items)
+			{
+				if (!list.Contains(item))
+				{
+					list.Add(item);
+				}
+			}
+		}
+
+		public static string ToCommaSeparateList<T>(this IEnumerable<T> source)
+		{
+			return string.Join(",", source);
+		}
+
+		public static IEnumerable<IEnumerable<T>> SplitInChunks<T>(this IEnumerable<T> source, int chunkSize)
+		{
+			return source.Select((item, index) => new { item, index })
+				.GroupBy(entry => entry.index / chunkSize)
+				.Select(group => group.Select(entry => entry.item));
+		}
+
 		public static T RemoveAndGetAt<T>(this IList<T> list, int index)
 		{
 			T item = list[index];

@@ -17,7 +17,7 @@ namespace PearlsPeril.Shared
         const string REGEX_PATTERN = "^(send|ask)_(energy|ticket|gift|collection_item)$";
 
 
-        public static OGActionType GetActionType(FbRequestService.RequestType type)
+        public static OGActionType GetActionType(FacebookRequestService.RequestType type)
         {
             var regex = new Regex(REGEX_PATTERN);
             MatchCollection matches = regex.Matches(type.ToString());
@@ -32,7 +32,7 @@ namespace PearlsPeril.Shared
         }
 
 
-        public static object GetObjectId(FbRequestService.RequestType type)
+        public static object GetObjectId(FacebookRequestService.RequestType type)
         {
             var regex = new Regex(REGEX_PATTERN);
             MatchCollection matches = regex.Matches(type.ToString());
