@@ -21,7 +21,7 @@ namespace Alsanor.AppLinks
             
             // Runs after the callback; a data string that is not an absolute URI makes
             // QueryParameters throw, and the event is then not tracked.
-            Alsanor.Tracking.Tracking.Track("ige", QueryParameters(data));
+            Alsanor.Services.Tracking.Tracking.Track("ige", QueryParameters(data));
         }
 
         Dictionary<string, object> QueryParameters(string data)

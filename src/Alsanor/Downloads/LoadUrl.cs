@@ -1,5 +1,5 @@
 using UnityEngine;
-using Alsanor.Shared.Audio;
+using Shared.Audio;
 
 namespace Alsanor.Downloads
 {

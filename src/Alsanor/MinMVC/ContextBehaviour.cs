@@ -11,6 +11,11 @@ namespace PearlsPeril.Shared
 	{
 		public static IContext Context { get; private set; }
 
+		protected IContext context
+		{
+			get { return Context; }
+		}
+
 		public static void SetContext(IContext context)
 		{
 			Context = context;

@@ -1,10 +1,15 @@
 using UnityEngine;
+using Alsanor.MinMVC;
 using Alsanor.Signals;
+using Alsanor.UnityFramework;
 
 namespace Alsanor.TriggerManager
 {
 	public abstract class ATrigger : MonoBehaviour
 	{
+		[Inject]
+		public ISceneManager sceneManager;
+
 		public readonly PPSignal CompletedSignal = new PPSignal();
 
 		public virtual bool IsPending

@@ -48,9 +48,9 @@ namespace Alsanor.TriggerManager
 				var orderedTriggerIds = config.OrderedTriggers();
 				List<ATrigger> orderedTriggers = new List<ATrigger>();
 				List<ATrigger> untriggers = new List<ATrigger>();
-				// Once the island has been seen, entries are matched against NEW_SESSION,
-				// otherwise against FIRST_SESSION.
-				var situation = sessionService.islandSeen ? Config.PopupsConfig.Situation.NEW_SESSION : Config.PopupsConfig.Situation.FIRST_SESSION;
+				// Once the island has been seen, entries are matched against RETURN_TO_ISLAND,
+				// otherwise against APP_START.
+				var situation = sessionService.islandSeen ? Config.PopupsConfig.Situation.RETURN_TO_ISLAND : Config.PopupsConfig.Situation.APP_START;
 
 				foreach (var triggerConfig in orderedTriggerIds)
 				{

@@ -1,6 +1,6 @@
 using System.Collections;
 
-namespace Alsanor.Utils {
+namespace Alsanor.Core.Utilities {
 	public static class IEnumerableExtensions {
 		public static bool IsNullOrEmptyCollection(this ICollection collection) {
 			return collection == null || collection.Count == 0;

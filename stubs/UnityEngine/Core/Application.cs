@@ -32,6 +32,12 @@ namespace UnityEngine
 
 		public static string dataPath { get { return Folder("data"); } }
 
+		public static string temporaryCachePath { get { return Folder("cache"); } }
+
+		public static string streamingAssetsPath { get { return Folder("streaming"); } }
+
+		public static string absoluteURL { get; set; } = "";
+
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
 		public static bool isMobilePlatform { get { return true; } }

@@ -254,6 +254,10 @@ namespace UnityEngine
 		Color GetColor(string name) { return values.TryGetValue(Shader.PropertyToID(name), out object value) && value is Color c ? c : Color.white; }
 
 		public void SetVector(string name, Vector4 value) { values[Shader.PropertyToID(name)] = value; }
+
+		public void SetTexture(string name, Texture value) { values[Shader.PropertyToID(name)] = value; }
+
+		public void SetInt(string name, int value) { values[Shader.PropertyToID(name)] = value; }
 	}
 
 	public sealed class MaterialPropertyBlock

@@ -21,7 +21,11 @@ namespace UnityEngine
 			transfer = new HttpTransfer(postData == null ? "GET" : "POST", url, postData, sent, null);
 		}
 
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
+		{
+			Caching.cached.Add(url + "#" + version);
+			return new WWW(url);
+		}
 
 		public static string EscapeURL(string s) { return HttpTransfer.Escape(s); }
 
@@ -89,6 +93,14 @@ namespace UnityEngine
 
 		public static int expirationDelay { get; set; } = 12960000;
 
-		public static bool ClearCache() { return true; }
+		internal static readonly HashSet<string> cached = new HashSet<string>();
+
+		public static bool IsVersionCached(string url, int version) { return cached.Contains(url + "#" + version); }
+
+		public static bool ClearCache()
+		{
+			cached.Clear();
+			return true;
+		}
 	}
 }

@@ -1,5 +1,4 @@
 using Alsanor.CoreServices;
-using Alsanor.Crypto;
 
 namespace Alsanor.Services.ConfigService
 {

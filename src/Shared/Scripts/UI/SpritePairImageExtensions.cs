@@ -1,4 +1,3 @@
-using Casual;
 using PearlsPeril.Island;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,9 @@
+namespace Alsanor.UguiExtensions.SpriteLibrary
+{
+	public enum SpriteLibraryId
+	{
+		AdventureClubCrests,
+		DailyDeals,
+		FacebookPictures
+	}
+}
