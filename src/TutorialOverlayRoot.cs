@@ -244,7 +244,7 @@ public class TutorialOverlayRoot : BaseTutorialOverlayRoot
 
     private void HandleBackButton()
     {
-        sceneManager.LoadScene<QuitGameUIRoot>(unloadCurrentScene: true);
+        sceneManager.LoadScene<QuitGameUIRoot>(true);
     }
 
     private void CloseTutorial()

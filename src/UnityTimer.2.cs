@@ -10,17 +10,23 @@ public partial class UnityTimer {
 
 	private TimeSpan duration;
 
+	private bool isPaused;
+
+	private DateTime pausedAt;
+
 	public PPSignal OnFinished { get; } = new PPSignal();
 
 	public PPSignal<TimeSpan> OnTick { get; } = new PPSignal<TimeSpan>();
 
-	public bool IsPaused { get { return false; } }
+	public bool IsPaused { get { return isPaused; } }
 
 	public float TickInterval { get { return interval; } }
 
 	public bool IsRunning { get { return updateRoutine != null; } }
 
 	public TimeSpan Duration { get { return duration; } }
+
+	public DateTime StartedAt { get { return _finishedAt - duration; } }
 
 	public UnityTimer(GameObject timerHost, float tickInterval) : this(timerHost) {
 		interval = tickInterval;
@@ -34,11 +40,32 @@ public partial class UnityTimer {
 	}
 
 	public void Cancel(bool clearListeners = true) {
+		isPaused = false;
 		Stop(clearListeners);
 		if (clearListeners) {
 			OnFinished.RemoveAllListeners();
 			OnTick.RemoveAllListeners();
 		}
+	}
+
+	// Only a running timer pauses; Resume moves the finish time on by the paused span.
+	public void Pause() {
+		if (!IsRunning || isPaused) {
+			return;
+		}
+		pausedAt = _timeSource();
+		isPaused = true;
+		Stop();
+	}
+
+	public void Resume() {
+		if (!isPaused) {
+			return;
+		}
+		isPaused = false;
+		TimeSpan total = duration;
+		Start(_finishedAt - pausedAt, _timeSource);
+		duration = total;
 	}
 
 	public void SetTickInterval(int tickInterval) {

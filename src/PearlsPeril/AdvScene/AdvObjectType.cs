@@ -13,6 +13,7 @@ namespace PearlsPeril.AdvScene
 		interactive = 1,
 		blocker = 2,
 		hide = 3,
+		draggable = 4,
 		final = 6,
 		scene = 7
 	}

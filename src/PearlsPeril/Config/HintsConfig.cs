@@ -15,7 +15,7 @@ namespace PearlsPeril.Config
 		public HintsConfigEntry Get(HOSceneType gameType)
 		{
 			HintsConfigEntry entry;
-			string key = gameType != HOSceneType.STANDARD ? gameType.ToString().ToLower() : DEFAULT_GAMETYPE_KEY;
+			string key = gameType != HOSceneType.Default ? gameType.ToString().ToLower() : DEFAULT_GAMETYPE_KEY;
 
 			TryGetValue(key, out entry);
 			

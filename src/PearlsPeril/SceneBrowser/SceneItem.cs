@@ -1,5 +1,6 @@
 using PearlsPeril.Island;
 using PearlsPeril.Leaderboard;
+using PearlsPeril.Localization;
 using PearlsPeril.Shared;
 using Shared.Audio;
 using PearlsPeril.Events;

@@ -129,7 +129,7 @@ namespace PearlsPeril.SceneFramework
                 {
                     OnSceneLoadingError.Dispatch();
                     string error = "Failed to find the root for \"" + sceneName + "\". Are you trying to Get " + sceneName + "Root before it finishes loading?";
-                    throw new SceneRootNotFoundException(error);
+                    throw new Alsanor.UnityFramework.SceneRootNotFoundException(error);
                 }
             }
             // Waits one frame before setup, giving the new scene's objects their Awake and

@@ -26,15 +26,15 @@ namespace PearlsPeril.Shared
 			return dateTime > Now(dateTime);
 		}
 
-		public static bool IsInPast(this DateTime dateTime)
+		public static bool IsInPast(this DateTime dateTime, bool utc)
 		{
-			return dateTime < Now(dateTime);
+			return dateTime < (utc ? DateTime.UtcNow : DateTime.Now);
 		}
 
 		/// <summary>
 		/// Compares against today's date in UTC or in device local time.
 		/// </summary>
-		public static bool IsToday(DateTime dateTime, bool utc)
+		public static bool IsToday(this DateTime dateTime, bool utc = false)
 		{
 			return dateTime.Date == (utc ? DateTime.UtcNow : DateTime.Now).Date;
 		}

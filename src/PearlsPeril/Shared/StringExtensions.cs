@@ -16,5 +16,15 @@ namespace PearlsPeril.Shared
 		{
 			return value == null ? null : value.ToUpper(cultureInfo);
 		}
+
+		public static string FirstCharToUpper(this string value)
+		{
+			return string.IsNullOrEmpty(value) ? value : char.ToUpper(value[0]) + value.Substring(1);
+		}
+
+		public static bool StartsWithIgnoreCase(this string value, string prefix)
+		{
+			return value.StartsWith(prefix, System.StringComparison.OrdinalIgnoreCase);
+		}
 	}
 }

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Alsanor.UguiExtensions.SpriteLibrary
+{
+	public interface ISpriteLibrary
+	{
+		Sprite FindSprite(string spriteName);
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace PearlsPeril.Tutorial
+{
+	public class TutorialCharacterController : MonoBehaviour
+	{
+		public enum BubblePosition
+		{
+			UPPER,
+			LOWER
+		}
+	}
+}
