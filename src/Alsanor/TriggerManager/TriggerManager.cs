@@ -3,6 +3,7 @@ using UnityEngine;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
 using Alsanor.UnityFramework;
+using PearlsPeril.Shared;
 
 namespace Alsanor.TriggerManager
 {
