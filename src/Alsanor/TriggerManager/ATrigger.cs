@@ -12,6 +12,8 @@ namespace Alsanor.TriggerManager
 
 		public readonly PPSignal CompletedSignal = new PPSignal();
 
+		[Alsanor.MinMVC.Inject] public Alsanor.UnityFramework.ISceneManager sceneManager;
+
 		public virtual bool IsPending
 		{
 			get { return true; }
