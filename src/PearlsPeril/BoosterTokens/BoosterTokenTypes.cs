@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PearlsPeril.Shared;
 using PearlsPeril.Localization;
-using PearlsPeril.Resources;
 using UnityEngine;
 using Newtonsoft.Json;
 

@@ -1,10 +1,8 @@
 using PearlsPeril.GameState;
 using PearlsPeril.Shared;
-using PearlsPeril.UI;
 using PearlsPeril.VideoAds;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
-using PearlsPeril.AdsImpressions;
 using static PearlsPeril.Shared.PPAdapters;
 
 namespace PearlsPeril.BoosterTokens

@@ -1,11 +1,9 @@
 using PearlsPeril;
 using PearlsPeril.GameState;
 using PearlsPeril.Shared;
-using PearlsPeril.UI;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
 using Alsanor.UguiExtensions.SpriteLibrary;
-using UnityEngine.Analytics;
 using UnityEngine;
 
 namespace PearlsPeril.BoosterTokens

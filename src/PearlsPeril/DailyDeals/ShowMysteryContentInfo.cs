@@ -22,7 +22,7 @@ namespace PearlsPeril.DailyDeals
                 localizationService.GetText("deals.disclaimer.title"),
                 localizationService.GetText("deals.disclaimer.body"),
                 localizationService.GetText("deals.disclaimer.button"),
-                mode: GenericNotificationPopupParameters.WindowMode.Popup);
+                windowMode: GenericNotificationPopupParameters.WindowMode.Popup);
             sceneManager.LoadSceneAndAwaitInitialization<GenericNotificationPopupRoot>().OnComplete += routine => routine.ReturnValue.Show(parameters);
         }
     }

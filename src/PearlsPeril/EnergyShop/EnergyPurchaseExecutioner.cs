@@ -161,7 +161,7 @@ namespace PearlsPeril.EnergyShop
         private string GetAmountText(IEnergyCardModel model)
         {
             string amount = localizationService.FormatNumber(model.Reward.amount);
-            string text = localizationService.GetTextForResource(ResourceType.Currency);
+            string text = localizationService.GetTextForResource(ResourceType.Currency, CurrencyId.ENERGY);
             return string.Format("+ {0} {1}", amount, text);
         }
     }

@@ -218,7 +218,7 @@ namespace PearlsPeril.EnergyShop
         /// </summary>
         private string NumberFormattedAmount(int amount)
         {
-            return string.Format("+ {0} {1}", localizationService.FormatNumber(amount), localizationService.GetTextForResource(GameState.ResourceType.Currency));
+            return string.Format("+ {0} {1}", localizationService.FormatNumber(amount), localizationService.GetTextForResource(GameState.ResourceType.Currency, GameState.CurrencyId.ENERGY));
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using Helpshift;
 using static PearlsPeril.Shared.PPAdapters;
 using UnityEngine;
-using Time = PearlsPeril.Shared.PPAdapters.Time;
 
 // ReSharper disable once CheckNamespace
 namespace PearlsPeril.HelpShift
@@ -88,12 +87,12 @@ namespace PearlsPeril.HelpShift
     /// </summary>
     public double GetCreatedAt()
     {
-      return Time.GetUtcNowEpochTimePlus(TimeSpan.FromDays(-3));
+      return PPAdapters.Time.GetUtcNowEpochTimePlus(TimeSpan.FromDays(-3));
     }
 
     public double GetExpiryTimeStamp()
     {
-      return Time.GetUtcNowEpochTimePlus(TimeSpan.FromDays(3));
+      return PPAdapters.Time.GetUtcNowEpochTimePlus(TimeSpan.FromDays(3));
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Helpshift;
-using PearlsPeril.Shared.UI;
 using Shared.Scripts.Rendering;
 using UnityEngine;
 using Alsanor.Services.ErrorAnalytics;

@@ -1,9 +1,7 @@
 using System;
 using PearlsPeril.Config;
 using PearlsPeril.Environment;
-using PearlsPeril.Environment.Model;
 using PearlsPeril.GameState;
-using PearlsPeril.GameState.Model;
 using PearlsPeril.Shared;
 using static PearlsPeril.Shared.PPAdapters;
 using PearlsPeril.Tracking;

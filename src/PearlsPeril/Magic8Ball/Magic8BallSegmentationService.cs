@@ -1,6 +1,5 @@
 using System;
 using MinMVC;
-using MinMVC.Interfaces;
 using Alsanor.Services.ErrorAnalytics;
 
 namespace PearlsPeril.Magic8Ball

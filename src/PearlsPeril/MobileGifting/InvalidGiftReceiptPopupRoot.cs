@@ -1,6 +1,4 @@
-using Button = PearlsPeril.UI.Button;
 using Alsanor.UI;
-using UI = PearlsPeril.UI;
 using Alsanor.Coroutines;
 
 using UnityEngine;

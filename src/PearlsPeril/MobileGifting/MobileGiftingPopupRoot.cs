@@ -1,6 +1,4 @@
-using Button = PearlsPeril.UI.Button;
 using Alsanor.UI;
-using UI = PearlsPeril.UI;
 using Alsanor.Coroutines;
 
 using UnityEngine;
@@ -12,13 +10,9 @@ using PearlsPeril.Localization;
 using PearlsPeril.GameState;
 using UnityEngine.UI;
 using Alsanor.Signals;
-using Alsanor.Services.Analytics;
-using Alsanor.Analytics;
 using PearlsPeril.Tracking;
 using Alsanor.MinMVC;
-using PearlsPeril.Scroller;
 
-using Logger = PearlsPeril.Logging.Log;
 
 namespace PearlsPeril.MobileGifting
 {

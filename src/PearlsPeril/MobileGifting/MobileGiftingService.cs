@@ -13,7 +13,6 @@ using PearlsPeril.Backend;
 using Alsanor.Coroutines;
 using PearlsPeril.Tracking;
 using PearlsPeril.GameState;
-using Alsanor.Signals.Extensions;
 using Alsanor.Services.ErrorAnalytics;
 
 namespace PearlsPeril.MobileGifting
@@ -143,7 +142,7 @@ namespace PearlsPeril.MobileGifting
 
 		public IEnumerator ShowSuccessPopup(Dictionary<string,int> resources)
 		{
-			var loadRoutine = sceneManager.LoadSceneAndAwaitInitialization<MobileGiftingPopupRoot> (sendEvents: true, toFront: true);
+			var loadRoutine = sceneManager.LoadSceneAndAwaitInitialization<MobileGiftingPopupRoot> (true, true);
 			yield return loadRoutine;
 			var popup = loadRoutine.ReturnValue;
 
@@ -199,7 +198,7 @@ namespace PearlsPeril.MobileGifting
 
 		public IEnumerator ShowErrorPopup(GiftRedeemResponse.InvalidationReason returnValueInvalidationReason)
 		{
-			var loadRoutine = sceneManager.LoadSceneAndAwaitInitialization<InvalidGiftReceiptPopupRoot> (sendEvents: true, toFront: true);
+			var loadRoutine = sceneManager.LoadSceneAndAwaitInitialization<InvalidGiftReceiptPopupRoot> (true, true);
 			yield return loadRoutine;
 			var popup = loadRoutine.ReturnValue;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using PearlsPeril.Shared;
 using Alsanor.Services.ErrorAnalytics;
 using Alsanor.Downloads;
-using Alsanor.Downloads.Handlers;
 using Alsanor.MinMVC;
 using PearlsPeril.Logging;
 

@@ -4,7 +4,6 @@ namespace PearlsPeril.RatingFilter {
     using GameState;
     using GameStateServices;
     using Shared;
-    using UnityFramework;
     using Alsanor.Coroutines;
     using Alsanor.MinMVC;
     using Alsanor.Signals;

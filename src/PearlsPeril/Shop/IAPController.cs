@@ -16,7 +16,6 @@ using Alsanor.Signals;
 using Alsanor.Services.ErrorAnalytics;
 
 using TransactionResult = PearlsPeril.Shop.TransactionResult;
-using PearlsPeril.Shared.Extensions;
 
 namespace PearlsPeril.Shop
 {

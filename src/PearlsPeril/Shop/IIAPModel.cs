@@ -38,7 +38,7 @@ namespace PearlsPeril.Shop
         /// <summary>
         /// OnInit receives the store's product list after initialisation.
         /// </summary>
-        void OnInit(Product[] unityProducts);
+        void OnInit(UnityEngine.Purchasing.Product[] unityProducts);
         /// <summary>
         /// A separate path for WebGL that prices products in the player's Facebook preferred
         /// currency.

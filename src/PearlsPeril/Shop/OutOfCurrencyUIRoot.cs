@@ -1,6 +1,5 @@
 using Shared.Scripts;
 using Shared.Scripts.DataStructures;
-using Shared.Scripts.GameState;
 using Shared.Scripts.UI;
 using System.Collections.Generic;
 using System.Linq;

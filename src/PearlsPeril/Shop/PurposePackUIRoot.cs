@@ -123,7 +123,7 @@ namespace PearlsPeril.Shop
 
                     // Purchased is read in OnDestroy, so it must be set before the popup closes.
                     Purchased = true;
-                    sceneManager.LoadSceneAndAwaitInitialization<PurchaseSuccessUIRoot>(true, deactivateCurrentScene: true)
+                    sceneManager.LoadSceneAndAwaitInitialization<PurchaseSuccessUIRoot>(true, true)
                         .OnComplete += rootWoo =>
                         {
                             rootWoo.ReturnValue.Show(energyIcon.sprite, amountLabel.text);

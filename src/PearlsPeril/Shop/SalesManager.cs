@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PearlsPeril.Config;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
@@ -220,12 +221,12 @@ namespace PearlsPeril.Shop
         private bool IsOutOfCash
         {
             // The limits are inclusive: exactly 10 cash, or exactly 100 coins, counts as out.
-            get { return resourceManager.GetNumAvailableResources(Resource.Cash()) <= 10; }
+            get { return resourceManager.GetNumAvailableResources(Resource.Cash(0)) <= 10; }
         }
 
         private bool IsOutOfCoins
         {
-            get { return resourceManager.GetNumAvailableResources(Resource.Coins()) <= 100; }
+            get { return resourceManager.GetNumAvailableResources(Resource.Coins(0)) <= 100; }
         }
     }
 }

@@ -333,7 +333,7 @@ namespace PearlsPeril.Shop
                 case TransactionResult.State.Success:
                     salesManager.MarkTLOBought(product);
                     sceneManager
-                        .LoadSceneAndAwaitInitialization<TLOPurchaseSuccessUIRoot>(true, deactivateCurrentScene: true)
+                        .LoadSceneAndAwaitInitialization<TLOPurchaseSuccessUIRoot>(true, true)
                         .OnComplete += root =>
                         {
                             root.ReturnValue.Show(saleItemViewModels);

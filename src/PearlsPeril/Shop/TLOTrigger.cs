@@ -4,7 +4,6 @@ using PearlsPeril.Shared;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
 using Alsanor.TriggerManager;
-using Alsanor.UnitySignals;
 
 namespace PearlsPeril.Shop
 {

@@ -14,7 +14,6 @@ using Alsanor.Coroutines;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
 using Alsanor.UnityFramework;
-using Log = PearlsPeril.Debugging.Log;
 
 namespace PearlsPeril.VideoAds
 {
@@ -237,7 +236,7 @@ namespace PearlsPeril.VideoAds
 
         private void OpenVideoAdsPopup(System.Action<VideoAdsUIRoot> onComplete)
         {
-            sceneManager.LoadSceneAndAwaitInitialization<VideoAdsUIRoot>(true, screenMaskType: true).OnComplete += r => onComplete(r.ReturnValue);
+            sceneManager.LoadSceneAndAwaitInitialization<VideoAdsUIRoot>(true, true).OnComplete += r => onComplete(r.ReturnValue);
         }
     }
 }

@@ -3,7 +3,6 @@ using PearlsPeril.GameStateServices;
 using PearlsPeril.Shared;
 using System.Collections.Generic;
 using Alsanor.MinMVC;
-using Log = PearlsPeril.Debugging.Log;
 
 namespace PearlsPeril.VideoAds
 {

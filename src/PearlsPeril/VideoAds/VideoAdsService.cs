@@ -148,7 +148,7 @@ namespace PearlsPeril.VideoAds
                 videoAdDidFinish.AddListenerOnce (videoAdFinishHandler);
             }
 			// The loader scene covers the wait between the request and the ad becoming available.
-			sceneManager.LoadScene<LoaderVideoAdRoot> (additive: true);
+			sceneManager.LoadScene<LoaderVideoAdRoot> (true);
 			RewardedVideoRequester.Create ().NotifyUserOnCompletion (false).Request ();
 		}
 
@@ -169,7 +169,7 @@ namespace PearlsPeril.VideoAds
 		private IEnumerator StartVideoAd (Ad ad)
 		{
             yield return sceneManager.Await<LoaderVideoAdRoot>();
-			yield return sceneManager.LoadScene<VideoAdsPlayerRoot> (additive: true);
+			yield return sceneManager.LoadScene<VideoAdsPlayerRoot> (true);
 			yield return sceneManager.Unload<LoaderVideoAdRoot> ();
 			// Flags the session so that returning from the ad does not force the restart that
 			// normally follows leaving the app.

@@ -254,6 +254,10 @@ namespace UnityEngine
 		Color GetColor(string name) { return values.TryGetValue(Shader.PropertyToID(name), out object value) && value is Color c ? c : Color.white; }
 
 		public void SetVector(string name, Vector4 value) { values[Shader.PropertyToID(name)] = value; }
+
+		public void EnableKeyword(string keyword) { }
+
+		public void DisableKeyword(string keyword) { }
 	}
 
 	public sealed class MaterialPropertyBlock

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace PearlsPeril.Shared
+{
+	public static class TransformExtensions
+	{
+		public static void Move(this Transform transform, Vector2 offset)
+		{
+			transform.position += (Vector3)offset;
+		}
+
+		public static void SetAnchoredX(this RectTransform rectTransform, float x)
+		{
+			rectTransform.anchoredPosition = new Vector2(x, rectTransform.anchoredPosition.y);
+		}
+	}
+}
