@@ -1,15 +1,11 @@
 using UnityEngine;
-using Alsanor.MinMVC;
 using Alsanor.Signals;
-using Alsanor.UnityFramework;
 
 namespace Alsanor.TriggerManager
 {
 	public abstract class ATrigger : MonoBehaviour
 	{
 		public readonly PPSignal CompletedSignal = new PPSignal();
-
-		[Inject] public ISceneManager sceneManager;
 
 		public virtual bool IsPending
 		{

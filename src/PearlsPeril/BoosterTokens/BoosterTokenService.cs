@@ -10,7 +10,6 @@ using PearlsPeril.Shared;
 using UnityEngine;
 using Alsanor.Coroutines;
 using Alsanor.Core.Utilities;
-using Alsanor.Utils;
 using Alsanor.MinMVC;
 using Alsanor.Signals;
 using Alsanor.UnityFramework;

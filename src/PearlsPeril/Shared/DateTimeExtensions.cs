@@ -34,7 +34,7 @@ namespace PearlsPeril.Shared
 		/// <summary>
 		/// Compares against today's date in UTC or in device local time.
 		/// </summary>
-		public static bool IsToday(this DateTime dateTime, bool utc = false)
+		public static bool IsToday(DateTime dateTime, bool utc)
 		{
 			return dateTime.Date == (utc ? DateTime.UtcNow : DateTime.Now).Date;
 		}

@@ -53,18 +53,5 @@ namespace PearlsPeril.Shared
 			list.RemoveAt(index);
 			return item;
 		}
-
-		public static T RemoveAndGetLast<T>(this IList<T> list)
-		{
-			return list.RemoveAndGetAt(list.Count - 1);
-		}
-
-		public static void ForEach<T>(this IEnumerable<T> source, System.Action<T> action)
-		{
-			foreach (T item in source)
-			{
-				action(item);
-			}
-		}
 	}
 }

@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.Linq;
 
 namespace PearlsPeril.Shared
 {
@@ -16,15 +15,6 @@ namespace PearlsPeril.Shared
 		public static string ToLocalUpper(string value, CultureInfo cultureInfo)
 		{
 			return value == null ? null : value.ToUpper(cultureInfo);
-		}
-
-		/// <summary>
-		/// Drops surrogate pairs (emoji and other characters outside the basic plane) that the
-		/// game's fonts cannot draw.
-		/// </summary>
-		public static string FilterSurrogates(this string value)
-		{
-			return value == null ? null : new string(value.Where(c => !char.IsSurrogate(c)).ToArray());
 		}
 	}
 }

@@ -8,10 +8,5 @@ namespace PearlsPeril.Shared
 		{
 			transform.position += (Vector3)offset;
 		}
-
-		public static void SetAnchoredX(this RectTransform rectTransform, float x)
-		{
-			rectTransform.anchoredPosition = new Vector2(x, rectTransform.anchoredPosition.y);
-		}
 	}
 }

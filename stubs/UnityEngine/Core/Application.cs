@@ -32,9 +32,6 @@ namespace UnityEngine
 
 		public static string dataPath { get { return Folder("data"); } }
 
-		// The deep link the app was opened with: none unless a test sets one.
-		public static string absoluteURL { get; set; } = string.Empty;
-
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
 		public static bool isMobilePlatform { get { return true; } }

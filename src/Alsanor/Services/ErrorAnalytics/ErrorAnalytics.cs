@@ -119,11 +119,6 @@ namespace Alsanor.Services.ErrorAnalytics
 	/// </summary>
 	public class Log
 	{
-		public static void InfoBreadcrumb(string message)
-		{
-			ErrorAnalytics.AddBreadcrumb(message);
-		}
-
 		public static void Warning(string title, string details = null, Dictionary<string, object> meta = null)
 		{
 			Send(ErrorAnalytics.LogSeverity.Warning, title, details, null, meta);
