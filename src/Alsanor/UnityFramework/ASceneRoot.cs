@@ -22,6 +22,7 @@ namespace Alsanor.UnityFramework
 		/// </summary>
 		public readonly PPSignal onDisabledSignal = new PPSignal();
 		public readonly PPSignal onBackButtonSignal = new PPSignal();
+		public PPSignal OnBackButtonSignal { get { return onBackButtonSignal; } }
 
 		protected bool registeredFirst;
 

@@ -165,11 +165,11 @@ namespace PearlsPeril.AdventureClubs  {
         private void ShowJoinAnotherClubConfirmationDialog(AdventureClubRequest request) {
             sceneManager.LoadScene<GenericNotificationPopupRoot>(true, (GenericNotificationPopupRoot root) => {
                 GenericNotificationPopupParameters parameters = new GenericNotificationPopupParameters(
-                    popupTitle: localizationService.GetText("popup.families.leave_family"),
-                    popupText: localizationService.GetText("popup.families.invite.already_member_inbox", new LocaParam("new_club_name", request.club_name)),
-                    leftButtonLabel: localizationService.GetText("popup.families.family.stay"),
-                    rightButtonLabel: localizationService.GetText("popup.families.family.leave"),
-                    window: GenericNotificationPopupParameters.WindowMode.Dialog
+                    titleText: localizationService.GetText("popup.families.leave_family"),
+                    bodyText: localizationService.GetText("popup.families.invite.already_member_inbox", new LocaParam("new_club_name", request.club_name)),
+                    leftButtonText: localizationService.GetText("popup.families.family.stay"),
+                    rightButtonText: localizationService.GetText("popup.families.family.leave"),
+                    windowMode: GenericNotificationPopupParameters.WindowMode.Dialog
                 );
                 // The left "stay" button is coloured red. It is the right button, id 1, that
                 // continues with the accept.

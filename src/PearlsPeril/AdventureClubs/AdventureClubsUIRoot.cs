@@ -148,8 +148,8 @@ namespace PearlsPeril.AdventureClubs
 			// Input is blocked during the scene switch so further taps are ignored. Clearing the
 			// stack first leaves the loader as the only scene before the island loads.
 			BlockInteraction (true);
-			sceneManager.LoadScene<LoaderSceneUIRoot>(clearStack : true);
-			sceneManager.LoadScene<IslandRoot> (skipInit: true);
+			sceneManager.LoadScene<LoaderSceneUIRoot>(false);
+			sceneManager.LoadScene<IslandRoot> (true);
 		}
 
 		protected override void OnDestroy ()

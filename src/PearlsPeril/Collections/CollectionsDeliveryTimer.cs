@@ -26,7 +26,7 @@ namespace PearlsPeril.Collections
 
         void Awake()
         {
-            context.Inject(this);
+            Context.Inject(this);
         }
 
         void OnEnable()

@@ -29,7 +29,7 @@ namespace PearlsPeril.Collections
 
         void Awake()
         {
-            context.Inject(this);
+            Context.Inject(this);
             claimButton.onClick.AddListener(HandleClaim);
         }
 

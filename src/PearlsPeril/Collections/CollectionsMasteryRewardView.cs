@@ -21,7 +21,7 @@ namespace PearlsPeril.Collections
 
         void Awake()
         {
-            context.Inject(this);
+            Context.Inject(this);
         }
 
         public void UpdateMasteryReward()

@@ -303,7 +303,7 @@ namespace PearlsPeril.Collections
 				return;
 			}
 			
-			var untcNow = Time.UtcNow.ToUnixTimeStamp();
+			var untcNow = PPAdapters.Time.UtcNow.ToUnixTimeStamp();
 			var deliveryTime = untcNow + ItemDeliveryTimeInSeconds();
 			var pendingDelivery = new CollectionPendingDelivery
 			{
@@ -326,7 +326,7 @@ namespace PearlsPeril.Collections
 			}
 			
 			int deliveryTime = inventory.pending_delivery.delivery_at;
-			int utcNow = Time.UtcNow.ToUnixTimeStamp();
+			int utcNow = PPAdapters.Time.UtcNow.ToUnixTimeStamp();
 			int timeLeftToDelivery = deliveryTime - utcNow;
 			
 			// Goes negative once the delivery time has passed; it is not clamped to zero.
@@ -400,7 +400,7 @@ namespace PearlsPeril.Collections
 
 		public void StoreRequestedItem(string id)
 		{
-			var time = Time.UtcNow.ToUnixTimeStamp();
+			var time = PPAdapters.Time.UtcNow.ToUnixTimeStamp();
 			inventory.requested_collection_items[id] = time;
 		}
 		

@@ -33,7 +33,7 @@ namespace PearlsPeril.Collections
 
         void Awake()
         {
-            context.Inject(this);
+            Context.Inject(this);
             collectionClaimedSignal = new PPSignal();
         }
 

@@ -25,7 +25,7 @@ namespace PearlsPeril.Collections
 
         void Awake()
         {
-            context.Inject(this);
+            Context.Inject(this);
             // This aliases the snapper's signal, so listeners added here are attached to the
             // snapper itself.
             snapFinishedSignal = browserSnapper.SnapFinishedSignal;

@@ -3,6 +3,7 @@ using MinMVC;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;
 using UnityEngine;
+using Alsanor.UnityFramework;
 
 namespace PearlsPeril.EllaRix
 {
@@ -62,7 +63,7 @@ namespace PearlsPeril.EllaRix
 			}
 		}
 
-		private string InterstitialAdUnit => DeviceUtil.IsLargeDevice()
+		private string InterstitialAdUnit => PPAdapters.Device.IsLargeDevice()
 			? ELLARIX_MOPUB_AD_UNIT_TABLET
 			: ELLARIX_MOPUB_AD_UNIT_PHONE;
 
@@ -127,7 +128,7 @@ namespace PearlsPeril.EllaRix
 		string CreateLanguageKeyword()
 		{
 			var language = localizationService.DetermineLanguage();
-			var map = LocalizationService.CrowdinCodeForLanguage;
+			var map = LocalizationService.crowdinCodeForLanguage;
 			// Languages missing from the map fall back to the English code.
 			if (!map.TryGetValue(language, out var crowdinLocale))
 			{

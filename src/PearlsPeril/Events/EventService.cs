@@ -153,7 +153,7 @@ namespace PearlsPeril.Events
 
         IEnumerator LoadRoutine(string theme, string language)
         {
-            string url = string.Format("events/{0}.{1}", theme, Device.Resolution);
+            string url = string.Format("events/{0}.{1}", theme, PPAdapters.Device.Resolution);
             LoadRequest request = ppDownloadService.LoadAssets(new[] { url }, true, false, AssetVersionMode.UseServerVersionPrimarily);
             yield return request;
 

@@ -2,6 +2,7 @@ using Alsanor.UguiExtensions.SpriteLibrary;
 
 using PearlsPeril.Shared;
 using Alsanor.Services;
+using Alsanor.Services.ErrorAnalytics;
 using Alsanor.UnityFramework;
 using Alsanor.MinMVC;
 

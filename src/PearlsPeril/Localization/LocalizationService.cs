@@ -23,6 +23,7 @@ namespace PearlsPeril.Localization
 		private const string LOCALIZATION_BUNDLE = "locale/general.localization";
 
 		public static event Action LanguageChanged;
+		public static readonly Dictionary<AlsanorSystemLanguage, string> crowdinCodeForLanguage = SupportedLanguages.Languages.ToDictionary(language => language, language => language.ToIsoCode());
 
 		[Inject]
 		public PPDownloadService ppDownloadService;

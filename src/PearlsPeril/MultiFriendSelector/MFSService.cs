@@ -6,6 +6,7 @@ using PearlsPeril.Localization;
 using PearlsPeril.Shared;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
+using Alsanor.Utils;
 
 namespace PearlsPeril.MultiFriendSelector
 {
@@ -36,9 +37,9 @@ namespace PearlsPeril.MultiFriendSelector
             {
                 {
                     FacebookRequestService.RequestType.send_energy, new Ratios(
-                        activePlayers: .8f,
-                        inactivePlayers: .1f,
-                        invitablePlayers: .1f)
+                        active: .8f,
+                        inactive: .1f,
+                        invitable: .1f)
                 }
             };
 

@@ -31,10 +31,16 @@ namespace PearlsPeril.MultiFriendSelector
 		[SerializeField] private MFSSkinHelper skinHelper;
 		[SerializeField] private ToggleGroup tabsGroup;
 		[SerializeField] private Toggle sendTab;
+		[SerializeField] private Image sendTabIcon;
 		[SerializeField] private Toggle inboxTab;
 		[SerializeField] private Button sendButton;
 		[SerializeField] private Button closeButton;
 		[SerializeField] private TextMeshProUGUI inboxIndicatorLabel;
+
+		public Button SendButton
+		{
+			get { return sendButton; }
+		}
 
 		protected override void Awake()
 		{
@@ -70,6 +76,11 @@ namespace PearlsPeril.MultiFriendSelector
 
 			(openInbox ? inboxTab : sendTab).SetIsOnWithoutNotify(true);
 			ChangeContent(openInbox ? Tab.Inbox : Tab.Send);
+		}
+
+		public void SetOverrideSendTabIcon(Sprite sprite)
+		{
+			sendTabIcon.overrideSprite = sprite;
 		}
 
 		private void OnInboxUpdated(int messageCount)

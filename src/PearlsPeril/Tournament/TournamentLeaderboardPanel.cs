@@ -11,7 +11,6 @@ using UnityEngine.UI;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
 using Alsanor.UguiExtensions.SpriteLibrary;
-using Logger = Alsanor.Logging.Logger;
 
 namespace PearlsPeril.Tournament
 {

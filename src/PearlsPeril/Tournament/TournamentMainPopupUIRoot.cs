@@ -296,7 +296,7 @@ namespace PearlsPeril.Tournament
 
 		private void HandleBackToIslandClick()
 		{
-			var woo = SceneManager.LoadScene<DownloadStoryUIRoot>();
+			var woo = SceneManager.LoadScene<DownloadStoryUIRoot>(false);
 			// Loads the story-download scene first, then the island scene.
 			var woo2 = SceneManager.LoadScene<IslandRoot>(true);
 		}
@@ -311,8 +311,8 @@ namespace PearlsPeril.Tournament
 			else
 			{
 				SceneManager
-					.LoadSceneAndAwaitInitialization<TournamentHOSceneRoot>()
-					.OnComplete += rootWoo => { rootWoo.ReturnValue.Init(); };
+					.LoadSceneAndAwaitInitialization<TournamentHOSceneRoot>(true)
+					.OnComplete += rootWoo => { rootWoo.ReturnValue.Init(tournamentService.CurrentTournament, null, false); };
 			}
 		}
 

@@ -17,7 +17,6 @@ using Alsanor.Coroutines;
 using Alsanor.MinMVC;
 using Alsanor.UguiExtensions;
 using Alsanor.UguiExtensions.SpriteLibrary;
-using Logger = Alsanor.Logging.Logger;
 
 namespace PearlsPeril.Tournament
 {

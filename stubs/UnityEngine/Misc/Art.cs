@@ -243,6 +243,8 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
+		public Texture mainTexture { get { return values.TryGetValue(Shader.PropertyToID("_MainTex"), out object value) ? value as Texture : null; } set { values[Shader.PropertyToID("_MainTex")] = value; } }
+
 		public void SetFloat(string name, float value) { values[Shader.PropertyToID(name)] = value; }
 
 		public float GetFloat(string name) { return values.TryGetValue(Shader.PropertyToID(name), out object value) && value is float f ? f : 0f; }

@@ -240,7 +240,7 @@ namespace PearlsPeril.AdventureClubs.ClubCreation
             createClubButton.gameObject.SetActive(false);
             createClubPreloader.SetActive(true);
 
-            createClubWooroutine = wooroutineRunner.StartWooroutine(adventureClubsService.CreateClub(clubNameInputField.text, clubDescriptionInputField.text, membershipTypes[currentMembershipTypeIndex].MembershipType, currentCrestId));
+            createClubWooroutine = wooroutineRunner.StartWooroutine<AdventureClubsModel>(adventureClubsService.CreateClub(clubNameInputField.text, clubDescriptionInputField.text, membershipTypes[currentMembershipTypeIndex].MembershipType, currentCrestId));
             yield return createClubWooroutine;
 
             // Unblocks on both success and failure, before the result is checked.
@@ -364,11 +364,11 @@ namespace PearlsPeril.AdventureClubs.ClubCreation
             // The name comes before the description in the form, so it wins when both are invalid.
             if (!isValidClubName)
             {
-                snappableScrollRect.ScrollToCenterOf(clubNameContainer, SnappableScrollRect.LerpCubicEaseOut);
+                snappableScrollRect.ScrollToCenterOf(clubNameContainer, SnappableScrollRect.LerpCubicEaseOut, 0.5f);
             }
             else if (!isValidClubDescription)
             {
-                snappableScrollRect.ScrollToCenterOf(clubDescriptionContainer, SnappableScrollRect.LerpCubicEaseOut);
+                snappableScrollRect.ScrollToCenterOf(clubDescriptionContainer, SnappableScrollRect.LerpCubicEaseOut, 0.5f);
             }
         }
 

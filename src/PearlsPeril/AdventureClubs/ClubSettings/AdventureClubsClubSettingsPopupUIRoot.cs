@@ -110,7 +110,7 @@ namespace PearlsPeril.AdventureClubs.ClubSettings
 
             var editedClubData = clubCreationView.GetCurrentClubData();
 
-            updateClubRoutine = wooroutineRunner.StartWooroutine(adventureClubsService.UpdateClub(myClub.ClubId, editedClubData.Description, editedClubData.MembershipType, editedClubData.CrestId));
+            updateClubRoutine = wooroutineRunner.StartWooroutine<AdventureClubsModel>(adventureClubsService.UpdateClub(myClub.ClubId, editedClubData.Description, editedClubData.MembershipType, editedClubData.CrestId));
             yield return updateClubRoutine;
             
             // Close and onSavedChanges run whatever the request returns, so listeners get the

@@ -115,7 +115,7 @@ namespace PearlsPeril.AdventureClubs.Community
 			Cleanup();
 
 			Wooroutine<AdventureClubModel> clubCoroutine =
-				wooroutineRunner.StartWooroutine(adventureClubsService.RetrieveClubWithMutualFriends(ClubId));
+				wooroutineRunner.StartWooroutine<AdventureClubModel>(adventureClubsService.RetrieveClubWithMutualFriends(ClubId));
 			yield return clubCoroutine;
 			// Every setter below reads club, so they must run only after the fetch completes.
 			club = clubCoroutine.ReturnValue;

@@ -138,7 +138,7 @@ namespace PearlsPeril.AdventureClubs.Community
         private IEnumerator GetClubs()
 		{
 			Wooroutine<Dictionary<int, AdventureClubModel>>
-				clubsCoroutine = wooroutineRunner.StartWooroutine(adventureClubsService.GetAdventureClubs(true));
+				clubsCoroutine = wooroutineRunner.StartWooroutine<Dictionary<int, AdventureClubModel>>(adventureClubsService.GetAdventureClubs(true));
 			yield return clubsCoroutine;
 
 

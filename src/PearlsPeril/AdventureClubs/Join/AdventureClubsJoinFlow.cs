@@ -74,7 +74,7 @@ namespace PearlsPeril.AdventureClubs.Join {
 
             // Send join-request
             Wooroutine<AdventureClubsJoinRequestResponseData> joinCoroutine =
-                wooroutineRunner.StartWooroutine(adventureClubsService.SendJoinRequest(club.ClubId, false));
+                wooroutineRunner.StartWooroutine<AdventureClubsJoinRequestResponseData>(adventureClubsService.SendJoinRequest(club.ClubId, false));
             yield return joinCoroutine;
             AdventureClubsJoinRequestResponseData response = joinCoroutine.ReturnValue;
 

@@ -357,7 +357,7 @@ namespace PearlsPeril.AdventureClubs.Profile
         private IEnumerator GetClubDetail()
         {
             Wooroutine<AdventureClubModel> clubCoroutine =
-                wooroutineRunner.StartWooroutine(adventureClubsService.GetClubDetail(this.ClubId));
+                wooroutineRunner.StartWooroutine<AdventureClubModel>(adventureClubsService.GetClubDetail(this.ClubId));
 
             yield return clubCoroutine;
 

@@ -233,7 +233,7 @@ namespace PearlsPeril.AdventureClubs.TLQ
 		/// </summary>
 		private T MarkViewAsUsedByStateAndReturn<T>(State state, T view) where T : AdventureClubsTLQBaseComponentView
 		{
-			statesUsingContainerMap.GetValueOrCreateAndAdd(view).AddIfNotAlreadyPresent(state, false);
+			statesUsingContainerMap.GetValueOrCreateAndAdd(view).AddIfNotAlreadyPresent(state);
 			return view;
 		}
 

@@ -7,6 +7,7 @@ using PearlsPeril.Shared;
 using PearlsPeril.Tournament.Config;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
+using Alsanor.Utils;
 
 namespace PearlsPeril.Tournament.Service
 {
@@ -41,7 +42,7 @@ namespace PearlsPeril.Tournament.Service
             var result = new List<LeaderboardEntry>();
             AddUserLeaderboardEntry(result);
             AddNpcLeaderboardEntries(result, tournament.NonPlayingCharacters);
-            AddFriendLeaderboardEntries(result, highscores, friends);
+            AddFriendLeaderboardEntries(result, highscores, friends, 0);
 
             // The user entry, the characters and the friends are merged and then ranked together.
             yield return ApplyHighscorePosition(result);

@@ -95,7 +95,7 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox {
             GameObject preloader = ShowPreloader();
             headerLabel.text = localizationService.GetText("popup.families.ask_to_join.please_wait");
 
-            Wooroutine<Backend.AdventureClubAcceptRequestsResponseData> acceptRequestRoutine = wooroutineRunner.StartWooroutine(adventureClubsRequestService.AcceptAdventureClubRequest(adventureClubsRequest));
+            Wooroutine<Backend.AdventureClubAcceptRequestsResponseData> acceptRequestRoutine = wooroutineRunner.StartWooroutine<Backend.AdventureClubAcceptRequestsResponseData>(adventureClubsRequestService.AcceptAdventureClubRequest(adventureClubsRequest));
             yield return acceptRequestRoutine;
             // The response maps request ids to success flags. The indexer expects this request's
             // id to be present in the results.

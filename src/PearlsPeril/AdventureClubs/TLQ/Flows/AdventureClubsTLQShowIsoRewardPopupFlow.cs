@@ -12,10 +12,7 @@ namespace PearlsPeril.AdventureClubs.TLQ.Flows
     {
         public IEnumerator Execute()
         {
-            var popupWooroutine = SceneManager.LoadSceneAndAwaitInitialization<AdventureClubsISORewardUIRoot>(
-                showAfterLoading: true,
-                unloadAfterUsage: true
-            );
+            var popupWooroutine = SceneManager.LoadSceneAndAwaitInitialization<AdventureClubsISORewardUIRoot>(true);
             yield return popupWooroutine;
 
             var popup = popupWooroutine.ReturnValue;

@@ -23,10 +23,7 @@ namespace PearlsPeril.AdventureClubs.TLQ.Flows
 
         private IEnumerator ShowNewQuestStartsPopup()
         {
-            var popupWooroutine = SceneManager.LoadSceneAndAwaitInitialization<AdventureClubsNewQuestAvailablePopupRoot>(
-                showAfterLoading: true,
-                unloadAfterUsage: true
-            );
+            var popupWooroutine = SceneManager.LoadSceneAndAwaitInitialization<AdventureClubsNewQuestAvailablePopupRoot>(true);
             yield return popupWooroutine;
             var popup = popupWooroutine.ReturnValue;
             // The theme is applied after loading, because the scene is already shown once

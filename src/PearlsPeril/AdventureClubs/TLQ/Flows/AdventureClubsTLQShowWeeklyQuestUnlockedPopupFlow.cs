@@ -10,10 +10,7 @@ namespace PearlsPeril.AdventureClubs.TLQ.Flows
     {
         public IEnumerator Execute()
         {
-            var questUnlockedPopupRoutine = SceneManager.LoadSceneAndAwaitInitialization<AdventureClubsWeeklyQuestUnlockedPopupRoot>(
-                showAfterLoading: true,
-                unloadAfterUsage: true
-            );
+            var questUnlockedPopupRoutine = SceneManager.LoadSceneAndAwaitInitialization<AdventureClubsWeeklyQuestUnlockedPopupRoot>(true);
             yield return questUnlockedPopupRoutine;
             yield return questUnlockedPopupRoutine.ReturnValue.onDestroyedSignal.Await();
         }

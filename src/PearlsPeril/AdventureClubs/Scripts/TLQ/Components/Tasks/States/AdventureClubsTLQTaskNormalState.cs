@@ -19,6 +19,7 @@ using PearlsPeril.Tournament.Service;
 using PearlsPeril.SceneBrowser;
 using PearlsPeril.Tournament;
 using PearlsPeril.AdventureClubs.TLQ;
+using TournamentRewardsUIRoot = PearlsPeril.Tournament.TournamentRewardsUIRoot;
 
 namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.States
 {
@@ -226,10 +227,10 @@ namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.States
         /// Shows the loader first so the scene swap happens behind it; the target scene is
         /// registered in the scene sheet.
         /// </summary>
-        private IEnumerator LoadScene<T>(bool shouldCloseLoadingScreen = true) where T : ABaseSceneRoot
+        private IEnumerator LoadScene<T>(bool shouldCloseLoadingScreen = true) where T : Alsanor.UnityFramework.ASceneRoot
         {
             yield return sceneManager.LoadScene<LoaderSceneUIRoot>();
-            yield return sceneManager.LoadScene<T>(shouldRegisterInSceneSheet: true);
+            yield return sceneManager.LoadScene<T>(true);
 
             if (shouldCloseLoadingScreen)
             {
