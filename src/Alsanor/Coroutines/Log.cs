@@ -2,8 +2,11 @@ namespace Alsanor.Utils
 {
 	public static class Log
 	{
+		public static SeverityId MinSeverity;
+
 		public static void Debug(string message)
 		{
+			if (SeverityId.Debug < MinSeverity) return;
 			UnityLogReceiver.Log(message, SeverityId.Debug);
 		}
 

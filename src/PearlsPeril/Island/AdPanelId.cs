@@ -1,5 +1,4 @@
 using DG.Tweening;
-using PearlsPeril.Ads;
 using UnityEngine;
 using PearlsPeril.Shared;
 using PearlsPeril.Localization;

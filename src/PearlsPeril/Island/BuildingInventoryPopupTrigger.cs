@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using PearlsPeril.GameState;
-using PearlsPeril.GameState.Model;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Island.IsoItems;
 using PearlsPeril.Localization;

@@ -5,13 +5,11 @@ using PearlsPeril.Island.IsoItems;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;
 using PearlsPeril.Tracking;
-using Shared.Scripts.GameState;
 using Shared.Scripts.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using Alsanor.MinMVC;
 
 namespace PearlsPeril.Island
@@ -104,7 +102,7 @@ namespace PearlsPeril.Island
 			// purchase succeeds.
 			int upgradePrice = resourceManager.CalcCashToBuyMissingMaterials(resources, discount);
 			var trackingSource = TrackingSource.FROM_UPGRADE;
-			if(resourceManager.BuyMissingMaterials(resources, gameObject, trackingSource: trackingSource, discount: discount, isFastUpgrade: false))
+			if(resourceManager.BuyMissingMaterials(resources, gameObject, trackingSource, discount, true))
 			{
 				// Level -1 means under construction; tracking uses "material_construction" there
 				// and "material_upgrade" plus the level otherwise.
@@ -243,7 +241,7 @@ namespace PearlsPeril.Island
 		{
 			// A successful purchase calls Show again, which rebuilds every panel, the button state
 			// and the discount.
-			if (resourceManager.BuyMissingMaterial(res, gameObject, trackingSource: TrackingSource.FROM_UPGRADE, sendPurchaseEvent: false))
+			if (resourceManager.BuyMissingMaterial(res, gameObject, TrackingSource.FROM_UPGRADE))
 			{
 				Show(isoItem);
 			}

@@ -64,10 +64,10 @@ namespace PearlsPeril.Island
 
             // The Utils logger counts as enabled only at NotSet; switching it off raises the
             // threshold to Fatal.
-            var utilsLoggingToggle = AddToggle(othersContainer, "Alsanor Utils Logging", Alsanor.Core.Utilities.Log.MinSeverity == Alsanor.Core.Utilities.SeverityId.NotSet);
+            var utilsLoggingToggle = AddToggle(othersContainer, "Alsanor Utils Logging", Alsanor.Utils.Log.MinSeverity == Alsanor.Utils.SeverityId.NotSet);
             utilsLoggingToggle.onValueChanged.AddListener((isOn) =>
             {
-                Alsanor.Core.Utilities.Log.MinSeverity = isOn ? Alsanor.Core.Utilities.SeverityId.NotSet : Alsanor.Core.Utilities.SeverityId.Fatal;
+                Alsanor.Utils.Log.MinSeverity = isOn ? Alsanor.Utils.SeverityId.NotSet : Alsanor.Utils.SeverityId.Silent;
             });
         }
 
@@ -81,7 +81,7 @@ namespace PearlsPeril.Island
         private void SetLogLevels()
         {
             // The ToggleGroup keeps exactly one log level selected.
-            var toggleGroup = toggleContainer.EnsureComponent<ToggleGroup>();
+            var toggleGroup = toggleContainer.gameObject.EnsureComponent<ToggleGroup>();
 
             foreach (var logLevel in (LogLevel[])Enum.GetValues(typeof(LogLevel)))
             {

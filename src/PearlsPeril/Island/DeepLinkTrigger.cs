@@ -27,7 +27,7 @@ namespace PearlsPeril.Island
         private IEnumerator ApplyDeeplink()
         {
             Deeplink deeplink = sessionService.deeplink;
-            if (deeplink.link == Deeplink.Link.Island && !deeplink.parameter.IsNullOrEmpty())
+            if (deeplink.link == Deeplink.Link.FocusIso && !deeplink.parameter.IsNullOrEmpty())
             {
                 // The parameter must be exactly "x,y" integers; anything else skips the camera
                 // move but still clears the link.

@@ -1,7 +1,7 @@
 using PearlsPeril.Shared;
 using PearlsPeril.GameState;
-using PearlsPeril.Utility;
 using UnityEngine.SceneManagement;
+using SceneManager = UnityEngine.SceneManagement.SceneManager;
 using Alsanor.UnityFramework;
 using UnityEngine;
 using MinMVC;
@@ -36,7 +36,7 @@ namespace PearlsPeril.Island {
             this.islandUiLoader = islandUiLoader;
             // These subscriptions are only removed in CloseScreen, so the screen must be closed
             // through that method.
-            this.isoLoader.OnLoadProgressUpdated += HandleIsoProgress;
+            this.isoLoader.OnLoadProgressUpdated.AddListener(HandleIsoProgress);
             this.islandUiLoader.OnLoadProgressUpdate += HandleUIProgress;
         }
 
@@ -46,7 +46,7 @@ namespace PearlsPeril.Island {
 
         public void CloseScreen() {
             if (isoLoader != null) {
-                isoLoader.OnLoadProgressUpdated -= HandleIsoProgress;
+                isoLoader.OnLoadProgressUpdated.RemoveListener(HandleIsoProgress);
             }
             if (islandUiLoader != null) {
                 islandUiLoader.OnLoadProgressUpdate -= HandleUIProgress;

@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Shared;

@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using TMPro;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;

@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using System.Collections;
 using PearlsPeril.Shared;
 using Alsanor.MinMVC;

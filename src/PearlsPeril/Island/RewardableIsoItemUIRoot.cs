@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using PearlsPeril.Config;
 using PearlsPeril.GameState;
 using PearlsPeril.Localization;

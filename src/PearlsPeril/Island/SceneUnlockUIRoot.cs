@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using Shared.Audio;
 using System.Collections;
 using DG.Tweening;

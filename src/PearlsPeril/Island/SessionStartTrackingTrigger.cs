@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using PearlsPeril.Shared;
 using Alsanor.MinMVC;
 using Alsanor.TriggerManager;

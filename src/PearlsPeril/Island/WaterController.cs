@@ -1,5 +1,4 @@
 using PearlsPeril.GameState;
-using PearlsPeril.GameState.Model;
 using PearlsPeril.Shared;
 using UnityEngine;
 using Alsanor.Coroutines;

@@ -22,6 +22,18 @@ namespace PearlsPeril
 			this.y = y;
 		}
 
+		/// <summary>
+		/// Rounds down, so a point left of or below cell 0 falls outside the grid.
+		/// </summary>
+		public IntVector2(float x, float y) : this((int)Math.Floor(x), (int)Math.Floor(y))
+		{
+		}
+
+		public IntVector2 YX
+		{
+			get { return new IntVector2(y, x); }
+		}
+
 		public void Clamp(int min, int max)
 		{
 			x = Math.Max(min, Math.Min(max, x));
@@ -36,6 +48,16 @@ namespace PearlsPeril
 		public static IntVector2 operator -(IntVector2 a, IntVector2 b)
 		{
 			return new IntVector2(a.x - b.x, a.y - b.y);
+		}
+
+		public static IntVector2 operator *(IntVector2 a, int factor)
+		{
+			return new IntVector2(a.x * factor, a.y * factor);
+		}
+
+		public static IntVector2 operator /(IntVector2 a, int divisor)
+		{
+			return new IntVector2(a.x / divisor, a.y / divisor);
 		}
 
 		public static bool operator ==(IntVector2 a, IntVector2 b)

@@ -29,6 +29,8 @@ namespace PearlsPeril.Theme
       themeService.themeChanged.RemoveListener(ApplyTheme);
     }
 
+    public void ChangeImage() { ApplyTheme(); }
+
     /// <summary>
     /// The sprite is looked up by the GameObject's name, so renaming the object breaks the theme
     /// lookup.

@@ -7,8 +7,11 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild { get { return true; } }
 
+		public static ILogger unityLogger { get; } = new Logger();
+
 		static void Write(object message, LogType type)
 		{
+			if (!unityLogger.logEnabled) return;
 			string text = message?.ToString() ?? "Null";
 			Engine.Write(text, type);
 			Application.Report(text, type == LogType.Exception ? Environment.StackTrace : "", type);
@@ -45,5 +48,15 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 
 		public static void Break() { }
+	}
+
+	public interface ILogger
+	{
+		bool logEnabled { get; set; }
+	}
+
+	class Logger : ILogger
+	{
+		public bool logEnabled { get; set; } = true;
 	}
 }

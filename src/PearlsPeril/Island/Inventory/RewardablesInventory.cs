@@ -1,6 +1,5 @@
 using PearlsPeril.Backend;
 using PearlsPeril.GameState;
-using PearlsPeril.GameState.Model;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Island;
 using Alsanor.MinMVC;

@@ -1,27 +1,59 @@
+using Alsanor.Signals;
+using PearlsPeril.Island.IsoItems;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Alsanor.Signals;
 
 namespace PearlsPeril.Shared.Iso
 {
 	/// <summary>
-	/// A feature's building on the island (clubs, tournament, collections...): a tap on it
-	/// dispatches onButtonClick, and hovering its tooltip outlines it.
+	/// A feature's building on the player's island, pressed like a button: a click dispatches
+	/// onButtonClick and hovering draws the sprite's outline.
 	/// </summary>
-	public class FeatureIsoButton : MonoBehaviour, IPointerClickHandler
+	public class FeatureIsoButton : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler
 	{
+		[SerializeField]
+		private SpriteRenderer spriteRenderer;
+
+		private SpriteOutlineRenderer outlineRenderer;
+
 		public readonly PPSignal onButtonClick = new PPSignal();
 
-		[SerializeField] private GameObject outline;
+		public PPSignal OnButtonClick
+		{
+			get { return onButtonClick; }
+		}
+
+		public void ToggleOutline(bool visible)
+		{
+			if (outlineRenderer == null)
+			{
+				outlineRenderer = new SpriteOutlineRenderer(spriteRenderer);
+				outlineRenderer.Reset();
+			}
+
+			if (visible)
+			{
+				outlineRenderer.DrawOutline();
+			}
+			else
+			{
+				outlineRenderer.ClearOutline();
+			}
+		}
 
 		public void OnPointerClick(PointerEventData eventData)
 		{
 			onButtonClick.Dispatch();
 		}
 
-		public void ToggleOutline(bool active)
+		public void OnPointerEnter(PointerEventData eventData)
 		{
-			outline.SetActive(active);
+			ToggleOutline(true);
+		}
+
+		public void OnPointerExit(PointerEventData eventData)
+		{
+			ToggleOutline(false);
 		}
 	}
 }
