@@ -81,7 +81,7 @@ namespace PearlsPeril.Island
         private void SetLogLevels()
         {
             // The ToggleGroup keeps exactly one log level selected.
-            var toggleGroup = toggleContainer.EnsureComponent<ToggleGroup>();
+            var toggleGroup = toggleContainer.gameObject.EnsureComponent<ToggleGroup>();
 
             foreach (var logLevel in (LogLevel[])Enum.GetValues(typeof(LogLevel)))
             {

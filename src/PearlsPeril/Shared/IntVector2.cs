@@ -22,6 +22,16 @@ namespace PearlsPeril
 			this.y = y;
 		}
 
+<<<<<<< HEAD
+=======
+		/// <summary>
+		/// Rounds down, so a point left of or below cell 0 falls outside the grid.
+		/// </summary>
+		public IntVector2(float x, float y) : this((int)Math.Floor(x), (int)Math.Floor(y))
+		{
+		}
+
+>>>>>>> island
 		public IntVector2 YX
 		{
 			get { return new IntVector2(y, x); }
