@@ -5,7 +5,6 @@ namespace Alsanor.Utils
 	/// </summary>
 	public static class Log
 	{
-<<<<<<< HEAD
 		public static SeverityId MinSeverity = SeverityId.NotSet;
 
 		public static void Debug(string message)
@@ -24,14 +23,6 @@ namespace Alsanor.Utils
 			{
 				UnityLogReceiver.Log(message, severity);
 			}
-=======
-		public static SeverityId MinSeverity;
-
-		public static void Debug(string message)
-		{
-			if (SeverityId.Debug < MinSeverity) return;
-			UnityLogReceiver.Log(message, SeverityId.Debug);
->>>>>>> island
 		}
 
 		public static void DebugFormatted(string format, params object[] args)

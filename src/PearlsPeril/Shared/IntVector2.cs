@@ -22,8 +22,6 @@ namespace PearlsPeril
 			this.y = y;
 		}
 
-<<<<<<< HEAD
-=======
 		/// <summary>
 		/// Rounds down, so a point left of or below cell 0 falls outside the grid.
 		/// </summary>
@@ -31,7 +29,6 @@ namespace PearlsPeril
 		{
 		}
 
->>>>>>> island
 		public IntVector2 YX
 		{
 			get { return new IntVector2(y, x); }

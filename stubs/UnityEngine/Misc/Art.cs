@@ -257,15 +257,12 @@ namespace UnityEngine
 
 		public void SetVector(string name, Vector4 value) { values[Shader.PropertyToID(name)] = value; }
 
-<<<<<<< HEAD
 		public void SetTexture(string name, Texture value) { values[Shader.PropertyToID(name)] = value; }
 
 		public void SetInt(string name, int value) { values[Shader.PropertyToID(name)] = value; }
-=======
 		public void EnableKeyword(string keyword) { }
 
 		public void DisableKeyword(string keyword) { }
->>>>>>> shop
 	}
 
 	public sealed class MaterialPropertyBlock
