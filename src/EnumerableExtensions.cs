@@ -3,6 +3,11 @@ using System.Collections.Generic;
 
 public static class EnumerableExtensions
 {
+	public static IEnumerable<T> Yield<T>(this T item)
+	{
+		yield return item;
+	}
+
 	public static void ForEach<T>(this IEnumerable<T> values, Action<T> action)
 	{
 		foreach (T value in values)
