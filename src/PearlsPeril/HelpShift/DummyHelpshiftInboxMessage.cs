@@ -87,12 +87,12 @@ namespace PearlsPeril.HelpShift
     /// </summary>
     public double GetCreatedAt()
     {
-      return PPAdapters.Time.GetUtcNowEpochTimePlus(TimeSpan.FromDays(-3));
+      return PearlsPeril.Shared.PPAdapters.Time.GetUtcNowEpochTimePlus(TimeSpan.FromDays(-3));
     }
 
     public double GetExpiryTimeStamp()
     {
-      return PPAdapters.Time.GetUtcNowEpochTimePlus(TimeSpan.FromDays(3));
+      return PearlsPeril.Shared.PPAdapters.Time.GetUtcNowEpochTimePlus(TimeSpan.FromDays(3));
     }
 
     /// <summary>
