@@ -63,6 +63,11 @@ namespace FyberPlugin
 		public static Action<string> NativeError;
 	}
 
+	public static class CacheManager
+	{
+		public static void StartPrecaching() { }
+	}
+
 	public static class FyberLogger
 	{
 		public static void EnableLogging(bool shouldLog) { }

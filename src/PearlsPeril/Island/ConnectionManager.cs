@@ -12,7 +12,7 @@ namespace PearlsPeril.Island
         /// </summary>
         public static int GetConnectionValue(IsoItem item)
         {
-        List<IsoItem> neighbours = Context.Root.Get<GridMapService>().GetNeighboursForItem(item).Where(n => n.Config.id == item.Config.id && !n.IsSelected).ToList();
+        List<IsoItem> neighbours = Context.Root.Get<GridMapService>().GetNeighboursForItem(item).Where(n => n.Config.id == item.Config.id && n != Context.Root.Get<IIslandModel>().SelectedIsoItem).ToList();
         int connectionValue = 0;
         foreach (var n in neighbours)
         {

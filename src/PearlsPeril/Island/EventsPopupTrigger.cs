@@ -1,4 +1,5 @@
 using PearlsPeril.Events;
+using PearlsPeril.Tutorial;
 using UnityEngine;
 using Alsanor.MinMVC;
 using Alsanor.TriggerManager;

@@ -6,7 +6,6 @@ using PearlsPeril.Shared;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.MinMVC;
-using Alsanor.SeamlessVariables.TypesafeProxies;
 
 namespace PearlsPeril.Island
 {

@@ -1,11 +1,6 @@
-using Logic.PearlsPeril;
-
-using PearlsPeril.GameModes;
-
 using UnityEngine;
 using UnityEngine.UI;
 
-using Alsanor.Foundation.Json.NewSaveManager;
 using Alsanor.Signals;
 
 namespace PearlsPeril.Island

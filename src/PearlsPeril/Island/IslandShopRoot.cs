@@ -7,7 +7,6 @@ using PearlsPeril.GameState;
 using PearlsPeril.Island.IsoItems;
 using PearlsPeril.Shared;
 using PearlsPeril.Tracking;
-using PearlsPeril.UI.UISystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.Core.Utilities;

@@ -9,8 +9,6 @@ using Alsanor.Signals;
 using Alsanor.MinMVC;
 using Alsanor.TriggerManager;
 using Alsanor.UnityFramework;
-using Logger = Alsanor.Logging.Logger;
-using LogLevel = Alsanor.Logging.LogLevel;
 using PearlsPeril.Interstitials;
 
 namespace PearlsPeril.Island

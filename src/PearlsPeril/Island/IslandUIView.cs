@@ -22,7 +22,6 @@ namespace PearlsPeril.Island
     using global::Shared.Audio;
     using Island.WhatsNewVideoPopup;
     using Alsanor.MinMVC;
-    using Alsanor.SceneManager;
     using Alsanor.UguiExtensions.SpriteLibrary;
     using global::Shared.Scripts.DataStructures;
     using Shop;

@@ -7,7 +7,6 @@ using static PearlsPeril.Shared.PPAdapters;
 using Shared.Scripts.Rendering;
 using UnityEngine;
 using Alsanor.Services.ErrorAnalytics;
-using Time = PearlsPeril.Shared.PPAdapters.Time;
 
 namespace PearlsPeril.Island
 {
@@ -249,7 +248,7 @@ namespace PearlsPeril.Island
 			// never get null and later calls skip the reload.
 			if (!sprite)
 			{
-				var logString = $"[CacheEntry] missing sprite {assetName} in {bundle.name} at {Time.RealtimeSinceStartup}";
+				var logString = $"[CacheEntry] missing sprite {assetName} in {bundle.name} at {PPAdapters.Time.RealtimeSinceStartup}";
 				Log.Warning(logString, null, null);
 				sprite = dummySprite;
 			}

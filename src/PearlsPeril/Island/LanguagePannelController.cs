@@ -1,4 +1,5 @@
 using MinMVC;
+using Alsanor.UnityFramework;
 using PearlsPeril.Island;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;

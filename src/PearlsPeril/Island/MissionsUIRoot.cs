@@ -1,8 +1,8 @@
 using System.Collections;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;
-using PearlsPeril.Shared.AnimatedCharacter;
-using PearlsPeril.Shared.BubbleLayout;
+using static PearlsPeril.Shared.AnimatedCharacter;
+using static PearlsPeril.Shared.BubbleLayout;
 using PearlsPeril.Tutorial;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using PearlsPeril.GameState;
-using PearlsPeril.GameState.Energy;
 using PearlsPeril.BoosterTokens;
 using PearlsPeril.DailyDeals;
 using PearlsPeril.Shared;
@@ -337,7 +336,7 @@ namespace PearlsPeril.Island
 
         private void ShowHowToPlayPopup()
         {
-            sceneManager.LoadScene<HowToPlayPopupRoot>(loadAdditive: true, addMandatoryLoadingPopup: true);
+            sceneManager.LoadScene<HowToPlayPopupRoot>(true);
         }
 
         #endregion

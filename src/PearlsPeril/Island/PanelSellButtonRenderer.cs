@@ -56,7 +56,7 @@ namespace PearlsPeril.Island
                 IsoPanel.Clear();
 
                 // The "No" button id starts the sale here; every other button only deselects.
-                if (buttonId == (int)PearlsPeril.Shared.GenericNotificationPopupButton.No)
+                if (buttonId == (int)PearlsPeril.Shared.GenericNotificationPopupRoot.Button.Right)
                 {
                     Context.Get<SellIsoItem>().Execute(isoItem);
                 }

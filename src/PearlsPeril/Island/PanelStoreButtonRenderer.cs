@@ -93,10 +93,10 @@ namespace PearlsPeril.Island
                         GenericNotificationPopupParameters.WindowMode.Popup);
                 }
 
-                sceneManager.LoadScene<GenericNotificationPopupRoot>(loadAdditive: true, complete: root =>
+                sceneManager.LoadScene<GenericNotificationPopupRoot>(true, root =>
                 {
                     root.Show(parameters);
-                }, addMandatoryLoadingPopup: true);
+                });
             }
         }
 
@@ -144,10 +144,10 @@ namespace PearlsPeril.Island
                         GenericNotificationPopupParameters.WindowMode.Popup);
                 }
 
-                sceneManager.LoadScene<GenericNotificationPopupRoot>(loadAdditive: true, complete: root =>
+                sceneManager.LoadScene<GenericNotificationPopupRoot>(true, root =>
                 {
                     root.Show(parameters);
-                }, addMandatoryLoadingPopup: true);
+                });
             }
         }
 

@@ -1,10 +1,7 @@
-using Logic.PearlsPeril;
-using PearlsPeril.GameModes;
 using PearlsPeril.SceneBrowser;
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json;
-using Alsanor.Foundation.Json.NewSaveManager;
 
 namespace PearlsPeril.Island
 {

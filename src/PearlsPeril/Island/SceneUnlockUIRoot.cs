@@ -67,7 +67,7 @@ namespace PearlsPeril.Island
 			// This flag keeps OnDestroy from unloading the chapter, since the scene browser opened
 			// here goes on using it.
 			switchedToSceneBrowser = true;
-			sceneManager.LoadScene<SceneBrowserRoot>(false, root => root.SceneIdToFocus = sceneId, additive: true);
+			sceneManager.LoadScene<SceneBrowserRoot>(true, root => root.SceneIdToFocus = sceneId);
 		}
 
 		public void Show(int prestige, string sceneId)

@@ -5,7 +5,6 @@ using Alsanor.Coroutines;
 using PearlsPeril.Localization;
 using Alsanor.Signals;
 using System.Linq;
-using Alsanor.Logging;
 using System.Collections;
 using Alsanor.UnityFramework;
 using Alsanor.MinMVC;

@@ -1,6 +1,5 @@
 using System.Collections;
 using Alsanor.Coroutines;
-using Alsanor.Logging;
 using Alsanor.UnityFramework;
 using Alsanor.MinMVC;
 using System.Collections.Generic;

@@ -112,7 +112,7 @@ namespace PearlsPeril.Island
         {
             errorMessage.gameObject.SetActive(false);
             ShowPreloaderAndBlockInteraction(true);
-            var woo = wooroutineRunner.StartWooroutine(mobileGiftingService.RedeemGiftLink());
+            var woo = wooroutineRunner.StartWooroutine<GiftRedeemResponse>(mobileGiftingService.RedeemGiftLink());
             yield return woo;
             ShowPreloaderAndBlockInteraction(false);
 

@@ -1,7 +1,6 @@
 using System;
 using PearlsPeril.Config;
 using PearlsPeril.GameState;
-using PearlsPeril.Island.IsoItems.Storage;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;
 using TMPro;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
+using PearlsPeril.Shared;
 using Alsanor.MinMVC;
 
 namespace PearlsPeril.Island

@@ -1,4 +1,3 @@
-using PearlsPeril.Buildings;
 using UnityEngine;
 
 namespace PearlsPeril.Island.IsoItems

@@ -97,7 +97,7 @@ namespace PearlsPeril.Island.IsoItems
 
 		protected void InitSpriteOutlineRenderer()
 		{
-			isoViewOutline = new SpriteOutlineRenderer(IsoItemView.spriteRenderer, useDefaultOutline: false, useCutout: ShouldHaveCutoffEnabled);
+			isoViewOutline = new SpriteOutlineRenderer(IsoItemView.spriteRenderer, disableLayerSwitching: true, enableCutoff: ShouldHaveCutoffEnabled);
 		}
 
 		public void Select()

@@ -1,4 +1,3 @@
-using PearlsPeril.Service;
 
 namespace PearlsPeril.Island.Tooltip
 {

@@ -1,5 +1,4 @@
 using System;
-using PearlsPeril.Service;
 using UnityEngine;
 
 namespace PearlsPeril.Island.Tooltip

@@ -4,7 +4,6 @@ using Alsanor.MinMVC;
 using Alsanor.UnityFramework;
 using PearlsPeril.Island;
 using UnityEngine;
-using Alsanor.MinMVC.Unity.GameObjects;
 
 namespace PearlsPeril.Shared.Iso
 {

@@ -1,4 +1,3 @@
-using Alsanor.MinMVC.Unity.GameObjects;
 using UnityEngine;
 
 namespace PearlsPeril.Shared.Iso
@@ -30,6 +29,8 @@ namespace PearlsPeril.Shared.Iso
         {
             get { return offsetY;  }
         }
+
+        protected virtual void Awake() { }
 
         /// <summary>
         /// Called only outside the friend island; the default does nothing.

@@ -14,6 +14,10 @@ namespace Shared.Scripts.DataStructures {
 			items.Add(item);
 		}
 
+		public void AddRange(IEnumerable<IDisposable> range) {
+			items.AddRange(range);
+		}
+
 		public void Dispose() {
 			foreach (var item in items) {
 				item.Dispose();
