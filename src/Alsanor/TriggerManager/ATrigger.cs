@@ -1,11 +1,18 @@
 using UnityEngine;
+using Alsanor.MinMVC;
 using Alsanor.Signals;
+using Alsanor.UnityFramework;
 
 namespace Alsanor.TriggerManager
 {
 	public abstract class ATrigger : MonoBehaviour
 	{
+		[Inject]
+		public ISceneManager sceneManager;
+
 		public readonly PPSignal CompletedSignal = new PPSignal();
+
+		[Alsanor.MinMVC.Inject] public Alsanor.UnityFramework.ISceneManager sceneManager;
 
 		public virtual bool IsPending
 		{

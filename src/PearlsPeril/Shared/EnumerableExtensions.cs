@@ -47,6 +47,41 @@ namespace PearlsPeril.Shared
 			return remove ? list.RemoveAndGetAt(index) : list[index];
 		}
 
+		public static T RandomElementAt<T>(this IEnumerable<T> source)
+		{
+			var list = source.ToList();
+			return list.RandomElement(false);
+		}
+
+		public static List<T> AddElements<T>(this List<T> list, params T[] items)
+		{
+			list.AddRange(items);
+			return list;
+		}
+
+		public static void AddRangeElementsIfNotAlreadyPresent<T>(this List<T> list, IEnumerable<T> items)
+		{
+			foreach (T item in items)
+			{
+				if (!list.Contains(item))
+				{
+					list.Add(item);
+				}
+			}
+		}
+
+		public static string ToCommaSeparateList<T>(this IEnumerable<T> source)
+		{
+			return string.Join(",", source);
+		}
+
+		public static IEnumerable<IEnumerable<T>> SplitInChunks<T>(this IEnumerable<T> source, int chunkSize)
+		{
+			return source.Select((item, index) => new { item, index })
+				.GroupBy(entry => entry.index / chunkSize)
+				.Select(group => group.Select(entry => entry.item));
+		}
+
 		public static T RemoveAndGetAt<T>(this IList<T> list, int index)
 		{
 			T item = list[index];
