@@ -6,7 +6,7 @@ using PearlsPeril.Localization;
 using PearlsPeril.Shared;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
-using Alsanor.Utils;
+using Alsanor.Core.Utilities;
 
 namespace PearlsPeril.MultiFriendSelector
 {

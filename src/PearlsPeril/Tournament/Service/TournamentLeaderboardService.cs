@@ -7,7 +7,7 @@ using PearlsPeril.Shared;
 using PearlsPeril.Tournament.Config;
 using Alsanor.Coroutines;
 using Alsanor.MinMVC;
-using Alsanor.Utils;
+using Alsanor.Core.Utilities;
 
 namespace PearlsPeril.Tournament.Service
 {
