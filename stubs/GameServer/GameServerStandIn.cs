@@ -189,7 +189,8 @@ namespace GameServer
 			};
 		}
 
-		JObject Player
+		/// The player's state; a test's own call may change it before the game reads it.
+		public JObject Player
 		{
 			get
 			{
