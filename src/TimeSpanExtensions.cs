@@ -18,6 +18,25 @@ public static class TimeSpanExtensions
 	}
 
 	/// <summary>
+	/// "mm:ss"; with totalMinutes the minutes run past 60 instead of wrapping.
+	/// </summary>
+	public static string ToMinuteAndSecondsString(this TimeSpan time, bool totalMinutes = false)
+	{
+		string sign = time < TimeSpan.Zero ? "-" : string.Empty;
+		time = time.Duration();
+		int minutes = totalMinutes ? (int)time.TotalMinutes : time.Minutes;
+		return string.Format("{0}{1:00}:{2:00}", sign, minutes, time.Seconds);
+	}
+
+	/// <summary>
+	/// "mm:ss" under an hour, "hh:mm:ss" (hours past 24) from an hour on.
+	/// </summary>
+	public static string ToSimpleString(this TimeSpan time)
+	{
+		return time.Duration().TotalHours >= 1 ? time.ToHourAndMinuteAndSecondsString(true) : time.ToMinuteAndSecondsString();
+	}
+
+	/// <summary>
 	/// The last fieldCount of days, hours, minutes and seconds, each followed by its unit from
 	/// format, e.g. 3 fields: "5h 03m 20s". The first field shown carries the larger units' time.
 	/// </summary>

@@ -12,8 +12,6 @@ namespace Alsanor.TriggerManager
 
 		public readonly PPSignal CompletedSignal = new PPSignal();
 
-		[Alsanor.MinMVC.Inject] public Alsanor.UnityFramework.ISceneManager sceneManager;
-
 		public virtual bool IsPending
 		{
 			get { return true; }

@@ -63,7 +63,7 @@ namespace Alsanor.TriggerManager
 		/// <summary>
 		/// Loads the popup and waits until it is closed again.
 		/// </summary>
-		public static IEnumerator LoadAndWaitPopup<T>() where T : ASceneRoot
+		public static IEnumerator LoadAndWaitPopup<T>() where T : UnityFramework.ASceneRoot
 		{
 			var popup = ContextBehaviour.Context.Get<ISceneManager>().LoadSceneAndAwaitInitialization<T>();
 			yield return popup;
