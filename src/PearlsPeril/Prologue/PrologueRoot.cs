@@ -27,7 +27,8 @@ namespace PearlsPeril.Prologue
         [Inject]
         public PPDownloadService ppDownloadService;
 
-        private PrologueMap prologueMap;
+        protected PrologueMap prologueMap;
+        protected Sprite backgroundSprite;
         private PrologueUIRoot uiRoot;
         /// <summary>
         /// Starts at -1 so the first DisplayNextDialoguePart call shows part 0.
@@ -60,29 +61,7 @@ namespace PearlsPeril.Prologue
         private IEnumerator LoadPrologueRoutine()
         {
             uiRoot = sceneManager.Get<PrologueUIRoot>();
-            var prologueFile = GetPrologueBundlePath(sceneIdToLoad);
-            var prologueLoadRequest = ppDownloadService.LoadAssets(prologueFile.YieldOnItem(), true, false, AssetVersionMode.UseServerVersionPrimarily);
-            yield return prologueLoadRequest;
-            // On failure the routine dispatches the first error and yields forever, so nothing
-            // below runs with a missing bundle.
-            if (prologueLoadRequest.IsFailed)
-            {
-                var failedLoad = prologueLoadRequest.Failures.First();
-                yield return failedLoad.wooroutine.DispatchExceptionAndYieldForever(ex => Async.DispatchException(ex));
-            }
-
-            var bundle = prologueLoadRequest.GetAssetBundle(prologueFile);
-            var mapJsonRequest = bundle.LoadAssetAsync<TextAsset>("map.json");
-            yield return mapJsonRequest;
-            var mapJson = (mapJsonRequest.asset as TextAsset).text;
-            prologueMap = PPAdapters.Json.ToObject<PrologueMap>(mapJson);
-
-            var backgroundSpriteRequest = bundle.LoadAssetAsync<Sprite>("background.jpg");
-            yield return backgroundSpriteRequest;
-            var backgroundSprite = backgroundSpriteRequest.asset as Sprite;
-            // Unload(false) frees the bundle but keeps the loaded map text and background sprite
-            // alive.
-            prologueLoadRequest.Unload(false);
+            yield return LoadPrologueData();
 
             // Empty slots in chars are skipped, so a map may leave stage positions free.
             var characters = prologueMap.chars.Where(c => !c.IsNullOrEmpty()).Select(GetCharacterBundlePath);
@@ -109,6 +88,49 @@ namespace PearlsPeril.Prologue
 
             CreateCharacterPosition();
 
+            yield return LoadLocalization();
+
+            uiRoot.Init(this, backgroundSprite, localizationDict);
+            
+            SetupPrologueStage();
+
+            DisplayNextDialoguePart();
+
+            // Low framerate stays on until ClosePrologue removes it, keyed by this instance id.
+            Alsanor.Common.Framerate.ActivateModifier(Alsanor.Common.Framerate.Setting.Low, GetInstanceID());
+
+            PrologueStarted();
+        }
+
+        protected virtual IEnumerator LoadPrologueData()
+        {
+            var prologueFile = GetPrologueBundlePath(sceneIdToLoad);
+            var prologueLoadRequest = ppDownloadService.LoadAssets(prologueFile.YieldOnItem(), true, false, AssetVersionMode.UseServerVersionPrimarily);
+            yield return prologueLoadRequest;
+            // On failure the routine dispatches the first error and yields forever, so nothing
+            // below runs with a missing bundle.
+            if (prologueLoadRequest.IsFailed)
+            {
+                var failedLoad = prologueLoadRequest.Failures.First();
+                yield return failedLoad.wooroutine.DispatchExceptionAndYieldForever(ex => Async.DispatchException(ex));
+            }
+
+            var bundle = prologueLoadRequest.GetAssetBundle(prologueFile);
+            var mapJsonRequest = bundle.LoadAssetAsync<TextAsset>("map.json");
+            yield return mapJsonRequest;
+            var mapJson = (mapJsonRequest.asset as TextAsset).text;
+            prologueMap = PPAdapters.Json.ToObject<PrologueMap>(mapJson);
+
+            var backgroundSpriteRequest = bundle.LoadAssetAsync<Sprite>("background.jpg");
+            yield return backgroundSpriteRequest;
+            backgroundSprite = backgroundSpriteRequest.asset as Sprite;
+            // Unload(false) frees the bundle but keeps the loaded map text and background sprite
+            // alive.
+            prologueLoadRequest.Unload(false);
+        }
+
+        protected virtual IEnumerator LoadLocalization()
+        {
             // A dictionary assigned in the inspector skips the localization download.
             if (localizationDict == null)
             {
@@ -125,17 +147,6 @@ namespace PearlsPeril.Prologue
                 var isoCode = localization.Language.ToTwoLetterIsoCode();
                 localizationDict = GameSceneLocalization.CreateWithAssetBundle(assetBundle, sceneIdToLoad, isoCode).prologue;
             }
-
-            uiRoot.Init(this, backgroundSprite, localizationDict);
-            
-            SetupPrologueStage();
-
-            DisplayNextDialoguePart();
-
-            // Low framerate stays on until ClosePrologue removes it, keyed by this instance id.
-            Alsanor.Common.Framerate.ActivateModifier(Alsanor.Common.Framerate.Setting.Low, GetInstanceID());
-
-            PrologueStarted();
         }
 
         public static string GetPrologueBundlePath(string sceneIdToLoad) => $"chapters/{SceneService.GetChapterString(sceneIdToLoad)}/prologue/{sceneIdToLoad}_prologue.{PPAdapters.Device.Resolution}";

@@ -167,7 +167,7 @@ namespace PearlsPeril.VideoAds
             }
         }
 
-        private void ShowDailyAd()
+        public void ShowDailyAd()
         {
             // Checked again because caps may have changed since the panel was opened.
             if (ShouldSeeDailyAds)
@@ -197,7 +197,7 @@ namespace PearlsPeril.VideoAds
             }
         }
 
-        private IEnumerator GiveRewardRoutine()
+        public IEnumerator GiveRewardRoutine()
         {
             // Recorded before the reward and the backend call, so it counts toward today's cap
             // even if the request fails.

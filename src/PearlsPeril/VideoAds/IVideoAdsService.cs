@@ -34,5 +34,8 @@ namespace PearlsPeril.VideoAds
         /// Name of the ad partner behind this adapter.
         /// </summary>
         string VideoAdPartner { get; }
+        bool HasRewardPending { get; }
+        AdPanelId NextPanelId { get; set; }
+        void GiveReward();
     }
 }
