@@ -166,7 +166,9 @@ namespace GameServer
 					return Ok;
 				case "booster_tokens/activate":
 					if (!(bool)d["watched_ad"]) Count((JObject)p["booster_token_inventory"], (string)d["item"], -1);
-					p["active_tokens"][(string)d["item"]] = Now + ((int?)Section("booster_tokens")[(string)d["item"]]?["duration"] ?? 0);
+					var token = Section("booster_tokens")[(string)d["item"]];
+					var tokenType = (string)token?["type"] ?? (string)d["item"];
+					p["active_tokens"] = new JObject { [tokenType] = System.Math.Max((int?)p["active_tokens"][tokenType] ?? 0, Now) + ((int?)token?["duration"] ?? 0) };
 					return new { status = 200, success = true, active_tokens = p["active_tokens"] };
 				case "android/verify_receipt":
 					return new { success = false, old_receipt = false, reason = "receipt not verified", reservations = new object[0] };

@@ -13,7 +13,7 @@ namespace GameServer
 			"collections": { "standard": { "rewards": [], "sets": [] } },
 			"monument_reward": { "standard": [] },
 			"scoring": { "standard": {} },
-			"booster_tokens": { "standard": {} },
+			"booster_tokens": { "standard": { "unlimited_energy_5": { "duration": 300, "type": "unlimited_energy" }, "unlimited_energy_10": { "duration": 600, "type": "unlimited_energy" }, "unlimited_energy_15": { "duration": 900, "type": "unlimited_energy" }, "unlimited_energy_60": { "duration": 3600, "type": "unlimited_energy" } } },
 			"extra_rewards_android": { "standard": {} },
 			"events_android": { "standard": {} },
 			"mastery_modifier": { "standard": {} },

@@ -61,7 +61,7 @@ namespace PearlsPeril.GameState
             return new Resource(ResourceType.Currency, 3, amount);
         }
 
-        public static Resource BoosterToken(int boosterTokenId, int amount)
+        public static Resource BoosterToken(int boosterTokenId, int amount = 1)
         {
             return new Resource(ResourceType.BoosterToken, boosterTokenId, amount);
         }

@@ -6,7 +6,7 @@ using Alsanor.TriggerManager;
 namespace PearlsPeril.Island
 {
     /// <summary>
-    /// Runs the Magic 8 Ball backend init as a trigger step, so predictions get fetched again for
+    /// Fetches the Magic 8 Ball predictions again as a trigger step, so they are renewed for
     /// each new session.
     /// </summary>
     public class InitializeMagic8BallTrigger : ATrigger
@@ -15,7 +15,7 @@ namespace PearlsPeril.Island
         public PearlsPeril.GameStateServices.IGameStateService gameStateService;
 
         [Inject]
-        public IMagic8BallBackendService magic8BallBackendService;
+        public RetrieveMagic8BallPrediction retrieveMagic8BallPrediction;
 
         [Inject]
         public PearlsPeril.Shared.SessionService sessionService;
@@ -50,8 +50,9 @@ namespace PearlsPeril.Island
 
         public override void Trigger()
         {
-            magic8BallBackendService.Init();
-            // Completes right after Init, without waiting for the backend to answer.
+            retrieveMagic8BallPrediction.Execute<IBuyerSegmentationModel>(Magic8BallConsts.SPENDER_SEGMENTATION_NAME);
+            retrieveMagic8BallPrediction.Execute<ITargetedOffersService>(Magic8BallConsts.TARGETED_OFFER_PREDICTION_NAME);
+            // Completes right after starting the requests, without waiting for the backend to answer.
             CompletedSignal.Dispatch();
         }
     }

@@ -1,4 +1,4 @@
-using PearlsPeril.Backend;
+using PearlsPeril.BoosterTokens;
 using PearlsPeril.GameState;
 using PearlsPeril.Localization;
 using PearlsPeril.Shared;
@@ -18,11 +18,9 @@ namespace PearlsPeril.Island
         [Inject]
         public LocalizationService localizationService;
         [Inject] 
-        public IGeneralBackendService backendService;
+        public IBoosterTokenService boosterTokenService;
         [Inject]
         public ResourceManager resourceManager;
-        [Inject]
-        public EnergyManager energyManager;
 
         [SerializeField]
         TextMeshProUGUI labelToken;
@@ -54,9 +52,9 @@ namespace PearlsPeril.Island
         {
             // Asks for the count of this token id. The -1 is passed as the resource amount
             // argument.
-            var numUEs = resourceManager.GetNumAvailableResources( Resource.UnlimitedEnergy(unlimitedEnergyId, -1) );
+            var numUEs = resourceManager.GetNumAvailableResources( Resource.BoosterToken(unlimitedEnergyId, -1) );
 
-            ViewState viewState = numUEs > 0 ? ViewState.Available : ViewState.Disabled;
+            ViewState viewState = numUEs > 0 ? ViewState.Available : ViewState.Unavailable;
             SetTokenImage(viewState);
             SetTokenAmount(numUEs);
             SetButton(viewState == ViewState.Available);
@@ -106,14 +104,13 @@ namespace PearlsPeril.Island
         }
 
         /// <summary>
-        /// Sends the activation to the backend and applies it locally right away. The view is then
-        /// refreshed from the new count.
+        /// Activates the token through the booster token service. The view is refreshed from the
+        /// new count once the backend has confirmed the activation.
         /// </summary>
         void HandleActivateUE()
         {
-            backendService.ActivateUnlimitedEnergy(unlimitedEnergyId);
-            energyManager.ActivateUnlimitedEnergyWithId(unlimitedEnergyId);
-            SetState();
+            boosterTokenService.OnBoosterTokenActivatedSignal.AddListenerOnce(SetState);
+            boosterTokenService.ActivateToken(Resource.BoosterToken(unlimitedEnergyId, 1));
         }
     }
 }
