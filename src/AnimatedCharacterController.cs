@@ -113,7 +113,7 @@ public class AnimatedCharacterController : ContextBehaviour {
             // bundle is not downloaded again.
             characterTemplate = SceneManager.GetSceneByName(characterNameToLoad).GetRootGameObjects()[0];
         } else {
-            loadRequest = Context.Get<DownloadService>().LoadAssets(string.Format("characters/{0}.{1}", characterNameToLoad, DeviceUtil.Resolution).Yield(), true);
+            loadRequest = Context.Get<DownloadService>().LoadAssets(string.Format("characters/{0}.{1}", characterNameToLoad, PPAdapters.Device.Resolution).Yield(), true);
             yield return loadRequest;
             if (loadRequest.IsFailed) {
                 // A failed download is dispatched as an exception and this routine never resumes.

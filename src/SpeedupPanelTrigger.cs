@@ -20,7 +20,7 @@ public static class SpeedupPanelTrigger
         GameStateService gameStateService = Context.Root.Get<GameStateService>();
         // Offers are skipped before chapter 3, after a progression reset, and for upgrades of 5
         // minutes or less.
-        if (sceneService.LastUnlockedChapterNumber < 3 || gameStateService.data.HasResetProgression || item.Config.complete_timer <= MIN_COMPLETION_TIME) {
+        if (sceneService.LastUnlockedChapterNumber < 3 || gameStateService.GameData.HasResetProgression || item.Config.complete_timer <= MIN_COMPLETION_TIME) {
             return;
         }
 
@@ -49,7 +49,7 @@ public static class SpeedupPanelTrigger
     static bool IsTimeToShow()
     {
         PlayerPrefsService playerPrefsService = Context.Root.Get<PlayerPrefsService>();
-        SpeedupOfferInfo info = playerPrefsService.data.speedUpOfferInfo;
+        SpeedupOfferInfo info = playerPrefsService.Data.speedUpOfferInfo;
 
         // nextOfferTime acts as a cooldown; the offer shows only once it has passed.
         return info.nextOfferTime < PPTime.UtcNow;

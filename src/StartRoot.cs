@@ -9,7 +9,7 @@ using Alsanor.UnityFramework;
 
 public class StartRoot : ASceneRoot
 {
-    [WaitForService(true)] DownloadService downloadService;
+    [WaitForService(true)] PPDownloadService downloadService;
     [WaitForService(true)] ConfigService configService;
     [WaitForService(true)] AuthenticationService authenticationService;
 
@@ -59,7 +59,7 @@ public class StartRoot : ASceneRoot
     {
         // Sign-in is only attempted outside LIVE, when game services exist and the user is not yet
         // signed in.
-        if (SbsEnvironment.CurrentEnvironment != SbsEnvironment.Env.LIVE 
+        if (SbsEnvironment.CurrentEnvironment != SbsEnvironment.Environment.PRODUCTION 
             && NPBinding.GameServices.IsAvailable()
             && !NPBinding.GameServices.LocalUser.IsAuthenticated)
         {

@@ -50,6 +50,8 @@ namespace PearlsPeril
 
 			public bool salesDisabled = false;
 
+			public bool shareProgress = false;
+
 			public Deeplink deeplink = null;
 
 			public bool IsFirstSession
@@ -74,6 +76,8 @@ namespace PearlsPeril
 			public string DeviceUId { get; set; }
 
 			public int IslandVisits { get; set; }
+
+			public int PrestigeOnSessionStart { get; private set; }
 
 			public string openShopWithCategory;
 
@@ -148,6 +152,7 @@ namespace PearlsPeril
 				// Must run before the lifecycle listeners are attached: the marker left from the
 				// previous run is read here before DidBecomeActive can overwrite it.
 				CheckOldAndSetNewSessionMarker();
+				PrestigeOnSessionStart = gameDataService.GameData.prestige;
 
 				lifeCycle.DidBecameActiveSignal.AddListener(DidBecomeActive);
 				lifeCycle.WillBecomeInactiveSignal.AddListener(WillBecomeInactive);

@@ -8,6 +8,8 @@ namespace Alsanor.Notifications
 	{
 		static readonly INotificationService service = new NullNotificationService();
 
+		public static event System.Action<string> DidLaunchFromNotification;
+
 		public static void Schedule(NotificationSettings settings)
 		{
 			service.Schedule(settings);

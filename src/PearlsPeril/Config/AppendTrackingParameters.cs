@@ -128,7 +128,7 @@ namespace PearlsPeril.Config {
                 int cocItemCount = 0;
 
                 // A missing inventory entry counts as zero.
-                InventoryItem item = data.inventory.GetEntry((int)Token.MTX2.COC);
+                InventoryItem item = data.inventory.GetEntry(CurrencyId.COINS);
                 if (item != null) {
                     cocItemCount = item.amount;
                 }

@@ -20,6 +20,8 @@ namespace PearlsPeril.Environment {
         public const string AndroidGoogle = "android";
         public const string AndroidAmazon = "android_amazon";
         public const string WebGL = "webgl";
+
+        public static bool isJailbroken() { return false; }
     }
 
     /// <summary>

@@ -331,13 +331,10 @@ namespace PearlsPeril.GameState
             // in seconds for when an upgrade or crafting ends.
             if(savedItem.finished_at > -1) {
                 var upgradeOrCraftingFinished = DateTimeExtensions.FromUnixTimeStamp(savedItem.finished_at);
-                if(upgradeOrCraftingFinished.IsInFuture(true)) {
-                    isoItemState = isoItem.IsUpgradeable ? IsoItemState.Upgrading : IsoItemState.Crafting;
+                if(upgradeOrCraftingFinished.IsInFuture()) {
+                    isoItemState = isoItem.IsUnderConstruction ? IsoItemState.UnderConstruction : IsoItemState.Upgrading;
                 } else {
-                    isoItemState =
-                        (savedItem.finished_at != -1)
-                            ? (isoItem.IsUpgradeable ? IsoItemState.UpgradeFinished : IsoItemState.CraftingFinished)
-                            : IsoItemState.ContractFinished;
+                    isoItemState = isoItem.IsUnderConstruction ? IsoItemState.ConstructionComplete : IsoItemState.UpgradeComplete;
                 }
             }
 

@@ -13,7 +13,7 @@ namespace PearlsPeril.GameState
     /// Owns the device and Facebook auth records and the per-user PlayerPrefsData, stored as JSON
     /// under the user id.
     /// </summary>
-    public class PlayerPrefsService : IPlayerPrefsService
+    public class PlayerPrefsService : Alsanor.UnityFramework.AService, IPlayerPrefsService
     {
         public const string IGNORE_KEYCHAIN = "ignore_keychain";
         public const string REMOVE_USER = "remove_user";

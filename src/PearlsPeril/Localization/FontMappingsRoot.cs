@@ -18,7 +18,7 @@ namespace PearlsPeril.Localization
 		[SerializeField] private FontMapping[] mappings;
 		[SerializeField] private Shader shader;
 		
-		[Inject] public DownloadService dls;
+		[Inject] public PPDownloadService dls;
 
 		private static Dictionary<TMP_FontAsset, List<TMP_Glyph>> removedGlyphs = new Dictionary<TMP_FontAsset, List<TMP_Glyph>>();
 		private static Dictionary<TMP_FontAsset, List<TMP_FontAsset>> removedFallbackFonts = new Dictionary<TMP_FontAsset, List<TMP_FontAsset>>();
@@ -27,7 +27,7 @@ namespace PearlsPeril.Localization
 		{
 			Dictionary<string, TMP_FontAsset> japaneseFonts = null;
 			{
-				var fontRequest = dls.LoadAssets(EnumerableExtensions.Yield("locale/japanese.fonts"), true, true, false);
+				var fontRequest = dls.LoadAssets(global::EnumerableExtensions.Yield("locale/japanese.fonts"), true, true, AssetVersionMode.UseServerVersionPrimarily);
 				yield return fontRequest;
 
 				var fontAssetBundleRequest = fontRequest.GetAssetBundle("locale/japanese.fonts").LoadAllAssetsAsync();
@@ -50,7 +50,7 @@ namespace PearlsPeril.Localization
 			foreach (var mapping in mappings)
 			{
 				var defaultFont = mapping.defaultFont;
-				var jpFontKey = mapping.japaneseFontKey;
+				var jpFontKey = mapping.overrideFontKeys.First(o => o.language == AlsanorSystemLanguage.Japanese).fontKey;
 				// Throws KeyNotFoundException if the bundle has no font with this name.
 				var jpFont = japaneseFonts[jpFontKey];
 

@@ -12,6 +12,7 @@ namespace PearlsPeril.Shared
 	using Environment;
 	using UnityEngine;
 	using UnityEngine.SceneManagement;
+	using SceneManager = UnityEngine.SceneManagement.SceneManager;
 
 	/// <summary>
 	/// Loads a character bundle once per name, instantiates it under this object and fits its
@@ -236,7 +237,7 @@ namespace PearlsPeril.Shared
 			character.name = characterNameToInit + "|" + transform.GetScenePath();
 			character.gameObject.SetLayerRecursively(LayerMask.NameToLayer("sprite_on_ui"));
 
-			character.Init();
+			character.Init(0);
 
 			ShowCharacterWithMood(mood);
 			UpdateCharacterPositionAndScale();

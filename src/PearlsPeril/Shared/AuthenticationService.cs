@@ -44,6 +44,8 @@ namespace PearlsPeril.Shared
 
         public AuthenticationService() { }
 
+        public GameStateData GameData { get; private set; }
+
         public bool HasMergebleState
         {
             get { return _hasMergebleState; }
@@ -86,6 +88,7 @@ namespace PearlsPeril.Shared
         {
             Wooroutine<StartResponseData> loginRoutine = DetermineLoginRoutine();
             yield return loginRoutine;
+            GameData = loginRoutine.ReturnValue.user;
 
             // Runs after the chosen routine completes, so Auth and the device id reflect the
             // account that was just signed in.

@@ -8,7 +8,7 @@ namespace PearlsPeril.Shared
     [RequireComponent(typeof(Button))]
     public class ButtonClosePopup : ClosePopupAbstract
     {
-        private Signal backButtonSignal;
+        private PPSignal backButtonSignal;
 
         /// <summary>
         /// Looked up in Awake because OnEnable runs before Start and needs the signal ready; this

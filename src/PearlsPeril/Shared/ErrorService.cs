@@ -23,7 +23,7 @@ namespace PearlsPeril.Shared
 	/// Error-reporting hook: ErrorAnalytics calls UpdateParsedException to rewrite each report and
 	/// ShowExceptionErrorPopup to react to it.
 	/// </summary>
-	public class ErrorService : IParsedExceptionUpdater
+	public class ErrorService : AService, IParsedExceptionUpdater
 	{
 		[Inject]
 		public IEnvironment environment;
@@ -88,7 +88,7 @@ namespace PearlsPeril.Shared
 		}
 
 		[Cleanup]
-		public void Reset()
+		public override void Reset()
 		{
 			isNativePopupOpen = false;
 		}

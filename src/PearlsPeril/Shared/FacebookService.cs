@@ -5,7 +5,6 @@ using Facebook.Unity;
 using PearlsPeril.GameState;
 using Alsanor.Services.ErrorAnalytics;
 using Newtonsoft.Json;
-using Alsanor.PushLocalNotification.Data;
 
 namespace PearlsPeril.Shared {
   public class FBResult {

@@ -83,8 +83,6 @@ namespace PearlsPeril.Shared
             
             loadRequest = ppDownloadService.LoadAssets(
                 GetRelativePaths(sceneId, isAdventureScene, downloadCliffhanger), 
-                retryOnBadData: true, 
-                hitFallbackWhenDownloadFails: false,
                 versionMode: AssetVersionMode.UseServerVersionPrimarily);
             
             // The handler is removed only after a successful load. A failed load yields forever,

@@ -22,6 +22,8 @@ namespace PearlsPeril.Shared
 
         AppLaunchSource SessionLaunchSource { get; set; }
 
+        int PrestigeOnSessionStart { get; }
+
         /// <summary>
         /// Flags last for this session and are checked by name with HasSessionFlag.
         /// </summary>

@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityAlsanorDebug;
+using Alsanor.UnityFramework;
 using Alsanor.Notifications;
 
 namespace PearlsPeril.Shared
@@ -35,7 +35,7 @@ namespace PearlsPeril.Shared
                 yield return null;
             }
 
-            Context.Get<NotificationService>().localNotification.HandleDeepLinkNotification(userInfo);
+            Context.Get<NotificationService>().localNotification.HandleLaunchFromNotification(userInfo);
         }
     }
 }

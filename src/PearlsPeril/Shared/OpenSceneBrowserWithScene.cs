@@ -10,7 +10,7 @@ namespace PearlsPeril.Shared
 	{
 		private readonly string sceneId;
 
-		public OpenSceneBrowserWithScene(string sceneId)
+		public OpenSceneBrowserWithScene(string sceneId = null)
 		{
 			this.sceneId = sceneId;
 		}

@@ -10,7 +10,7 @@ namespace PearlsPeril.Shared
 	public class OpenShopViewCategory : MissionTaskCommand
 	{
 		private readonly string category;
-		public OpenShopViewCategory(string category)
+		public OpenShopViewCategory(string category = null)
 		{
 			this.category = category;
 		}

@@ -17,7 +17,7 @@ namespace PearlsPeril.Shared
     /// <summary>
     /// Exposes the seasonal set active right now, its shop items, its art and its localized texts.
     /// </summary>
-    public class SeasonalItemsService : ISeasonalItemsService
+    public class SeasonalItemsService
     {
         [Inject]
         public IPPTime ppTime;

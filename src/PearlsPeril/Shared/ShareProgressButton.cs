@@ -33,7 +33,7 @@ namespace PearlsPeril.Shared
 
         public void Init() {
             bool hasUserData = Context.Get<FacebookService>().HasUserData;
-            bool hasPlayedMoreThanOnce = Context.Get<IGameStateService>().data.session_count > 1;
+            bool hasPlayedMoreThanOnce = Context.Get<IGameStateService>().GameData.session_count > 1;
             bool hasDeclinedPublish = Context.Get<IPlayerPrefsService>().Data.playerData.hasDeclinedFacebookPublishPermissions;
             // Hides the button when there is no Facebook user data, during the first session, or
             // after publish permissions were declined.

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MinMVC;
 using PearlsPeril.GameState;
 
-using Alsanor.Io;
 using Alsanor.Tracking.Parameters;
 
 namespace PearlsPeril.Shared
@@ -11,7 +10,7 @@ namespace PearlsPeril.Shared
     {
         public void AddParametersTo(Dictionary<string, object> data)
         {
-            data["gcplayerid"] = Context.Root.Get<PlayerPrefsService>().auth.userId;
+            data["gcplayerid"] = Context.Root.Get<PlayerPrefsService>().Auth.userId;
             // Session length is sent as its ToString form.
             data["at"] = PPTime.SessionDuration.ToString();
         }

@@ -114,7 +114,7 @@ namespace PearlsPeril.Shared
 			// trackingUrl is a format string whose {0} takes trackingPlatform.
 			var formattedUrl = string.Format(envConfig.trackingUrl, envConfig.trackingPlatform);
 			Tracking.Init(formattedUrl, SDKHostUtil.CreateHost("TrackingHost"));
-			Tracking.onSessionStart = new SessionTracker.SessionStartCallback(OnSessionStart);
+			Tracking.onSessionStart = OnSessionStart;
 			Tracking.onSessionEnd = OnSessionEnd;
 			// Any sbsEnvironment value not listed here, null included, maps to NotSet.
 			switch (envConfig.sbsEnvironment)
@@ -460,7 +460,7 @@ namespace PearlsPeril.Shared
 		/// </summary>
 		void AddTokenEntry(Dictionary<string, object> trackingParams, string paramName, int tokenId)
 		{
-			trackingParams[paramName] = resources.GetNumAvailableResources(Resource.BoosterToken(tokenId));
+			trackingParams[paramName] = resources.GetNumAvailableResources(Resource.BoosterToken(tokenId, 0));
 		}
 
 		/// <summary>
@@ -695,7 +695,7 @@ namespace PearlsPeril.Shared
 
 		void AddCreationTimestamp(IDictionary<string, object> data)
 		{
-			long epochTime = (long)Time.EpochTime();
+			long epochTime = (long)Alsanor.ThreadSafe.Time.EpochTime();
 			data["tscreated"] = epochTime;
 		}
 

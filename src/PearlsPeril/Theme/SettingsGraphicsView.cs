@@ -40,7 +40,7 @@ namespace PearlsPeril.Theme
             // Save instead.
             settings = playerPrefsService.Data.graphics;
             
-            const FeatureType graphicsFeature = FeatureType.HIGH_QUALITY_GRAPHICS;
+            FeatureType graphicsFeature = FeatureType.HIGH_QUALITY_GRAPHICS;
             bool isGraphicsFeatureEnabled = featuresService.IsFeatureEnabled(graphicsFeature);
             cloudsToggleContainer.SetActive(isGraphicsFeatureEnabled);
             waterToggleContainer.SetActive(isGraphicsFeatureEnabled);

@@ -1,5 +1,3 @@
-using Alsanor.CoreServices;
-
 namespace Alsanor.Services.ConfigService
 {
 	public interface ISbsConfigValidation
