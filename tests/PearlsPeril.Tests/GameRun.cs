@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using GameServer;
 using Newtonsoft.Json.Linq;
@@ -21,10 +23,31 @@ namespace PearlsPeril.Tests
 
 		public GameRun()
 		{
-			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+			string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataFolder);
 			PlayerPrefs.Reload();
 			Engine.Reset();
-			Server.Start((string)JObject.Parse(Resources.Load<TextAsset>("EnvironmentConfig").text)["backendUrl"]);
+			// The settings point the game at this machine; each run takes a free port of its own.
+			string resources = Path.Combine(dataFolder, "Resources");
+			CopyFolder(Path.Combine(AppContext.BaseDirectory, "Resources"), resources);
+			var config = JObject.Parse(File.ReadAllText(Path.Combine(resources, "EnvironmentConfig.json")));
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			config["backendUrl"] = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			File.WriteAllText(Path.Combine(resources, "EnvironmentConfig.json"), config.ToString());
+			Resources.Root = resources;
+			Server.Start((string)config["backendUrl"]);
+		}
+
+		static void CopyFolder(string from, string to)
+		{
+			foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(to, Path.GetRelativePath(from, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target);
+			}
 		}
 
 		public void Boot()

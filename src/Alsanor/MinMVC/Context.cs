@@ -27,6 +27,7 @@ namespace Alsanor.MinMVC
 		private readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
 		private readonly Dictionary<Type, Registration> classes = new Dictionary<Type, Registration>();
 		private readonly Dictionary<Type, object> singletons = new Dictionary<Type, object>();
+		private readonly HashSet<object> injectedInstances = new HashSet<object>(ReferenceEqualityComparer.Instance);
 
 		public Context(ContextFlags flags)
 		{
@@ -119,6 +120,12 @@ namespace Alsanor.MinMVC
 			var instance = FindInstance(key);
 			if (instance != null)
 			{
+				// A registered instance gets its own [Inject] members on its first request, once every
+				// registration it may need has been made.
+				if (injectedInstances.Add(instance))
+				{
+					Inject(instance);
+				}
 				return instance;
 			}
 			var registration = FindClass(key);

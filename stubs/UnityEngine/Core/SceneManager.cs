@@ -202,6 +202,10 @@ namespace UnityEngine.SceneManagement
 
 		static Type RootType(string typeName)
 		{
+			// As the host loads every script assembly of the build, not only those already in use.
+			foreach (string file in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+				if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == System.IO.Path.GetFileNameWithoutExtension(file)))
+					try { Assembly.LoadFrom(file); } catch (BadImageFormatException) { }
 			return AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
 			{
 				try { return a.GetTypes(); }
