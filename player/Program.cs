@@ -4,7 +4,9 @@ using System.Linq;
 using System.Threading;
 using GameServer;
 using Newtonsoft.Json.Linq;
+using Shared.Audio;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
@@ -29,6 +31,7 @@ namespace Player
 					input.Add(line.Trim());
 			}) { IsBackground = true }.Start();
 
+			SceneManager.SceneContent["Bootstrap"] = BootstrapSceneContent;
 			SceneManager.LoadScene(0);
 			while (!Engine.QuitRequested)
 			{
@@ -43,6 +46,20 @@ namespace Player
 			}
 			Engine.Broadcast("OnApplicationQuit", null);
 			server.Stop();
+		}
+
+		/// The Bootstrap scene holds the audio controller beside its root, with a mixer of one group per audio group.
+		public static void BootstrapSceneContent(Transform root)
+		{
+			var holder = new GameObject("AudioController");
+			holder.transform.SetParent(root, false);
+			var mixer = (AudioMixer)Placeholders.Asset(typeof(AudioMixer), "Mixer");
+			var controller = holder.AddComponent<AudioController>();
+			controller.mixer = mixer;
+			controller.masterGroup = mixer.FindMatchingGroups("Master")[0];
+			controller.musicGroup = mixer.AddGroup(AudioGroup.Music.ToString());
+			controller.sfxGroup = mixer.AddGroup(AudioGroup.SFX.ToString());
+			controller.voiceGroup = mixer.AddGroup(AudioGroup.Voice.ToString());
 		}
 
 		static void Press(string name)

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -19,7 +20,7 @@ namespace GameServer
 		const string ManifestPath = "/manifest.json";
 
 		readonly object gate = new object();
-		readonly JObject config = JObject.Parse(ServerData.Config);
+		readonly JObject config = ServerData.CurrentConfig();
 		readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
 		HttpListener listener;
 		JObject user;
@@ -97,8 +98,9 @@ namespace GameServer
 		{
 			if (method == "GET")
 			{
-				if (path == ConfigPath) return ServerData.Config;
+				if (path == ConfigPath) return config.ToString(Formatting.None);
 				if (path == ManifestPath) return Manifest();
+				if (path.StartsWith("/assets/") && ServerData.Assets.Contains(path.Substring(8))) return "";
 				throw new Refusal(404, "no such file");
 			}
 			switch (path)
@@ -121,8 +123,11 @@ namespace GameServer
 
 		string Manifest()
 		{
-			var entry = new { url = Url + ConfigPath, fileVersion = 1, fileSize = Encoding.UTF8.GetByteCount(ServerData.Config), crc = "" };
-			return JsonConvert.SerializeObject(new Dictionary<string, object[]> { [ConfigPath.TrimStart('/')] = new object[] { entry } });
+			var entry = new { url = Url + ConfigPath, fileVersion = 1, fileSize = Encoding.UTF8.GetByteCount(config.ToString(Formatting.None)), crc = "" };
+			var manifest = new Dictionary<string, object[]> { [ConfigPath.TrimStart('/')] = new object[] { entry } };
+			foreach (string asset in ServerData.Assets)
+				manifest[asset] = new object[] { new { url = Url + "/assets/" + asset, fileVersion = 1, fileSize = 0, crc = "" } };
+			return JsonConvert.SerializeObject(manifest);
 		}
 
 		string Bootstrap()

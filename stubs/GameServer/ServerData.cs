@@ -1,8 +1,14 @@
 // Stand-in for the game's server: the config it serves and the state of a new player.
+using System;
+using Newtonsoft.Json.Linq;
+
 namespace GameServer
 {
 	static class ServerData
 	{
+		/// The files the game downloads besides the config: blank asset bundles, since art is not shipped.
+		public static readonly string[] Assets = { "locale/general.localization" };
+
 		public const string Config = """
 		{
 			"definitions_materials": { "standard": [] },
@@ -14,7 +20,7 @@ namespace GameServer
 			"monument_reward": { "standard": [] },
 			"scoring": { "standard": {} },
 			"booster_tokens": { "standard": { "unlimited_energy_5": { "duration": 300, "type": "unlimited_energy" }, "unlimited_energy_10": { "duration": 600, "type": "unlimited_energy" }, "unlimited_energy_15": { "duration": 900, "type": "unlimited_energy" }, "unlimited_energy_60": { "duration": 3600, "type": "unlimited_energy" } } },
-			"extra_rewards_android": { "standard": {} },
+			"extra_rewards_android": { "standard": { "slots": [], "probabilities": {} } },
 			"events_android": { "standard": {} },
 			"mastery_modifier": { "standard": {} },
 			"definitions_iso_items": { "standard": [] },
@@ -40,13 +46,13 @@ namespace GameServer
 			"video_ads_config": { "standard": {} },
 			"segments_config": { "standard": {} },
 			"interstitial": { "standard": {} },
-			"adjust": { "standard": { "platformSpecificConfig": {} } },
+			"adjust": { "standard": { "platformSpecificConfig": { "android": {} } } },
 			"popups_android": { "standard": {} },
 			"features": { "standard": [] },
 			"teasers": { "standard": {} },
 			"whats_new_popup": { "standard": {} },
 			"hints": { "standard": {} },
-			"tournament": { "standard": {} },
+			"tournament": { "standard": { "tournament_dates": [], "tournament_rewards": [], "tournament_round_rewards": [], "tournament_rewards_nofb": [], "tournament_round_rewards_nofb": [] } },
 			"tournament_scoring": { "standard": {} },
 			"theme": { "standard": {} },
 			"abtests": { "standard": {} },
@@ -58,6 +64,18 @@ namespace GameServer
 			"buyer_segmentation": { "standard": {} }
 		}
 		""";
+
+		/// The config with the dated parts set around today: the tournament that ended, the running one and the next.
+		public static JObject CurrentConfig()
+		{
+			var config = JObject.Parse(Config);
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			var dates = new JArray();
+			for (int i = 0; i < 3; i++)
+				dates.Add(new JObject { ["id"] = i + 1, ["scene_id"] = "01-01-01", ["end_date"] = now + (i - 1) * 7 * 86400 + 3 * 86400, ["npcs"] = new JObject() });
+			config["tournament"]["standard"]["tournament_dates"] = dates;
+			return config;
+		}
 
 		public const string NewPlayer = """
 		{

@@ -52,6 +52,7 @@ namespace PearlsPeril.Tests
 
 		public void Boot()
 		{
+			SceneManager.SceneContent["Bootstrap"] = Player.Program.BootstrapSceneContent;
 			SceneManager.LoadScene(0);
 		}
 

@@ -213,16 +213,22 @@ namespace UnityEngine.SceneManagement
 			}).FirstOrDefault(t => t.Name == typeName && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract);
 		}
 
+		/// What the host's scene holds besides its root, by scene name: the host builds it under the root before the
+		/// scene wakes (the scene files themselves are not written).
+		public static readonly Dictionary<string, Action<Transform>> SceneContent = new Dictionary<string, Action<Transform>>();
+
 		static void CreateRoot(Scene scene, Type rootType)
 		{
 			var go = new GameObject(rootType.Name, false, true) { scene = scene };
 			go.activeSelfValue = false;
 			Component root = go.AddComponent(rootType);
 			FillPlaceholders(root);
+			if (SceneContent.TryGetValue(scene.name, out Action<Transform> content))
+				content(go.transform);
 			go.SetActive(true);
 		}
 
-		/// Gives each empty scene field of the root a blank object of its type, as the scene's content would.
+		/// Gives each empty scene field of the root a blank object or asset of its type, as the scene's content would.
 		static void FillPlaceholders(Component root)
 		{
 			for (Type t = root.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -231,7 +237,9 @@ namespace UnityEngine.SceneManagement
 					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.GetValue(root) != null)
 						continue;
 					Type type = field.FieldType;
-					if (type == typeof(GameObject))
+					if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract)
+						field.SetValue(root, Placeholders.Asset(type, field.Name));
+					else if (type == typeof(GameObject))
 						field.SetValue(root, Placeholder(root, field.Name, false).gameObject);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
 					{

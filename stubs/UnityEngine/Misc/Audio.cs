@@ -50,6 +50,14 @@ namespace UnityEngine.Audio
 
 		AudioMixer() { groups.Add(new AudioMixerGroup("Master")); }
 
+		/// For the host that builds a scene's mixer: adds a group (an exposed parameter of the same name).
+		public AudioMixerGroup AddGroup(string name)
+		{
+			var group = new AudioMixerGroup(name);
+			groups.Add(group);
+			return group;
+		}
+
 		public AudioMixerGroup[] FindMatchingGroups(string subPath)
 		{
 			string path = subPath.Trim('/');
