@@ -42,7 +42,7 @@ namespace PearlsPeril.Shared
 		    // doesn't parse.
 		    if (!userInfoDict.ContainsKey(NOTIFICATION_ID_KEY) 
                 || !userInfoDict.ContainsKey(NOTIFICATION_FIREDATE_KEY) 
-                || !DateTime.TryParse(userInfoDict[NOTIFICATION_FIREDATE_KEY], out DateTime notificationFireDate))
+                || !DateTime.TryParse(userInfoDict[NOTIFICATION_FIREDATE_KEY], CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime notificationFireDate))
 		        return;
 		    
 		    // Don't track notifications that were triggered more that 5 minutes ago 

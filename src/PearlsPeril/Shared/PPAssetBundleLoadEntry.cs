@@ -31,7 +31,7 @@ namespace PearlsPeril.Shared
 			string primarySrc = loadFromUrl;
 			
 
-			if (attempts > 1 && fallbackHost != null)
+			if (attempts > 0 && fallbackHost != null)
 			{
 				//We want to substitute the host but keep the path and protocol in the url untouched.
 				var builder = new UriBuilder(primarySrc);

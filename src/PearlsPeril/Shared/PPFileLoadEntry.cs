@@ -26,7 +26,7 @@ namespace PearlsPeril.Shared
 
 			// On retries the host is swapped only for URLs on the "cdn-sbs" host; other URLs retry
 			// unchanged.
-			if (attempts > 1)
+			if (attempts > 0)
 			{
 				string fallbackHostForSbsFile = GetFallbackHostForSbsFiles(url);
 				if (fallbackHostForSbsFile != null)
