@@ -351,6 +351,24 @@ namespace PearlsPeril.Tests
 			}
 		}
 
+		[Fact]
+		public void GiftLinkReachesTheGiftingServiceThroughTheAppLinksListener()
+		{
+			var gifting = new MobileGifting.MobileGiftingService { playerPrefsService = new PlayerPrefsService(), sceneManager = new WooSceneManager() };
+			var sessionService = new SessionService();
+			new AppLinksUtility { mobileGiftingService = gifting, sessionService = sessionService }.Init();
+			try
+			{
+				GameObject.Find("AppLinksListener").SendMessage("OnReceiveData", "pearlsperil://gift?gift_link=abc123");
+				Assert.Equal("abc123", gifting.ActiveGiftLink);
+				Assert.Equal(Tracking.AppLaunchSource.APPLINK, sessionService.SessionLaunchSource);
+			}
+			finally
+			{
+				gifting.ActiveGiftLink = null;
+			}
+		}
+
 		[Theory]
 		[InlineData("ticket", 3, ResourceType.Material, 25, 3)]
 		[InlineData("tickets", 2, ResourceType.Material, 25, 2)]
