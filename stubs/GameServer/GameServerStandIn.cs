@@ -100,7 +100,7 @@ namespace GameServer
 			{
 				if (path == ConfigPath) return config.ToString(Formatting.None);
 				if (path == ManifestPath) return Manifest();
-				if (path.StartsWith("/assets/") && ServerData.Assets.Contains(path.Substring(8))) return "";
+				if (path.StartsWith("/assets/") && ServerData.Assets.TryGetValue(path.Substring(8), out string asset)) return asset;
 				throw new Refusal(404, "no such file");
 			}
 			switch (path)
@@ -125,8 +125,8 @@ namespace GameServer
 		{
 			var entry = new { url = Url + ConfigPath, fileVersion = 1, fileSize = Encoding.UTF8.GetByteCount(config.ToString(Formatting.None)), crc = "" };
 			var manifest = new Dictionary<string, object[]> { [ConfigPath.TrimStart('/')] = new object[] { entry } };
-			foreach (string asset in ServerData.Assets)
-				manifest[asset] = new object[] { new { url = Url + "/assets/" + asset, fileVersion = 1, fileSize = 0, crc = "" } };
+			foreach (var asset in ServerData.Assets)
+				manifest[asset.Key] = new object[] { new { url = Url + "/assets/" + asset.Key, fileVersion = 1, fileSize = Encoding.UTF8.GetByteCount(asset.Value), crc = "" } };
 			return JsonConvert.SerializeObject(manifest);
 		}
 

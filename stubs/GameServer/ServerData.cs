@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the config it serves and the state of a new player.
 using System;
+using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -7,7 +8,18 @@ namespace GameServer
 	static class ServerData
 	{
 		/// The files the game downloads besides the config: blank asset bundles, since art is not shipped.
-		public static readonly string[] Assets = { "locale/general.localization" };
+		public static readonly Dictionary<string, string> Assets = new Dictionary<string, string>
+		{
+			["locale/general.localization"] = "",
+			["chapters/00/scenes/00-00-00_cliffhanger.mp4"] = "",
+			["chapters/00/scenes/00-00-00_cliffhanger_texts.json"] = "[]",
+			["chapters/01/prologue/01-01-01_prologue.hd"] = "",
+			["chapters/01/prologue/01-01-02_prologue.hd"] = "",
+			["chapters/01/prologue/01-01-03_prologue.hd"] = "",
+			["iso_items/iso_1.hd"] = "",
+			["iso_items/iso_2.hd"] = "",
+			["audio/music/epic_cinematic_intro.mp3"] = "",
+		};
 
 		public const string Config = """
 		{
@@ -47,7 +59,7 @@ namespace GameServer
 			"segments_config": { "standard": {} },
 			"interstitial": { "standard": {} },
 			"adjust": { "standard": { "platformSpecificConfig": { "android": {} } } },
-			"popups_android": { "standard": {} },
+			"popups_android": { "standard": { "triggers": {}, "max_popups_start": 2, "max_popups_return": 1 } },
 			"features": { "standard": [] },
 			"teasers": { "standard": {} },
 			"whats_new_popup": { "standard": {} },

@@ -228,8 +228,9 @@ namespace UnityEngine.SceneManagement
 			go.SetActive(true);
 		}
 
-		/// Gives each empty scene field of the root a blank object or asset of its type, as the scene's content would.
-		static void FillPlaceholders(Component root)
+		/// Gives each empty scene field of the root a blank object or asset of its type, as the scene's content would;
+		/// with objects false, blank assets only.
+		static void FillPlaceholders(Component root, bool objects = true)
 		{
 			for (Type t = root.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -239,12 +240,22 @@ namespace UnityEngine.SceneManagement
 					Type type = field.FieldType;
 					if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract)
 						field.SetValue(root, Placeholders.Asset(type, field.Name));
+					else if (!objects)
+						continue;
 					else if (type == typeof(GameObject))
 						field.SetValue(root, Placeholder(root, field.Name, false).gameObject);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
 					{
 						Transform holder = Placeholder(root, field.Name, typeof(RectTransform).IsAssignableFrom(type) || type.Namespace == "UnityEngine.UI" || type.Namespace == "TMPro");
-						field.SetValue(root, typeof(Transform).IsAssignableFrom(type) ? holder : holder.gameObject.AddComponent(type));
+						if (typeof(Transform).IsAssignableFrom(type))
+							field.SetValue(root, holder);
+						else
+						{
+							// One level deep: a placeholder gets blank assets, but no objects of its own.
+							Component placeholder = holder.gameObject.AddComponent(type);
+							FillPlaceholders(placeholder, false);
+							field.SetValue(root, placeholder);
+						}
 					}
 				}
 		}
