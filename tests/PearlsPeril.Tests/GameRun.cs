@@ -74,9 +74,11 @@ namespace PearlsPeril.Tests
 			return SceneManager.GetSceneByName(name).isLoaded;
 		}
 
+		/// Waits until a button of that name shows on the loaded screens, then taps it.
 		public void Press(string buttonName)
 		{
-			var button = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().OfType<IPointerClickHandler>().Cast<MonoBehaviour>().Last(b => b.name == buttonName);
+			MonoBehaviour button = null;
+			Assert.True(RunUntil(() => (button = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().OfType<IPointerClickHandler>().Cast<MonoBehaviour>().LastOrDefault(b => b.name == buttonName)) != null), buttonName + " never showed");
 			ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		}
 
