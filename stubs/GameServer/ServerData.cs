@@ -27,7 +27,7 @@ namespace GameServer
 			"fb_object_ids": { "standard": {} },
 			"missions_config": { "standard": [] },
 			"families": { "standard": {} },
-			"android_payment_bundles": { "standard": [] },
+			"android_payment_bundles": { "standard": [ { "id": "com.game.standin.coins_1", "currency_shop": "coins", "visible": true, "size": 1, "bundle": [ { "type": "coins", "amount": 500 } ] }, { "id": "com.game.standin.cash_1", "currency_shop": "cash", "visible": true, "size": 1, "bundle": [ { "type": "cash", "amount": 10 } ] }, { "id": "com.game.standin.bundle1a", "currency_shop": "", "visible": true, "size": 1, "bundle": [ { "type": "cash", "amount": 20 }, { "type": "coins", "amount": 1000 } ] } ] },
 			"tracking_config": { "standard": [] },
 			"iso_item_inventory": { "standard": { "requirements": [] } },
 			"building_inventory": { "standard": { "requirements": [] } },
