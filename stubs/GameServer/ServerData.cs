@@ -52,8 +52,8 @@ namespace GameServer
 			"abtests": { "standard": {} },
 			"ellarix": { "standard": [] },
 			"ellarix_banner": { "standard": {} },
-			"energy_products": { "standard": { "regular": [], "two_for_one": [], "free": [], "unlimited": [], "video": [] } },
-			"shops": { "standard": {} },
+			"energy_products": { "standard": { "regular": [ { "id": 2, "cost": { "currency": "cash", "amount": 5 }, "reward": { "currency": "energy", "amount": 50 } } ], "two_for_one": [], "free": [], "unlimited": [ { "id": 2, "cost": { "currency": "cash", "amount": 3 }, "duration": 300 } ], "video": [] } },
+			"shops": { "standard": { "energy": { "standard_offer": [ { "product": "regular", "id": 2 }, { "product": "unlimited", "id": 2 } ] } } },
 			"daily_deal_offers": { "standard": [] },
 			"buyer_segmentation": { "standard": {} }
 		}

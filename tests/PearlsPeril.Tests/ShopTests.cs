@@ -6,10 +6,14 @@ using GameServer;
 using Newtonsoft.Json.Linq;
 using PearlsPeril.Bootstrap;
 using PearlsPeril.Config;
+using PearlsPeril.EnergyShop;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Shared;
 using PearlsPeril.Shop;
+using PearlsPeril.Shop.TargettedOffers;
+using PearlsPeril.Magic8Ball;
+using PearlsPeril.Localization;
 using PearlsPeril.Tracking;
 using UnityEngine;
 using Xunit;
@@ -140,5 +144,35 @@ namespace PearlsPeril.Tests
 				Assert.Equal(receipt != null, requests.Any(r => r.Contains("android/verify_receipt 200")));
 			}
 		}
-	}
+	
+		// The shop's art: no sprites.
+		sealed class NoImages : IEnergyShopProductImageProvider
+		{
+			public Sprite GetSprite(string spriteName) => null;
+		}
+
+		// Each card of the energy shop charges its cost and grants what it sells: energy, or the unlimited-energy token.
+		[Fact]
+		public void S8EnergyShopCardsGrantWhatWasPaidFor()
+		{
+			using (var shop = new Shop())
+			{
+				var config = shop.Get<IConfigService>();
+				var provider = new EnergyShopProductCardProvider(config.Get<ShopsConfig>(), shop.Get<ITargetedOffersService>(), shop.Get<ISessionService>(), shop.Get<EnergyManager>(), shop.Get<IGameStateService>());
+				var cards = new EnergyShopCardsBuilder(config.Get<EnergyProductConfig>(), shop.Get<ILocalizationService>(), new NoImages()).BuildWith(provider);
+				var executioner = new EnergyPurchaseExecutioner(shop.Context, new GameObject("EnergyShopUIRoot"));
+				var data = shop.Get<IGameStateService>().GameData;
+				Assert.Equal(new[] { EnergyProductCardType.regular, EnergyProductCardType.unlimited }, cards.Select(c => c.ProductCardType));
+				int cash = data.cash, energy = data.energy.amount;
+				foreach (var card in cards)
+				{
+					Assert.True(executioner.CanPurchase(card));
+					executioner.Purchase(card);
+				}
+				Assert.Equal(cash - 5 - 3, data.cash);
+				Assert.Equal(energy + 50, data.energy.amount);
+				Assert.Equal(1, data.booster_token_inventory.unlimited_energy_5);
+			}
+		}
+}
 }
