@@ -5,6 +5,7 @@ using Alsanor.MinMVC;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using PearlsPeril.Bootstrap;
+using PearlsPeril.BoosterTokens;
 using PearlsPeril.Config;
 using PearlsPeril.EnergyShop;
 using PearlsPeril.GameState;
@@ -172,6 +173,25 @@ namespace PearlsPeril.Tests
 				Assert.Equal(cash - 5 - 3, data.cash);
 				Assert.Equal(energy + 50, data.energy.amount);
 				Assert.Equal(1, data.booster_token_inventory.unlimited_energy_5);
+			}
+		}
+
+		// An owned unlimited-energy token is activated on the server, spent once, and its timer runs.
+		[Fact]
+		public void S12ActivatingABoosterTokenSpendsItAndStartsIt()
+		{
+			using (var shop = new Shop(player => player["booster_token_inventory"]["unlimited_energy_5"] = 1))
+			{
+				var tokens = shop.Get<IBoosterTokenService>();
+				bool activated = false;
+				tokens.OnUnlimitedEnergyActivatedSignal.AddListener(() => activated = true);
+				var token = Resource.BoosterToken(BoosterTokenId.UNLIMITED_ENERGY_5, 1);
+				Assert.True(tokens.IsTokenAvailable(token));
+				tokens.ActivateToken(token);
+				Assert.True(shop.Run.RunUntil(() => activated));
+				Assert.True(tokens.HasUnlimitedEnergyRunning);
+				Assert.False(tokens.IsTokenAvailable(token));
+				Assert.Null(shop.Run.Server.Player["booster_token_inventory"]["unlimited_energy_5"]);
 			}
 		}
 }
