@@ -39,7 +39,7 @@ namespace GameServer
 			"video_ads_provider_config": { "standard": {} },
 			"video_ads_config": { "standard": {} },
 			"segments_config": { "standard": {} },
-			"interstitial": { "standard": {} },
+			"interstitial": { "standard": { "platformSpecificConfig": { "android": { "timeBetweenInterstitialsInHours": 0, "maxInterstitialsPerDay": 2, "daysSinceLastPurchase": 0, "enableUpToBuyerSegment": 5, "unlockedChapter": 0, "adUnitPhone": "interstitial_phone", "adUnitTablet": "interstitial_tablet" } } } },
 			"adjust": { "standard": { "platformSpecificConfig": {} } },
 			"popups_android": { "standard": {} },
 			"features": { "standard": [] },

@@ -10,6 +10,7 @@ using PearlsPeril.Config;
 using PearlsPeril.EnergyShop;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
+using PearlsPeril.Interstitials;
 using PearlsPeril.Shared;
 using PearlsPeril.Shop;
 using PearlsPeril.Shop.TargettedOffers;
@@ -192,6 +193,25 @@ namespace PearlsPeril.Tests
 				Assert.True(tokens.HasUnlimitedEnergyRunning);
 				Assert.False(tokens.IsTokenAvailable(token));
 				Assert.Null(shop.Run.Server.Player["booster_token_inventory"]["unlimited_energy_5"]);
+			}
+		}
+
+		// A loaded interstitial shows once; the spent ad is not shown again, and a new one is requested.
+		[Fact]
+		public void S13AShownInterstitialIsSpent()
+		{
+			using (var shop = new Shop())
+			{
+				var interstitials = shop.Get<IInterstitialsService>();
+				MoPub.StandIn.FillNextRequest();
+				interstitials.Init(shop.Start);
+				Assert.True(shop.Run.RunUntil(() => interstitials.IsInterstitialLoaded()));
+				interstitials.Show();
+				shop.Frames();
+				interstitials.Show();
+				shop.Frames();
+				Assert.False(interstitials.IsInterstitialLoaded());
+				Assert.Equal(1, shop.Get<IPlayerPrefsService>().Data.interstitials.interstitialsShownCount);
 			}
 		}
 }
