@@ -45,7 +45,7 @@ namespace GameServer
 			"fb_object_ids": { "standard": {} },
 			"missions_config": { "standard": [] },
 			"families": { "standard": {} },
-			"android_payment_bundles": { "standard": [] },
+			"android_payment_bundles": { "standard": [ { "id": "com.game.standin.coins_1", "currency_shop": "coins", "visible": true, "size": 1, "bundle": [ { "type": "coins", "amount": 500 } ] }, { "id": "com.game.standin.cash_1", "currency_shop": "cash", "visible": true, "size": 1, "bundle": [ { "type": "cash", "amount": 10 } ] }, { "id": "com.game.standin.bundle1a", "currency_shop": "", "visible": true, "size": 1, "bundle": [ { "type": "cash", "amount": 20 }, { "type": "coins", "amount": 1000 } ] } ] },
 			"tracking_config": { "standard": [] },
 			"iso_item_inventory": { "standard": { "requirements": [] } },
 			"building_inventory": { "standard": { "requirements": [] } },
@@ -57,7 +57,7 @@ namespace GameServer
 			"video_ads_provider_config": { "standard": {} },
 			"video_ads_config": { "standard": {} },
 			"segments_config": { "standard": {} },
-			"interstitial": { "standard": {} },
+			"interstitial": { "standard": { "platformSpecificConfig": { "android": { "timeBetweenInterstitialsInHours": 0, "maxInterstitialsPerDay": 2, "daysSinceLastPurchase": 0, "enableUpToBuyerSegment": 5, "unlockedChapter": 0, "adUnitPhone": "interstitial_phone", "adUnitTablet": "interstitial_tablet" } } } },
 			"adjust": { "standard": { "platformSpecificConfig": { "android": {} } } },
 			"popups_android": { "standard": { "triggers": {}, "max_popups_start": 2, "max_popups_return": 1 } },
 			"features": { "standard": [] },
@@ -70,8 +70,8 @@ namespace GameServer
 			"abtests": { "standard": {} },
 			"ellarix": { "standard": [] },
 			"ellarix_banner": { "standard": {} },
-			"energy_products": { "standard": { "regular": [], "two_for_one": [], "free": [], "unlimited": [], "video": [] } },
-			"shops": { "standard": {} },
+			"energy_products": { "standard": { "regular": [ { "id": 2, "cost": { "currency": "cash", "amount": 5 }, "reward": { "currency": "energy", "amount": 50 } } ], "two_for_one": [], "free": [], "unlimited": [ { "id": 2, "cost": { "currency": "cash", "amount": 3 }, "duration": 300 } ], "video": [] } },
+			"shops": { "standard": { "energy": { "standard_offer": [ { "product": "regular", "id": 2 }, { "product": "unlimited", "id": 2 } ] } } },
 			"daily_deal_offers": { "standard": [] },
 			"buyer_segmentation": { "standard": {} }
 		}
