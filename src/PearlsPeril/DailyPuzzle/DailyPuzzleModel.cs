@@ -169,10 +169,9 @@ namespace PearlsPeril.DailyPuzzle
                                                config.day == NormalizedDay(day));
 
             // Create specalReward if available
-            if (entry.type == "small_random" || entry.type == "big_random")
+            if ((entry.type == "small_random" || entry.type == "big_random") && entry.specialReward == null)
             {
-                // The random reward is drawn again on every call, so repeated calls for the same
-                // day can give different special rewards.
+                // Drawn once, so the reward granted on play is the one the popup previewed.
                 entry.specialReward = RandomReward(entry.type);
             }
 

@@ -466,9 +466,8 @@ namespace PearlsPeril.HOScene
 
 		protected virtual int CalculateAccuracyBonus()
 		{
-			// This uses the current miss streak, which resets at each penalty, not the total miss
-			// count.
-			int missedTaps = numMissedTaps;
+			// Every miss of the round counts, also those before a penalty reset the streak.
+			int missedTaps = totalNumMissedTaps;
 
 			var calculatedScore = Mathf.Max(ScoringAccuracyConfig.start_accuracy - ScoringAccuracyConfig.decrease_accuracy * missedTaps, ScoringAccuracyConfig.minimum_accuracy);
 
