@@ -267,6 +267,33 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void NextChapterUnlocksAfterSixPlayedScenesAndEnoughPrestige()
+		{
+			var config = Config<ScenesConfig>();
+			var data = Context.Root.Get<IGameStateService>().GameData;
+			var configScenes = config.scenes;
+			var playerScenes = data.scenes;
+			try
+			{
+				config.scenes = Enumerable.Range(0, 18).Select(i => new SceneConfigEntry { id = SceneService.GetSceneId(i / 6 + 1, i % 6 + 1), unlock = i == 6 ? 500 : 0, clues = new[] { 0 }, mastery = new[] { 1 } }).ToList();
+				data.scenes = config.scenes.Take(6).Select(c => new SceneGameData { id = c.id, mastery = 1 }).ToList();
+				data.prestige = 499;
+				var sceneService = Context.Root.Get<ISceneService>();
+				Assert.False(sceneService.CanTravel());
+				data.prestige = 500;
+				Assert.True(sceneService.CanTravel());
+				sceneService.UnlockChapter(2);
+				Assert.Equal("01-02-01", data.scenes.Last().id);
+				Assert.False(sceneService.CanTravel());
+			}
+			finally
+			{
+				config.scenes = configScenes;
+				data.scenes = playerScenes;
+			}
+		}
+
+		[Fact]
 		public void IntroTutorialGoesFromTheIntroMovieToChapterZero()
 		{
 			var cliffhanger = Context.Root.Get<ISceneManager>().Get<AdvSceneCliffhangerRoot>();
