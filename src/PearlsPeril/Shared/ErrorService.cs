@@ -102,7 +102,7 @@ namespace PearlsPeril.Shared
 
 			// Maintenance and asset bundle cache errors take their own paths and never reach the
 			// restart routine.
-			if (pex.exception is MaintenanceException)
+			if (GetExceptionType(pex) == typeof(MaintenanceException))
 			{
 				BootstrapRoot.ShowMaintenancePage();
 			}

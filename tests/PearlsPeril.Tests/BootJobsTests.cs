@@ -1,0 +1,179 @@
+using System;
+using System.Collections;
+using Alsanor.Coroutines;
+using PearlsPeril.Config;
+using PearlsPeril.Localization;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Alsanor.Downloads;
+using Alsanor.MinMVC;
+using PearlsPeril.Backend;
+using PearlsPeril.Bootstrap;
+using PearlsPeril.Environment;
+using PearlsPeril.Shared;
+using UnityEngine;
+using Xunit;
+
+namespace PearlsPeril.Tests
+{
+	public class BootJobsTests
+	{
+		// The game's context as scene 0's Awake builds it, with the boot flow itself held back.
+		static IContext CreateContext()
+		{
+			var bootstrap = new GameObject("Bootstrap");
+			bootstrap.SetActive(false);
+			GameContext.Create(bootstrap.AddComponent<BootstrapRoot>());
+			return PPContext.Root;
+		}
+
+		// A backend that answers each request with the next reply given, and keeps what it was sent.
+		sealed class Backend : IDisposable
+		{
+			readonly HttpListener listener = new HttpListener();
+			public readonly string Url;
+			public readonly ConcurrentQueue<(int status, string body)> Replies = new ConcurrentQueue<(int, string)>();
+			public readonly ConcurrentQueue<(string path, Dictionary<string, string> form, string version)> Requests = new ConcurrentQueue<(string, Dictionary<string, string>, string)>();
+
+			public Backend()
+			{
+				var probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				listener.Prefixes.Add(Url + "/");
+				listener.Start();
+				listener.BeginGetContext(Answer, null);
+			}
+
+			void Answer(IAsyncResult result)
+			{
+				if (!listener.IsListening)
+					return;
+				var context = listener.EndGetContext(result);
+				listener.BeginGetContext(Answer, null);
+				string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+				var form = body.Split('&').Select(pair => pair.Split('=')).ToDictionary(p => WebUtility.UrlDecode(p[0]), p => WebUtility.UrlDecode(p[1]));
+				Requests.Enqueue((context.Request.Url.AbsolutePath, form, context.Request.Headers["X-PP-Version"]));
+				(int status, string body) reply = Replies.TryDequeue(out var next) ? next : (200, "true");
+				context.Response.StatusCode = reply.status;
+				byte[] bytes = Encoding.UTF8.GetBytes(reply.body);
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			}
+
+			public void Dispose()
+			{
+				listener.Stop();
+			}
+		}
+
+		// The class of each exception the game dispatches, as the error service reads it from the log.
+		static List<string> DispatchedExceptions()
+		{
+			var classes = new List<string>();
+			Engine.Logged += (message, type) =>
+			{
+				if (type == LogType.Exception)
+					classes.Add(message.Split(new[] { ": ", "\n" }, StringSplitOptions.None)[0]);
+			};
+			return classes;
+		}
+
+		// Preboot's own steps: the bootstrap request, the manifests, the config and the texts.
+		static IContext BootstrappedContext(GameRun game)
+		{
+			var context = CreateContext();
+			bool done = false;
+			context.Get<IWooroutineRunner>().StartCoroutine(Preboot(context), () => done = true);
+			Assert.True(game.RunUntil(() => done));
+			return context;
+		}
+
+		static IEnumerator Preboot(IContext context)
+		{
+			yield return context.Get<IWooroutineRunner>().StartCoroutine(context.Get<IBootstrapper>().Bootstrap());
+			var bootstrapModel = context.Get<IBootstrapModel>();
+			context.Get<PPDownloadService>().SetupManifestUrls(bootstrapModel.SbsManifestPrimaryUrl, bootstrapModel.SbsManifestFallbackUrl);
+			yield return context.Get<IConfigService>().Load(bootstrapModel.ConfigBackendUrl);
+			yield return context.Get<ILocalizationService>().Load();
+		}
+
+		static IContext ContextOn(Backend backend, IContext context = null)
+		{
+			context = context ?? CreateContext();
+			context.Get<IEnvironment>().Config.backendUrl = backend.Url;
+			context.Get<ISessionService>().SessionId = "sid";
+			return context;
+		}
+
+		[Fact]
+		public void B3_RequestsAreSignedSerializedAndCarryTheVersion()
+		{
+			using (var game = new GameRun())
+			using (var backend = new Backend())
+			{
+				var service = ContextOn(backend).Get<IGeneralBackendService>();
+				var first = service.FinishDailyPuzzle("s1", 1, "gold", "r");
+				var second = service.FinishDailyPuzzle("s2", 2, "gold", "r");
+				Assert.True(game.RunUntil(() => second.Completed));
+				Assert.True(first.ReturnValue && second.ReturnValue);
+				var requests = backend.Requests.ToArray();
+				Assert.Equal(new[] { "/sid/1/daily_puzzle/reward", "/sid/2/daily_puzzle/reward" }, requests.Select(r => r.path));
+				var form = requests[0].form;
+				Assert.Contains("\"s1\"", form["data"]);
+				Assert.Equal(SignatureProvider.GetMd5Hash(form["data"] + "sid"), form["sig"]);
+				Assert.Equal("sid", form["session_id"]);
+				Assert.StartsWith("ppandroid-v", requests[0].version);
+			}
+		}
+	
+		[Theory]
+		[InlineData(200, "true", null)]
+		[InlineData(200, "{\"success\":true}", null)]
+		[InlineData(201, "", null)]
+		[InlineData(200, "{\"success\":false}", "System.Exception")]
+		[InlineData(503, "", "PearlsPeril.Backend.MaintenanceException")]
+		[InlineData(200, "TheServerIsDownAndWeAreWorkingOnIt", "PearlsPeril.Backend.MaintenanceException")]
+		[InlineData(400, "not enough gold", "Alsanor.Downloads.WWWDailyPuzzleResultException")]
+		[InlineData(400, "invalid session token", "Alsanor.Downloads.WWWUnauthorizedResultException")]
+		[InlineData(400, "invalid session token, invalid transaction id", "Alsanor.Downloads.WWWOutOfOrderResultException")]
+		public void B3_WriteRepliesAreAcceptedOrMappedToExceptions(int status, string body, string exception)
+		{
+			using (var game = new GameRun())
+			using (var backend = new Backend())
+			{
+				var service = ContextOn(backend).Get<IGeneralBackendService>();
+				var dispatched = DispatchedExceptions();
+				backend.Replies.Enqueue((status, body));
+				var write = service.FinishDailyPuzzle("s1", 1, "gold", "r");
+				game.RunUntil(() => write.Completed || dispatched.Count > 0, 5f);
+				Assert.Equal(exception, dispatched.FirstOrDefault());
+				Assert.Equal(exception == null, write.Completed);
+			}
+		}
+
+		[Fact]
+		public void B4_B5_MaintenanceReplyShowsThePageWhoseButtonRestartsTheGame()
+		{
+			using (var game = new GameRun())
+			using (var backend = new Backend())
+			{
+				var service = ContextOn(backend, BootstrappedContext(game)).Get<IGeneralBackendService>();
+				backend.Replies.Enqueue((503, ""));
+				service.FinishDailyPuzzle("s1", 1, "gold", "r");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
+				var context = PPContext.Root;
+				game.Press("confirmButton");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("Login")));
+				Assert.NotSame(context, PPContext.Root);
+				Assert.False(game.SceneLoaded("Maintenance"));
+			}
+		}
+	}
+}
