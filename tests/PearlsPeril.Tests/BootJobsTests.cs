@@ -15,6 +15,9 @@ using Alsanor.MinMVC;
 using PearlsPeril.Backend;
 using PearlsPeril.Bootstrap;
 using PearlsPeril.Environment;
+using PearlsPeril.GameState;
+using PearlsPeril.GameStateServices;
+using PearlsPeril.Island;
 using PearlsPeril.Shared;
 using UnityEngine;
 using Xunit;
@@ -173,6 +176,142 @@ namespace PearlsPeril.Tests
 				Assert.True(game.RunUntil(() => game.SceneLoaded("Login")));
 				Assert.NotSame(context, PPContext.Root);
 				Assert.False(game.SceneLoaded("Maintenance"));
+			}
+		}
+	
+		[Fact]
+		public void B6_ABVariantsApplyToSectionsAlreadyRead()
+		{
+			using (var game = new GameRun())
+			{
+				var context = CreateContext();
+				var config = context.Get<IConfigService>();
+				config.Init("{\"features\":{\"default\":[{\"id\":\"maintenance\",\"enabled\":false}],\"on\":[{\"id\":\"maintenance\",\"enabled\":true}]},"
+					+ "\"definitions_iso_items\":{\"default\":[{\"id\":\"hut\",\"lock\":3}]}}");
+				var features = context.Get<IFeaturesService>();
+				Assert.False(features.IsFeatureEnabled(FeatureType.MAINTENANCE));
+				config.ApplyABTests(new Dictionary<string, string> { { "features", "on" }, { "isoItemConfigDict", "default" } });
+				Assert.True(features.IsFeatureEnabled(FeatureType.MAINTENANCE));
+				Assert.Equal(3, config.Get<IsoItemConfigDict>()["hut"].badge_lock);
+			}
+		}
+
+		[Fact]
+		public void B7_OldPrefsMigrateIntoTheSignedInUsersSave()
+		{
+			using (var game = new GameRun())
+			{
+				PPrefs.SetObject("auth", new DeviceAuthData { userId = "u1", tokenId = "t1" });
+				PPrefs.SetValue("settings", "{\"zoomFactor\":400}");
+				PPrefs.SetValue("u1|PlayerData", "{\"resetPopupSeen\":true}");
+				PPrefs.SetValue("DEVICE_USER_PRESTIGE", 4);
+				var context = CreateContext();
+				Assert.Equal(0.5f, context.Get<ZoomModel>().CurrentZoom);
+				var saved = PPrefs.GetObject<PlayerPrefsData>("u1");
+				Assert.Equal(0.5f, saved.settings.zoomFactor);
+				Assert.True(saved.playerData.resetPopupSeen);
+				Assert.Equal(4, saved.deviceUserPrestige);
+				Assert.Equal(3, saved.dataVersion);
+				Assert.False(PPrefs.HasKey("settings") || PPrefs.HasKey("u1|PlayerData"));
+			}
+		}
+
+		[Fact]
+		public void B7_RemoveUserAndClearCacheFlagsActOnceAndKeepTheDeviceAccount()
+		{
+			using (var game = new GameRun())
+			{
+				PPrefs.SetObject("auth", new DeviceAuthData { userId = "u1", tokenId = "t1" });
+				PPrefs.SetObject("fb-cache", new FacebookAuthData { userId = "fb1", tokenId = "t2" });
+				PPrefs.SetObject("fb1", new PlayerPrefsData());
+				PPrefs.SetValue(PlayerPrefsService.REMOVE_USER, 1);
+				PPrefs.SetValue(PlayerPrefsService.CLEAR_CACHE, 1);
+				var prefs = CreateContext().Get<IPlayerPrefsService>();
+				Assert.Equal("u1", prefs.Auth.userId);
+				Assert.False(PPrefs.HasKey("fb1"));
+				Assert.Equal("u1", PPrefs.GetObject<DeviceAuthData>("auth").userId);
+				Assert.Null(PPrefs.GetObject<FacebookAuthData>("fb-cache").userId);
+				Assert.Equal("u1", new PlayerPrefsService().Auth.userId);
+			}
+		}
+	
+		const string EnergyConfigJson = "{\"energy_config\":{\"default\":{\"default_energy_refill\":180,\"max_energy\":100}},"
+			+ "\"packs\":{\"default\":{\"packs\":{\"ticket\":[],\"unlimited_energy\":[]}}},"
+			+ "\"energy_products\":{\"default\":{\"regular\":[],\"two_for_one\":[],\"free\":[],\"unlimited\":[],\"video\":[]}}}";
+
+		// The game's context with a player holding the given state and the energy config read.
+		static IContext PlayerContext(int cash, int badges, int energy, int tickets, int nextRefillAt = 0)
+		{
+			var context = CreateContext();
+			context.Get<IConfigService>().Init(EnergyConfigJson);
+			var inventory = new Inventory();
+			inventory.AddAmount(25, tickets);
+			context.Get<IGameStateService>().Init(new StartResponseData
+			{
+				ab_tests = new ABTestsState(),
+				user = new GameStateData
+				{
+					cash = cash, badges = badges, inventory = inventory, booster_token_inventory = new BoosterTokenInventory(),
+					energy = new Energy { amount = energy, next_refill_at = nextRefillAt }
+				}
+			});
+			context.Get<EnergyManager>().Init();
+			return context;
+		}
+
+		[Fact]
+		public void B8_PayingTakesCurrenciesEnergyAndTicketsButNeverBadges()
+		{
+			using (var game = new GameRun())
+			{
+				var resources = PlayerContext(cash: 10, badges: 7, energy: 20, tickets: 2).Get<IResourceManager>();
+				Assert.True(resources.Pay(new Price(Resource.Cash(4), Resource.Badges(5), Resource.Energy(5), Resource.Material(25, 1)), null, null));
+				Assert.Equal(new[] { 6, 7, 15, 1 }, new[] { resources.Cash, resources.Badges, resources.GetNumAvailableResources(Resource.Energy(0)), resources.Tickets });
+			}
+		}
+
+		[Theory]
+		[InlineData(1, 5, "OutOfCurrencyUI")]
+		[InlineData(10, 3, "PaymentError")]
+		public void B8_AShortfallOpensTheOutOfCurrencyFlowForCashElseThePaymentError(int cash, int tickets, string scene)
+		{
+			using (var game = new GameRun())
+			{
+				var resources = PlayerContext(cash: cash, badges: 0, energy: 0, tickets: 2).Get<IResourceManager>();
+				Assert.False(resources.Pay(new Price(Resource.Cash(5), Resource.Material(25, tickets)), null, null));
+				Assert.True(game.RunUntil(() => game.SceneLoaded(scene), 5f));
+				Assert.Equal(new[] { cash, 2 }, new[] { resources.Cash, resources.Tickets });
+			}
+		}
+
+		[Fact]
+		public void B9_AnOverdueScheduleGrantsOnePointPerElapsedPeriod()
+		{
+			using (var game = new GameRun())
+			{
+				int due = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 370;
+				var energy = PlayerContext(0, 0, energy: 50, tickets: 0, nextRefillAt: due).Get<EnergyManager>();
+				game.RunUntil(() => energy.CurrentEnergy > 53, 2f);
+				Assert.Equal(53, energy.CurrentEnergy);
+				Assert.Equal(due + 3 * 180, energy.gameStateService.GameData.energy.next_refill_at);
+			}
+		}
+
+		[Fact]
+		public void B9_FullEnergyClearsTheScheduleAndASpendStartsAFreshOne()
+		{
+			using (var game = new GameRun())
+			{
+				int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+				var energy = PlayerContext(0, 0, energy: 99, tickets: 0, nextRefillAt: now + 1).Get<EnergyManager>();
+				var state = energy.gameStateService.GameData.energy;
+				Assert.True(game.RunUntil(() => energy.CurrentEnergy == 100, 5f));
+				Assert.Equal(0, state.next_refill_at);
+				energy.ModifyEnergyBy(-1);
+				Assert.InRange(state.next_refill_at - now, 180, 183);
+				state.next_refill_at = now + 1;
+				energy.ModifyEnergyBy(0);
+				Assert.True(game.RunUntil(() => energy.CurrentEnergy == 100, 5f));
 			}
 		}
 	}

@@ -157,13 +157,6 @@ namespace PearlsPeril.GameState
                 {
                     GameData.energy.next_refill_at = ppTime.UtcNowEpoch + energyConfig.default_energy_refill;
                 }
-                else if (GameData.energy.next_refill_at <= ppTime.UtcNowEpoch)
-                {
-                    // An overdue time moves forward by only one period. With a 300s refill, due at
-                    // 1000 and now 1700, it becomes 1300, still past, so the remaining time comes
-                    // out negative.
-                    GameData.energy.next_refill_at += energyConfig.default_energy_refill;
-                }
 
                 var nextRefill = new DateTime(1970, 1, 1).AddSeconds(GameData.energy.next_refill_at);
                 log.Info("NEXT REFILL AT: ", nextRefill);
@@ -176,7 +169,7 @@ namespace PearlsPeril.GameState
             {
                 // At full energy the schedule is cleared, so the next spend starts a fresh period.
                 GameData.energy.next_refill_at = 0;
-                RefillTimer.Cancel();
+                RefillTimer.Cancel(false);
             }
         }
 
@@ -197,8 +190,9 @@ namespace PearlsPeril.GameState
             {
                 if (NeedsRefill)
                 {
-                    // Grants one point. ModifyEnergyBy then schedules the next refill through
-                    // CheckEnergyRefill.
+                    // Grants one point for the period that ended and moves on by one period, so an
+                    // overdue schedule grants one point per elapsed period until it catches up.
+                    GameData.energy.next_refill_at += energyConfig.default_energy_refill;
                     ModifyEnergyBy(1);
                 }
             }

@@ -251,7 +251,7 @@ namespace PearlsPeril.GameState
         public const string NAME = "settings";
         /// <summary>
         /// Old layouts used a different zoom scale (default 400) from SettingsData (default 0.5).
-        /// MigrateTo_1 copies the value over without converting it.
+        /// MigrateTo_1 converts the value to the new scale.
         /// </summary>
         public float zoomFactor = 400f;
         public bool sfxOn = true;
