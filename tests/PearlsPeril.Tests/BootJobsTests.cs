@@ -314,5 +314,43 @@ namespace PearlsPeril.Tests
 				Assert.True(game.RunUntil(() => energy.CurrentEnergy == 100, 5f));
 			}
 		}
+	
+		[Theory]
+		[InlineData(0f, "non_spender")]
+		[InlineData(10f, "buyer")]
+		[InlineData(60f, "big_spender")]
+		[InlineData(250f, "vip")]
+		public void B10_TheBuyerSegmentComesFromTheStartResponsesSpending(float spent, string segment)
+		{
+			using (var game = new GameRun())
+			{
+				var context = CreateContext();
+				context.Get<IConfigService>().Init("{\"buyer_segmentation\":{\"default\":{\"big_spender\":{\"min_money_spent\":50},\"vip\":{\"min_money_spent\":200}}}}");
+				context.Get<IGameStateService>().Init(new StartResponseData { money_spent_total = spent, user = new GameStateData() });
+				Assert.Equal(segment, context.Get<IBuyerSegmentationService>().GetBuyerSegmentTag());
+			}
+		}
+
+		[Fact]
+		public void B10_TheIsoItemObserverPersistsMovesOfPlacedItems()
+		{
+			using (var game = new GameRun())
+			using (var backend = new Backend())
+			{
+				var context = ContextOn(backend, PlayerContext(0, 0, 0, 0));
+				var saved = new IsoItemSaveData { x = 1, y = 2 };
+				context.Get<IGameStateService>().GameData.iso_items = new List<IsoItemSaveData> { saved };
+				var observer = context.Create<IsoItemObserver>();
+				var item = new IsoItem(new IsoItemConfig { id = "hut" }) { GridPosition = new IntVector2(3, 4) };
+				item.PreviewConfig = new PreviewIsoItemConfig(PreviewType.Shop);
+				observer.HandleGridPositionChanged(item, new IntVector2(1, 2));
+				item.ResetPreviewConfig();
+				observer.HandleGridPositionChanged(item, new IntVector2(1, 2));
+				Assert.True(game.RunUntil(() => backend.Requests.Count > 0));
+				game.RunUntil(() => false, 0.3f);
+				Assert.Equal("/sid/1/iso/move", backend.Requests.Single().path);
+				Assert.Equal((3, 4), (saved.x, saved.y));
+			}
+		}
 	}
 }

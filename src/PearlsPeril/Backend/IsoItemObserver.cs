@@ -18,6 +18,8 @@ namespace PearlsPeril.Backend
         public IIsoBackendService backendService;
         [Inject]
         public IsoItemManager isoItemManager;
+        [Inject]
+        public IIslandModel islandModel;
 
         private IntVector2 startingPosition = IntVector2.zero;
 
@@ -25,7 +27,7 @@ namespace PearlsPeril.Backend
         {
             // This only fires when an item leaves Preview for a state other than Default. That is
             // when a placed item gets created, and a cancelled preview never does.
-            if (lastState == IsoItemState.Preview && lastState != item.State && item.State != IsoItemState.Default)
+            if (item.IsInPreviewMode && lastState != item.State && item.State != IsoItemState.Default)
             {
                 isoItemManager.Create(item);
             }
@@ -39,18 +41,18 @@ namespace PearlsPeril.Backend
         public void HandleGridPositionChanged(IsoItem item, IntVector2 lastPosition)
         {
             // Preview moves and moves to the same cell are not sent.
-            if (item.State == IsoItemState.Preview || item.GridPosition == lastPosition)
+            if (item.IsInPreviewMode || item.GridPosition == lastPosition)
             {
                 return;
             }
             
+            // A sequence whose item was deselected on a new cell has ended.
+            HandleItemSelected(islandModel.SelectedIsoItem == item, item);
             // IntVector2.zero doubles as "no move in progress". This means a move that starts from
             // the origin cell is not recorded as the start.
             if (startingPosition == IntVector2.zero)
             {
                 startingPosition = lastPosition;
-                // Subscribes only once per move sequence, so repeated drags do not stack handlers.
-                item.Selected += HandleItemSelected;
             }
 
             isoItemManager.Move(item, lastPosition);
@@ -62,7 +64,6 @@ namespace PearlsPeril.Backend
             // on the start cell keeps listening.
             if (!state && item.GridPosition != startingPosition)
             {
-                item.Selected -= HandleItemSelected;
                 startingPosition = IntVector2.zero;
             }
         }
