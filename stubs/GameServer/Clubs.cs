@@ -9,6 +9,9 @@ namespace GameServer
 		JObject club;
 		int lastMessageId;
 
+		/// The invites and join requests waiting for the player; a test's own call may add some.
+		public readonly JArray ClubRequests = new JArray();
+
 		object Club(string route, JObject d)
 		{
 			var membership = (JObject)Player["adventure_clubs"];
@@ -63,7 +66,7 @@ namespace GameServer
 					message["is_deleted"] = true;
 					return new { success = true, chat_message = message, my_club_id = myClub ?? 0, is_head = true };
 				case "adventure_clubs_requests/index":
-					return new { success = true, my_club_id = myClub, requests = new object[0] };
+					return new { success = true, my_club_id = myClub, requests = ClubRequests };
 				case "adventure_clubs_requests/accept":
 				case "adventure_clubs_requests/reject":
 					return new { success = true, my_club_id = myClub, results = (d["request_ids"] ?? new JArray()).ToDictionary(id => (string)id, id => false) };

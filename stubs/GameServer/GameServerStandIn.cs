@@ -57,7 +57,8 @@ namespace GameServer
 				HttpListenerContext context;
 				try { context = own.GetContext(); }
 				catch (Exception) { return; }
-				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+				if (context.Request.IsWebSocketRequest) ThreadPool.QueueUserWorkItem(_ => Listen(context));
+				else ThreadPool.QueueUserWorkItem(_ => Answer(context));
 			}
 		}
 
