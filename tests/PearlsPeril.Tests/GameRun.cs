@@ -27,6 +27,9 @@ namespace PearlsPeril.Tests
 			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataFolder);
 			PlayerPrefs.Reload();
 			Engine.Reset();
+			// A new process of the game: nothing of an earlier run stays registered.
+			PearlsPeril.Shared.PPAdapters.SceneManager.UnregisterAll();
+			PearlsPeril.Bootstrap.GameContext.Purge();
 			// The settings point the game at this machine; each run takes a free port of its own.
 			string resources = Path.Combine(dataFolder, "Resources");
 			CopyFolder(Path.Combine(AppContext.BaseDirectory, "Resources"), resources);
