@@ -97,7 +97,7 @@ namespace GameServer
 		{
 			if (method == "GET")
 			{
-				if (path == ConfigPath) return ServerData.Config;
+				if (path == ConfigPath) return config.ToString(Formatting.None);
 				if (path == ManifestPath) return Manifest();
 				throw new Refusal(404, "no such file");
 			}
@@ -121,7 +121,7 @@ namespace GameServer
 
 		string Manifest()
 		{
-			var entry = new { url = Url + ConfigPath, fileVersion = 1, fileSize = Encoding.UTF8.GetByteCount(ServerData.Config), crc = "" };
+			var entry = new { url = Url + ConfigPath, fileVersion = 1, fileSize = Encoding.UTF8.GetByteCount(config.ToString(Formatting.None)), crc = "" };
 			return JsonConvert.SerializeObject(new Dictionary<string, object[]> { [ConfigPath.TrimStart('/')] = new object[] { entry } });
 		}
 
@@ -188,6 +188,9 @@ namespace GameServer
 				["days_since_install"] = days, ["last_purchase"] = 0, ["last_purchase_amount"] = 0, ["money_spent_total"] = 0,
 			};
 		}
+
+		/// The config it serves; a test's own call may change it before the game downloads it.
+		public JObject Config => config;
 
 		/// The player's state; a test's own call may change it before the game reads it.
 		public JObject Player
