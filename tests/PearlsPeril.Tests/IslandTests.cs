@@ -201,6 +201,28 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void RewardedItemWaitsInItsInventoryUntilPlaced()
+		{
+			using (var game = new GameRun())
+			{
+				var context = OpenIsland(game);
+				var data = context.Get<IGameStateService>().GameData;
+				context.Get<PearlsPeril.Island.Inventory.IRewardablesInventory>().Add("2", true);
+				Assert.Equal(1, data.rewardable_iso_inventory.items["2"]);
+				Assert.True(game.RunUntil(() => (int?)game.Server.Player["rewardable_iso_inventory"]["items"]["2"] == 1));
+
+				var bench = context.Get<IIsoItemFactory>().CreateIsoItemPreview(context.Get<PearlsPeril.Config.IConfigService>().Get<IsoItemConfigDict>()["2"], new IntVector2(7, 7));
+				bench.Level = bench.MaxLevel;
+				context.Get<IIsoItemManager>().PlaceFromRewardableInventory(bench);
+				Assert.False(data.rewardable_iso_inventory.items.ContainsKey("2"));
+				Assert.Contains(data.iso_items, i => i.type_id == 2 && i.x == 7 && i.y == 7);
+				Assert.Equal(5, data.prestige);
+				Assert.True(game.RunUntil(() => ServerItem(game, 7, 7) != null));
+				Assert.Equal(5, (int)game.Server.Player["prestige"]);
+			}
+		}
+
+		[Fact]
 		public void NextSlotCostsTheRequirementAtThePurchasedCount()
 		{
 			using (var game = new GameRun())
