@@ -195,6 +195,9 @@ namespace GameServer
 			};
 		}
 
+		/// The config it serves; a test's own call may change it before the game downloads it.
+		public JObject Config => config;
+
 		/// The player's state; a test's own call may change it before the game reads it.
 		public JObject Player
 		{
