@@ -1,3 +1,4 @@
+using System.Collections;
 using PearlsPeril.Bootstrap;
 using PearlsPeril.Config;
 using PearlsPeril.GameState;
@@ -6,12 +7,13 @@ using PearlsPeril.Shared;
 using PearlsPeril.Tutorial;
 using VoxelBusters.NativePlugins;
 using Alsanor.UnityFramework;
+using Alsanor.MinMVC;
 
 public class StartRoot : ASceneRoot
 {
-    [WaitForService(true)] PPDownloadService downloadService;
-    [WaitForService(true)] ConfigService configService;
-    [WaitForService(true)] AuthenticationService authenticationService;
+    [Inject] PPDownloadService downloadService;
+    [Inject] ConfigService configService;
+    [Inject] AuthenticationService authenticationService;
 
     PlayerPrefsService playerPrefsService;
 
@@ -37,10 +39,11 @@ public class StartRoot : ASceneRoot
 
     /// <summary>
     /// Players with mastery above zero in their first scene go to the island; all others get the
-    /// intro and the bundled content unpack.
+    /// intro and the bundled content unpack. Waits until the player is logged in.
     /// </summary>
-    protected override void Go()
+    protected override IEnumerator GoRoutine()
     {
+        while (authenticationService.GameData == null) yield return null;
         var data = authenticationService.GameData;
 
         if (data.scenes.Count > 0 && data.scenes[0].mastery > 0)
@@ -49,7 +52,7 @@ public class StartRoot : ASceneRoot
         }
         else
         {
-            var tutorial = new IntroTutorial();
+            var tutorial = Context.Get<IntroTutorial>();
             tutorial.Play();
             BundledContentUnpacker.Run(downloadService, configService.Get<IsoItemConfigDict>(), data);
         }

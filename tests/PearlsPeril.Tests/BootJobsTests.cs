@@ -15,6 +15,7 @@ using Alsanor.MinMVC;
 using PearlsPeril.Backend;
 using PearlsPeril.Bootstrap;
 using PearlsPeril.Environment;
+using PearlsPeril.GameService;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Island;
@@ -350,6 +351,38 @@ namespace PearlsPeril.Tests
 				game.RunUntil(() => false, 0.3f);
 				Assert.Equal("/sid/1/iso/move", backend.Requests.Single().path);
 				Assert.Equal((3, 4), (saved.x, saved.y));
+			}
+		}
+	
+		[Fact]
+		public void B13_B14_WithoutASignedInGameServiceTrackingLeavesItsIdOut()
+		{
+			using (var game = new GameRun())
+			{
+				var context = PlayerContext(cash: 10, badges: 0, energy: 20, tickets: 0);
+				bool? signedIn = null;
+				context.Get<IGameService>().Authenticate(success => signedIn = success);
+				Assert.True(game.RunUntil(() => signedIn.HasValue, 2f));
+				Assert.False(signedIn.Value);
+				var parameters = context.Get<AppendTrackingParameters>().FromConfig(new TrackingCallConfig { gcs = "x", guid = "x", e = "x", cashct = "x", b = "x", pc = "" });
+				Assert.Equal(new Dictionary<string, object> { { "e", 20 }, { "cashct", 10 }, { "b", "0" } }, parameters);
+			}
+		}
+
+		[Fact]
+		public void B17_TheOlderStartSceneSendsALoggedInDevicePlayerToTheIntro()
+		{
+			using (var game = new GameRun())
+			{
+				var context = BootstrappedContext(game);
+				var account = context.Get<IBootstrapBackendService>().Init();
+				Assert.True(game.RunUntil(() => account.Completed));
+				var prefs = context.Get<IPlayerPrefsService>();
+				prefs.UpdateAuth(prefs.DeviceAuth, account.ReturnValue.user_id, account.ReturnValue.token);
+				var login = context.Get<IAuthenticationService>().Login();
+				Assert.True(game.RunUntil(() => login.Completed));
+				UnityEngine.SceneManagement.SceneManager.LoadScene("Start");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
 			}
 		}
 	}
