@@ -69,7 +69,15 @@ namespace GameServer
 					return new { success = true, my_club_id = myClub, requests = ClubRequests };
 				case "adventure_clubs_requests/accept":
 				case "adventure_clubs_requests/reject":
-					return new { success = true, my_club_id = myClub, results = (d["request_ids"] ?? new JArray()).ToDictionary(id => (string)id, id => false) };
+					var results = new JObject();
+					foreach (var id in d["request_ids"] ?? new JArray())
+					{
+						var request = ClubRequests.FirstOrDefault(r => (string)r["request_id"] == (string)id);
+						results[(string)id] = request != null;
+						request?.Remove();
+						if (request != null && route.EndsWith("accept") && (string)request["type"] == "club_invite") membership["club_id"] = request["club_id"];
+					}
+					return new { success = true, my_club_id = (int?)membership["club_id"], results };
 				case "adventure_clubs_requests/send_invites":
 					return new { success = true, my_club_id = myClub };
 			}

@@ -30,18 +30,20 @@ namespace GameServer
 			lock (sockets) sockets.Add(socket);
 			SocketOpens++;
 			var buffer = new byte[8192];
-			while (socket.State == WebSocketState.Open)
+			try
 			{
-				WebSocketReceiveResult result;
-				try { result = socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result; }
-				catch (Exception) { break; }
-				if (result.MessageType == WebSocketMessageType.Close)
+				while (socket.State == WebSocketState.Open)
 				{
-					if (socket.State == WebSocketState.CloseReceived) socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait();
-					break;
+					var result = socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
+					if (result.MessageType == WebSocketMessageType.Close)
+					{
+						if (socket.State == WebSocketState.CloseReceived) socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait();
+						break;
+					}
+					SocketReceived?.Invoke(Encoding.UTF8.GetString(buffer, 0, result.Count));
 				}
-				SocketReceived?.Invoke(Encoding.UTF8.GetString(buffer, 0, result.Count));
 			}
+			catch (Exception) { }
 			lock (sockets) sockets.Remove(socket);
 		}
 

@@ -5,57 +5,149 @@ using Facebook.Unity;
 using Newtonsoft.Json.Linq;
 using PearlsPeril.AdventureClubs;
 using PearlsPeril.Config;
+using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Shared;
+using PearlsPeril.MultiFriendSelector;
+using PearlsPeril.Tournament.Service;
+using PearlsPeril.Tournament.Config;
 using Xunit;
 
 namespace PearlsPeril.Tests
 {
-	public class SocialTests
+	// One player's game, booted once through login (a second boot in one process does not reach login yet), signed in
+	// to Facebook, with the social features on and the club services started as the bootstrap starts them.
+	public sealed class SocialGame : System.IDisposable
 	{
-		/// The game booted as far as a logged-in player with the given features on, the player signed in to Facebook.
-		static GameRun LoggedIn(params FeatureType[] features)
+		public readonly GameRun Game = new GameRun();
+
+		public SocialGame()
 		{
-			var game = new GameRun();
-			UnityEngine.Engine.Logged += (t, m) => System.IO.File.AppendAllText("/tmp/soc/log.txt", t + " " + m + "\n");
-			game.Server.Logged += m => System.IO.File.AppendAllText("/tmp/soc/log.txt", m + "\n");
-			game.Boot();
-			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "playButton")));
-			game.Press("playButton");
-			Assert.True(game.RunUntil(() => Get<IGameStateService>().GameData != null));
-			var featureConfig = Get<IConfigService>().Get<FeaturesConfig>();
-			featureConfig.AddRange(features.Select(f => new FeatureConfigEntry { id = f.FeatureId, enabled = true }));
-			FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[]");
-			var setup = Get<FacebookService>().FacebookUserSetup();
-			Assert.True(game.RunUntil(() => setup.Completed));
-			return game;
+			Game.Boot();
+			Assert.True(Game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "playButton")));
+			Game.Press("playButton");
+			Assert.True(Game.RunUntil(() => PPContext.Root.Get<IGameStateService>().GameData != null));
+			var features = PPContext.Root.Get<IConfigService>().Get<FeaturesConfig>();
+			features.AddRange(new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS }.Select(f => new FeatureConfigEntry { id = f.FeatureId, enabled = true }));
+			FB.StandIn.SignIn(PPContext.Root.Get<IPlayerPrefsService>().Auth.userId, "Ann Lee", "token1", "[]");
+			var setup = PPContext.Root.Get<FacebookService>().FacebookUserSetup();
+			Assert.True(Game.RunUntil(() => setup.Completed));
+			PPContext.Root.Get<AdventureClubsService>().Init();
+			PPContext.Root.Get<AdventureClubsRequestService>().Init();
+			Assert.True(Game.RunUntil(() => Game.Server.SocketOpens == 1));
+		}
+
+		public void Dispose()
+		{
+			Game.Dispose();
+		}
+	}
+
+	public class SocialTests : IClassFixture<SocialGame>
+	{
+		readonly GameRun game;
+
+		public SocialTests(SocialGame social)
+		{
+			game = social.Game;
 		}
 
 		static T Get<T>() => PPContext.Root.Get<T>();
 
-		[Fact]
-		public void ClubLiveUpdatesDropOtherClubsNoticesAndReconnectAfterANormalClose()
+		T Run<T>(System.Collections.IEnumerator routine)
 		{
-			using (var game = LoggedIn(FeatureType.ADVENTURE_CLUBS))
-			{
-				var acks = new List<string>();
-				game.Server.SocketReceived += acks.Add;
-				game.Server.ClubRequests.Add(JObject.Parse("{ request_id: 'r1', club_id: 7, type: 'club_invite' }"));
-				game.Server.ClubRequests.Add(JObject.Parse("{ request_id: 'r2', club_id: 7, type: 'club_invite' }"));
-				Get<AdventureClubsService>().Init();
-				var requests = Get<AdventureClubsRequestService>();
-				requests.Init();
-				Assert.True(game.RunUntil(() => game.Server.SocketOpens == 1));
+			var woo = Get<Alsanor.Coroutines.IWooroutineRunner>().StartWooroutine<T>(routine);
+			Assert.True(game.RunUntil(() => woo.Completed));
+			return woo.ReturnValue;
+		}
 
-				game.Server.Push("{ user: 'changed', notifications: { n1: { family_id: 7, type: 'family_new_challenge' } } }");
-				Assert.True(game.RunUntil(() => acks.Count == 1));
-				Assert.True(game.RunUntil(() => requests.AdventureClubRequests.Count == 1));
-				Assert.Empty(requests.AdventureClubNotifications);
-				Assert.Equal("n1", (string)JObject.Parse(acks[0])["request_ids"][0]);
+		[Fact]
+		public void ClubLiveUpdatesDropDuplicateInvitesAckOtherClubsNoticesAndReconnectAfterANormalClose()
+		{
+			var acks = new List<string>();
+			game.Server.SocketReceived += acks.Add;
+			var requests = Get<AdventureClubsRequestService>();
+			game.Server.ClubRequests.Add(JObject.Parse("{ request_id: 'd1', club_id: 8, type: 'club_invite' }"));
+			game.Server.ClubRequests.Add(JObject.Parse("{ request_id: 'd2', club_id: 8, type: 'club_invite' }"));
+			game.Server.Push("{ user: 'changed', notifications: { n1: { family_id: 99, type: 'family_new_challenge' } } }");
+			Assert.True(game.RunUntil(() => acks.Count == 1 && requests.AdventureClubRequests.Count(r => r.club_id == 8) == 1));
+			Assert.Empty(requests.AdventureClubNotifications);
+			Assert.Equal("n1", (string)JObject.Parse(acks[0])["request_ids"][0]);
+			game.Server.SocketReceived -= acks.Add;
+			game.Server.ClubRequests.Clear();
 
-				game.Server.CloseSockets();
-				Assert.True(game.RunUntil(() => game.Server.SocketOpens == 2));
-			}
+			int opens = game.Server.SocketOpens;
+			game.Server.CloseSockets();
+			Assert.True(game.RunUntil(() => game.Server.SocketOpens == opens + 1));
+		}
+
+		[Fact]
+		public void CreatingAClubChargesItsCostAndLeavingClearsTheClubAndTheQuestProgress()
+		{
+			Get<IConfigService>().Get<AdventureClubsConfig>().family_creation_cost = 100;
+			var clubs = Get<AdventureClubsService>();
+			var gameData = Get<IGameStateService>().GameData;
+			int coins = gameData.coins;
+			Run<object>(clubs.CreateClub("Pearl Divers", "We dive", MembershipType.Open, "crest_1"));
+			Assert.True(clubs.HasClub);
+			Assert.Equal(coins - 100, gameData.coins);
+
+			clubs.LastSeenContribution = 40;
+			var club = clubs.GetClub(clubs.MyClubId);
+			Run<object>(clubs.LeaveClub(club, clubs.GetPlayerMemberModelOrNull(club)));
+			Assert.False(clubs.HasClub);
+			Assert.Equal(0, clubs.LastSeenContribution);
+			Assert.Null(game.Server.Player["adventure_clubs"]["club_id"].ToObject<int?>());
+		}
+
+		[Fact]
+		public void AcceptingAnInviteSwitchesToThatClubAndRejectingDropsIt()
+		{
+			var requests = Get<AdventureClubsRequestService>();
+			game.Server.ClubRequests.Add(JObject.Parse("{ request_id: 'i1', club_id: 7, type: 'club_invite' }"));
+			game.Server.ClubRequests.Add(JObject.Parse("{ request_id: 'i2', club_id: 5, type: 'club_invite' }"));
+			game.Server.Push("{ user: 'changed' }");
+			Assert.True(game.RunUntil(() => requests.AdventureClubRequests.Count == 2));
+
+			requests.RejectAdventureClubRequest(requests.AdventureClubRequests.First(r => r.request_id == "i2"));
+			Run<object>(requests.AcceptAdventureClubRequest(requests.AdventureClubRequests.Single()));
+			Assert.Empty(requests.AdventureClubRequests);
+			Assert.Equal(7, Get<AdventureClubsService>().MyClubId);
+			Assert.Empty(game.Server.ClubRequests);
+
+			game.Server.Player["adventure_clubs"]["club_id"] = null;
+			Get<AdventureClubsService>().MyClubId = 0;
+		}
+
+		[Fact]
+		public void TournamentSeasonIsTheFirstNotEndedAndRanksMapToTheirRewardTiers()
+		{
+			var tournaments = Get<TournamentService>();
+			var rewards = Get<IConfigService>().Get<TournamentConfig>().tournament_rewards_nofb;
+			rewards.Clear();
+			for (int tier = 0; tier < 4; tier++)
+				rewards.Add(new TournamentReward { ["coins"] = 100 * (4 - tier) });
+			Assert.Equal(2, tournaments.CurrentTournament.id);
+			Assert.Equal(1, tournaments.CurrentTournament.previousTournament.id);
+			Assert.Equal(new[] { 400, 400, 200, 100, 100 }, new[] { 0, 1, 3, 4, 20 }.Select(rank => tournaments.GetTournamentRewardForPosition(rank)["coins"]));
+
+			var data = Get<IGameStateService>().GameData.tournament;
+			data.id = 1;
+			data.rounds = 2;
+			Assert.True(tournaments.UserHasRewardsToClaim);
+			data.id = 2;
+			Assert.False(tournaments.UserHasRewardsToClaim);
+		}
+
+		[Theory]
+		[InlineData(100, 100, 100, 40, 5, 5)]
+		[InlineData(10, 100, 100, 10, 20, 20)]
+		[InlineData(3, 2, 1, 3, 2, 1)]
+		public void FriendPickerSplitsFiftyEightyTenTenAndFillsShortfallsInTurn(int active, int inactive, int invitable, int activeShown, int inactiveShown, int invitableShown)
+		{
+			var calculator = new MFSQuantitiesCalculator().SetRatios(new Ratios(0.8f, 0.1f, 0.1f)).SetQuantities(active, inactive, invitable);
+			calculator.Calculate(50);
+			Assert.Equal(new[] { activeShown, inactiveShown, invitableShown }, new[] { calculator.ActivePlayers, calculator.InactivePlayers, calculator.InvitablePlayers });
 		}
 	}
 }
