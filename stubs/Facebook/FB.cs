@@ -130,6 +130,15 @@ namespace Facebook.Unity
 				AccessToken.CurrentAccessToken = new AccessToken(token, userId, BasePermissions);
 			}
 
+			// Signs the test's player out again, so that the next run starts with no account.
+			public static void SignOut()
+			{
+				Player = null;
+				Friends = null;
+				Token = null;
+				AccessToken.CurrentAccessToken = null;
+			}
+
 			static JObject User(string id, string name)
 			{
 				return new JObject

@@ -23,12 +23,15 @@ namespace PearlsPeril.Tests
 
 		public GameRun()
 		{
+			// What an earlier run writes as it ends stays in its own folder.
+			Engine.Reset();
 			string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataFolder);
 			PlayerPrefs.Reload();
-			Engine.Reset();
 			// A new process of the game: nothing of an earlier run stays registered.
 			PearlsPeril.Shared.PPAdapters.SceneManager.UnregisterAll();
+			PearlsPeril.Shared.PPAdapters.Routines.PrepareForReset();
+			Alsanor.Coroutines.CoroutineRunner.Shutdown();
 			PearlsPeril.Bootstrap.GameContext.Purge();
 			// The settings point the game at this machine; each run takes a free port of its own.
 			string resources = Path.Combine(dataFolder, "Resources");

@@ -39,6 +39,7 @@ namespace PearlsPeril.Tests
 
 		public void Dispose()
 		{
+			Facebook.Unity.FB.StandIn.SignOut();
 			Game.Dispose();
 		}
 	}
