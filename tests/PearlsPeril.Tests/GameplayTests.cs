@@ -199,6 +199,8 @@ namespace PearlsPeril.Tests
 		public void AutomatedHintComesAfterInactivityOnlyWithItsTest(bool inTest, bool shown)
 		{
 			ServeHints();
+			// An error popup raised by the blank scene content pauses the game; the hint timer runs on game time.
+			UnityEngine.Time.timeScale = 1f;
 			if (inTest)
 				Context.Root.Get<IGameStateService>().GameData.ab_tests[ABTestsState.AUTOMATED_HINTS] = "on";
 			var hints = Context.Root.Get<IHintsService>();

@@ -200,7 +200,7 @@ namespace UnityEngine
 				Message(b, message, argument == null ? null : new[] { argument });
 		}
 
-		/// Destroys every object, so that a host or a test can load scene 0 afresh.
+		/// Destroys every object and sets the time scale back, so that a host or a test can load scene 0 afresh.
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.Where(o => o.transform.parent == null).ToList())
@@ -209,6 +209,7 @@ namespace UnityEngine
 			toDestroy.Clear();
 			delayed.Clear();
 			QuitRequested = false;
+			Time.timeScale = 1f;
 			SceneManager.ResetScenes();
 		}
 	}
