@@ -140,6 +140,40 @@ namespace PearlsPeril.Tests
 			Assert.False(tournaments.UserHasRewardsToClaim);
 		}
 
+		[Fact]
+		public void ClubChatListsEachPostedMessageOnceInOrderAsTheOwnDeletableOnes()
+		{
+			var clubs = Get<AdventureClubsService>();
+			Run<object>(clubs.CreateClub("Chatters", "We talk", MembershipType.Open, "crest_1"));
+			var chat = Get<PearlsPeril.AdventureClubs.Chat.AdventureClubsChatService>();
+			IList<PearlsPeril.AdventureClubs.Chat.IChatMessage> shown = null;
+			chat.OnRenderMessages.AddListener((list, forward) => shown = list);
+
+			Run<object>(chat.SendMessage("Hello club"));
+			Run<object>(chat.SendMessage("Anyone here?"));
+			Run<object>(chat.LoadNewMessages());
+			var own = shown.Cast<PearlsPeril.AdventureClubs.Chat.MemberMessage>().ToList();
+			Assert.Equal(new[] { "Hello club", "Anyone here?" }, own.Select(m => m.Message));
+			Assert.All(own, m => Assert.True(m.CanDelete));
+
+			var club = clubs.GetClub(clubs.MyClubId);
+			Run<object>(clubs.LeaveClub(club, clubs.GetPlayerMemberModelOrNull(club)));
+		}
+
+		[Fact]
+		public void SceneLeaderboardRanksFriendsWithAScoreAndThePlayerByHighscore()
+		{
+			FB.StandIn.SignIn(Get<IPlayerPrefsService>().Auth.userId, "Ann Lee", "token1", "[{ id: '200', name: 'Bo Li', first_name: 'Bo', picture: { data: { url: 'http://pic/200', is_silhouette: false } } }]");
+			Get<IGameStateService>().GameData.scenes.Single(s => s.id == "01-01-01").hscore = 500;
+			var highscores = new[] { new PearlsPeril.Backend.HOSceneHighscoreEntry { uid = 200, hscore = 800 }, new PearlsPeril.Backend.HOSceneHighscoreEntry { uid = 201, hscore = 0 } };
+			var board = Get<PearlsPeril.Leaderboard.HOLeaderboardService>().LoadEntries("01-01-01", highscores);
+			Assert.True(game.RunUntil(() => board.Completed));
+			FB.StandIn.SignIn(Get<IPlayerPrefsService>().Auth.userId, "Ann Lee", "token1", "[]");
+
+			Assert.Equal(new[] { ("Bo", 800, 1u), ("Ann", 500, 2u) }, board.ReturnValue.Select(e => (e.user.first_name, e.highscore, e.index)));
+			Assert.Equal(PearlsPeril.Leaderboard.LeaderboardEntry.Type.User, board.ReturnValue[1].type);
+		}
+
 		[Theory]
 		[InlineData(100, 100, 100, 40, 5, 5)]
 		[InlineData(10, 100, 100, 10, 20, 20)]
