@@ -174,6 +174,25 @@ namespace PearlsPeril.Tests
 			Assert.Equal(PearlsPeril.Leaderboard.LeaderboardEntry.Type.User, board.ReturnValue[1].type);
 		}
 
+		[Fact]
+		public void EllaRixInterstitialLoadsShowsAndOnDismissalHandsControlBackAndStopsTheFlyIn()
+		{
+			var ellaRix = (PearlsPeril.EllaRix.EllaRixInterstitialService)Get<PearlsPeril.EllaRix.IEllaRixInterstitialService>();
+			int returns = 0;
+			ellaRix.OnReturnControl += () => returns++;
+			MoPub.StandIn.FillNextRequest();
+			ellaRix.RequestInterstitial();
+			Assert.True(game.RunUntil(() => ellaRix.IsXLinkInterstitialReady()));
+			ellaRix.ShowInterstitial();
+			Assert.True(game.RunUntil(() => ellaRix.IsDismissed));
+			Assert.Equal((PearlsPeril.EllaRix.EllaRixInterstitialService.State.Idle, 1), (ellaRix.InterstitialState, returns));
+
+			ellaRix.RequestInterstitial();
+			Assert.True(game.RunUntil(() => ellaRix.InterstitialState == PearlsPeril.EllaRix.EllaRixInterstitialService.State.InterstitialFailed));
+			Assert.Equal(2, returns);
+			ellaRix.IsDismissed = false;
+		}
+
 		[Theory]
 		[InlineData(100, 100, 100, 40, 5, 5)]
 		[InlineData(10, 100, 100, 10, 20, 20)]
