@@ -16,7 +16,8 @@ using Xunit;
 namespace PearlsPeril.Tests
 {
 	// One player's game, booted once through login (a second boot in one process does not reach login yet), signed in
-	// to Facebook, with the social features on and the club services started as the bootstrap starts them.
+	// to Facebook, with the social features on, a club costing 100 coins (its price is kept from the first read) and the club
+	// services started as the bootstrap starts them.
 	public sealed class SocialGame : System.IDisposable
 	{
 		public readonly GameRun Game = new GameRun();
@@ -28,6 +29,7 @@ namespace PearlsPeril.Tests
 			Game.Press("playButton");
 			Assert.True(Game.RunUntil(() => PPContext.Root.Get<IGameStateService>().GameData != null));
 			var features = PPContext.Root.Get<IConfigService>().Get<FeaturesConfig>();
+			PPContext.Root.Get<IConfigService>().Get<AdventureClubsConfig>().family_creation_cost = 100;
 			features.AddRange(new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS }.Select(f => new FeatureConfigEntry { id = f.FeatureId, enabled = true }));
 			FB.StandIn.SignIn(PPContext.Root.Get<IPlayerPrefsService>().Auth.userId, "Ann Lee", "token1", "[]");
 			var setup = PPContext.Root.Get<FacebookService>().FacebookUserSetup();
@@ -85,7 +87,6 @@ namespace PearlsPeril.Tests
 		[Fact]
 		public void CreatingAClubChargesItsCostAndLeavingClearsTheClubAndTheQuestProgress()
 		{
-			Get<IConfigService>().Get<AdventureClubsConfig>().family_creation_cost = 100;
 			var clubs = Get<AdventureClubsService>();
 			var gameData = Get<IGameStateService>().GameData;
 			int coins = gameData.coins;
@@ -191,6 +192,20 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => ellaRix.InterstitialState == PearlsPeril.EllaRix.EllaRixInterstitialService.State.InterstitialFailed));
 			Assert.Equal(2, returns);
 			ellaRix.IsDismissed = false;
+		}
+
+		[Fact]
+		public void BrowsingListsTheClubAndViewingItShowsItsHeadAsAMemberWithTheFacebookProfile()
+		{
+			var clubs = Get<AdventureClubsService>();
+			Run<object>(clubs.CreateClub("Browsers", "We look", MembershipType.Open, "crest_2"));
+			var listed = Run<Dictionary<int, AdventureClubModel>>(clubs.GetAdventureClubs(true));
+			Assert.Equal(("Browsers", MembershipType.Open), (listed[1].Name, listed[1].MembershipMode));
+
+			var club = Run<AdventureClubModel>(clubs.GetClubDetail(1));
+			var member = Assert.Single(club.Members);
+			Assert.Equal((club.HeadId, "Ann Lee"), (member.UID, member.FBUser.name));
+			Run<object>(clubs.LeaveClub(club, member));
 		}
 
 		[Theory]
