@@ -208,6 +208,27 @@ namespace PearlsPeril.Tests
 			Run<object>(clubs.LeaveClub(club, member));
 		}
 
+		[Fact]
+		public void CollectionItemsAskedOfFriendsArriveOnceOwnedAndADueDeliveryIsAddedAndSentToTheServer()
+		{
+			var model = Get<PearlsPeril.Collections.CollectionsModel>();
+			var items = Get<PearlsPeril.Collections.CollectionsItemController>();
+			items.StoreRequestedItem("shell");
+			items.StoreRequestedItem("coral");
+			Get<IGameStateService>().GameData.collection_inventory.items["shell"] = 1;
+			items.ScheduleCollectionItemDelivery("pearl", "sea");
+			items.ScheduleCollectionItemDelivery("coral", "sea");
+			model.GetPendingDelivery().delivery_at -= 1;
+
+			items.InitializeItems();
+			Assert.Equal(new[] { true, false, true }, new[] { "shell", "coral", "pearl" }.Select(model.IsNewItem));
+			Assert.Equal(new[] { "coral" }, Get<IPlayerPrefsService>().Data.collectionsInfo.requestedItems);
+			Assert.Equal((false, 1), (model.HasPendingDelivery, Get<IGameStateService>().GameData.collection_inventory.items["pearl"]));
+			Assert.True(game.RunUntil(() => (int?)game.Server.Player["collection_inventory"]["items"]["pearl"] == 1));
+			Get<IPlayerPrefsService>().Save(data => data.collectionsInfo.requestedItems.Clear());
+			model.ClearNewItems();
+		}
+
 		[Theory]
 		[InlineData(100, 100, 100, 40, 5, 5)]
 		[InlineData(10, 100, 100, 10, 20, 20)]
