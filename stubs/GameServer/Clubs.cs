@@ -47,6 +47,11 @@ namespace GameServer
 						membership["club_id"] = null;
 					}
 					return Ok;
+				case "adventure_clubs/join":
+					if (club == null || myClub != null || (int)d["club_id"] != (int)club["club_id"]) return new { success = false, my_club_id = myClub };
+					bool auto = (string)club["membership_mode"] == "auto_open";
+					if (auto) membership["club_id"] = club["club_id"];
+					return new { success = true, my_club_id = (int?)membership["club_id"], join_request_id = auto ? null : "join_1", name = club["name"], crest_id = club["crest_id"], membership_mode = club["membership_mode"] };
 				case "adventure_clubs_chat/get_messages":
 				case "adventure_clubs_chat/post_message":
 					if (messages == null) return new { success = false, reason = "not in a club", my_club_id = myClub };
@@ -81,7 +86,7 @@ namespace GameServer
 				case "adventure_clubs_requests/send_invites":
 					return new { success = true, my_club_id = myClub };
 			}
-			return route.StartsWith("adventure_clubs_quest") || route == "adventure_clubs/join" ? new { success = false, my_club_id = myClub } : Ok;
+			return route.StartsWith("adventure_clubs_quest") ? new { success = false, my_club_id = myClub } : Ok;
 		}
 
 		object Summary()

@@ -229,6 +229,21 @@ namespace PearlsPeril.Tests
 			model.ClearNewItems();
 		}
 
+		[Fact]
+		public void JoiningAnOpenClubMakesItThePlayersClub()
+		{
+			var clubs = Get<AdventureClubsService>();
+			Run<object>(clubs.CreateClub("Open Doors", "Come in", MembershipType.Open, "crest_3"));
+			game.Server.Player["adventure_clubs"]["club_id"] = null;
+			clubs.MyClubId = 0;
+
+			Run<object>(clubs.SendJoinRequest(1, false));
+			Assert.Equal((1, 1), (clubs.MyClubId, (int)game.Server.Player["adventure_clubs"]["club_id"]));
+			var club = clubs.GetClub(1);
+			Assert.Equal("Open Doors", club.Name);
+			Run<object>(clubs.LeaveClub(club, new AdventureClubMemberModel { UID = Get<IPlayerPrefsService>().Auth.userId }));
+		}
+
 		[Theory]
 		[InlineData(100, 100, 100, 40, 5, 5)]
 		[InlineData(10, 100, 100, 10, 20, 20)]
