@@ -355,6 +355,62 @@ namespace PearlsPeril.Tests
 		}
 	
 		[Fact]
+		public void B12_TextsFillTheirPlaceholdersAndIconsAndAMissingKeyShowsItself()
+		{
+			using (var game = new GameRun())
+			{
+				var localization = CreateContext().Get<ILocalizationService>();
+				localization.Init(new Dictionary<string, string> { { "hello", "Hi {name}, [[cash_icon]] {n}" } });
+				Assert.Equal("Hi Ann, <sprite name=\"cash\"> 3", localization.GetText("hello", new LocaParam("name", "Ann"), new LocaParam("n", 3)));
+				Assert.Equal("missing.key", localization.GetText("missing.key"));
+				Assert.Equal(AlsanorSystemLanguage.English, localization.Language);
+			}
+		}
+
+		[Fact]
+		public void B16_AnUnexpectedServerErrorShowsThePopupWhoseButtonRestartsTheGame()
+		{
+			using (var game = new GameRun())
+			using (var backend = new Backend())
+			{
+				var service = ContextOn(backend, BootstrappedContext(game)).Get<IGeneralBackendService>();
+				var context = PPContext.Root;
+				backend.Replies.Enqueue((400, "no such scene"));
+				service.FinishDailyPuzzle("s1", 1, "gold", "r");
+				Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Any(t => t.text == "popup.android.exception.description")));
+				Assert.Equal(0f, Time.timeScale);
+				game.Press("leftButton");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("Login")));
+				Assert.NotSame(context, PPContext.Root);
+				Assert.Equal(1f, Time.timeScale);
+			}
+		}
+
+		[Fact]
+		public void F9_ClaimingAMissionTellsTheServerGivesItsRewardAndMovesToTheNext()
+		{
+			using (var game = new GameRun())
+			using (var backend = new Backend())
+			{
+				var context = ContextOn(backend, PlayerContext(0, 0, 0, 0));
+				context.Get<IConfigService>().Init(EnergyConfigJson.Substring(0, EnergyConfigJson.Length - 1) + ",\"missions_config\":{\"default\":[{\"id\":1,\"reward\":{\"coins\":50},\"tasks\":[]},{\"id\":2,\"reward\":{\"cash\":5},\"tasks\":[]}]}}");
+				var missions = context.Get<MissionService>();
+				Mission claimed = null, next = null;
+				missions.missionClaimed.AddListener((c, n) => { claimed = c; next = n; });
+				Assert.Equal(1, missions.CurrentMission.Id);
+				missions.ClaimCurrentMission();
+				Assert.True(game.RunUntil(() => backend.Requests.Count > 0));
+				Assert.Equal("/sid/1/mission/claim_reward", backend.Requests.Single().path);
+				Assert.Contains("1", backend.Requests.Single().form["data"]);
+				Assert.Equal((1, 2, 1), (context.Get<IGameStateService>().GameData.mission, next.Id, claimed.Id));
+				Assert.Equal(50, context.Get<IResourceManager>().Coins);
+				missions.ClaimCurrentMission();
+				Assert.False(missions.HasMoreMissions);
+				Assert.Null(missions.CurrentMission);
+			}
+		}
+
+		[Fact]
 		public void B13_B14_WithoutASignedInGameServiceTrackingLeavesItsIdOut()
 		{
 			using (var game = new GameRun())
