@@ -117,6 +117,59 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void B2_TheFacebookButtonLogsTheFacebookPlayerInThroughFbinitAndFbsetup()
+		{
+			try
+			{
+				using (var game = new GameRun())
+				{
+					var requests = new ConcurrentQueue<string>();
+					game.Server.Logged += requests.Enqueue;
+					game.Boot();
+					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
+					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[]");
+					game.Press("facebookButton");
+					Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+					Assert.Equal(new[] { "/android/fbinit", "/android/fbsetup" }, requests.Select(r => r.Split(' ')[1]).Where(r => r.StartsWith("/android/fb")));
+					Assert.Equal("fb1", PPContext.Root.Get<IPlayerPrefsService>().Auth.userId);
+					Assert.False(PPContext.Root.Get<IAuthenticationService>().HasMergebleState);
+				}
+			}
+			finally
+			{
+				Facebook.Unity.FB.StandIn.SignOut();
+			}
+		}
+
+		[Theory]
+		[InlineData(4, 3, true)]
+		[InlineData(0, 3, false)]
+		[InlineData(4, 0, false)]
+		public void B2_ADevicePlayerSignedInToFacebookIsOfferedAMergeOnlyWhenBothHaveProgress(int scenesPlayed, int devicePrestige, bool merge)
+		{
+			try
+			{
+				using (var game = new GameRun())
+				{
+					game.Boot();
+					game.Press("playButton");
+					Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+					game.Server.Player["scenes_played"] = scenesPlayed;
+					game.Server.Player["prestige"] = devicePrestige;
+					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[]");
+					BootstrapRoot.Restart();
+					Assert.True(game.RunUntil(() => PPContext.Root.Get<IPlayerPrefsService>().Auth.userId == "fb1" && PPContext.Root.Get<IGameStateService>().GameData != null));
+					Assert.Equal(merge, PPContext.Root.Get<IAuthenticationService>().HasMergebleState);
+					Assert.Equal(devicePrestige, PPContext.Root.Get<IPlayerPrefsService>().Data.deviceUserPrestige);
+				}
+			}
+			finally
+			{
+				Facebook.Unity.FB.StandIn.SignOut();
+			}
+		}
+
+		[Fact]
 		public void B3_RequestsAreSignedSerializedAndCarryTheVersion()
 		{
 			using (var game = new GameRun())
@@ -407,6 +460,38 @@ namespace PearlsPeril.Tests
 				missions.ClaimCurrentMission();
 				Assert.False(missions.HasMoreMissions);
 				Assert.Null(missions.CurrentMission);
+			}
+		}
+
+		[Fact]
+		public void F11_AFacebookPlayersFriendsLoadOnceAndUnknownIdsAreAskedOfTheGraph()
+		{
+			try
+			{
+				using (var game = new GameRun())
+				{
+					game.Boot();
+					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
+					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[{\"id\":\"f1\",\"name\":\"Bo Ek\",\"picture\":{\"data\":{\"is_silhouette\":false,\"url\":\"p1\"}}},{\"id\":\"f2\",\"name\":\"Cy Lu\",\"picture\":{\"data\":{\"is_silhouette\":false,\"url\":\"p2\"}}}]");
+					game.Press("facebookButton");
+					Assert.True(game.RunUntil(() => PPContext.Root.Get<IGameStateService>().GameData != null));
+					var friends = PPContext.Root.Get<FriendsService>();
+					var first = friends.GetFacebookFriends();
+					var second = friends.GetFacebookFriends();
+					Assert.True(game.RunUntil(() => second.Completed));
+					Assert.Equal(new[] { "f1", "f2" }, first.ReturnValue.Select(f => f.id));
+					Assert.Same(first.ReturnValue, second.ReturnValue);
+					var users = friends.GetFacebookUsersForIds(new List<string> { "zz", "f2" });
+					Assert.True(game.RunUntil(() => users.Completed));
+					Assert.Equal(new[] { "f2" }, users.ReturnValue.Select(f => f.id));
+					var backendFriends = friends.GetBackendFriends();
+					Assert.True(game.RunUntil(() => backendFriends.Completed));
+					Assert.Empty(backendFriends.ReturnValue);
+				}
+			}
+			finally
+			{
+				Facebook.Unity.FB.StandIn.SignOut();
 			}
 		}
 
