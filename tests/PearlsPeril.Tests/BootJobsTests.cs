@@ -117,6 +117,59 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void B2_TheFacebookButtonLogsTheFacebookPlayerInThroughFbinitAndFbsetup()
+		{
+			try
+			{
+				using (var game = new GameRun())
+				{
+					var requests = new ConcurrentQueue<string>();
+					game.Server.Logged += requests.Enqueue;
+					game.Boot();
+					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
+					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[]");
+					game.Press("facebookButton");
+					Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+					Assert.Equal(new[] { "/android/fbinit", "/android/fbsetup" }, requests.Select(r => r.Split(' ')[1]).Where(r => r.StartsWith("/android/fb")));
+					Assert.Equal("fb1", PPContext.Root.Get<IPlayerPrefsService>().Auth.userId);
+					Assert.False(PPContext.Root.Get<IAuthenticationService>().HasMergebleState);
+				}
+			}
+			finally
+			{
+				Facebook.Unity.FB.StandIn.SignOut();
+			}
+		}
+
+		[Theory]
+		[InlineData(4, 3, true)]
+		[InlineData(0, 3, false)]
+		[InlineData(4, 0, false)]
+		public void B2_ADevicePlayerSignedInToFacebookIsOfferedAMergeOnlyWhenBothHaveProgress(int scenesPlayed, int devicePrestige, bool merge)
+		{
+			try
+			{
+				using (var game = new GameRun())
+				{
+					game.Boot();
+					game.Press("playButton");
+					Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+					game.Server.Player["scenes_played"] = scenesPlayed;
+					game.Server.Player["prestige"] = devicePrestige;
+					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[]");
+					BootstrapRoot.Restart();
+					Assert.True(game.RunUntil(() => PPContext.Root.Get<IPlayerPrefsService>().Auth.userId == "fb1" && PPContext.Root.Get<IGameStateService>().GameData != null));
+					Assert.Equal(merge, PPContext.Root.Get<IAuthenticationService>().HasMergebleState);
+					Assert.Equal(devicePrestige, PPContext.Root.Get<IPlayerPrefsService>().Data.deviceUserPrestige);
+				}
+			}
+			finally
+			{
+				Facebook.Unity.FB.StandIn.SignOut();
+			}
+		}
+
+		[Fact]
 		public void B3_RequestsAreSignedSerializedAndCarryTheVersion()
 		{
 			using (var game = new GameRun())
@@ -354,6 +407,94 @@ namespace PearlsPeril.Tests
 			}
 		}
 	
+		[Fact]
+		public void B12_TextsFillTheirPlaceholdersAndIconsAndAMissingKeyShowsItself()
+		{
+			using (var game = new GameRun())
+			{
+				var localization = CreateContext().Get<ILocalizationService>();
+				localization.Init(new Dictionary<string, string> { { "hello", "Hi {name}, [[cash_icon]] {n}" } });
+				Assert.Equal("Hi Ann, <sprite name=\"cash\"> 3", localization.GetText("hello", new LocaParam("name", "Ann"), new LocaParam("n", 3)));
+				Assert.Equal("missing.key", localization.GetText("missing.key"));
+				Assert.Equal(AlsanorSystemLanguage.English, localization.Language);
+			}
+		}
+
+		[Fact]
+		public void B16_AnUnexpectedServerErrorShowsThePopupWhoseButtonRestartsTheGame()
+		{
+			using (var game = new GameRun())
+			using (var backend = new Backend())
+			{
+				var service = ContextOn(backend, BootstrappedContext(game)).Get<IGeneralBackendService>();
+				var context = PPContext.Root;
+				backend.Replies.Enqueue((400, "no such scene"));
+				service.FinishDailyPuzzle("s1", 1, "gold", "r");
+				Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Any(t => t.text == "popup.android.exception.description")));
+				Assert.Equal(0f, Time.timeScale);
+				game.Press("leftButton");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("Login")));
+				Assert.NotSame(context, PPContext.Root);
+				Assert.Equal(1f, Time.timeScale);
+			}
+		}
+
+		[Fact]
+		public void F9_ClaimingAMissionTellsTheServerGivesItsRewardAndMovesToTheNext()
+		{
+			using (var game = new GameRun())
+			using (var backend = new Backend())
+			{
+				var context = ContextOn(backend, PlayerContext(0, 0, 0, 0));
+				context.Get<IConfigService>().Init(EnergyConfigJson.Substring(0, EnergyConfigJson.Length - 1) + ",\"missions_config\":{\"default\":[{\"id\":1,\"reward\":{\"coins\":50},\"tasks\":[]},{\"id\":2,\"reward\":{\"cash\":5},\"tasks\":[]}]}}");
+				var missions = context.Get<MissionService>();
+				Mission claimed = null, next = null;
+				missions.missionClaimed.AddListener((c, n) => { claimed = c; next = n; });
+				Assert.Equal(1, missions.CurrentMission.Id);
+				missions.ClaimCurrentMission();
+				Assert.True(game.RunUntil(() => backend.Requests.Count > 0));
+				Assert.Equal("/sid/1/mission/claim_reward", backend.Requests.Single().path);
+				Assert.Contains("1", backend.Requests.Single().form["data"]);
+				Assert.Equal((1, 2, 1), (context.Get<IGameStateService>().GameData.mission, next.Id, claimed.Id));
+				Assert.Equal(50, context.Get<IResourceManager>().Coins);
+				missions.ClaimCurrentMission();
+				Assert.False(missions.HasMoreMissions);
+				Assert.Null(missions.CurrentMission);
+			}
+		}
+
+		[Fact]
+		public void F11_AFacebookPlayersFriendsLoadOnceAndUnknownIdsAreAskedOfTheGraph()
+		{
+			try
+			{
+				using (var game = new GameRun())
+				{
+					game.Boot();
+					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
+					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[{\"id\":\"f1\",\"name\":\"Bo Ek\",\"picture\":{\"data\":{\"is_silhouette\":false,\"url\":\"p1\"}}},{\"id\":\"f2\",\"name\":\"Cy Lu\",\"picture\":{\"data\":{\"is_silhouette\":false,\"url\":\"p2\"}}}]");
+					game.Press("facebookButton");
+					Assert.True(game.RunUntil(() => PPContext.Root.Get<IGameStateService>().GameData != null));
+					var friends = PPContext.Root.Get<FriendsService>();
+					var first = friends.GetFacebookFriends();
+					var second = friends.GetFacebookFriends();
+					Assert.True(game.RunUntil(() => second.Completed));
+					Assert.Equal(new[] { "f1", "f2" }, first.ReturnValue.Select(f => f.id));
+					Assert.Same(first.ReturnValue, second.ReturnValue);
+					var users = friends.GetFacebookUsersForIds(new List<string> { "zz", "f2" });
+					Assert.True(game.RunUntil(() => users.Completed));
+					Assert.Equal(new[] { "f2" }, users.ReturnValue.Select(f => f.id));
+					var backendFriends = friends.GetBackendFriends();
+					Assert.True(game.RunUntil(() => backendFriends.Completed));
+					Assert.Empty(backendFriends.ReturnValue);
+				}
+			}
+			finally
+			{
+				Facebook.Unity.FB.StandIn.SignOut();
+			}
+		}
+
 		[Fact]
 		public void B13_B14_WithoutASignedInGameServiceTrackingLeavesItsIdOut()
 		{
