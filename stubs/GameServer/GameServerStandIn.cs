@@ -70,6 +70,7 @@ namespace GameServer
 			{
 				var request = context.Request;
 				var form = HttpUtility.ParseQueryString(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd());
+				form.Add(request.QueryString);
 				lock (gate) body = Route(request.HttpMethod, request.Url.AbsolutePath, form);
 			}
 			catch (Refusal refusal)
@@ -102,6 +103,7 @@ namespace GameServer
 				if (path == ConfigPath) return config.ToString(Formatting.None);
 				if (path == ManifestPath) return Manifest();
 				if (path.StartsWith("/assets/") && ServerData.Assets.TryGetValue(path.Substring(8), out string asset)) return asset;
+				if (path.StartsWith("/predictions/")) return PredictionsReply(path.Substring(13), form["name"]);
 				throw new Refusal(404, "no such file");
 			}
 			switch (path)
@@ -193,6 +195,15 @@ namespace GameServer
 				["user"] = player, ["auto_sales"] = new JArray(), ["activity_segment"] = 0, ["ab_tests"] = abTests, ["buyer_segment"] = 0,
 				["days_since_install"] = days, ["last_purchase"] = 0, ["last_purchase_amount"] = 0, ["money_spent_total"] = 0,
 			};
+		}
+
+		/// The prediction host's models for this player, name to value; a test's own call may set them.
+		public readonly Dictionary<string, string> Predictions = new Dictionary<string, string>();
+
+		string PredictionsReply(string id, string name)
+		{
+			var models = id == playerId ? Predictions.Where(p => name == null || p.Key == name).Select(p => new { name = p.Key, value = p.Value }).ToArray() : new object[0];
+			return JsonConvert.SerializeObject(new { time = Now, models });
 		}
 
 		/// The config it serves; a test's own call may change it before the game downloads it.

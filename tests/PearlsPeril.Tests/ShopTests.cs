@@ -46,13 +46,14 @@ namespace PearlsPeril.Tests
 			public readonly StartResponseData Start;
 			readonly ShopRunner runner;
 
-			public Shop(Action<JObject> player = null)
+			public Shop(Action<JObject> player = null, Action<JObject> config = null)
 			{
 				var bootstrap = new GameObject("Bootstrap");
 				bootstrap.SetActive(false);
 				GameContext.Create(bootstrap.AddComponent<BootstrapRoot>());
 				Context = PPContext.Root;
 				runner = new GameObject("ShopRunner").AddComponent<ShopRunner>();
+				config?.Invoke(Run.Server.Config);
 				Wait(Context.Get<IBootstrapper>().Bootstrap());
 				Wait(Context.Get<IConfigService>().Load(Context.Get<IBootstrapModel>().ConfigBackendUrl));
 				player?.Invoke(Run.Server.Player);
@@ -212,6 +213,38 @@ namespace PearlsPeril.Tests
 				shop.Frames();
 				Assert.False(interstitials.IsInterstitialLoaded());
 				Assert.Equal(1, shop.Get<IPlayerPrefsService>().Data.interstitials.interstitialsShownCount);
+			}
+		}
+
+		// The boot asks the prediction host for this player's models by name and stores each; a name it has no model for is stored as unreachable.
+		[Fact]
+		public void S10Magic8BallPredictionsAreFetchedAndStored()
+		{
+			using (var shop = new Shop())
+			{
+				shop.Run.Server.Predictions["spender_segments"] = "whale";
+				var retrieve = shop.Get<RetrieveMagic8BallPrediction>();
+				shop.Wait(retrieve.Execute<IBuyerSegmentationModel>("spender_segments"));
+				shop.Wait(retrieve.Execute<ITargetedOffersService>("energy_conversion"));
+				Assert.Equal("whale", shop.Get<IBuyerSegmentationModel>().RawSegmentationData);
+				Assert.Equal("none-not-reachable", shop.Get<ITargetedOffersService>().TargetedOfferId);
+			}
+		}
+
+		// The prompt is due at the configured chapter; "remind me" moves it to the next configured chapter, "no" stops it.
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void S14RatingPromptIsDueAtTheConfiguredChapterUntilPutOff(bool remindMe)
+		{
+			using (var shop = new Shop(config: c => c["rating_filter"]["standard"]["chapters"] = new JArray(1, 3)))
+			{
+				var rating = shop.Get<PearlsPeril.RatingFilter.IRatingFilterService>();
+				Assert.True(rating.IsPending);
+				rating.UpdateRatingFilterInfo(remindMe);
+				Assert.False(rating.IsPending);
+				Assert.Equal(remindMe ? 1 : 0, shop.Get<IPlayerPrefsService>().Data.ratingFilterInfo.index);
+				Assert.Equal(!remindMe, shop.Get<IPlayerPrefsService>().Data.ratingFilterInfo.stopAsking);
 			}
 		}
 }
