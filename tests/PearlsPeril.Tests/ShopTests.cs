@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using PearlsPeril.Bootstrap;
 using PearlsPeril.BoosterTokens;
 using PearlsPeril.Config;
+using PearlsPeril.DailyDeals;
 using PearlsPeril.EnergyShop;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
@@ -245,6 +246,30 @@ namespace PearlsPeril.Tests
 				Assert.False(rating.IsPending);
 				Assert.Equal(remindMe ? 1 : 0, shop.Get<IPlayerPrefsService>().Data.ratingFilterInfo.index);
 				Assert.Equal(!remindMe, shop.Get<IPlayerPrefsService>().Data.ratingFilterInfo.stopAsking);
+			}
+		}
+
+		// Once the island's items are loaded, the feature (with its A/B test) asks the prediction host for today's offer;
+		// bought earlier today, the deal is sold out. A disabled feature wins and asks nothing.
+		[Theory]
+		[InlineData(true, DailyDealStatus.SoldOut)]
+		[InlineData(false, DailyDealStatus.Disabled)]
+		public void S4DailyDealComesFromThePredictionAndSellsOut(bool enabled, DailyDealStatus expected)
+		{
+			using (var shop = new Shop(player => PPContext.Root.Get<IPlayerPrefsService>().Data.debugInfo.abtests["daily_deals"] = "on", config =>
+			{
+				config["features"]["standard"] = JArray.Parse("[{\"id\":\"daily_deals\",\"enabled\":" + (enabled ? "true" : "false") + "}]");
+				config["daily_deal_offers"]["standard"] = JArray.Parse("[{\"offer_id\":7,\"bundle_id\":\"coins_1\",\"bonus_type\":\"cash\",\"bonus_subtype\":\"cash\",\"bonus_amount\":5}]");
+			}))
+			{
+				shop.Run.Server.Predictions["daily_deals"] = "{\"offer_id\":7}";
+				var model = shop.Get<IDailyDealModel>();
+				StartStore(shop);
+				shop.Get<IDailyDealController>().SetTimeOfPurchase();
+				shop.Get<PearlsPeril.Island.IIsoLoaderService>().DispatchFinishedLoadingIso();
+				Assert.True(shop.Run.RunUntil(() => model.DailyDeal.Status == expected));
+				Assert.Equal(enabled ? 7 : 0, model.OfferId);
+				Assert.Equal(enabled, model.IsTicking);
 			}
 		}
 }
