@@ -1,4 +1,5 @@
 // Stand-in for the game's server: the session routes, which read the player's state and apply the writes to it.
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -8,6 +9,10 @@ namespace GameServer
 	public partial class GameServerStandIn
 	{
 		const string Ok = "true";
+
+		/// The gift codes it knows, each with the currencies it grants once; a test's own call may add them.
+		public readonly Dictionary<string, Dictionary<string, int>> Gifts = new Dictionary<string, Dictionary<string, int>>();
+		readonly HashSet<string> claimedGifts = new HashSet<string>();
 
 		object Session(string route, JObject d, NameValueCollection form)
 		{
@@ -173,7 +178,10 @@ namespace GameServer
 				case "android/verify_receipt":
 					return new { success = false, old_receipt = false, reason = "receipt not verified", reservations = new object[0] };
 				case "gifts/claim":
-					return new { changes = new object(), error = "unknown code" };
+					if (!Gifts.TryGetValue((string)d["code"] ?? "", out var gift)) return new { changes = new object(), error = "unknown code" };
+					if (!claimedGifts.Add((string)d["code"])) return new { changes = new object(), error = "already redeemed" };
+					foreach (var change in gift) Add(change.Key, change.Value);
+					return new { changes = gift };
 				case "tournament/finish_scene":
 					return new { video_ads_available = false };
 				case "tournament/reward":

@@ -16,6 +16,9 @@ using PearlsPeril.Shared;
 using PearlsPeril.Shop;
 using PearlsPeril.Shop.TargettedOffers;
 using PearlsPeril.Magic8Ball;
+using PearlsPeril.MobileGifting;
+using PearlsPeril.Backend;
+using Alsanor.Coroutines;
 using PearlsPeril.Localization;
 using PearlsPeril.Tracking;
 using UnityEngine;
@@ -270,6 +273,33 @@ namespace PearlsPeril.Tests
 				Assert.True(shop.Run.RunUntil(() => model.DailyDeal.Status == expected));
 				Assert.Equal(enabled ? 7 : 0, model.OfferId);
 				Assert.Equal(enabled, model.IsTicking);
+			}
+		}
+
+		// A gift link is claimed on the server once: the first claim brings its changes, a repeat or an unknown code is
+		// refused with its reason; the stored link is spent either way.
+		[Fact]
+		public void S16GiftLinkIsRedeemedOnce()
+		{
+			using (var shop = new Shop())
+			{
+				shop.Run.Server.Gifts["GIFT1"] = new System.Collections.Generic.Dictionary<string, int> { ["coins"] = 100 };
+				var gifting = shop.Get<IMobileGiftingService>();
+				GiftRedeemResponse Redeem(string link)
+				{
+					gifting.ActiveGiftLink = link;
+					var redeem = shop.Get<IWooroutineRunner>().StartWooroutine<GiftRedeemResponse>(gifting.RedeemGiftLink());
+					shop.Wait(redeem);
+					Assert.False(gifting.HasGiftLink());
+					return redeem.ReturnValue;
+				}
+				int coins = (int)shop.Run.Server.Player["coins"];
+				var first = Redeem("GIFT1");
+				Assert.Equal(GiftRedeemResponse.InvalidationReason.None, first.invalidationReason);
+				Assert.Equal(100, first.changes["coins"]);
+				Assert.Equal(coins + 100, (int)shop.Run.Server.Player["coins"]);
+				Assert.Equal(GiftRedeemResponse.InvalidationReason.AlreadyRedeemed, Redeem("GIFT1").invalidationReason);
+				Assert.Equal(GiftRedeemResponse.InvalidationReason.InvalidCode, Redeem("GIFT2").invalidationReason);
 			}
 		}
 }
