@@ -16,6 +16,7 @@ using PearlsPeril.Shared;
 using PearlsPeril.Shop;
 using PearlsPeril.Shop.TargettedOffers;
 using PearlsPeril.Magic8Ball;
+using PearlsPeril.VideoAds;
 using PearlsPeril.MobileGifting;
 using PearlsPeril.Backend;
 using Alsanor.Coroutines;
@@ -300,6 +301,47 @@ namespace PearlsPeril.Tests
 				Assert.Equal(coins + 100, (int)shop.Run.Server.Player["coins"]);
 				Assert.Equal(GiftRedeemResponse.InvalidationReason.AlreadyRedeemed, Redeem("GIFT1").invalidationReason);
 				Assert.Equal(GiftRedeemResponse.InvalidationReason.InvalidCode, Redeem("GIFT2").invalidationReason);
+			}
+		}
+
+		// A watched daily video grants its reward once (here the fallback coins of an empty draw) and reports it; at the
+		// daily cap no further ad is shown.
+		[Fact]
+		public void S11DailyVideoRewardsOnceUpToTheDailyCap()
+		{
+			using (var shop = new Shop(player => player["video_ads"] = true, config =>
+			{
+				config["features"]["standard"] = JArray.Parse("[{\"id\":\"video_ads\",\"enabled\":true}]");
+				config["video_ads_config"]["standard"] = JObject.Parse("{\"daily_videos\":{\"\":{\"probability\":\"daily\",\"maxVideos\":1,\"fallbackCoins\":25}}}");
+				config["rewards_probabilities"]["standard"] = JObject.Parse("{\"probabilities\":{\"daily\":{}}}");
+			}))
+			{
+				var requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
+				shop.Run.Server.Logged += requests.Enqueue;
+				// The SDK's callbacks are static: a fresh program starts with none (earlier tests' services left theirs).
+				FyberPlugin.FyberCallback.AdAvailable = null;
+				FyberPlugin.FyberCallback.AdNotAvailable = null;
+				FyberPlugin.FyberCallback.RequestFail = null;
+				FyberPlugin.FyberCallback.AdStarted = null;
+				FyberPlugin.FyberCallback.AdFinished = null;
+				FyberPlugin.FyberCallback.NativeError = null;
+				shop.Get<IAdjustService>().Init();
+				shop.Get<IVideoAdsService>().Init();
+				var daily = shop.Get<DailyVideoAdsService>();
+				var data = shop.Get<IGameStateService>().GameData;
+				int coins = data.coins;
+				Assert.True(daily.ShouldSeeDailyAds);
+				FyberPlugin.Fyber.StandIn.FillNextRequest();
+				daily.ShowDailyAd();
+				Assert.True(shop.Run.RunUntil(() => requests.Any(r => r.Contains("video_ad/reward_user 200"))));
+				shop.Frames();
+				Assert.Equal(coins + 25, data.coins);
+				Assert.Single(data.ad_transactions);
+				Assert.False(daily.ShouldSeeDailyAds);
+				bool played = false;
+				daily.VideoIsPlaying.AddListener(playing => played |= playing);
+				daily.ShowDailyAd();
+				Assert.False(played);
 			}
 		}
 }
