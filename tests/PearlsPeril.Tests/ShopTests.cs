@@ -344,5 +344,24 @@ namespace PearlsPeril.Tests
 				Assert.False(played);
 			}
 		}
+
+		// The seasonal popup is due after the first session while a season with an affordable featured item runs, up to its end.
+		[Theory]
+		[InlineData(3600, true)]
+		[InlineData(-3600, false)]
+		public void S18SeasonalPopupIsDueWhileTheSeasonRuns(int endsIn, bool pending)
+		{
+			int end = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() + endsIn;
+			using (var shop = new Shop(player => player["session_count"] = 5, config =>
+			{
+				config["definitions_iso_config"]["standard"] = JObject.Parse("{\"active_season\":\"winter\",\"seasonal_items_end_date\":" + end + "}");
+				config["definitions_iso_items"]["standard"] = JArray.Parse("[{\"id\":\"tree\",\"shop_category\":\"featured\",\"badge_lock\":0}]");
+			}))
+			{
+				var trigger = new GameObject("SeasonalPopupTrigger").AddComponent<SeasonalPopupTrigger>();
+				shop.Context.Inject(trigger);
+				Assert.Equal(pending, trigger.IsPending);
+			}
+		}
 }
 }
