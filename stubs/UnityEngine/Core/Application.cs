@@ -50,11 +50,8 @@ namespace UnityEngine
 
 		public static int targetFrameRate { get; set; } = 60;
 
-		public static string lastOpenedUrl { get; private set; }
-
 		public static void OpenURL(string url)
 		{
-			lastOpenedUrl = url;
 			Engine.Write("OpenURL " + url, LogType.Log);
 		}
 

@@ -22,8 +22,6 @@ namespace UnityEngine
 
 		public Component GetComponent(string type) { return gameObject.GetComponent(type); }
 
-		public bool TryGetComponent<T>(out T component) { return gameObject.TryGetComponent(out component); }
-
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 
 		public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }
@@ -83,8 +81,6 @@ namespace UnityEngine
 	{
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null)
@@ -141,7 +137,5 @@ namespace UnityEngine
 					Engine.Message(this, methodName, null);
 			});
 		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

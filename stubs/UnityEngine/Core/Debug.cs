@@ -33,8 +33,6 @@ namespace UnityEngine
 
 		public static void LogError(object message, Object context) { Write(message, LogType.Error); }
 
-		public static void LogErrorFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Error); }
-
 		public static void LogException(Exception exception) { Write(exception, LogType.Exception); }
 
 		public static void LogException(Exception exception, Object context) { Write(exception, LogType.Exception); }
@@ -46,8 +44,6 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-
-		public static void Break() { }
 	}
 
 	public interface ILogger

@@ -113,8 +113,6 @@ namespace UnityEngine
 
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
 
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-
 		public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
 
 		public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }

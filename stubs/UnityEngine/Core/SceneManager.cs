@@ -69,10 +69,6 @@ namespace UnityEngine.SceneManagement
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-		public static event UnityAction<Scene> sceneUnloaded;
-
-		public static event UnityAction<Scene, Scene> activeSceneChanged;
-
 		static SceneManager() { ResetScenes(); }
 
 		internal static Scene DontDestroyScene { get; private set; }
@@ -96,17 +92,13 @@ namespace UnityEngine.SceneManagement
 
 		public static int sceneCount { get { return scenes.Values.Count(s => s.loaded) - 1; } }
 
-		public static int sceneCountInBuildSettings { get { return BuildScenes.Count; } }
-
 		public static Scene GetActiveScene() { return active; }
 
 		public static bool SetActiveScene(Scene scene)
 		{
 			if (!scene.isLoaded)
 				return false;
-			Scene previous = active;
 			active = scene;
-			activeSceneChanged?.Invoke(previous, scene);
 			return true;
 		}
 
@@ -176,7 +168,6 @@ namespace UnityEngine.SceneManagement
 			foreach (GameObject root in scene.GetRootGameObjects())
 				Engine.DestroyNow(root);
 			info.loaded = false;
-			sceneUnloaded?.Invoke(scene);
 			if (active == scene)
 				active = new Scene { handleValue = scenes.Where(p => p.Value.loaded && p.Key != DontDestroyScene.handleValue).Select(p => p.Key).LastOrDefault() };
 		}

@@ -19,10 +19,6 @@ namespace UnityEngine
 
 		public static float unscaledDeltaTime { get; private set; }
 
-		public static float smoothDeltaTime { get { return deltaTime; } }
-
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-
 		public static float timeSinceLevelLoad { get { return time - SceneManager.levelLoadTime; } }
 
 		public static int frameCount { get; private set; }

@@ -191,8 +191,6 @@ namespace UnityEngine
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
 
-		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
-
 		public Rect rect
 		{
 			get
@@ -205,17 +203,6 @@ namespace UnityEngine
 				}
 				return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
 			}
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Vector2 s = sizeDelta;
-			float extra = parent is RectTransform p ? (axis == Axis.Horizontal ? (anchorMax.x - anchorMin.x) * p.rect.width : (anchorMax.y - anchorMin.y) * p.rect.height) : 0f;
-			if (axis == Axis.Horizontal)
-				s.x = size - extra;
-			else
-				s.y = size - extra;
-			sizeDelta = s;
 		}
 
 		public void GetWorldCorners(Vector3[] fourCornersArray)
@@ -233,12 +220,6 @@ namespace UnityEngine
 			anchorMax = other.anchorMax;
 			pivot = other.pivot;
 			sizeDelta = other.sizeDelta;
-		}
-
-		public enum Axis
-		{
-			Horizontal,
-			Vertical
 		}
 	}
 }
