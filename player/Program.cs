@@ -19,7 +19,7 @@ namespace Player
 	{
 		public static void Main()
 		{
-			var server = new GameServerStandIn();
+			var server = new GameServerStandIn { StateFile = System.IO.Path.Combine(Application.persistentDataPath, "server-player.json") };
 			server.Logged += line => Console.WriteLine("[server] " + line);
 			server.Start((string)JObject.Parse(Resources.Load<TextAsset>("EnvironmentConfig").text)["backendUrl"]);
 			Engine.Logged += (message, type) => Console.WriteLine("[" + type + "] " + message);

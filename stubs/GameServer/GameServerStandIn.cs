@@ -30,6 +30,10 @@ namespace GameServer
 
 		public string Url { get; private set; }
 
+		/// The file that keeps the player between starts, as a server keeps its players; without one, the player lives
+		/// in memory only.
+		public string StateFile;
+
 		/// Each request the game made, as "METHOD path status".
 		public event Action<string> Logged;
 
@@ -37,6 +41,15 @@ namespace GameServer
 		public void Start(string url)
 		{
 			Url = url.TrimEnd('/');
+			if (File.Exists(StateFile))
+			{
+				var state = JObject.Parse(File.ReadAllText(StateFile));
+				user = state["user"] as JObject;
+				tokens.Clear();
+				foreach (var token in (JObject)state["tokens"])
+					tokens[token.Key] = (string)token.Value;
+				createdAt = (int)state["created_at"];
+			}
 			listener = new HttpListener();
 			listener.Prefixes.Add(Url + "/");
 			listener.Start();
@@ -71,7 +84,12 @@ namespace GameServer
 				var request = context.Request;
 				var form = HttpUtility.ParseQueryString(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd());
 				form.Add(request.QueryString);
-				lock (gate) body = Route(request.HttpMethod, request.Url.AbsolutePath, form);
+				lock (gate)
+				{
+					body = Route(request.HttpMethod, request.Url.AbsolutePath, form);
+					if (StateFile != null && request.HttpMethod == "POST")
+						File.WriteAllText(StateFile, new JObject { ["user"] = user, ["tokens"] = JObject.FromObject(tokens), ["created_at"] = createdAt }.ToString());
+				}
 			}
 			catch (Refusal refusal)
 			{

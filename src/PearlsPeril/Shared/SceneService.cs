@@ -155,7 +155,7 @@ namespace PearlsPeril.Shared {
 				var previousUnlockAmount = lastScenePlayedIndex != -1 ? scenesConfig.scenes[lastScenePlayedIndex].unlock : 0;
 
 				// Skips an adventure scene when finding the next prestige threshold.
-				var nextSceneInChapterIndex = !scenesConfig.scenes[lastScenePlayedIndex + 1].IsAdventureScene ? lastScenePlayedIndex + 1 : lastScenePlayedIndex + 2;
+				var nextSceneInChapterIndex = lastScenePlayedIndex + 1 == scenesConfig.scenes.Count || !scenesConfig.scenes[lastScenePlayedIndex + 1].IsAdventureScene ? lastScenePlayedIndex + 1 : lastScenePlayedIndex + 2;
 				// Past the end of the config the next threshold is 0, which gives a non-positive
 				// target and full progress.
 				var nextUnlockAmount = nextSceneInChapterIndex < scenesConfig.scenes.Count ? scenesConfig.scenes[nextSceneInChapterIndex].unlock : 0;

@@ -213,15 +213,15 @@ namespace UnityEngine.SceneManagement
 			var go = new GameObject(rootType.Name, false, true) { scene = scene };
 			go.activeSelfValue = false;
 			Component root = go.AddComponent(rootType);
-			FillPlaceholders(root);
+			FillPlaceholders(root, 4);
 			if (SceneContent.TryGetValue(scene.name, out Action<Transform> content))
 				content(go.transform);
 			go.SetActive(true);
 		}
 
-		/// Gives each empty scene field of the root a blank object or asset of its type, as the scene's content would;
-		/// with objects false, blank assets only.
-		static void FillPlaceholders(Component root, bool objects = true)
+		/// Gives each empty scene field of the root a blank object or asset of its type, or an empty list or text, as the
+		/// scene's content would, and so on for the blank objects down to the given depth; below it, no objects.
+		static void FillPlaceholders(Component root, int depth)
 		{
 			for (Type t = root.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -229,9 +229,15 @@ namespace UnityEngine.SceneManagement
 					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.GetValue(root) != null)
 						continue;
 					Type type = field.FieldType;
-					if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract)
+					if (type.IsAbstract && typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(Object).Assembly)
+						type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract) ?? type;
+					if (type.IsArray)
+						field.SetValue(root, Array.CreateInstance(type.GetElementType(), 0));
+					else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) || type == typeof(string))
+						field.SetValue(root, type == typeof(string) ? "" : Activator.CreateInstance(type));
+					else if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract)
 						field.SetValue(root, Placeholders.Asset(type, field.Name));
-					else if (!objects)
+					else if (depth == 0)
 						continue;
 					else if (type == typeof(GameObject))
 						field.SetValue(root, Placeholder(root, field.Name, false).gameObject);
@@ -242,9 +248,8 @@ namespace UnityEngine.SceneManagement
 							field.SetValue(root, holder);
 						else
 						{
-							// One level deep: a placeholder gets blank assets, but no objects of its own.
 							Component placeholder = holder.gameObject.AddComponent(type);
-							FillPlaceholders(placeholder, false);
+							FillPlaceholders(placeholder, depth - 1);
 							field.SetValue(root, placeholder);
 						}
 					}
