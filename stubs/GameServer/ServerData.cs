@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-	static class ServerData
+	public static class ServerData
 	{
 		/// The files the game downloads besides the config: blank asset bundles, since art is not shipped.
 		public static readonly Dictionary<string, string> Assets = new Dictionary<string, string>

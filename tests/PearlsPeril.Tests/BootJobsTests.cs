@@ -408,6 +408,58 @@ namespace PearlsPeril.Tests
 		}
 	
 		[Fact]
+		public void B11_TheFirstActiveSeasonalThemeIsDownloadedOnlyAsAReturningPlayerBoots()
+		{
+			using (var game = new GameRun())
+			{
+				game.Server.Config["features"]["standard"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":\"theme\",\"enabled\":true}]");
+				var now = DateTime.UtcNow;
+				game.Server.Config["theme"]["standard"] = Newtonsoft.Json.Linq.JObject.FromObject(new { themes = new[]
+				{
+					new { id = "autumn", start = now.AddDays(-20), end = now.AddDays(-10) },
+					new { id = "winter", start = now.AddDays(-1), end = now.AddDays(1) },
+					new { id = "spring", start = now.AddDays(-2), end = now.AddDays(2) },
+				} });
+				GameServer.ServerData.Assets["themes/winter." + new MobileDevice().Resolution] = "";
+				try
+				{
+					game.Boot();
+					game.Press("playButton");
+					Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+					Assert.Equal("default", PPContext.Root.Get<PearlsPeril.Theme.ThemeService>().CurrentTheme);
+					game.Server.Player["scenes"][0]["mastery"] = 1;
+					BootstrapRoot.Restart();
+					Assert.True(game.RunUntil(() => game.SceneLoaded("Island")));
+					Assert.Equal("winter", PPContext.Root.Get<PearlsPeril.Theme.ThemeService>().CurrentTheme);
+				}
+				finally
+				{
+					GameServer.ServerData.Assets.Remove("themes/winter." + new MobileDevice().Resolution);
+				}
+			}
+		}
+
+		[Fact]
+		public void B15_TheDebugMenuMovesTheGameClockAndTheDevOverlayStaysOverEveryScene()
+		{
+			using (var game = new GameRun())
+			{
+				game.Boot();
+				game.Press("playButton");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+				Assert.NotNull(UnityEngine.Object.FindObjectOfType<DevOverlayRoot>());
+				var time = PPContext.Root.Get<IPPTime>();
+				PPAdapters.SceneManager.LoadScene<DebugMenuRoot>(true);
+				Assert.True(game.RunUntil(() => game.SceneLoaded("DebugMenu")));
+				int before = time.UtcNowEpoch;
+				game.Press("FwdOneHourButton");
+				Assert.InRange(time.UtcNowEpoch - before, 3600, 3610);
+				game.Press("BackOneMinButton");
+				Assert.InRange(time.UtcNowEpoch - before, 3540, 3550);
+			}
+		}
+
+		[Fact]
 		public void B12_TextsFillTheirPlaceholdersAndIconsAndAMissingKeyShowsItself()
 		{
 			using (var game = new GameRun())

@@ -14,6 +14,7 @@ using Alsanor.UnityFramework;
 using GameServer;
 using PearlsPeril.Config;
 using PearlsPeril.GameState;
+using PearlsPeril.GameStateServices;
 using PearlsPeril.HelpShift;
 using PearlsPeril.Shared;
 using UnityEngine;
@@ -390,5 +391,50 @@ namespace PearlsPeril.Tests
 		{
 			Assert.Throws<Exception>(() => new RewardService().GetCollectionReward("pearls", 1));
 		}
-	}
+	
+		/// Boots the game and logs a new player in on this device, on the server's config with these scenes.
+		static GameRun LoggedIn(string scenes = null)
+		{
+			var game = new GameRun();
+			if (scenes != null)
+				game.Server.Config["definitions_scenes"]["standard"]["scenes"] = Newtonsoft.Json.Linq.JArray.Parse(scenes);
+			game.Boot();
+			game.Press("playButton");
+			Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+			return game;
+		}
+
+		[Fact]
+		public void F12_IntroMusicFromTheServerLoopsOnTheMusicGroupAndSavedSettingsMuteIt()
+		{
+			using (var game = LoggedIn())
+			{
+				var audio = PPContext.Root.Get<global::Shared.Audio.AudioController>();
+				Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip.name == "epic_cinematic_intro.mp3" && s.outputAudioMixerGroup == audio.musicGroup)));
+
+				PPContext.Root.Get<IPlayerPrefsService>().Save(data => data.settings.musicOn = false);
+				audio.Init();
+				game.RunUntil(() => false, 0.2f);
+				audio.mixer.GetFloat("Music", out float music);
+				audio.mixer.GetFloat("SFX", out float effects);
+				Assert.Equal(-80f, music);
+				Assert.Equal(0f, effects);
+			}
+		}
+
+		[Fact]
+		public void F14_IslandPrestigeProgressRunsToTheNextHiddenObjectSceneAndIsFullPastTheLast()
+		{
+			using (var game = LoggedIn("""[ { "id": "01-01-01", "unlock": 0 }, { "id": "01-01-06", "unlock": 10, "type": "adventure" }, { "id": "01-02-01", "unlock": 40 } ]"""))
+			{
+				var scenes = PPContext.Root.Get<ISceneService>();
+				var data = PPContext.Root.Get<IGameStateService>().GameData;
+				data.prestige = 10;
+				Assert.Equal(0.25f, scenes.IslandPrestigeProgress);
+
+				data.max_prestige = data.prestige = 40;
+				Assert.Equal(1f, scenes.IslandPrestigeProgress);
+			}
+		}
+}
 }

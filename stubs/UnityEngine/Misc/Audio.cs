@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: audio sources, clips and mixers. Nothing sounds: a source keeps its settings
-// and never plays, a mixer keeps the values set on its exposed parameters.
+// Stand-in for the Unity engine: audio sources, clips and mixers. Nothing sounds: a source keeps its settings, and
+// as clips are blank and have no length, a looping clip plays until stopped and any other ends at once; a mixer
+// keeps the values set on its exposed parameters.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Audio;
@@ -25,11 +26,13 @@ namespace UnityEngine
 
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
-		public bool isPlaying { get { return false; } }
+		bool playing;
 
-		public void Play() { }
+		public bool isPlaying { get { return playing && loop && clip != null; } }
 
-		public void Stop() { }
+		public void Play() { playing = true; }
+
+		public void Stop() { playing = false; }
 	}
 }
 
