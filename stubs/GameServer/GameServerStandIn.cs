@@ -192,10 +192,13 @@ namespace GameServer
 			player["ab_tests"] = abTests;
 			return new JObject
 			{
-				["user"] = player, ["auto_sales"] = new JArray(), ["activity_segment"] = 0, ["ab_tests"] = abTests, ["buyer_segment"] = 0,
+				["user"] = player, ["auto_sales"] = Sales, ["activity_segment"] = 0, ["ab_tests"] = abTests, ["buyer_segment"] = 0,
 				["days_since_install"] = days, ["last_purchase"] = 0, ["last_purchase_amount"] = 0, ["money_spent_total"] = 0,
 			};
 		}
+
+		/// The sales it runs (the start reply's auto_sales); a test's own call may add them.
+		public readonly JArray Sales = new JArray();
 
 		/// The prediction host's models for this player, name to value; a test's own call may set them.
 		public readonly Dictionary<string, string> Predictions = new Dictionary<string, string>();
