@@ -166,6 +166,15 @@ namespace GameServer
 					Add((string)d["reward"], (int)d["amount"]);
 					return new { available = true };
 
+				case "purchase/add":
+					// An energy pack bought with cash (the purpose pack); other packs share the route and change nothing here.
+					var pack = (Section("energy_products")["regular"] as JArray)?.FirstOrDefault(e => (int)e["id"] == (int)d["id"]);
+					if (pack != null)
+					{
+						Add((string)pack["cost"]["currency"], -(int)pack["cost"]["amount"]);
+						Add((string)pack["reward"]["currency"], (int)pack["reward"]["amount"]);
+					}
+					return Ok;
 				case "purchase/booster_token":
 					Count((JObject)p["booster_token_inventory"], (string)d["item"], 1);
 					return Ok;
