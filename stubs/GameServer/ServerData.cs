@@ -72,6 +72,7 @@ namespace GameServer
 			"ellarix_banner": { "standard": {} },
 			"energy_products": { "standard": { "regular": [ { "id": 2, "cost": { "currency": "cash", "amount": 5 }, "reward": { "currency": "energy", "amount": 50 } } ], "two_for_one": [], "free": [], "unlimited": [ { "id": 2, "cost": { "currency": "cash", "amount": 3 }, "duration": 300 } ], "video": [] } },
 			"shops": { "standard": { "energy": { "standard_offer": [ { "product": "regular", "id": 2 }, { "product": "unlimited", "id": 2 } ] } } },
+			"xpromos": { "standard": {} },
 			"daily_deal_offers": { "standard": [] },
 			"buyer_segmentation": { "standard": {} }
 		}
