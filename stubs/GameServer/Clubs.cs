@@ -33,6 +33,7 @@ namespace GameServer
 						["chat_messages"] = new JArray(),
 					};
 					club.Merge(d["club"]);
+					challenge = quest = null;
 					membership["club_id"] = 1;
 					membership["club_created_at"] = Now;
 					return Show(1);
@@ -43,7 +44,7 @@ namespace GameServer
 				case "adventure_clubs/remove_member":
 					if ((string)d["user_id"] == playerId && myClub != null)
 					{
-						club = null;
+						club = challenge = quest = null;
 						membership["club_id"] = null;
 					}
 					return Ok;
@@ -86,7 +87,7 @@ namespace GameServer
 				case "adventure_clubs_requests/send_invites":
 					return new { success = true, my_club_id = myClub };
 			}
-			return route.StartsWith("adventure_clubs_quest") ? new { success = false, my_club_id = myClub } : Ok;
+			return route.StartsWith("adventure_clubs_quest") ? ClubQuest(route, d) : Ok;
 		}
 
 		object Summary()

@@ -89,6 +89,20 @@ namespace GameServer
 			return config;
 		}
 
+		/// The weekly team quest a club is given: a quest of three tasks, one week to reach the goal.
+		public const string QuestPlan = """
+		{
+			"theme": "jungle", "next_theme": "desert", "days": 7, "goal": 100, "rewards": { "iso_item": 2 }, "task_wait": 3600, "skips": 1,
+			"progression": [ { "score": 30, "rewards": { "unlimited_energy_5": 1 } }, { "score": 60, "rewards": { "unlimited_energy_10": 1 } } ],
+			"tasks": [
+				{ "action": "play_scenes", "goal": 3, "score": 20, "mystery_gift": { "coins": 50 }, "speedup_costs": { "cash": 2 } },
+				{ "action": "earn_coins", "goal": 500, "score": 30, "mystery_gift": { "energy": 10 }, "speedup_costs": { "cash": 3 } },
+				{ "action": "find_collection_item", "goal": 1, "score": 40, "mystery_gift": { "cash": 1 }, "speedup_costs": { "cash": 4 } }
+			],
+			"spare_tasks": [ { "action": "master_scenes", "goal": 1, "score": 25, "mystery_gift": { "coins": 80 }, "speedup_costs": { "cash": 2 } } ]
+		}
+		""";
+
 		public const string NewPlayer = """
 		{
 			"viral_gate": [], "badges": 0, "coins": 1000, "cash": 20, "prestige": 0, "max_prestige": 0,

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Alsanor.MinMVC;
+using Newtonsoft.Json.Linq;
+using PearlsPeril.AdventureClubs;
+using PearlsPeril.AdventureClubs.TLQ;
+using PearlsPeril.Backend;
+using PearlsPeril.GameState;
+using PearlsPeril.GameStateServices;
+using PearlsPeril.Shared;
+using UnityEngine;
+using Xunit;
+
+namespace PearlsPeril.Tests
+{
+	// One player's game, booted once through login and then taken to the home island (as IslandTests open it), signed in
+	// to Facebook, with the social features on and the club services started as the bootstrap starts them.
+	public sealed class SocialIslandGame : IDisposable
+	{
+		public readonly GameRun Game = new GameRun();
+
+		public SocialIslandGame()
+		{
+			Engine.Logged += (m, t) => System.IO.File.AppendAllText("/tmp/social-debug.log", t + ": " + m + "\n");
+			Game.Server.Logged += m => System.IO.File.AppendAllText("/tmp/social-debug.log", "SERVER " + m + "\n");
+			Game.Boot();
+			Assert.True(Game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "playButton")));
+			Game.Press("playButton");
+			Assert.True(Game.RunUntil(() => Game.SceneLoaded("AdvSceneCliffhanger") && PPContext.Root.Get<IGameStateService>().GameData != null));
+			PPAdapters.SceneManager.LoadScene<PearlsPeril.Island.IslandRoot>(false);
+			Assert.True(Game.RunUntil(() => Game.SceneLoaded("IslandIso") && Game.SceneLoaded("IslandUI")));
+			var features = PPContext.Root.Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Config.FeaturesConfig>();
+			features.AddRange(new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS }.Select(f => new PearlsPeril.Config.FeatureConfigEntry { id = f.FeatureId, enabled = true }));
+			Facebook.Unity.FB.StandIn.SignIn(PPContext.Root.Get<IPlayerPrefsService>().Auth.userId, "Ann Lee", "token1", "[]");
+			var setup = PPContext.Root.Get<FacebookService>().FacebookUserSetup();
+			Assert.True(Game.RunUntil(() => setup.Completed));
+			PPContext.Root.Get<AdventureClubsService>().Init();
+			PPContext.Root.Get<AdventureClubsRequestService>().Init();
+			Assert.True(Game.RunUntil(() => Game.Server.SocketOpens == 1));
+		}
+
+		public void Dispose()
+		{
+			Facebook.Unity.FB.StandIn.SignOut();
+			Game.Dispose();
+		}
+	}
+
+	public class SocialJobsTests : IClassFixture<SocialIslandGame>
+	{
+		readonly GameRun game;
+
+		public SocialJobsTests(SocialIslandGame social)
+		{
+			game = social.Game;
+			HandInCrests();
+		}
+
+		// The crest and Facebook picture sprite libraries, prefabs under Resources/SpriteLibraries that hold art (not shipped).
+		static void HandInCrests()
+		{
+			var libraries = (System.Collections.IDictionary)Field(Get<Alsanor.UguiExtensions.SpriteLibrary.ISpriteLibraryService>(), "libraries");
+			foreach (var id in new[] { Alsanor.UguiExtensions.SpriteLibrary.SpriteLibraryId.AdventureClubCrests, Alsanor.UguiExtensions.SpriteLibrary.SpriteLibraryId.FacebookPictures })
+				if (!libraries.Contains(id))
+					libraries[id] = new GameObject(id.ToString()).AddComponent<Alsanor.UguiExtensions.SpriteLibrary.SpriteLibrary>();
+		}
+
+		static T Get<T>() => PPContext.Root.Get<T>();
+
+		T Run<T>(System.Collections.IEnumerator routine)
+		{
+			var woo = Get<Alsanor.Coroutines.IWooroutineRunner>().StartWooroutine<T>(routine);
+			Assert.True(game.RunUntil(() => woo.Completed));
+			return woo.ReturnValue;
+		}
+
+		T Shown<T>() where T : UnityEngine.Object
+		{
+			T shown = null;
+			Assert.True(game.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<T>()) != null), typeof(T).Name + " never showed");
+			return shown;
+		}
+
+		// A prefab as its file would hold it: the component with each empty scene field given an object of its own (prefab
+		// fields a prefab kept out of the scene), a few levels deep.
+		static T Prefab<T>() where T : Component
+		{
+			var holder = new GameObject("Prefabs");
+			holder.SetActive(false);
+			var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+			go.transform.SetParent(holder.transform, false);
+			var component = go.AddComponent<T>();
+			Fill(component, 0);
+			return component;
+		}
+
+		internal static void Fill(Component component, int depth)
+		{
+			for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly)
+						continue;
+					if (field.GetValue(component) is Component existing && existing && existing.transform.parent == component.transform && depth <= 6 && !(existing is Transform))
+						Fill(existing, depth + 1);
+					if (field.GetValue(component) != null)
+						continue;
+					Type type = field.FieldType;
+					if (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+					{
+						field.SetValue(component, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+						continue;
+					}
+					if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract)
+					{
+						field.SetValue(component, Placeholders.Asset(type, field.Name));
+						continue;
+					}
+					if (depth > 6 || type.IsAbstract || type.ContainsGenericParameters || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+						continue;
+					var child = new GameObject(field.Name, typeof(RectTransform));
+					if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+					{
+						var kept = new GameObject(field.Name + "Holder");
+						kept.SetActive(false);
+						kept.transform.SetParent(component.transform, false);
+						child.transform.SetParent(kept.transform, false);
+					}
+					else
+						child.transform.SetParent(component.transform, false);
+					if (type == typeof(GameObject))
+						field.SetValue(component, child);
+					else if (typeof(Transform).IsAssignableFrom(type))
+						field.SetValue(component, child.transform);
+					else
+					{
+						var added = child.AddComponent(type);
+						Fill(added, depth + 1);
+						field.SetValue(component, added);
+					}
+				}
+		}
+
+		static object Field(object owner, string name) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+
+		int CreateClub(string name)
+		{
+			var clubs = Get<AdventureClubsService>();
+			if (clubs.HasClub)
+				LeaveClub();
+			Run<object>(clubs.CreateClub(name, "We quest", MembershipType.Open, "crest_1"));
+			return clubs.MyClubId;
+		}
+
+		void LeaveClub()
+		{
+			var clubs = Get<AdventureClubsService>();
+			var club = Run<AdventureClubModel>(clubs.GetClubDetail(clubs.MyClubId));
+			Run<object>(clubs.LeaveClub(club, clubs.GetPlayerMemberModelOrNull(club)));
+		}
+
+		[Fact]
+		public void QuestScreenStartsTheWeeksQuestAfterTheUnlockPopupAndShowsItsTasksRunning()
+		{
+			CreateClub("Questers");
+			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
+			var prefab = Prefab<AdventureClubsTLQView>();
+			var picture = (Component)Field(Field(prefab, "membersBarView"), "memberPicturePrefab");
+			var userPicture = new GameObject("picture", typeof(RectTransform));
+			userPicture.transform.SetParent(picture.transform, false);
+			Fill(userPicture.AddComponent<FacebookUserPicture>(), 2);
+			var view = UnityEngine.Object.Instantiate(prefab);
+
+			Shown<AdventureClubsWeeklyQuestUnlockedPopupRoot>().CloseView();
+			var fsm = (AdventureClubsTLQStateMachine)Field(view, "stateMachine");
+			Assert.True(game.RunUntil(() => fsm.State == State.QuestRunningIdle));
+			var tasks = Get<IAdventureClubsTLQService>().GetTasks();
+			Assert.Equal(new[] { "play_scenes", "earn_coins", "find_collection_item" }, tasks.Select(t => t.action));
+			Assert.Equal(new[] { "1", "2", "3" }, tasks.Select(t => t.level));
+			Assert.True((bool)game.Server.Player["adventure_clubs"]["tlq_unlocked"]);
+			Assert.Equal(3, ((System.Collections.IList)Field(Field(view, "tasksView"), "taskViews")).Count);
+
+			UnityEngine.Object.Destroy(view.gameObject);
+			LeaveClub();
+		}
+	}
+}
