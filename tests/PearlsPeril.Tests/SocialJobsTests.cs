@@ -69,6 +69,8 @@ namespace PearlsPeril.Tests
 
 		static T Get<T>() => PPContext.Root.Get<T>();
 
+		static int Now => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
 		T Run<T>(System.Collections.IEnumerator routine)
 		{
 			var woo = Get<Alsanor.Coroutines.IWooroutineRunner>().StartWooroutine<T>(routine);
@@ -166,12 +168,7 @@ namespace PearlsPeril.Tests
 		{
 			CreateClub("Questers");
 			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
-			var prefab = Prefab<AdventureClubsTLQView>();
-			var picture = (Component)Field(Field(prefab, "membersBarView"), "memberPicturePrefab");
-			var userPicture = new GameObject("picture", typeof(RectTransform));
-			userPicture.transform.SetParent(picture.transform, false);
-			Fill(userPicture.AddComponent<FacebookUserPicture>(), 2);
-			var view = UnityEngine.Object.Instantiate(prefab);
+			var view = OpenQuestScreen();
 
 			Shown<AdventureClubsWeeklyQuestUnlockedPopupRoot>().CloseView();
 			var fsm = (AdventureClubsTLQStateMachine)Field(view, "stateMachine");
@@ -183,6 +180,85 @@ namespace PearlsPeril.Tests
 			Assert.Equal(3, ((System.Collections.IList)Field(Field(view, "tasksView"), "taskViews")).Count);
 
 			UnityEngine.Object.Destroy(view.gameObject);
+			LeaveClub();
+		}
+
+		AdventureClubsTLQView OpenQuestScreen()
+		{
+			var prefab = Prefab<AdventureClubsTLQView>();
+			var picture = (Component)Field(Field(prefab, "membersBarView"), "memberPicturePrefab");
+			var userPicture = new GameObject("picture", typeof(RectTransform));
+			userPicture.transform.SetParent(picture.transform, false);
+			Fill(userPicture.AddComponent<FacebookUserPicture>(), 2);
+			return UnityEngine.Object.Instantiate(prefab);
+		}
+
+		[Fact]
+		public void ClaimingAFinishedTaskShowsItsGiftGrantsItAndCountsItsScoreForTheClub()
+		{
+			CreateClub("Claimers");
+			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
+			var tlq = Get<IAdventureClubsTLQService>();
+			Run<AdventureClubsTlqResponseData>(tlq.Start());
+			game.Server.Quest["tasks"]["1"]["current"] = 3;
+			game.Server.Quest["tasks"]["2"]["active_at"] = Now + 3600;
+			game.Server.Quest["tasks"]["3"]["active_at"] = Now - 10;
+			var view = OpenQuestScreen();
+			var fsm = (AdventureClubsTLQStateMachine)Field(view, "stateMachine");
+			Assert.True(game.RunUntil(() => fsm.State == State.QuestRunningIdle));
+			var containers = ((System.Collections.IEnumerable)Field(Field(view, "tasksView"), "taskViews")).Cast<PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.AdventureClubsTLQTaskContainerView>().ToList();
+			var states = PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskClaim;
+			Assert.True(game.RunUntil(() => containers[0].View.FSM.State == states));
+			Assert.Equal(new[] { states, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskWait, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskNormal }, containers.Select(c => c.View.FSM.State));
+
+			int coins = Get<IGameStateService>().GameData.coins;
+			int serverCoins = (int)game.Server.Player["coins"];
+			UnityEngine.EventSystems.ExecuteEvents.Execute(containers[0].View.ClaimButton.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+			Shown<AdventureClubsMysteryGiftUIRoot>().CloseView();
+			Assert.True(game.RunUntil(() => tlq.Data.challenge.overall_contribution == 20));
+			Assert.Equal((coins + 50, serverCoins + 50), (Get<IGameStateService>().GameData.coins, (int)game.Server.Player["coins"]));
+			Assert.Equal(20, tlq.GetPlayerMember().contribution);
+			var next = tlq.GetTasks().Single(t => t.level == "1");
+			Assert.Equal((0, true), (next.current, next.active_at > Now));
+
+			UnityEngine.Object.Destroy(view.gameObject);
+			LeaveClub();
+		}
+
+		[Fact]
+		public void QuestTasksAreSkippedOnceSpedUpForCashAndTheClubsTiersAndFinalRewardAreClaimed()
+		{
+			CreateClub("Skippers");
+			var tlq = Get<IAdventureClubsTLQService>();
+			Run<AdventureClubsTlqResponseData>(tlq.Start());
+			var skipped = tlq.GetTasks().Single(t => t.level == "2");
+			Assert.True(skipped.isSkippable);
+			Run<AdventureClubsTlqResponseData>(tlq.SkipTask(skipped));
+			Assert.Equal(("master_scenes", false), (tlq.GetTasks().Single(t => t.level == "2").action, tlq.Data.can_skip));
+
+			game.Server.Quest["tasks"]["2"]["active_at"] = (int)game.Server.Quest["tasks"]["2"]["active_at"] + 3600;
+			Run<AdventureClubsTlqResponseData>(tlq.Show());
+			int cash = Get<IGameStateService>().GameData.cash;
+			Run<AdventureClubsTlqResponseData>(tlq.SpeedupTask(tlq.GetTasks().Single(t => t.level == "2")));
+			Assert.True(tlq.GetTasks().Single(t => t.level == "2").active_at <= Now);
+			Assert.Equal(cash - 2, (int)game.Server.Player["cash"]);
+
+			game.Server.Challenge["overall_contribution"] = 70;
+			game.Server.Quest["tasks"]["3"]["current"] = 1;
+			Run<AdventureClubsTlqResponseData>(tlq.Show());
+			Run<object>(tlq.ClaimTaskReward(tlq.GetTasks().Single(t => t.level == "3")));
+			Assert.Equal(110, tlq.Data.challenge.overall_contribution);
+			Assert.True(tlq.IsProgressionRewardAvailableForCollection());
+			Assert.Equal(30, tlq.GetAvailableProgressionReward().score);
+			Run<AdventureClubsTlqResponseData>(tlq.ClaimProgressionReward(tlq.GetAvailableProgressionReward()));
+			Assert.False(tlq.IsProgressionRewardAvailableForCollection());
+			Assert.True(game.RunUntil(() => Get<PearlsPeril.BoosterTokens.IBoosterTokenService>().HasUnlimitedEnergyRunning));
+
+			Assert.True(tlq.IsIsoRewardCollectable());
+			Run<AdventureClubsTlqResponseData>(tlq.ClaimFinalReward());
+			Assert.False(tlq.IsIsoRewardCollectable());
+			Assert.Equal(1, (int)game.Server.Player["rewardable_iso_inventory"]["items"]["2"]);
+			Assert.Equal(1, tlq.Data.completed_challenges);
 			LeaveClub();
 		}
 	}
