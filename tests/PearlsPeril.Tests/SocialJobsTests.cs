@@ -23,8 +23,6 @@ namespace PearlsPeril.Tests
 
 		public SocialIslandGame()
 		{
-			Engine.Logged += (m, t) => System.IO.File.AppendAllText("/tmp/social-debug.log", t + ": " + m + "\n");
-			Game.Server.Logged += m => System.IO.File.AppendAllText("/tmp/social-debug.log", "SERVER " + m + "\n");
 			Game.Boot();
 			Assert.True(Game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "playButton")));
 			Game.Press("playButton");
@@ -56,6 +54,9 @@ namespace PearlsPeril.Tests
 		{
 			game = social.Game;
 			HandInCrests();
+			// What these scenes' files hold under their roots.
+			foreach (string scene in new[] { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "SimpleTutorialOverlay" })
+				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root => Fill(root.GetComponents<MonoBehaviour>().First(), 0);
 		}
 
 		// The crest and Facebook picture sprite libraries, prefabs under Resources/SpriteLibraries that hold art (not shipped).
@@ -91,6 +92,7 @@ namespace PearlsPeril.Tests
 		{
 			var holder = new GameObject("Prefabs");
 			holder.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(holder);
 			var go = new GameObject(typeof(T).Name, typeof(RectTransform));
 			go.transform.SetParent(holder.transform, false);
 			var component = go.AddComponent<T>();
@@ -185,12 +187,17 @@ namespace PearlsPeril.Tests
 
 		AdventureClubsTLQView OpenQuestScreen()
 		{
+			return UnityEngine.Object.Instantiate(OpenQuestScreenPrefab());
+		}
+
+		static AdventureClubsTLQView OpenQuestScreenPrefab()
+		{
 			var prefab = Prefab<AdventureClubsTLQView>();
 			var picture = (Component)Field(Field(prefab, "membersBarView"), "memberPicturePrefab");
 			var userPicture = new GameObject("picture", typeof(RectTransform));
 			userPicture.transform.SetParent(picture.transform, false);
 			Fill(userPicture.AddComponent<FacebookUserPicture>(), 2);
-			return UnityEngine.Object.Instantiate(prefab);
+			return prefab;
 		}
 
 		[Fact]
@@ -260,6 +267,103 @@ namespace PearlsPeril.Tests
 			Assert.Equal(1, (int)game.Server.Player["rewardable_iso_inventory"]["items"]["2"]);
 			Assert.Equal(1, tlq.Data.completed_challenges);
 			LeaveClub();
+		}
+
+		static void Set(object owner, string name, object value) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
+
+		// The clubs screen as its scene holds it: a tab per kind in the tab bar, each with the content it shows (the quest
+		// tab the team quest screen), and the landing page with its view.
+		void HandInClubsScreen()
+		{
+			var quest = OpenQuestScreenPrefab();
+			UnityEngine.SceneManagement.SceneManager.SceneContent["AdventureClubsUI"] = root =>
+			{
+				var clubsRoot = root.GetComponent<AdventureClubsUIRoot>();
+				Fill(clubsRoot, 0);
+				var navigation = clubsRoot.TabNavigation;
+				Fill(navigation, 1);
+				var group = (UnityEngine.UI.ToggleGroup)Field(navigation, "toggleGroup");
+				foreach (PearlsPeril.AdventureClubs.Components.AdventureClubTabType type in Enum.GetValues(typeof(PearlsPeril.AdventureClubs.Components.AdventureClubTabType)))
+				{
+					var tabObject = new GameObject(type + "Tab", typeof(RectTransform));
+					tabObject.transform.SetParent(navigation.transform, false);
+					var tab = tabObject.AddComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>();
+					Fill(tab, 2);
+					Set(tab, "tabType", type);
+					((UnityEngine.UI.Toggle)Field(tab, "toggle")).group = group;
+					var content = type == PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest ? quest.gameObject : new GameObject(type + "Content", typeof(RectTransform));
+					content.transform.SetParent(quest.transform.parent, false);
+					Set(tab, "contentPrefab", content);
+				}
+				var landing = (GameObject)Field(clubsRoot, "landingPage");
+				Fill(landing.AddComponent<PearlsPeril.AdventureClubs.Scripts.LandingPage.AdventureClubsLandingPageView>(), 1);
+				Fill((Component)Field(clubsRoot, "inboxButton"), 1);
+			};
+		}
+
+		[Fact]
+		public void TheClubsBuildingOpensTheClubsScreenOnJoiningWithoutAClubAndOnTheQuestWithOne()
+		{
+			if (Get<AdventureClubsService>().HasClub)
+				LeaveClub();
+			Get<IGameStateService>().GameData.adventure_clubs.unlock_tutorial_completed_at = 1;
+			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
+			HandInClubsScreen();
+			var building = ClubsBuilding();
+			PlayFirstChapter();
+			Assert.True(Get<AdventureClubsService>().IsFeatureUnlocked);
+
+			UnityEngine.EventSystems.ExecuteEvents.Execute(((Component)Field(building, "featureIsoButton")).gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+			var clubsScreen = Shown<AdventureClubsUIRoot>();
+			var landing = (GameObject)Field(clubsScreen, "landingPage");
+			Assert.True(game.RunUntil(() => landing.activeSelf));
+			Assert.False(clubsScreen.TabNavigation.IsVisible);
+			((UnityEngine.UI.Button)Field(landing.GetComponent<PearlsPeril.AdventureClubs.Scripts.LandingPage.AdventureClubsLandingPageView>(), "okButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Assert.False(landing.activeSelf);
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub, Field(clubsScreen.TabNavigation, "activeTab"));
+			var tabs = clubsScreen.TabNavigation.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>(true);
+			Assert.Equal(new[] { "JoinClub", "NewClub" }, tabs.Where(t => t.IsVisible).Select(t => t.TabType.ToString()));
+
+			CreateClub("Screeners");
+			clubsScreen.StartNavigation();
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest, Field(clubsScreen.TabNavigation, "activeTab"));
+			Assert.Equal(new[] { "Community", "MyClub", "Quest", "Chat" }, tabs.Where(t => t.IsVisible).Select(t => t.TabType.ToString()));
+			var quest = clubsScreen.GetComponentInChildren<AdventureClubsTLQView>();
+			Assert.NotNull(quest);
+			Shown<AdventureClubsWeeklyQuestUnlockedPopupRoot>().CloseView();
+			Assert.True(game.RunUntil(() => ((AdventureClubsTLQStateMachine)Field(quest, "stateMachine")).State == State.QuestRunningIdle));
+
+			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("IslandIso") && game.SceneLoaded("IslandUI")));
+			HandInCrests();
+			LeaveClub();
+		}
+
+		// The first chapter's six scenes played, and the clubs open from the second chapter.
+		static void PlayFirstChapter()
+		{
+			Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Config.AdventureClubsConfig>().min_chapter = 2;
+			var scenes = Get<IGameStateService>().GameData.scenes;
+			for (int scene = scenes.Count + 1; scene <= 6; scene++)
+				scenes.Add(new SceneGameData { id = "01-01-0" + scene, mastery = 1 });
+		}
+
+		// The clubs building on the island, as the island's iso scene holds it.
+		PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton ClubsBuilding()
+		{
+			var island = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>();
+			var existing = island.GetComponentInChildren<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>(true);
+			if (existing)
+				return existing;
+			var building = new GameObject("AdventureClubsBuilding");
+			building.SetActive(false);
+			var button = building.AddComponent<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>();
+			Fill(button, 0);
+			building.transform.SetParent(island.transform, false);
+			building.SetActive(true);
+			game.RunUntil(() => true);
+			return button;
 		}
 	}
 }
