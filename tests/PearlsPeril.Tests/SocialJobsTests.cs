@@ -55,8 +55,14 @@ namespace PearlsPeril.Tests
 			game = social.Game;
 			HandInCrests();
 			// What these scenes' files hold under their roots.
-			foreach (string scene in new[] { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "SimpleTutorialOverlay" })
+			foreach (string scene in new[] { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI" })
 				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root => Fill(root.GetComponents<MonoBehaviour>().First(), 0);
+			UnityEngine.SceneManagement.SceneManager.SceneContent["SimpleTutorialOverlay"] = root =>
+			{
+				var overlay = root.GetComponent<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
+				Fill(overlay, 0);
+				overlay.FeatureButton.AddComponent<UnityEngine.UI.Button>();
+			};
 		}
 
 		// The crest and Facebook picture sprite libraries, prefabs under Resources/SpriteLibraries that hold art (not shipped).
@@ -83,6 +89,11 @@ namespace PearlsPeril.Tests
 		{
 			T shown = null;
 			Assert.True(game.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<T>()) != null), typeof(T).Name + " never showed");
+			// A scene's root counts as shown once its scene is initialised and whoever opened it has taken it over.
+			if (shown is Alsanor.UnityFramework.ASceneRoot root)
+				Assert.True(game.RunUntil(() => root.onInitialisedSignal.WasDispatched));
+			int frames = 0;
+			game.RunUntil(() => ++frames == 3);
 			return shown;
 		}
 
@@ -364,6 +375,44 @@ namespace PearlsPeril.Tests
 			building.SetActive(true);
 			game.RunUntil(() => true);
 			return button;
+		}
+
+		[Fact]
+		public void ClubsUnlockTutorialShowsTheUnlockPopupPointsAtTheBuildingAndOpensTheClubsScreenWithItsWelcome()
+		{
+			if (Get<AdventureClubsService>().HasClub)
+				LeaveClub();
+			Get<IGameStateService>().GameData.adventure_clubs.unlock_tutorial_completed_at = null;
+			HandInClubsScreen();
+			var building = ClubsBuilding();
+			PlayFirstChapter();
+			if (!Camera.main)
+				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.AdventureClubs.Tutorial.AdventureClubsUnlockTutorialTrigger>();
+			PPContext.Root.Inject(trigger);
+			Assert.True(trigger.IsPending);
+
+			trigger.Trigger();
+			Shown<PearlsPeril.AdventureClubs.Tutorial.AdventureClubsUnlockUIRoot>().CloseView();
+			var overlay = Shown<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
+			Assert.True(game.RunUntil(() => overlay.FeatureButton.activeSelf));
+			Assert.Equal(building.transform.position, overlay.FeatureButton.transform.position);
+			overlay.FeatureButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			var welcome = Shown<PearlsPeril.AdventureClubs.Tutorial.AdventureClubsWelcomeUIRoot>();
+			Assert.False(game.SceneLoaded("SimpleTutorialOverlay"));
+			Assert.False(Get<AdventureClubsService>().HasSeenUnlockTutorial);
+			welcome.CloseView();
+			var clubsScreen = Shown<AdventureClubsUIRoot>();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Assert.True(Get<AdventureClubsService>().HasSeenUnlockTutorial);
+			Assert.False(trigger.IsPending);
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub, Field(clubsScreen.TabNavigation, "activeTab"));
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<AdventureClubsUIRoot>());
+
+			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("IslandIso") && game.SceneLoaded("IslandUI")));
+			HandInCrests();
+			UnityEngine.Object.Destroy(trigger.gameObject);
 		}
 	}
 }
