@@ -159,6 +159,12 @@ namespace GameServer
 					if (collections["pending_delivery"] is JObject pending) Count((JObject)collections["items"], (string)pending["item_id"], 1);
 					collections["pending_delivery"] = null;
 					return Ok;
+				case "event/intro_shown":
+					EventEntry((string)d["event_id"])["intro_shown_at"] = Now;
+					return Ok;
+				case "event/finish":
+					EventEntry((string)d["event_id"])["finished_at"] = Now;
+					return Ok;
 				case "achievement/claim":
 					((JArray)p["achievements"]).Add(d["achievement_id"]);
 					return Ok;
@@ -211,6 +217,14 @@ namespace GameServer
 			if (product["reward"] is JObject reward) Add((string)reward["currency"], (int)reward["amount"]);
 			if (product["duration"] != null) Player["energy"]["unlimited_to"] = Now + (int)product["duration"];
 			return new { status = 200, success = true };
+		}
+
+		JObject EventEntry(string id)
+		{
+			var events = (JArray)Player["events"];
+			var entry = (JObject)events.FirstOrDefault(e => (string)e["id"] == id);
+			if (entry == null) events.Add(entry = new JObject { ["id"] = id, ["milestone"] = 0, ["intro_shown_at"] = 0, ["finished_at"] = 0, ["items"] = new JObject() });
+			return entry;
 		}
 
 		JObject NewItem(JObject d, JToken typeId)

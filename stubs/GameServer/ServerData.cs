@@ -19,6 +19,8 @@ namespace GameServer
 			["iso_items/iso_1.hd"] = "",
 			["iso_items/iso_2.hd"] = "",
 			["audio/music/epic_cinematic_intro.mp3"] = "",
+			// A seasonal event's bundle names its assets: the event's texts, the icon sheet of its text sprites and its art.
+			["events/summer.hd"] = "assets/content/events/hd/texts-en.json\nassets/content/events/hd/tmp_fonticon.png\nassets/content/events/hd/ev-main-icon.png\nassets/content/events/hd/ev-main-icon-small.png\nassets/content/events/hd/ev-popup-frame.png\nassets/content/events/hd/ev-item-icon-shell.png\nassets/content/events/hd/ev-item-icon-star.png\n",
 		};
 
 		public const string Config = """

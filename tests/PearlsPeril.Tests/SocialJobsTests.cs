@@ -414,5 +414,40 @@ namespace PearlsPeril.Tests
 			HandInCrests();
 			UnityEngine.Object.Destroy(trigger.gameObject);
 		}
+
+		[Fact]
+		public void ASeasonalEventLoadsItsBundleCountsItsPointsToTheMilestonesAndFinishesOnTheServer()
+		{
+			// The event's text sprite asset, a resource of the game's build (art, not shipped).
+			System.IO.File.WriteAllText(System.IO.Path.Combine(Resources.Root, "EventSpriteAsset.json"), "{}");
+			var day = TimeSpan.FromDays(1);
+			var events = Newtonsoft.Json.JsonConvert.DeserializeObject<PearlsPeril.Config.EventConfig>(Newtonsoft.Json.JsonConvert.SerializeObject(new
+			{
+				events = new[]
+				{
+					new
+					{
+						id = "ev1", theme = "summer", start = DateTime.UtcNow - day, end = DateTime.UtcNow + 6 * day, max_rewards = 2,
+						items = new[] { new { type = "shell", probability = 5, points = 10 }, new { type = "star", probability = 1, points = 25 } },
+						milestones = new[] { new { points = 50, points_trade = 0, rewards = new Dictionary<string, int> { ["coins"] = 100 } }, new { points = 100, points_trade = 0, rewards = new Dictionary<string, int> { ["cash"] = 5 } } },
+					},
+				},
+			}));
+			var service = Get<PearlsPeril.Events.EventService>();
+			service.Init(events);
+			Assert.True(game.RunUntil(() => service.ActiveEventBundle != null));
+			Assert.Equal("ev1", service.ActiveEventState.id);
+			Assert.NotNull(service.ActiveEventBundle.GetSprite(PearlsPeril.Events.EventBundle.MAIN_ICON));
+
+			service.ActiveEventState.AddItems("shell", 3);
+			service.ActiveEventState.AddItems("star", 1);
+			Assert.Equal(55, service.GetCurrentPoints());
+			Assert.Equal(new[] { PearlsPeril.Events.EventService.MilestoneState.REACHED, PearlsPeril.Events.EventService.MilestoneState.CURRENT }, new[] { 0, 1 }.Select(service.CurrentStateForMilestone));
+			Assert.False(service.HasReachedMaximumPointsForActiveEvent());
+
+			service.FinishActiveEvent();
+			Assert.Null(service.ActiveEventBundle);
+			Assert.True(game.RunUntil(() => (int?)game.Server.Player["events"].FirstOrDefault(e => (string)e["id"] == "ev1")?["finished_at"] > 0));
+		}
 	}
 }
