@@ -121,7 +121,7 @@ namespace GameServer
 			"rewardable_iso_inventory": { "items": {} },
 			"adventure_clubs": { "club_id": null, "prequest": false, "club_created_at": 0, "quest_rewards": {}, "tlq_unlocked": false },
 			"daily_puzzle": { "scene_id": null, "day": 0, "last_completion": 0 },
-			"tournament": { "hscore": 0, "id": null, "medals": [], "rounds": 0 },
+			"tournament": { "hscore": 0, "id": null, "medals": [ 0, 0, 0 ], "rounds": 0 },
 			"events": [], "ab_tests": {}, "video_ads": false, "tournament_video_ads": false, "booster_video_ads": false,
 			"active_tokens": {}, "daily_deals": { "last_purchased_at": 0 },
 			"regions": [ [ 1, 0, 0 ], [ 0, 0, 0 ], [ 0, 0, 0 ] ], "iso_items": []

@@ -57,6 +57,22 @@ namespace PearlsPeril.Tests
 			// What these scenes' files hold under their roots.
 			foreach (string scene in new[] { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI" })
 				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root => Fill(root.GetComponents<MonoBehaviour>().First(), 0);
+			UnityEngine.SceneManagement.SceneManager.SceneContent["TournamentUI"] = root =>
+			{
+				var tournament = root.GetComponent<PearlsPeril.Tournament.TournamentUIRoot>();
+				Fill(tournament, 0);
+				foreach (var scrolled in root.GetComponentsInChildren<Component>(true).Where(c => c is HorizontalScrollRectSnap || c is Alsanor.UI.TableView))
+				{
+					var content = new GameObject("content", typeof(RectTransform));
+					content.transform.SetParent(scrolled.transform, false);
+					scrolled.gameObject.AddComponent<UnityEngine.UI.ScrollRect>().content = (RectTransform)content.transform;
+					scrolled.gameObject.AddComponent<CanvasGroup>();
+				}
+				var play = (UnityEngine.UI.Button)Field(tournament, "playSceneButton");
+				play.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
+				Set(tournament.TournamentTutorial, "playButton", play);
+				((GameObject)Field(tournament.TournamentTutorial, "darkLayer")).AddComponent<UnityEngine.UI.Button>();
+			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["SimpleTutorialOverlay"] = root =>
 			{
 				var overlay = root.GetComponent<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
@@ -133,6 +149,8 @@ namespace PearlsPeril.Tests
 						field.SetValue(component, Placeholders.Asset(type, field.Name));
 						continue;
 					}
+					if (type == typeof(TMPro.TMP_Text))
+						type = typeof(TMPro.TextMeshProUGUI);
 					if (depth > 6 || type.IsAbstract || type.ContainsGenericParameters || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
 						continue;
 					var child = new GameObject(field.Name, typeof(RectTransform));
@@ -355,21 +373,33 @@ namespace PearlsPeril.Tests
 		static void PlayFirstChapter()
 		{
 			Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Config.AdventureClubsConfig>().min_chapter = 2;
+			PlayChapters(1);
+		}
+
+		static void PlayChapters(int chapters)
+		{
 			var scenes = Get<IGameStateService>().GameData.scenes;
-			for (int scene = scenes.Count + 1; scene <= 6; scene++)
-				scenes.Add(new SceneGameData { id = "01-01-0" + scene, mastery = 1 });
+			for (int index = scenes.Count; index < chapters * 6; index++)
+				scenes.Add(new SceneGameData { id = $"01-{index / 6 + 1:00}-{index % 6 + 1:00}", mastery = 1 });
 		}
 
 		// The clubs building on the island, as the island's iso scene holds it.
-		PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton ClubsBuilding()
+		PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton ClubsBuilding() => IslandBuilding<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>();
+
+		T IslandBuilding<T>() where T : Component
 		{
+			if (!game.SceneLoaded("IslandIso") || !game.SceneLoaded("IslandUI"))
+			{
+				PPAdapters.SceneManager.LoadScene<PearlsPeril.Island.IslandRoot>(false);
+				Assert.True(game.RunUntil(() => game.SceneLoaded("IslandIso") && game.SceneLoaded("IslandUI")));
+			}
 			var island = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>();
-			var existing = island.GetComponentInChildren<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>(true);
+			var existing = island.GetComponentInChildren<T>(true);
 			if (existing)
 				return existing;
-			var building = new GameObject("AdventureClubsBuilding");
+			var building = new GameObject(typeof(T).Name);
 			building.SetActive(false);
-			var button = building.AddComponent<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>();
+			var button = building.AddComponent<T>();
 			Fill(button, 0);
 			building.transform.SetParent(island.transform, false);
 			building.SetActive(true);
@@ -448,6 +478,47 @@ namespace PearlsPeril.Tests
 			service.FinishActiveEvent();
 			Assert.Null(service.ActiveEventBundle);
 			Assert.True(game.RunUntil(() => (int?)game.Server.Player["events"].FirstOrDefault(e => (string)e["id"] == "ev1")?["finished_at"] > 0));
+		}
+
+		static void Click(Component button) => UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+
+		[Fact]
+		public void TournamentTutorialGrantsTicketsLeadsToTheShipAndTheScreenAndCompletesOnlyOnPlay()
+		{
+			PlayChapters(3);
+			var ship = IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
+			if (!Camera.main)
+				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+			var tournaments = Get<PearlsPeril.Tournament.Service.TournamentService>();
+			var resources = Get<IResourceManager>();
+			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.Tournament.Tutorial.TournamentTutorialTrigger>();
+			PPContext.Root.Inject(trigger);
+			Assert.True(trigger.IsPending);
+			int tickets = resources.Tickets;
+
+			trigger.Trigger();
+			Shown<PearlsPeril.Tournament.TournamentUnlockUIRoot>().CloseView();
+			Assert.Equal(tickets + 5, resources.Tickets);
+			var overlay = Shown<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
+			Assert.True(ship.gameObject.activeSelf);
+			Assert.Equal(ship.transform.position, overlay.FeatureButton.transform.position);
+			overlay.FeatureButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
+			var tutorial = screen.TournamentTutorial;
+			var darkLayer = ((GameObject)Field(tutorial, "darkLayer")).GetComponent<UnityEngine.UI.Button>();
+			foreach (string step in new[] { "characterStep1", "characterStep2", "characterStep3" })
+			{
+				Assert.True(game.RunUntil(() => ((GameObject)Field(tutorial, step)).activeSelf), step);
+				if (step != "characterStep3")
+					darkLayer.onClick.Invoke();
+			}
+			Assert.True(trigger.IsPending);
+
+			((UnityEngine.UI.Button)Field(screen, "playSceneButton")).onClick.Invoke();
+			Assert.True(tournaments.IsTournamentTutorialCompleted);
+			Assert.False(trigger.IsPending);
+			Assert.Equal(tickets + 4, resources.Tickets);
+			UnityEngine.Object.Destroy(trigger.gameObject);
 		}
 	}
 }
