@@ -55,7 +55,7 @@ namespace PearlsPeril.Tests
 			game = social.Game;
 			HandInCrests();
 			// What these scenes' files hold under their roots.
-			foreach (string scene in new[] { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI" })
+			foreach (string scene in new[] { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "CollectionsUnlockUI", "CollectionsUI", "CollectionsIntro" })
 				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root => Fill(root.GetComponents<MonoBehaviour>().First(), 0);
 			UnityEngine.SceneManagement.SceneManager.SceneContent["TournamentUI"] = root =>
 			{
@@ -72,6 +72,27 @@ namespace PearlsPeril.Tests
 				play.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
 				Set(tournament.TournamentTutorial, "playButton", play);
 				((GameObject)Field(tournament.TournamentTutorial, "darkLayer")).AddComponent<UnityEngine.UI.Button>();
+			};
+			UnityEngine.SceneManagement.SceneManager.SceneContent["TutorialOverlay"] = root =>
+			{
+				var overlay = root.GetComponent<TutorialOverlayRoot>();
+				var canvas = new GameObject("canvas", typeof(RectTransform)).AddComponent<Canvas>();
+				canvas.transform.SetParent(root, false);
+				Set(overlay, "canvas", canvas);
+				var button = new GameObject("collectionsButton", typeof(RectTransform));
+				button.transform.SetParent(canvas.transform, false);
+				button.AddComponent<UnityEngine.UI.Button>();
+				overlay.collectionsButton = button;
+				var bubble = new GameObject("bubbleLayout", typeof(RectTransform));
+				bubble.transform.SetParent(canvas.transform, false);
+				var field = typeof(TutorialOverlayRoot).GetField("bubbleLayout", BindingFlags.Instance | BindingFlags.NonPublic);
+				var bubbleLayout = bubble.AddComponent(field.FieldType);
+				Fill(bubbleLayout, 1);
+				field.SetValue(overlay, bubbleLayout);
+				var arrows = root.gameObject.AddComponent<PearlsPeril.Tutorial.ArrowManager>();
+				Set(overlay, "arrowManager", arrows);
+				Fill(overlay, 0);
+				Fill(arrows, 1);
 			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["SimpleTutorialOverlay"] = root =>
 			{
@@ -518,6 +539,36 @@ namespace PearlsPeril.Tests
 			Assert.True(tournaments.IsTournamentTutorialCompleted);
 			Assert.False(trigger.IsPending);
 			Assert.Equal(tickets + 4, resources.Tickets);
+			UnityEngine.Object.Destroy(trigger.gameObject);
+		}
+
+		[Fact]
+		public void CollectionsTutorialShowsTheUnlockPopupPointsAtTheCollectionsButtonAndOpensTheAlbumWithItsIntroduction()
+		{
+			PlayChapters(3);
+			IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
+			if (!Camera.main)
+				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+			var sidebarButton = new GameObject("CollectionsSidebarButton", typeof(RectTransform)) { tag = "feature - iso - collections" };
+			sidebarButton.transform.SetParent(PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>().transform, false);
+			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.Collections.CollectionsTutorialTrigger>();
+			PPContext.Root.Inject(trigger);
+			Assert.True(trigger.IsPending);
+			bool completed = false;
+			trigger.CompletedSignal.AddListener(() => completed = true);
+
+			trigger.Trigger();
+			Shown<PearlsPeril.Collections.CollectionsUnlockUIRoot>().CloseView();
+			var overlay = Shown<TutorialOverlayRoot>();
+			var highlighted = overlay.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name.StartsWith("collectionsButton("));
+			Assert.False(Get<PearlsPeril.Collections.CollectionsController>().HasSeenTutorial);
+			highlighted.onClick.Invoke();
+			Assert.True(game.RunUntil(() => completed));
+			Assert.True(Get<PearlsPeril.Collections.CollectionsController>().HasSeenTutorial);
+			Assert.False(trigger.IsPending);
+			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
+			Assert.True(game.RunUntil(() => album.introductionView.gameObject.activeSelf && game.SceneLoaded("CollectionsIntro")));
+			Assert.False(game.SceneLoaded("TutorialOverlay"));
 			UnityEngine.Object.Destroy(trigger.gameObject);
 		}
 	}
