@@ -42,6 +42,8 @@ namespace PearlsPeril.Tests
 		public void Dispose()
 		{
 			Facebook.Unity.FB.StandIn.SignOut();
+			foreach (string scene in SocialJobsTests.ScenesHandedIn)
+				UnityEngine.SceneManagement.SceneManager.SceneContent.Remove(scene);
 			Game.Dispose();
 		}
 	}
@@ -55,7 +57,7 @@ namespace PearlsPeril.Tests
 			game = social.Game;
 			HandInCrests();
 			// What these scenes' files hold under their roots.
-			foreach (string scene in new[] { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "CollectionsUnlockUI", "CollectionsUI", "CollectionsIntro" })
+			foreach (string scene in ScenesHandedIn.Take(7))
 				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root => Fill(root.GetComponents<MonoBehaviour>().First(), 0);
 			UnityEngine.SceneManagement.SceneManager.SceneContent["TournamentUI"] = root =>
 			{
@@ -110,6 +112,9 @@ namespace PearlsPeril.Tests
 				if (!libraries.Contains(id))
 					libraries[id] = new GameObject(id.ToString()).AddComponent<Alsanor.UguiExtensions.SpriteLibrary.SpriteLibrary>();
 		}
+
+		// The scenes whose content these tests hand in: first those that only need their scene fields filled.
+		internal static readonly string[] ScenesHandedIn = { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "CollectionsUnlockUI", "CollectionsUI", "CollectionsIntro", "TournamentUI", "TutorialOverlay", "SimpleTutorialOverlay", "AdventureClubsUI" };
 
 		static T Get<T>() => PPContext.Root.Get<T>();
 
@@ -385,7 +390,7 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => ((AdventureClubsTLQStateMachine)Field(quest, "stateMachine")).State == State.QuestRunningIdle));
 
 			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
-			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("IslandIso") && game.SceneLoaded("IslandUI")));
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("LoaderSceneUI")));
 			HandInCrests();
 			LeaveClub();
 		}
@@ -409,11 +414,10 @@ namespace PearlsPeril.Tests
 
 		T IslandBuilding<T>() where T : Component
 		{
-			if (!game.SceneLoaded("IslandIso") || !game.SceneLoaded("IslandUI"))
-			{
+			// The island a screen's back button went to, or else the island opened anew.
+			if (!game.SceneLoaded("Island"))
 				PPAdapters.SceneManager.LoadScene<PearlsPeril.Island.IslandRoot>(false);
-				Assert.True(game.RunUntil(() => game.SceneLoaded("IslandIso") && game.SceneLoaded("IslandUI")));
-			}
+			Assert.True(game.RunUntil(() => game.SceneLoaded("IslandIso") && game.SceneLoaded("IslandUI")));
 			var island = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>();
 			var existing = island.GetComponentInChildren<T>(true);
 			if (existing)
@@ -461,7 +465,7 @@ namespace PearlsPeril.Tests
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<AdventureClubsUIRoot>());
 
 			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
-			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("IslandIso") && game.SceneLoaded("IslandUI")));
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("LoaderSceneUI")));
 			HandInCrests();
 			UnityEngine.Object.Destroy(trigger.gameObject);
 		}
