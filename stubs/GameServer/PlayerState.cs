@@ -188,7 +188,20 @@ namespace GameServer
 					if (!claimedGifts.Add((string)d["code"])) return new { changes = new object(), error = "already redeemed" };
 					foreach (var change in gift) Add(change.Key, change.Value);
 					return new { changes = gift };
+				case "tournament/start_scene":
+					var medals = ((JArray)p["inventory"]).FirstOrDefault(e => (int)e["id"] == 25);
+					if (!((bool?)d["skip_ticket"] ?? false) && (int?)medals?["amount"] > 0) AddMaterial(25, -1);
+					return Ok;
 				case "tournament/finish_scene":
+					var tournament = p["tournament"];
+					if ((int?)tournament["id"] != (int?)d["tournament_id"])
+					{
+						tournament["id"] = (int?)d["tournament_id"];
+						tournament["hscore"] = 0;
+						tournament["rounds"] = 0;
+					}
+					tournament["hscore"] = System.Math.Max((int)tournament["hscore"], (int?)d["score"] ?? 0);
+					tournament["rounds"] = (int)tournament["rounds"] + 1;
 					return new { video_ads_available = false };
 				case "tournament/reward":
 					return new { highscores = new object[0], position = 0, medals = new int[0] };

@@ -543,6 +543,10 @@ namespace PearlsPeril.Tests
 			Assert.True(tournaments.IsTournamentTutorialCompleted);
 			Assert.False(trigger.IsPending);
 			Assert.Equal(tickets + 4, resources.Tickets);
+			foreach (Transform flying in ((GameObject)Field(screen, "blockingPanel")).transform)
+				DG.Tweening.DOTween.Kill(flying);
+			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
 			UnityEngine.Object.Destroy(trigger.gameObject);
 		}
 
@@ -574,6 +578,45 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => album.introductionView.gameObject.activeSelf && game.SceneLoaded("CollectionsIntro")));
 			Assert.False(game.SceneLoaded("TutorialOverlay"));
 			UnityEngine.Object.Destroy(trigger.gameObject);
+		}
+
+		[Fact]
+		public void TheTournamentShipOpensTheTournamentWherePlayCostsATicketAndTheRoundsPatternFollowsTheHighscore()
+		{
+			PlayChapters(3);
+			var gameData = Get<IGameStateService>().GameData;
+			int flags = gameData.flags;
+			gameData.MarkTournamentTutorialCompleted();
+			var tournaments = Get<PearlsPeril.Tournament.Service.TournamentService>();
+			tournaments.TournamentScoringConfig.difficulty_patterns = new List<PearlsPeril.Tournament.Config.TournamentDifficultyPattern>
+			{
+				new PearlsPeril.Tournament.Config.TournamentDifficultyPattern { id = "hard", min_score = 500, max_score = 1000, values = new List<int> { 3, 4 } },
+				new PearlsPeril.Tournament.Config.TournamentDifficultyPattern { id = "easy", min_score = 0, max_score = 499, values = new List<int> { 0, 1 } },
+			};
+			Assert.Equal(new[] { "easy", "hard", "hard" }, new[] { 0, 700, 5000 }.Select(hscore =>
+			{
+				tournaments.TournamentData.hscore = hscore;
+				return tournaments.TournamentDifficultyPattern.id;
+			}));
+			tournaments.TournamentData.hscore = 0;
+
+			var ship = IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
+			Assert.True(ship.gameObject.activeSelf);
+			Get<IResourceManager>().AddResources(new[] { PearlsPeril.GameState.Resource.Material(25, 2) });
+			int tickets = Get<IResourceManager>().Tickets;
+			Click((Component)Field(ship, "featureIsoButton"));
+			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
+			Assert.False(game.SceneLoaded("IslandIso"));
+			((UnityEngine.UI.Button)Field(screen, "playSceneButton")).onClick.Invoke();
+			Assert.Equal(tickets - 1, Get<IResourceManager>().Tickets);
+			var blocking = (GameObject)Field(screen, "blockingPanel");
+			Assert.True(blocking.activeSelf);
+			// The round's scene is not played here: the ticket's flight to it is stopped and the screen left.
+			foreach (Transform flying in blocking.transform)
+				DG.Tweening.DOTween.Kill(flying);
+			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
+			gameData.flags = flags;
 		}
 	}
 }
