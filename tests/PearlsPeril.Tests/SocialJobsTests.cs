@@ -110,7 +110,10 @@ namespace PearlsPeril.Tests
 			var libraries = (System.Collections.IDictionary)Field(Get<Alsanor.UguiExtensions.SpriteLibrary.ISpriteLibraryService>(), "libraries");
 			foreach (var id in new[] { Alsanor.UguiExtensions.SpriteLibrary.SpriteLibraryId.AdventureClubCrests, Alsanor.UguiExtensions.SpriteLibrary.SpriteLibraryId.FacebookPictures })
 				if (!libraries.Contains(id))
+				{
 					libraries[id] = new GameObject(id.ToString()).AddComponent<Alsanor.UguiExtensions.SpriteLibrary.SpriteLibrary>();
+					UnityEngine.Object.DontDestroyOnLoad(((Component)libraries[id]).gameObject);
+				}
 		}
 
 		// The scenes whose content these tests hand in: first those that only need their scene fields filled.
@@ -269,13 +272,13 @@ namespace PearlsPeril.Tests
 			var fsm = (AdventureClubsTLQStateMachine)Field(view, "stateMachine");
 			Assert.True(game.RunUntil(() => fsm.State == State.QuestRunningIdle));
 			var containers = ((System.Collections.IEnumerable)Field(Field(view, "tasksView"), "taskViews")).Cast<PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.AdventureClubsTLQTaskContainerView>().ToList();
-			var states = PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskClaim;
-			Assert.True(game.RunUntil(() => containers[0].View.FSM.State == states));
-			Assert.Equal(new[] { states, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskWait, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskNormal }, containers.Select(c => c.View.FSM.State));
+			var claimable = PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskClaim;
+			Assert.True(game.RunUntil(() => containers[0].View.FSM.State == claimable));
+			Assert.Equal(new[] { claimable, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskWait, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskNormal }, containers.Select(c => c.View.FSM.State));
 
 			int coins = Get<IGameStateService>().GameData.coins;
 			int serverCoins = (int)game.Server.Player["coins"];
-			UnityEngine.EventSystems.ExecuteEvents.Execute(containers[0].View.ClaimButton.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+			Click(containers[0].View.ClaimButton);
 			Shown<AdventureClubsMysteryGiftUIRoot>().CloseView();
 			Assert.True(game.RunUntil(() => tlq.Data.challenge.overall_contribution == 20));
 			Assert.Equal((coins + 50, serverCoins + 50), (Get<IGameStateService>().GameData.coins, (int)game.Server.Player["coins"]));
@@ -368,7 +371,7 @@ namespace PearlsPeril.Tests
 			PlayFirstChapter();
 			Assert.True(Get<AdventureClubsService>().IsFeatureUnlocked);
 
-			UnityEngine.EventSystems.ExecuteEvents.Execute(((Component)Field(building, "featureIsoButton")).gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+			Click((Component)Field(building, "featureIsoButton"));
 			var clubsScreen = Shown<AdventureClubsUIRoot>();
 			var landing = (GameObject)Field(clubsScreen, "landingPage");
 			Assert.True(game.RunUntil(() => landing.activeSelf));
