@@ -159,6 +159,12 @@ namespace GameServer
 					if (collections["pending_delivery"] is JObject pending) Count((JObject)collections["items"], (string)pending["item_id"], 1);
 					collections["pending_delivery"] = null;
 					return Ok;
+				case "event/intro_shown":
+					EventEntry((string)d["event_id"])["intro_shown_at"] = Now;
+					return Ok;
+				case "event/finish":
+					EventEntry((string)d["event_id"])["finished_at"] = Now;
+					return Ok;
 				case "achievement/claim":
 					((JArray)p["achievements"]).Add(d["achievement_id"]);
 					return Ok;
@@ -191,7 +197,20 @@ namespace GameServer
 					if (!claimedGifts.Add((string)d["code"])) return new { changes = new object(), error = "already redeemed" };
 					foreach (var change in gift) Add(change.Key, change.Value);
 					return new { changes = gift };
+				case "tournament/start_scene":
+					var medals = ((JArray)p["inventory"]).FirstOrDefault(e => (int)e["id"] == 25);
+					if (!((bool?)d["skip_ticket"] ?? false) && (int?)medals?["amount"] > 0) AddMaterial(25, -1);
+					return Ok;
 				case "tournament/finish_scene":
+					var tournament = p["tournament"];
+					if ((int?)tournament["id"] != (int?)d["tournament_id"])
+					{
+						tournament["id"] = (int?)d["tournament_id"];
+						tournament["hscore"] = 0;
+						tournament["rounds"] = 0;
+					}
+					tournament["hscore"] = System.Math.Max((int)tournament["hscore"], (int?)d["score"] ?? 0);
+					tournament["rounds"] = (int)tournament["rounds"] + 1;
 					return new { video_ads_available = false };
 				case "tournament/reward":
 					return new { highscores = new object[0], position = 0, medals = new int[0] };
@@ -220,6 +239,14 @@ namespace GameServer
 			if (product["reward"] is JObject reward) Add((string)reward["currency"], (int)reward["amount"]);
 			if (product["duration"] != null) Player["energy"]["unlimited_to"] = Now + (int)product["duration"];
 			return new { status = 200, success = true };
+		}
+
+		JObject EventEntry(string id)
+		{
+			var events = (JArray)Player["events"];
+			var entry = (JObject)events.FirstOrDefault(e => (string)e["id"] == id);
+			if (entry == null) events.Add(entry = new JObject { ["id"] = id, ["milestone"] = 0, ["intro_shown_at"] = 0, ["finished_at"] = 0, ["items"] = new JObject() });
+			return entry;
 		}
 
 		JObject NewItem(JObject d, JToken typeId)

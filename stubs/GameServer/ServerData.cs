@@ -19,6 +19,8 @@ namespace GameServer
 			["iso_items/iso_1.hd"] = "",
 			["iso_items/iso_2.hd"] = "",
 			["audio/music/epic_cinematic_intro.mp3"] = "",
+			// A seasonal event's bundle names its assets: the event's texts, the icon sheet of its text sprites and its art.
+			["events/summer.hd"] = "assets/content/events/hd/texts-en.json\nassets/content/events/hd/tmp_fonticon.png\nassets/content/events/hd/ev-main-icon.png\nassets/content/events/hd/ev-main-icon-small.png\nassets/content/events/hd/ev-popup-frame.png\nassets/content/events/hd/ev-item-icon-shell.png\nassets/content/events/hd/ev-item-icon-star.png\n",
 		};
 
 		public const string Config = """
@@ -90,6 +92,20 @@ namespace GameServer
 			return config;
 		}
 
+		/// The weekly team quest a club is given: a quest of three tasks, one week to reach the goal.
+		public const string QuestPlan = """
+		{
+			"theme": "jungle", "next_theme": "desert", "days": 7, "goal": 100, "rewards": { "iso_item": 2 }, "task_wait": 3600, "skips": 1,
+			"progression": [ { "score": 30, "rewards": { "unlimited_energy_5": 1 } }, { "score": 60, "rewards": { "unlimited_energy_10": 1 } } ],
+			"tasks": [
+				{ "action": "play_scenes", "goal": 3, "score": 20, "mystery_gift": { "coins": 50 }, "speedup_costs": { "cash": 2 } },
+				{ "action": "earn_coins", "goal": 500, "score": 30, "mystery_gift": { "energy": 10 }, "speedup_costs": { "cash": 3 } },
+				{ "action": "find_collection_item", "goal": 1, "score": 40, "mystery_gift": { "cash": 1 }, "speedup_costs": { "cash": 4 } }
+			],
+			"spare_tasks": [ { "action": "master_scenes", "goal": 1, "score": 25, "mystery_gift": { "coins": 80 }, "speedup_costs": { "cash": 2 } } ]
+		}
+		""";
+
 		public const string NewPlayer = """
 		{
 			"viral_gate": [], "badges": 0, "coins": 1000, "cash": 20, "prestige": 0, "max_prestige": 0,
@@ -106,7 +122,7 @@ namespace GameServer
 			"rewardable_iso_inventory": { "items": {} },
 			"adventure_clubs": { "club_id": null, "prequest": false, "club_created_at": 0, "quest_rewards": {}, "tlq_unlocked": false },
 			"daily_puzzle": { "scene_id": null, "day": 0, "last_completion": 0 },
-			"tournament": { "hscore": 0, "id": null, "medals": [], "rounds": 0 },
+			"tournament": { "hscore": 0, "id": null, "medals": [ 0, 0, 0 ], "rounds": 0 },
 			"events": [], "ab_tests": {}, "video_ads": false, "tournament_video_ads": false, "booster_video_ads": false,
 			"active_tokens": {}, "daily_deals": { "last_purchased_at": 0 },
 			"regions": [ [ 1, 0, 0 ], [ 0, 0, 0 ], [ 0, 0, 0 ] ], "iso_items": []

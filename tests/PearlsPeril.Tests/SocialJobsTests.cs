@@ -1,0 +1,625 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Alsanor.MinMVC;
+using Newtonsoft.Json.Linq;
+using PearlsPeril.AdventureClubs;
+using PearlsPeril.AdventureClubs.TLQ;
+using PearlsPeril.Backend;
+using PearlsPeril.GameState;
+using PearlsPeril.GameStateServices;
+using PearlsPeril.Shared;
+using UnityEngine;
+using Xunit;
+
+namespace PearlsPeril.Tests
+{
+	// One player's game, booted once through login and then taken to the home island (as IslandTests open it), signed in
+	// to Facebook, with the social features on and the club services started as the bootstrap starts them.
+	public sealed class SocialIslandGame : IDisposable
+	{
+		public readonly GameRun Game = new GameRun();
+
+		public SocialIslandGame()
+		{
+			Game.Boot();
+			Assert.True(Game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "playButton")));
+			Game.Press("playButton");
+			Assert.True(Game.RunUntil(() => Game.SceneLoaded("AdvSceneCliffhanger") && PPContext.Root.Get<IGameStateService>().GameData != null));
+			PPAdapters.SceneManager.LoadScene<PearlsPeril.Island.IslandRoot>(false);
+			Assert.True(Game.RunUntil(() => Game.SceneLoaded("IslandIso") && Game.SceneLoaded("IslandUI")));
+			var features = PPContext.Root.Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Config.FeaturesConfig>();
+			features.AddRange(new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS }.Select(f => new PearlsPeril.Config.FeatureConfigEntry { id = f.FeatureId, enabled = true }));
+			Facebook.Unity.FB.StandIn.SignIn(PPContext.Root.Get<IPlayerPrefsService>().Auth.userId, "Ann Lee", "token1", "[]");
+			var setup = PPContext.Root.Get<FacebookService>().FacebookUserSetup();
+			Assert.True(Game.RunUntil(() => setup.Completed));
+			PPContext.Root.Get<AdventureClubsService>().Init();
+			PPContext.Root.Get<AdventureClubsRequestService>().Init();
+			Assert.True(Game.RunUntil(() => Game.Server.SocketOpens == 1));
+		}
+
+		public void Dispose()
+		{
+			Facebook.Unity.FB.StandIn.SignOut();
+			foreach (string scene in SocialJobsTests.ScenesHandedIn)
+				UnityEngine.SceneManagement.SceneManager.SceneContent.Remove(scene);
+			Game.Dispose();
+		}
+	}
+
+	public class SocialJobsTests : IClassFixture<SocialIslandGame>
+	{
+		readonly GameRun game;
+
+		public SocialJobsTests(SocialIslandGame social)
+		{
+			game = social.Game;
+			HandInCrests();
+			// What these scenes' files hold under their roots.
+			foreach (string scene in ScenesHandedIn.Take(7))
+				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root => Fill(root.GetComponents<MonoBehaviour>().First(), 0);
+			UnityEngine.SceneManagement.SceneManager.SceneContent["TournamentUI"] = root =>
+			{
+				var tournament = root.GetComponent<PearlsPeril.Tournament.TournamentUIRoot>();
+				Fill(tournament, 0);
+				foreach (var scrolled in root.GetComponentsInChildren<Component>(true).Where(c => c is HorizontalScrollRectSnap || c is Alsanor.UI.TableView))
+				{
+					var content = new GameObject("content", typeof(RectTransform));
+					content.transform.SetParent(scrolled.transform, false);
+					scrolled.gameObject.AddComponent<UnityEngine.UI.ScrollRect>().content = (RectTransform)content.transform;
+					scrolled.gameObject.AddComponent<CanvasGroup>();
+				}
+				var play = (UnityEngine.UI.Button)Field(tournament, "playSceneButton");
+				play.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
+				Set(tournament.TournamentTutorial, "playButton", play);
+				((GameObject)Field(tournament.TournamentTutorial, "darkLayer")).AddComponent<UnityEngine.UI.Button>();
+			};
+			UnityEngine.SceneManagement.SceneManager.SceneContent["TutorialOverlay"] = root =>
+			{
+				var overlay = root.GetComponent<TutorialOverlayRoot>();
+				var canvas = new GameObject("canvas", typeof(RectTransform)).AddComponent<Canvas>();
+				canvas.transform.SetParent(root, false);
+				Set(overlay, "canvas", canvas);
+				var button = new GameObject("collectionsButton", typeof(RectTransform));
+				button.transform.SetParent(canvas.transform, false);
+				button.AddComponent<UnityEngine.UI.Button>();
+				overlay.collectionsButton = button;
+				var bubble = new GameObject("bubbleLayout", typeof(RectTransform));
+				bubble.transform.SetParent(canvas.transform, false);
+				var field = typeof(TutorialOverlayRoot).GetField("bubbleLayout", BindingFlags.Instance | BindingFlags.NonPublic);
+				var bubbleLayout = bubble.AddComponent(field.FieldType);
+				Fill(bubbleLayout, 1);
+				field.SetValue(overlay, bubbleLayout);
+				var arrows = root.gameObject.AddComponent<PearlsPeril.Tutorial.ArrowManager>();
+				Set(overlay, "arrowManager", arrows);
+				Fill(overlay, 0);
+				Fill(arrows, 1);
+			};
+			UnityEngine.SceneManagement.SceneManager.SceneContent["SimpleTutorialOverlay"] = root =>
+			{
+				var overlay = root.GetComponent<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
+				Fill(overlay, 0);
+				overlay.FeatureButton.AddComponent<UnityEngine.UI.Button>();
+			};
+		}
+
+		// The crest and Facebook picture sprite libraries, prefabs under Resources/SpriteLibraries that hold art (not shipped).
+		static void HandInCrests()
+		{
+			var libraries = (System.Collections.IDictionary)Field(Get<Alsanor.UguiExtensions.SpriteLibrary.ISpriteLibraryService>(), "libraries");
+			foreach (var id in new[] { Alsanor.UguiExtensions.SpriteLibrary.SpriteLibraryId.AdventureClubCrests, Alsanor.UguiExtensions.SpriteLibrary.SpriteLibraryId.FacebookPictures })
+				if (!libraries.Contains(id))
+				{
+					libraries[id] = new GameObject(id.ToString()).AddComponent<Alsanor.UguiExtensions.SpriteLibrary.SpriteLibrary>();
+					UnityEngine.Object.DontDestroyOnLoad(((Component)libraries[id]).gameObject);
+				}
+		}
+
+		// The scenes whose content these tests hand in: first those that only need their scene fields filled.
+		internal static readonly string[] ScenesHandedIn = { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "CollectionsUnlockUI", "CollectionsUI", "CollectionsIntro", "TournamentUI", "TutorialOverlay", "SimpleTutorialOverlay", "AdventureClubsUI" };
+
+		static T Get<T>() => PPContext.Root.Get<T>();
+
+		static int Now => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+		T Run<T>(System.Collections.IEnumerator routine)
+		{
+			var woo = Get<Alsanor.Coroutines.IWooroutineRunner>().StartWooroutine<T>(routine);
+			Assert.True(game.RunUntil(() => woo.Completed));
+			return woo.ReturnValue;
+		}
+
+		T Shown<T>() where T : UnityEngine.Object
+		{
+			T shown = null;
+			Assert.True(game.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<T>()) != null), typeof(T).Name + " never showed");
+			// A scene's root counts as shown once its scene is initialised and whoever opened it has taken it over.
+			if (shown is Alsanor.UnityFramework.ASceneRoot root)
+				Assert.True(game.RunUntil(() => root.onInitialisedSignal.WasDispatched));
+			int frames = 0;
+			game.RunUntil(() => ++frames == 3);
+			return shown;
+		}
+
+		// A prefab as its file would hold it: the component with each empty scene field given an object of its own (prefab
+		// fields a prefab kept out of the scene), a few levels deep.
+		static T Prefab<T>() where T : Component
+		{
+			var holder = new GameObject("Prefabs");
+			holder.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(holder);
+			var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+			go.transform.SetParent(holder.transform, false);
+			var component = go.AddComponent<T>();
+			Fill(component, 0);
+			return component;
+		}
+
+		internal static void Fill(Component component, int depth)
+		{
+			for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly)
+						continue;
+					if (field.GetValue(component) is Component existing && existing && existing.transform.parent == component.transform && depth <= 6 && !(existing is Transform))
+						Fill(existing, depth + 1);
+					if (field.GetValue(component) != null)
+						continue;
+					Type type = field.FieldType;
+					if (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+					{
+						field.SetValue(component, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+						continue;
+					}
+					if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract)
+					{
+						field.SetValue(component, Placeholders.Asset(type, field.Name));
+						continue;
+					}
+					if (type == typeof(TMPro.TMP_Text))
+						type = typeof(TMPro.TextMeshProUGUI);
+					if (depth > 6 || type.IsAbstract || type.ContainsGenericParameters || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+						continue;
+					var child = new GameObject(field.Name, typeof(RectTransform));
+					if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+					{
+						var kept = new GameObject(field.Name + "Holder");
+						kept.SetActive(false);
+						kept.transform.SetParent(component.transform, false);
+						child.transform.SetParent(kept.transform, false);
+					}
+					else
+						child.transform.SetParent(component.transform, false);
+					if (type == typeof(GameObject))
+						field.SetValue(component, child);
+					else if (typeof(Transform).IsAssignableFrom(type))
+						field.SetValue(component, child.transform);
+					else
+					{
+						var added = child.AddComponent(type);
+						Fill(added, depth + 1);
+						field.SetValue(component, added);
+					}
+				}
+		}
+
+		static object Field(object owner, string name) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+
+		int CreateClub(string name)
+		{
+			var clubs = Get<AdventureClubsService>();
+			if (clubs.HasClub)
+				LeaveClub();
+			Run<object>(clubs.CreateClub(name, "We quest", MembershipType.Open, "crest_1"));
+			return clubs.MyClubId;
+		}
+
+		void LeaveClub()
+		{
+			var clubs = Get<AdventureClubsService>();
+			var club = Run<AdventureClubModel>(clubs.GetClubDetail(clubs.MyClubId));
+			Run<object>(clubs.LeaveClub(club, clubs.GetPlayerMemberModelOrNull(club)));
+		}
+
+		[Fact]
+		public void QuestScreenStartsTheWeeksQuestAfterTheUnlockPopupAndShowsItsTasksRunning()
+		{
+			CreateClub("Questers");
+			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
+			var view = OpenQuestScreen();
+
+			Shown<AdventureClubsWeeklyQuestUnlockedPopupRoot>().CloseView();
+			var fsm = (AdventureClubsTLQStateMachine)Field(view, "stateMachine");
+			Assert.True(game.RunUntil(() => fsm.State == State.QuestRunningIdle));
+			var tasks = Get<IAdventureClubsTLQService>().GetTasks();
+			Assert.Equal(new[] { "play_scenes", "earn_coins", "find_collection_item" }, tasks.Select(t => t.action));
+			Assert.Equal(new[] { "1", "2", "3" }, tasks.Select(t => t.level));
+			Assert.True((bool)game.Server.Player["adventure_clubs"]["tlq_unlocked"]);
+			Assert.Equal(3, ((System.Collections.IList)Field(Field(view, "tasksView"), "taskViews")).Count);
+
+			UnityEngine.Object.Destroy(view.gameObject);
+			LeaveClub();
+		}
+
+		AdventureClubsTLQView OpenQuestScreen()
+		{
+			return UnityEngine.Object.Instantiate(OpenQuestScreenPrefab());
+		}
+
+		static AdventureClubsTLQView OpenQuestScreenPrefab()
+		{
+			var prefab = Prefab<AdventureClubsTLQView>();
+			var picture = (Component)Field(Field(prefab, "membersBarView"), "memberPicturePrefab");
+			var userPicture = new GameObject("picture", typeof(RectTransform));
+			userPicture.transform.SetParent(picture.transform, false);
+			Fill(userPicture.AddComponent<FacebookUserPicture>(), 2);
+			return prefab;
+		}
+
+		[Fact]
+		public void ClaimingAFinishedTaskShowsItsGiftGrantsItAndCountsItsScoreForTheClub()
+		{
+			CreateClub("Claimers");
+			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
+			var tlq = Get<IAdventureClubsTLQService>();
+			Run<AdventureClubsTlqResponseData>(tlq.Start());
+			game.Server.Quest["tasks"]["1"]["current"] = 3;
+			game.Server.Quest["tasks"]["2"]["active_at"] = Now + 3600;
+			game.Server.Quest["tasks"]["3"]["active_at"] = Now - 10;
+			var view = OpenQuestScreen();
+			var fsm = (AdventureClubsTLQStateMachine)Field(view, "stateMachine");
+			Assert.True(game.RunUntil(() => fsm.State == State.QuestRunningIdle));
+			var containers = ((System.Collections.IEnumerable)Field(Field(view, "tasksView"), "taskViews")).Cast<PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.AdventureClubsTLQTaskContainerView>().ToList();
+			var claimable = PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskClaim;
+			Assert.True(game.RunUntil(() => containers[0].View.FSM.State == claimable));
+			Assert.Equal(new[] { claimable, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskWait, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskNormal }, containers.Select(c => c.View.FSM.State));
+
+			int coins = Get<IGameStateService>().GameData.coins;
+			int serverCoins = (int)game.Server.Player["coins"];
+			Click(containers[0].View.ClaimButton);
+			Shown<AdventureClubsMysteryGiftUIRoot>().CloseView();
+			Assert.True(game.RunUntil(() => tlq.Data.challenge.overall_contribution == 20));
+			Assert.Equal((coins + 50, serverCoins + 50), (Get<IGameStateService>().GameData.coins, (int)game.Server.Player["coins"]));
+			Assert.Equal(20, tlq.GetPlayerMember().contribution);
+			var next = tlq.GetTasks().Single(t => t.level == "1");
+			Assert.Equal((0, true), (next.current, next.active_at > Now));
+
+			UnityEngine.Object.Destroy(view.gameObject);
+			LeaveClub();
+		}
+
+		[Fact]
+		public void QuestTasksAreSkippedOnceSpedUpForCashAndTheClubsTiersAndFinalRewardAreClaimed()
+		{
+			CreateClub("Skippers");
+			var tlq = Get<IAdventureClubsTLQService>();
+			Run<AdventureClubsTlqResponseData>(tlq.Start());
+			var skipped = tlq.GetTasks().Single(t => t.level == "2");
+			Assert.True(skipped.isSkippable);
+			Run<AdventureClubsTlqResponseData>(tlq.SkipTask(skipped));
+			Assert.Equal(("master_scenes", false), (tlq.GetTasks().Single(t => t.level == "2").action, tlq.Data.can_skip));
+
+			game.Server.Quest["tasks"]["2"]["active_at"] = (int)game.Server.Quest["tasks"]["2"]["active_at"] + 3600;
+			Run<AdventureClubsTlqResponseData>(tlq.Show());
+			int cash = Get<IGameStateService>().GameData.cash;
+			Run<AdventureClubsTlqResponseData>(tlq.SpeedupTask(tlq.GetTasks().Single(t => t.level == "2")));
+			Assert.True(tlq.GetTasks().Single(t => t.level == "2").active_at <= Now);
+			Assert.Equal(cash - 2, (int)game.Server.Player["cash"]);
+
+			game.Server.Challenge["overall_contribution"] = 70;
+			game.Server.Quest["tasks"]["3"]["current"] = 1;
+			Run<AdventureClubsTlqResponseData>(tlq.Show());
+			Run<object>(tlq.ClaimTaskReward(tlq.GetTasks().Single(t => t.level == "3")));
+			Assert.Equal(110, tlq.Data.challenge.overall_contribution);
+			Assert.True(tlq.IsProgressionRewardAvailableForCollection());
+			Assert.Equal(30, tlq.GetAvailableProgressionReward().score);
+			Run<AdventureClubsTlqResponseData>(tlq.ClaimProgressionReward(tlq.GetAvailableProgressionReward()));
+			Assert.False(tlq.IsProgressionRewardAvailableForCollection());
+			Assert.True(game.RunUntil(() => Get<PearlsPeril.BoosterTokens.IBoosterTokenService>().HasUnlimitedEnergyRunning));
+
+			Assert.True(tlq.IsIsoRewardCollectable());
+			Run<AdventureClubsTlqResponseData>(tlq.ClaimFinalReward());
+			Assert.False(tlq.IsIsoRewardCollectable());
+			Assert.Equal(1, (int)game.Server.Player["rewardable_iso_inventory"]["items"]["2"]);
+			Assert.Equal(1, tlq.Data.completed_challenges);
+			LeaveClub();
+		}
+
+		static void Set(object owner, string name, object value) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
+
+		// The clubs screen as its scene holds it: a tab per kind in the tab bar, each with the content it shows (the quest
+		// tab the team quest screen), and the landing page with its view.
+		void HandInClubsScreen()
+		{
+			var quest = OpenQuestScreenPrefab();
+			UnityEngine.SceneManagement.SceneManager.SceneContent["AdventureClubsUI"] = root =>
+			{
+				var clubsRoot = root.GetComponent<AdventureClubsUIRoot>();
+				Fill(clubsRoot, 0);
+				var navigation = clubsRoot.TabNavigation;
+				Fill(navigation, 1);
+				var group = (UnityEngine.UI.ToggleGroup)Field(navigation, "toggleGroup");
+				foreach (PearlsPeril.AdventureClubs.Components.AdventureClubTabType type in Enum.GetValues(typeof(PearlsPeril.AdventureClubs.Components.AdventureClubTabType)))
+				{
+					var tabObject = new GameObject(type + "Tab", typeof(RectTransform));
+					tabObject.transform.SetParent(navigation.transform, false);
+					var tab = tabObject.AddComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>();
+					Fill(tab, 2);
+					Set(tab, "tabType", type);
+					((UnityEngine.UI.Toggle)Field(tab, "toggle")).group = group;
+					var content = type == PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest ? quest.gameObject : new GameObject(type + "Content", typeof(RectTransform));
+					content.transform.SetParent(quest.transform.parent, false);
+					Set(tab, "contentPrefab", content);
+				}
+				var landing = (GameObject)Field(clubsRoot, "landingPage");
+				Fill(landing.AddComponent<PearlsPeril.AdventureClubs.Scripts.LandingPage.AdventureClubsLandingPageView>(), 1);
+				Fill((Component)Field(clubsRoot, "inboxButton"), 1);
+			};
+		}
+
+		[Fact]
+		public void TheClubsBuildingOpensTheClubsScreenOnJoiningWithoutAClubAndOnTheQuestWithOne()
+		{
+			if (Get<AdventureClubsService>().HasClub)
+				LeaveClub();
+			Get<IGameStateService>().GameData.adventure_clubs.unlock_tutorial_completed_at = 1;
+			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
+			HandInClubsScreen();
+			var building = ClubsBuilding();
+			PlayFirstChapter();
+			Assert.True(Get<AdventureClubsService>().IsFeatureUnlocked);
+
+			Click((Component)Field(building, "featureIsoButton"));
+			var clubsScreen = Shown<AdventureClubsUIRoot>();
+			var landing = (GameObject)Field(clubsScreen, "landingPage");
+			Assert.True(game.RunUntil(() => landing.activeSelf));
+			Assert.False(clubsScreen.TabNavigation.IsVisible);
+			((UnityEngine.UI.Button)Field(landing.GetComponent<PearlsPeril.AdventureClubs.Scripts.LandingPage.AdventureClubsLandingPageView>(), "okButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Assert.False(landing.activeSelf);
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub, Field(clubsScreen.TabNavigation, "activeTab"));
+			var tabs = clubsScreen.TabNavigation.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>(true);
+			Assert.Equal(new[] { "JoinClub", "NewClub" }, tabs.Where(t => t.IsVisible).Select(t => t.TabType.ToString()));
+
+			CreateClub("Screeners");
+			clubsScreen.StartNavigation();
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest, Field(clubsScreen.TabNavigation, "activeTab"));
+			Assert.Equal(new[] { "Community", "MyClub", "Quest", "Chat" }, tabs.Where(t => t.IsVisible).Select(t => t.TabType.ToString()));
+			var quest = clubsScreen.GetComponentInChildren<AdventureClubsTLQView>();
+			Assert.NotNull(quest);
+			Shown<AdventureClubsWeeklyQuestUnlockedPopupRoot>().CloseView();
+			Assert.True(game.RunUntil(() => ((AdventureClubsTLQStateMachine)Field(quest, "stateMachine")).State == State.QuestRunningIdle));
+
+			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("LoaderSceneUI")));
+			HandInCrests();
+			LeaveClub();
+		}
+
+		// The first chapter's six scenes played, and the clubs open from the second chapter.
+		static void PlayFirstChapter()
+		{
+			Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Config.AdventureClubsConfig>().min_chapter = 2;
+			PlayChapters(1);
+		}
+
+		static void PlayChapters(int chapters)
+		{
+			var scenes = Get<IGameStateService>().GameData.scenes;
+			for (int index = scenes.Count; index < chapters * 6; index++)
+				scenes.Add(new SceneGameData { id = $"01-{index / 6 + 1:00}-{index % 6 + 1:00}", mastery = 1 });
+		}
+
+		// The clubs building on the island, as the island's iso scene holds it.
+		PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton ClubsBuilding() => IslandBuilding<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>();
+
+		T IslandBuilding<T>() where T : Component
+		{
+			// The island a screen's back button went to, or else the island opened anew.
+			if (!game.SceneLoaded("Island"))
+				PPAdapters.SceneManager.LoadScene<PearlsPeril.Island.IslandRoot>(false);
+			Assert.True(game.RunUntil(() => game.SceneLoaded("IslandIso") && game.SceneLoaded("IslandUI")));
+			var island = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>();
+			var existing = island.GetComponentInChildren<T>(true);
+			if (existing)
+				return existing;
+			var building = new GameObject(typeof(T).Name);
+			building.SetActive(false);
+			var button = building.AddComponent<T>();
+			Fill(button, 0);
+			building.transform.SetParent(island.transform, false);
+			building.SetActive(true);
+			game.RunUntil(() => true);
+			return button;
+		}
+
+		[Fact]
+		public void ClubsUnlockTutorialShowsTheUnlockPopupPointsAtTheBuildingAndOpensTheClubsScreenWithItsWelcome()
+		{
+			if (Get<AdventureClubsService>().HasClub)
+				LeaveClub();
+			Get<IGameStateService>().GameData.adventure_clubs.unlock_tutorial_completed_at = null;
+			HandInClubsScreen();
+			var building = ClubsBuilding();
+			PlayFirstChapter();
+			if (!Camera.main)
+				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.AdventureClubs.Tutorial.AdventureClubsUnlockTutorialTrigger>();
+			PPContext.Root.Inject(trigger);
+			Assert.True(trigger.IsPending);
+
+			trigger.Trigger();
+			Shown<PearlsPeril.AdventureClubs.Tutorial.AdventureClubsUnlockUIRoot>().CloseView();
+			var overlay = Shown<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
+			Assert.True(game.RunUntil(() => overlay.FeatureButton.activeSelf));
+			Assert.Equal(building.transform.position, overlay.FeatureButton.transform.position);
+			overlay.FeatureButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			var welcome = Shown<PearlsPeril.AdventureClubs.Tutorial.AdventureClubsWelcomeUIRoot>();
+			Assert.False(game.SceneLoaded("SimpleTutorialOverlay"));
+			Assert.False(Get<AdventureClubsService>().HasSeenUnlockTutorial);
+			welcome.CloseView();
+			var clubsScreen = Shown<AdventureClubsUIRoot>();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Assert.True(Get<AdventureClubsService>().HasSeenUnlockTutorial);
+			Assert.False(trigger.IsPending);
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub, Field(clubsScreen.TabNavigation, "activeTab"));
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<AdventureClubsUIRoot>());
+
+			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("LoaderSceneUI")));
+			HandInCrests();
+			UnityEngine.Object.Destroy(trigger.gameObject);
+		}
+
+		[Fact]
+		public void ASeasonalEventLoadsItsBundleCountsItsPointsToTheMilestonesAndFinishesOnTheServer()
+		{
+			// The event's text sprite asset, a resource of the game's build (art, not shipped).
+			System.IO.File.WriteAllText(System.IO.Path.Combine(Resources.Root, "EventSpriteAsset.json"), "{}");
+			var day = TimeSpan.FromDays(1);
+			var events = Newtonsoft.Json.JsonConvert.DeserializeObject<PearlsPeril.Config.EventConfig>(Newtonsoft.Json.JsonConvert.SerializeObject(new
+			{
+				events = new[]
+				{
+					new
+					{
+						id = "ev1", theme = "summer", start = DateTime.UtcNow - day, end = DateTime.UtcNow + 6 * day, max_rewards = 2,
+						items = new[] { new { type = "shell", probability = 5, points = 10 }, new { type = "star", probability = 1, points = 25 } },
+						milestones = new[] { new { points = 50, points_trade = 0, rewards = new Dictionary<string, int> { ["coins"] = 100 } }, new { points = 100, points_trade = 0, rewards = new Dictionary<string, int> { ["cash"] = 5 } } },
+					},
+				},
+			}));
+			var service = Get<PearlsPeril.Events.EventService>();
+			service.Init(events);
+			Assert.True(game.RunUntil(() => service.ActiveEventBundle != null));
+			Assert.Equal("ev1", service.ActiveEventState.id);
+			Assert.NotNull(service.ActiveEventBundle.GetSprite(PearlsPeril.Events.EventBundle.MAIN_ICON));
+
+			service.ActiveEventState.AddItems("shell", 3);
+			service.ActiveEventState.AddItems("star", 1);
+			Assert.Equal(55, service.GetCurrentPoints());
+			Assert.Equal(new[] { PearlsPeril.Events.EventService.MilestoneState.REACHED, PearlsPeril.Events.EventService.MilestoneState.CURRENT }, new[] { 0, 1 }.Select(service.CurrentStateForMilestone));
+			Assert.False(service.HasReachedMaximumPointsForActiveEvent());
+
+			service.FinishActiveEvent();
+			Assert.Null(service.ActiveEventBundle);
+			Assert.True(game.RunUntil(() => (int?)game.Server.Player["events"].FirstOrDefault(e => (string)e["id"] == "ev1")?["finished_at"] > 0));
+		}
+
+		static void Click(Component button) => UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+
+		[Fact]
+		public void TournamentTutorialGrantsTicketsLeadsToTheShipAndTheScreenAndCompletesOnlyOnPlay()
+		{
+			PlayChapters(3);
+			var ship = IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
+			if (!Camera.main)
+				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+			var tournaments = Get<PearlsPeril.Tournament.Service.TournamentService>();
+			var resources = Get<IResourceManager>();
+			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.Tournament.Tutorial.TournamentTutorialTrigger>();
+			PPContext.Root.Inject(trigger);
+			Assert.True(trigger.IsPending);
+			int tickets = resources.Tickets;
+
+			trigger.Trigger();
+			Shown<PearlsPeril.Tournament.TournamentUnlockUIRoot>().CloseView();
+			Assert.Equal(tickets + 5, resources.Tickets);
+			var overlay = Shown<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
+			Assert.True(ship.gameObject.activeSelf);
+			Assert.Equal(ship.transform.position, overlay.FeatureButton.transform.position);
+			overlay.FeatureButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
+			var tutorial = screen.TournamentTutorial;
+			var darkLayer = ((GameObject)Field(tutorial, "darkLayer")).GetComponent<UnityEngine.UI.Button>();
+			foreach (string step in new[] { "characterStep1", "characterStep2", "characterStep3" })
+			{
+				Assert.True(game.RunUntil(() => ((GameObject)Field(tutorial, step)).activeSelf), step);
+				if (step != "characterStep3")
+					darkLayer.onClick.Invoke();
+			}
+			Assert.True(trigger.IsPending);
+
+			((UnityEngine.UI.Button)Field(screen, "playSceneButton")).onClick.Invoke();
+			Assert.True(tournaments.IsTournamentTutorialCompleted);
+			Assert.False(trigger.IsPending);
+			Assert.Equal(tickets + 4, resources.Tickets);
+			foreach (Transform flying in ((GameObject)Field(screen, "blockingPanel")).transform)
+				DG.Tweening.DOTween.Kill(flying);
+			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
+			UnityEngine.Object.Destroy(trigger.gameObject);
+		}
+
+		[Fact]
+		public void CollectionsTutorialShowsTheUnlockPopupPointsAtTheCollectionsButtonAndOpensTheAlbumWithItsIntroduction()
+		{
+			PlayChapters(3);
+			IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
+			if (!Camera.main)
+				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+			var sidebarButton = new GameObject("CollectionsSidebarButton", typeof(RectTransform)) { tag = "feature - iso - collections" };
+			sidebarButton.transform.SetParent(PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>().transform, false);
+			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.Collections.CollectionsTutorialTrigger>();
+			PPContext.Root.Inject(trigger);
+			Assert.True(trigger.IsPending);
+			bool completed = false;
+			trigger.CompletedSignal.AddListener(() => completed = true);
+
+			trigger.Trigger();
+			Shown<PearlsPeril.Collections.CollectionsUnlockUIRoot>().CloseView();
+			var overlay = Shown<TutorialOverlayRoot>();
+			var highlighted = overlay.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name.StartsWith("collectionsButton("));
+			Assert.False(Get<PearlsPeril.Collections.CollectionsController>().HasSeenTutorial);
+			highlighted.onClick.Invoke();
+			Assert.True(game.RunUntil(() => completed));
+			Assert.True(Get<PearlsPeril.Collections.CollectionsController>().HasSeenTutorial);
+			Assert.False(trigger.IsPending);
+			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
+			Assert.True(game.RunUntil(() => album.introductionView.gameObject.activeSelf && game.SceneLoaded("CollectionsIntro")));
+			Assert.False(game.SceneLoaded("TutorialOverlay"));
+			UnityEngine.Object.Destroy(trigger.gameObject);
+		}
+
+		[Fact]
+		public void TheTournamentShipOpensTheTournamentWherePlayCostsATicketAndTheRoundsPatternFollowsTheHighscore()
+		{
+			PlayChapters(3);
+			var gameData = Get<IGameStateService>().GameData;
+			int flags = gameData.flags;
+			gameData.MarkTournamentTutorialCompleted();
+			var tournaments = Get<PearlsPeril.Tournament.Service.TournamentService>();
+			tournaments.TournamentScoringConfig.difficulty_patterns = new List<PearlsPeril.Tournament.Config.TournamentDifficultyPattern>
+			{
+				new PearlsPeril.Tournament.Config.TournamentDifficultyPattern { id = "hard", min_score = 500, max_score = 1000, values = new List<int> { 3, 4 } },
+				new PearlsPeril.Tournament.Config.TournamentDifficultyPattern { id = "easy", min_score = 0, max_score = 499, values = new List<int> { 0, 1 } },
+			};
+			Assert.Equal(new[] { "easy", "hard", "hard" }, new[] { 0, 700, 5000 }.Select(hscore =>
+			{
+				tournaments.TournamentData.hscore = hscore;
+				return tournaments.TournamentDifficultyPattern.id;
+			}));
+			tournaments.TournamentData.hscore = 0;
+
+			var ship = IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
+			Assert.True(ship.gameObject.activeSelf);
+			Get<IResourceManager>().AddResources(new[] { PearlsPeril.GameState.Resource.Material(25, 2) });
+			int tickets = Get<IResourceManager>().Tickets;
+			Click((Component)Field(ship, "featureIsoButton"));
+			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
+			Assert.False(game.SceneLoaded("IslandIso"));
+			((UnityEngine.UI.Button)Field(screen, "playSceneButton")).onClick.Invoke();
+			Assert.Equal(tickets - 1, Get<IResourceManager>().Tickets);
+			var blocking = (GameObject)Field(screen, "blockingPanel");
+			Assert.True(blocking.activeSelf);
+			// The round's scene is not played here: the ticket's flight to it is stopped and the screen left.
+			foreach (Transform flying in blocking.transform)
+				DG.Tweening.DOTween.Kill(flying);
+			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
+			gameData.flags = flags;
+		}
+	}
+}
