@@ -1,0 +1,188 @@
+using System.Collections.Generic;
+using System.Linq;
+using Alsanor.MinMVC;
+using Newtonsoft.Json.Linq;
+using PearlsPeril.GameState;
+using PearlsPeril.GameStateServices;
+using PearlsPeril.Island;
+using PearlsPeril.Shared;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace PearlsPeril.Tests
+{
+	public class IslandJobsTests
+	{
+		const string Items = """
+		[
+			{ "id": "1", "name": "bakery", "category": "buildings", "width": 2, "height": 2, "coins": 100, "sales_revenue": 40, "sellable": 1,
+			  "complete_timer": 60000, "complete_cost": 20, "discount": 20,
+			  "level": [ { "prestige": 10, "costs": [ { "1": 2 } ] }, { "prestige": 25, "costs": [ { "1": 3 } ] } ], "contract": { "coins": 30, "time": 60000 } },
+			{ "id": "2", "name": "bench", "category": "decorations", "width": 1, "height": 1, "coins": 50, "sales_revenue": 20, "prestige": 5, "sellable": 1 },
+			{ "id": "3", "name": "statue", "category": "decorations", "width": 1, "height": 1, "cash": 5, "prestige": 8, "sellable": 0 },
+			{ "id": "30", "name": "lighthouse", "category": "monuments", "width": 2, "height": 2, "level": [ { "prestige": 50, "costs": [] }, { "prestige": 80, "costs": [] } ] },
+			{ "id": "25", "name": "town hall", "category": "buildings", "width": 2, "height": 2, "level": [ { "prestige": 1, "costs": [] }, { "prestige": 2, "costs": [] } ] }
+		]
+		""";
+
+		static IContext LogIn(GameRun game, System.Action<JObject> configure = null)
+		{
+			game.Server.Config["definitions_iso_items"]["standard"] = JArray.Parse(Items);
+			game.Server.Config["definitions_regions"]["standard"]["regions"] = JArray.Parse("""[ { "x": 1, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 2, "unlock": 50, "coins": 100, "materials": 0 } ]""");
+			game.Server.Config["definitions_materials"]["standard"] = JArray.Parse("""[ { "id": 1, "name": "wood", "rarity": "common", "cash": 2, "max": 99 } ]""");
+			game.Server.Config["definitions_scenes"]["standard"]["scenes"] = JArray.Parse("""[ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] }, { "id": "01-01-02", "unlock": 50, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] } ]""");
+			configure?.Invoke(game.Server.Config);
+			game.Boot();
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
+			game.Press("playButton");
+			Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger") || game.SceneLoaded("Island")));
+			return PPContext.Root;
+		}
+
+		/// What a scene file holds under its root beyond the engine's one level of blanks: each empty scene field
+		/// of the root's parts, and of their parts in turn, a blank object or asset of its type.
+		static void SceneFile(Transform root)
+		{
+			foreach (var part in root.GetComponentsInChildren<MonoBehaviour>(true).ToList())
+				Blanks(part, 3);
+		}
+
+		/// The island's three scenes as their files hold them: the HUD's buttons and panels, the iso items' holder and
+		/// prefabs, the bubble prefab with its button, the friends bar's scroll view and cell.
+		static void IslandSceneFiles()
+		{
+			UnityEngine.SceneManagement.SceneManager.SceneContent["LoaderSceneUI"] = SceneFile;
+			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandIsoUI"] = root =>
+			{
+				SceneFile(root);
+				root.GetComponentInChildren<IslandIsoUIController>(true).PrefabInfoBubble.gameObject.AddComponent<Button>();
+			};
+			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandIso"] = root =>
+			{
+				SceneFile(root);
+				foreach (var prefab in root.GetComponentsInChildren<PearlsPeril.Island.IsoItems.IsoItemView>(true))
+					prefab.gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>();
+			};
+			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandUI"] = root =>
+			{
+				SceneFile(root);
+				foreach (var table in root.GetComponentsInChildren<Alsanor.UI.TableView>(true))
+				{
+					var content = new GameObject("content", typeof(RectTransform));
+					content.transform.SetParent(table.transform, false);
+					table.GetComponent<ScrollRect>().content = (RectTransform)content.transform;
+				}
+				var friends = root.GetComponentInChildren<IslandUIRoot>(true).islandUIView.panelFriends;
+				friends.islandFriendItemPrefab.sendEnergyBtn.gameObject.AddComponent<SendEnergyButton>();
+			};
+		}
+
+		static void Blanks(Component part, int depth)
+		{
+			if (depth == 0)
+				return;
+			for (var t = part.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (var field in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.IsDefined(typeof(InjectAttribute), true)
+						|| field.GetValue(part) is Object set && set != null)
+						continue;
+					var type = field.FieldType;
+					if (type.IsAbstract && (type.Namespace == "TMPro" || type.Namespace == "UnityEngine.UI"))
+						type = type.Assembly.GetTypes().First(c => !c.IsAbstract && type.IsAssignableFrom(c));
+					if (type == typeof(GameObject))
+					{
+						var go = new GameObject(field.Name);
+						go.transform.SetParent(part.transform, false);
+						field.SetValue(part, go);
+					}
+					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+					{
+						var go = new GameObject(field.Name, typeof(RectTransform));
+						go.transform.SetParent(part.transform, false);
+						var blank = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
+						field.SetValue(part, blank);
+						Blanks(blank, depth - 1);
+					}
+					else if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
+						field.SetValue(part, Placeholders.Asset(type, field.Name));
+				}
+		}
+
+		/// Logs a new player in, gives the server's save the island that fill makes (the first scene mastered, so the
+		/// start goes to the island) and restarts the game, which opens the home island from that save; waits until
+		/// the island has loaded and its arrival popups have run.
+		static IslandRoot Arrive(GameRun game, System.Action<JObject> fill, System.Action<JObject> configure = null)
+		{
+			var thrown = new List<string>();
+			System.Action<string, LogType> log = (message, type) => { if (type == LogType.Exception) thrown.Add(message); };
+			UnityEngine.Engine.Logged += log;
+			LogIn(game, configure);
+			IslandSceneFiles();
+			game.Server.Player["scenes"][0]["mastery"] = 1;
+			fill(game.Server.Player);
+			BootstrapRoot.Restart();
+			IslandRoot island = null;
+			bool loaded = game.RunUntil(() => (island = Object.FindObjectOfType<IslandRoot>()) != null && island.onFinishedLoading.WasDispatched);
+			UnityEngine.Engine.Logged -= log;
+			Assert.True(loaded && thrown.Count == 0, string.Join("\n", thrown));
+			return island;
+		}
+
+		static void Add(JObject save, int typeId, int x, int y, int level, int finishedAt = -1, int contractFinishedAt = -1)
+		{
+			((JArray)save["iso_items"]).Add(new JObject { ["type_id"] = typeId, ["x"] = x, ["y"] = y, ["level"] = level, ["finished_at"] = finishedAt, ["contract_finished_at"] = contractFinishedAt });
+		}
+
+		static int Now => (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+		[Fact]
+		public void I1_TheHomeIslandOpensFromTheSaveWithItsTimersContractsCloudsBlockersAndMonuments()
+		{
+			using (var game = new GameRun())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 1, 0, 0, 0, finishedAt: Now + 100);
+					Add(save, 1, 5, 1, 0, contractFinishedAt: Now - 5);
+					Add(save, 1, 8, 1, 0, contractFinishedAt: Now + 100);
+					Add(save, 2, 2, 2, 0);
+					save["regions"] = JArray.Parse("[ [ 1, 1, 0 ], [ 0, 0, 0 ], [ 0, 0, 0 ] ]");
+				}, config =>
+				{
+					var rows = (JArray)config["definitions_iso_config"]["standard"]["access_map"];
+					rows[20] = (((1L << 40) - 1) & ~(1L << 21)).ToString();
+					config["definitions_iso_config"]["standard"]["iso_items"] = JArray.Parse("""[ { "type_id": "30", "x": 20, "y": 10, "level": 0 } ]""");
+				});
+				var context = PPContext.Root;
+				var grid = context.Get<IGridMapService>();
+				Assert.True(context.Get<IIsoLoaderService>().IsReady);
+
+				var upgrading = grid.GetItemAt(1, 1);
+				Assert.Equal(IsoItemState.Upgrading, upgrading.State);
+				Assert.True(context.Get<IIsoItemUpgradeTimerService>().HasTimer(upgrading));
+				var due = grid.GetItemAt(5, 1);
+				Assert.True(due.IsContractFinished);
+				Assert.True(context.Get<IIsoItemContractTimerService>().HasTimer(grid.GetItemAt(8, 1)));
+				Assert.Equal("2", grid.GetItemAt(2, 2).Config.id);
+
+				int clouds = IsoCategory.CategoryNameToInt("clouds");
+				Assert.Null(grid.GetItemAt(5, 0, clouds));
+				Assert.NotNull(grid.GetItemAt(0, 5, clouds));
+				Assert.Equal(7, grid.GetAllItems(i => i.IsCloud).Count);
+				Assert.True(grid.GetItemAt(21, 20).IsBlocker);
+				Assert.Null(grid.GetItemAt(22, 20));
+				var monument = grid.GetItemAt(20, 10);
+				Assert.Equal(IsoItem.MONUMENT_LOCKED_LEVEL, monument.Level);
+
+				var views = context.Get<PearlsPeril.Island.IsoItems.IIsoItemViewControllerService>();
+				Assert.All(new[] { upgrading, due, monument }, item => Assert.NotNull(views.GetViewController(item)));
+				var bubbles = context.Get<PearlsPeril.Island.Tooltip.IPanelInfoBubbleService>();
+				Assert.True(bubbles.HasPanel(upgrading));
+				Assert.True(bubbles.HasPanel(due));
+				Assert.False(bubbles.HasPanel(grid.GetItemAt(2, 2)));
+			}
+		}
+	}
+}
