@@ -46,13 +46,58 @@ namespace PearlsPeril.Tests
 		{
 			foreach (var part in root.GetComponentsInChildren<MonoBehaviour>(true).ToList())
 				Blanks(part, 3);
+			foreach (var scroll in root.GetComponentsInChildren<ScrollRect>(true).Where(s => s.content == null))
+				scroll.content = (RectTransform)Child(scroll.transform, "content").transform;
+		}
+
+		static GameObject Child(Transform parent, string name)
+		{
+			var go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		static void Set(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
 		}
 
 		/// The island's three scenes as their files hold them: the HUD's buttons and panels, the iso items' holder and
 		/// prefabs, the bubble prefab with its button, the friends bar's scroll view and cell.
 		static void IslandSceneFiles()
 		{
-			UnityEngine.SceneManagement.SceneManager.SceneContent["LoaderSceneUI"] = SceneFile;
+			foreach (var scene in new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI" })
+				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = SceneFile;
+			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandInventory"] = root =>
+			{
+				SceneFile(root);
+				// A tab per type under the navigation's toggle group, each with its content prefab; the unlimited
+				// energy content is a snapping scroll view of the four token views.
+				var group = root.GetComponentInChildren<InventoryTabNavigation>(true).GetComponentInChildren<ToggleGroup>(true);
+				var prefabs = Child(root, "prefabs");
+				prefabs.SetActive(false);
+				foreach (var type in new[] { InventoryTabType.Materials, InventoryTabType.UnlimitedEnergy, InventoryTabType.IsoItems, InventoryTabType.Buildings, InventoryTabType.Rewardables })
+				{
+					var content = Child(prefabs.transform, type + "Content");
+					if (type == InventoryTabType.UnlimitedEnergy)
+					{
+						var tokens = Child(content.transform, "tokens");
+						content.AddComponent<ScrollRect>().content = (RectTransform)tokens.transform;
+						content.AddComponent<EasySnapper>();
+						var view = content.AddComponent<InventoryUnlimitedEnergyContentView>();
+						foreach (var field in new[] { "ue60View", "ue15View", "ue10View", "ue5View" })
+						{
+							var token = Child(tokens.transform, field).AddComponent<InventoryUnlimitedEnergyView>();
+							Blanks(token, 2);
+							Set(view, field, token);
+						}
+					}
+					var tab = Child(group.transform, "tab" + type).AddComponent<InventoryTab>();
+					Set(tab, "tabType", type);
+					Set(tab, "contentPrefab", content);
+					tab.GetComponent<Toggle>().group = group;
+				}
+			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandIsoUI"] = root =>
 			{
 				SceneFile(root);
@@ -67,12 +112,9 @@ namespace PearlsPeril.Tests
 			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandUI"] = root =>
 			{
 				SceneFile(root);
-				foreach (var table in root.GetComponentsInChildren<Alsanor.UI.TableView>(true))
-				{
-					var content = new GameObject("content", typeof(RectTransform));
-					content.transform.SetParent(table.transform, false);
-					table.GetComponent<ScrollRect>().content = (RectTransform)content.transform;
-				}
+				// The energy refill label sits in a box of its own, which shows while energy refills.
+				var resources = root.GetComponentInChildren<IslandUIRoot>(true).islandUIView.panelResources;
+				Get<TMPro.TMP_Text>(resources, "labelEnergyRefillProgress").transform.SetParent(Child(resources.transform, "energyRefill").transform, false);
 				var friends = root.GetComponentInChildren<IslandUIRoot>(true).islandUIView.panelFriends;
 				friends.islandFriendItemPrefab.sendEnergyBtn.gameObject.AddComponent<SendEnergyButton>();
 			};
@@ -115,14 +157,15 @@ namespace PearlsPeril.Tests
 		/// the island has loaded and its arrival popups have run.
 		static IslandRoot Arrive(GameRun game, System.Action<JObject> fill, System.Action<JObject> configure = null)
 		{
-			var thrown = new List<string>();
-			System.Action<string, LogType> log = (message, type) => { if (type == LogType.Exception) thrown.Add(message); };
-			UnityEngine.Engine.Logged += log;
 			LogIn(game, configure);
 			IslandSceneFiles();
 			game.Server.Player["scenes"][0]["mastery"] = 1;
 			fill(game.Server.Player);
 			BootstrapRoot.Restart();
+			Assert.True(game.RunUntil(() => game.SceneLoaded("Island")));
+			var thrown = new List<string>();
+			System.Action<string, LogType> log = (message, type) => { if (type == LogType.Exception) thrown.Add(message); };
+			UnityEngine.Engine.Logged += log;
 			IslandRoot island = null;
 			bool loaded = game.RunUntil(() => (island = Object.FindObjectOfType<IslandRoot>()) != null && island.onFinishedLoading.WasDispatched);
 			UnityEngine.Engine.Logged -= log;
@@ -182,6 +225,30 @@ namespace PearlsPeril.Tests
 				Assert.True(bubbles.HasPanel(upgrading));
 				Assert.True(bubbles.HasPanel(due));
 				Assert.False(bubbles.HasPanel(grid.GetItemAt(2, 2)));
+			}
+		}
+
+		static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+
+		[Fact]
+		public void I2_TheHudShowsTheResourcesAndItsButtonsOpenTheirScreens()
+		{
+			using (var game = new GameRun())
+			{
+				Arrive(game, save => save["coins"] = 1234);
+				var hud = Object.FindObjectOfType<IslandUIRoot>().islandUIView;
+				Assert.False(hud.blockingPanel.activeSelf);
+				var coins = Get<TMPro.TMP_Text>(hud.panelResources, "labelCoins");
+				Assert.Equal(1234.ToString("N0"), coins.text);
+				Assert.True(PPContext.Root.Get<IResourceManager>().Pay(new Price(Resource.Coins(34)), null, PearlsPeril.Tracking.TrackingSource.FROM_ISLAND, null));
+				Assert.Equal(1200.ToString("N0"), coins.text);
+
+				game.Press("buttonShop");
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandShopRoot>()?.isActiveAndEnabled == true));
+				game.Press("inventoryBtn");
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandInventoryRoot>()?.isActiveAndEnabled == true));
+				game.Press("buttonEnergy");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("EnergyShopUI")));
 			}
 		}
 	}
