@@ -103,7 +103,9 @@ namespace GameServer
 					return Ok;
 				case "iso/contract_finish":
 					var contracted = ItemAt(d);
-					contracted["contract_finished_at"] = Now + ((int?)ItemConfig(contracted["type_id"])?["contract"]?["time"] ?? 0) / 1000;
+					var contract = ItemConfig(contracted["type_id"])?["contract"];
+					Add("coins", (int?)contract?["coins"] ?? 0);
+					contracted["contract_finished_at"] = Now + ((int?)contract?["time"] ?? 0) / 1000;
 					return Ok;
 				case "iso/unlock_region":
 					var regions = (JArray)p["regions"];

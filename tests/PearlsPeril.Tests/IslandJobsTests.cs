@@ -100,14 +100,37 @@ namespace PearlsPeril.Tests
 			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandIsoUI"] = root =>
 			{
+				// The selection panels under the iso UI, each showing for its kind of item.
+				var panels = Get<IslandIsoUIController>(root.GetComponent<IslandIsoUIRoot>(), "islandIsoUiController");
+				Child(panels.transform, "panelSelectionMiscellaneous").AddComponent<PanelSelectionMiscellaneous>();
+				Child(panels.transform, "panelSelectionMonuments").AddComponent<PanelSelectionMonuments>();
+				var preview = Child(panels.transform, "panelPreviewButtons").AddComponent<PanelPreviewButtons>();
 				SceneFile(root);
-				root.GetComponentInChildren<IslandIsoUIController>(true).PrefabInfoBubble.gameObject.AddComponent<Button>();
+				foreach (var button in new[] { "buttonBuy", "buttonCancel" })
+					Get<Button>(preview, button).gameObject.AddComponent<CanvasGroup>();
+				panels.PrefabInfoBubble.gameObject.AddComponent<Button>();
 			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandIso"] = root =>
 			{
 				SceneFile(root);
 				foreach (var prefab in root.GetComponentsInChildren<PearlsPeril.Island.IsoItems.IsoItemView>(true))
 					prefab.gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>();
+				// The effects' prefabs: a text and a particle system per currency, kept out of the live scene.
+				var effects = root.GetComponent<IslandIsoRoot>().isoItemEffectsController;
+				effects.textEffect.AddComponent<TMPro.TextMeshPro>();
+				var prefabs = Child(effects.transform, "prefabs");
+				prefabs.SetActive(false);
+				foreach (var prefab in new Component[] { effects.textEffect.transform, effects.coinsParticleSystem, effects.cashParticleSystem, effects.energyParticleSystem, effects.prestigeParticleSystem })
+					prefab.transform.SetParent(prefabs.transform, false);
+				// The island's camera, looking at the island from the front, kept over it while it pans.
+				var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+				camera.transform.SetParent(root, false);
+				camera.transform.position = new Vector3(0, 0, -1000);
+				var lens = camera.AddComponent<Camera>();
+				lens.orthographic = true;
+				lens.orthographicSize = 600;
+				camera.AddComponent<PositionClamper>();
+				camera.AddComponent<EdgeScrollBehaviour>();
 			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandUI"] = root =>
 			{
@@ -228,6 +251,14 @@ namespace PearlsPeril.Tests
 			}
 		}
 
+		/// A tap on the island at the middle of a tile, as the input module delivers it to the iso scene.
+		static void Tap(GameRun game, int x, int y)
+		{
+			var screen = PPContext.Root.Get<IGridService>().GridToScreenPosition(x + 0.5f, y + 0.5f);
+			var iso = Object.FindObjectOfType<IslandIsoRoot>();
+			UnityEngine.EventSystems.ExecuteEvents.Execute(iso.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = screen }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+		}
+
 		static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
 
 		[Fact]
@@ -249,6 +280,46 @@ namespace PearlsPeril.Tests
 				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandInventoryRoot>()?.isActiveAndEnabled == true));
 				game.Press("buttonEnergy");
 				Assert.True(game.RunUntil(() => game.SceneLoaded("EnergyShopUI")));
+			}
+		}
+
+		[Fact]
+		public void I3_TapsSelectChangeAndDeselectItemsShowTheirPanelAndCentreTheCameraAndATapCollectsAFinishedContract()
+		{
+			using (var game = new GameRun())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 2, 2, 2, 0);
+					Add(save, 1, 5, 1, 0);
+					Add(save, 1, 8, 1, 0, contractFinishedAt: Now - 5);
+				});
+				var context = PPContext.Root;
+				var model = context.Get<IIslandModel>();
+				var grid = context.Get<IGridMapService>();
+				var bench = grid.GetItemAt(2, 2);
+
+				Tap(game, 2, 2);
+				Assert.Same(bench, model.SelectedIsoItem);
+				Assert.Single(Object.FindObjectsOfType<PanelSelectionMiscellaneous>());
+				var target = context.Get<IGridService>().GridToWorldPosition(2, 2);
+				Assert.True(game.RunUntil(() => Vector2.Distance(Camera.main.transform.position, target) < 1f));
+
+				Tap(game, 5, 1);
+				Assert.Same(grid.GetItemAt(5, 1), model.SelectedIsoItem);
+				Assert.Empty(Object.FindObjectsOfType<PanelSelectionMiscellaneous>());
+				Assert.Single(Object.FindObjectsOfType<PanelSelectionBuildings>());
+
+				Tap(game, 12, 12);
+				Assert.Null(model.SelectedIsoItem);
+				Assert.Empty(Object.FindObjectsOfType<PanelSelectionBuildings>());
+
+				var due = grid.GetItemAt(8, 1);
+				Tap(game, 8, 1);
+				Assert.Null(model.SelectedIsoItem);
+				Assert.False(due.IsContractFinished);
+				Assert.Equal(1030, context.Get<IResourceManager>().Coins);
+				Assert.True(game.RunUntil(() => (int)game.Server.Player["coins"] == 1030));
 			}
 		}
 	}
