@@ -113,8 +113,16 @@ namespace PearlsPeril.Tests
 			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandIso"] = root =>
 			{
 				SceneFile(root);
+				// An item view's prefab holds its sprite in a sorting group; the animation and construction overlays are
+				// made when an item needs them.
 				foreach (var prefab in root.GetComponentsInChildren<PearlsPeril.Island.IsoItems.IsoItemView>(true))
+				{
 					prefab.gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>();
+					Object.DestroyImmediate(prefab.spriteAnimator.gameObject);
+					Object.DestroyImmediate(prefab.constructionOverlay.gameObject);
+					prefab.spriteAnimator = null;
+					prefab.constructionOverlay = null;
+				}
 				// The effects' prefabs: a text and a particle system per currency, kept out of the live scene.
 				var effects = root.GetComponent<IslandIsoRoot>().isoItemEffectsController;
 				effects.textEffect.AddComponent<TMPro.TextMeshPro>();
@@ -259,6 +267,20 @@ namespace PearlsPeril.Tests
 			UnityEngine.EventSystems.ExecuteEvents.Execute(iso.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = screen }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 		}
 
+		/// A drag on the island from the middle of one tile to the middle of another, as the input module delivers it.
+		static void Drag(int fromX, int fromY, int toX, int toY)
+		{
+			var grid = PPContext.Root.Get<IGridService>();
+			var iso = Object.FindObjectOfType<IslandIsoRoot>().gameObject;
+			var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pressPosition = grid.GridToScreenPosition(fromX + 0.5f, fromY + 0.5f) };
+			drag.position = drag.pressPosition;
+			UnityEngine.EventSystems.ExecuteEvents.Execute(iso, drag, UnityEngine.EventSystems.ExecuteEvents.beginDragHandler);
+			drag.dragging = true;
+			drag.position = grid.GridToScreenPosition(toX + 0.5f, toY + 0.5f);
+			UnityEngine.EventSystems.ExecuteEvents.Execute(iso, drag, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+			UnityEngine.EventSystems.ExecuteEvents.Execute(iso, drag, UnityEngine.EventSystems.ExecuteEvents.endDragHandler);
+		}
+
 		static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
 
 		[Fact]
@@ -320,6 +342,44 @@ namespace PearlsPeril.Tests
 				Assert.False(due.IsContractFinished);
 				Assert.Equal(1030, context.Get<IResourceManager>().Coins);
 				Assert.True(game.RunUntil(() => (int)game.Server.Player["coins"] == 1030));
+			}
+		}
+
+		[Fact]
+		public void I5_ADraggedItemMovesWhereItFitsOnDeselectAndGoesBackWhereItDoesNot()
+		{
+			using (var game = new GameRun())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 2, 2, 2, 0);
+					Add(save, 1, 5, 1, 0);
+				});
+				var context = PPContext.Root;
+				var grid = context.Get<IGridMapService>();
+				var bench = grid.GetItemAt(2, 2);
+
+				Tap(game, 2, 2);
+				Drag(2, 2, 3, 4);
+				Assert.True(bench.IsInMovementMode);
+				Assert.Equal(new IntVector2(3, 4), bench.DisplayedGridPosition);
+				Assert.Same(bench, grid.GetItemAt(2, 2));
+				Tap(game, 12, 12);
+				Assert.Null(context.Get<IIslandModel>().SelectedIsoItem);
+				Assert.False(bench.IsInMovementMode);
+				Assert.Same(bench, grid.GetItemAt(3, 4));
+				Assert.Null(grid.GetItemAt(2, 2));
+				Assert.Contains(context.Get<IGameStateService>().GameData.iso_items, i => i.type_id == 2 && i.x == 3 && i.y == 4);
+				Assert.True(game.RunUntil(() => game.Server.Player["iso_items"].Any(i => (int)i["type_id"] == 2 && (int)i["x"] == 3 && (int)i["y"] == 4)));
+
+				Tap(game, 3, 4);
+				Drag(3, 4, 5, 1);
+				Assert.Equal(new IntVector2(5, 1), bench.DisplayedGridPosition);
+				Tap(game, 12, 12);
+				Assert.Equal(new IntVector2(3, 4), bench.GridPosition);
+				Assert.Equal(new IntVector2(3, 4), bench.DisplayedGridPosition);
+				Assert.Same(bench, grid.GetItemAt(3, 4));
+				Assert.Equal("1", grid.GetItemAt(5, 1).Config.id);
 			}
 		}
 	}
