@@ -71,9 +71,11 @@ namespace PearlsPeril.Tests
 			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandInventory"] = root =>
 			{
 				SceneFile(root);
-				// A tab per type under the navigation's toggle group, each with its content prefab; the unlimited
+				// A tab per type under the navigation's toggle group (which the navigation may leave with none on), each
+				// with its content prefab; the unlimited
 				// energy content is a snapping scroll view of the four token views.
 				var group = root.GetComponentInChildren<InventoryTabNavigation>(true).GetComponentInChildren<ToggleGroup>(true);
+				group.allowSwitchOff = true;
 				var prefabs = Child(root, "prefabs");
 				prefabs.SetActive(false);
 				foreach (var type in new[] { InventoryTabType.Materials, InventoryTabType.UnlimitedEnergy, InventoryTabType.IsoItems, InventoryTabType.Buildings, InventoryTabType.Rewardables })
@@ -281,6 +283,11 @@ namespace PearlsPeril.Tests
 			UnityEngine.EventSystems.ExecuteEvents.Execute(iso, drag, UnityEngine.EventSystems.ExecuteEvents.endDragHandler);
 		}
 
+		static void Click(Component target)
+		{
+			UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+		}
+
 		static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
 
 		[Fact]
@@ -380,6 +387,43 @@ namespace PearlsPeril.Tests
 				Assert.Equal(new IntVector2(3, 4), bench.DisplayedGridPosition);
 				Assert.Same(bench, grid.GetItemAt(3, 4));
 				Assert.Equal("1", grid.GetItemAt(5, 1).Config.id);
+			}
+		}
+
+		[Fact]
+		public void I12_TheInventoryShowsTheUnlockedTabsAndItsUnlimitedEnergyTabActivatesAToken()
+		{
+			using (var game = new GameRun())
+			{
+				Arrive(game, save =>
+				{
+					save["booster_token_inventory"]["unlimited_energy_5"] = 2;
+					save["iso_item_inventory"]["unlocked"] = true;
+					save["rewardable_iso_inventory"]["items"]["2"] = 1;
+				}, config => config["packs"]["standard"]["packs"]["unlimited_energy"] = JArray.Parse("""[ { "id": "unlimited_energy_60", "duration": 3600, "costs": 10, "wday": 0 } ]"""));
+				game.Press("inventoryBtn");
+				IslandInventoryRoot inventory = null;
+				Assert.True(game.RunUntil(() => (inventory = Object.FindObjectOfType<IslandInventoryRoot>()) != null && Object.FindObjectsOfType<InventoryTab>().Any(t => t.IsSelected)));
+				var tabs = Object.FindObjectsOfType<InventoryTab>();
+				Assert.Equal(new[] { InventoryTabType.Materials, InventoryTabType.UnlimitedEnergy, InventoryTabType.IsoItems, InventoryTabType.Rewardables }, tabs.Select(t => t.TabType));
+				Assert.Equal(InventoryTabType.Rewardables, tabs.Single(t => t.IsSelected).TabType);
+				var container = Get<RectTransform>(Object.FindObjectOfType<InventoryTabNavigation>(), "contentContainer");
+				Assert.Equal("RewardablesContent(Clone)", container.GetChild(0).name);
+
+				Click(tabs.Single(t => t.TabType == InventoryTabType.UnlimitedEnergy));
+				Assert.Equal(1, container.childCount);
+				var tokens = container.GetComponentsInChildren<InventoryUnlimitedEnergyView>();
+				Assert.True(game.RunUntil(() => Get<TMPro.TextMeshProUGUI>(tokens[3], "labelTokenAmount").text != ""));
+				Assert.Equal(new[] { "0", "0", "0", "2" }, tokens.Select(t => Get<TMPro.TextMeshProUGUI>(t, "labelTokenAmount").text));
+				Assert.False(Get<Button>(tokens[0], "buttonActivate").interactable);
+
+				Click(Get<Button>(tokens[3], "buttonActivate"));
+				Assert.True(game.RunUntil(() => Get<TMPro.TextMeshProUGUI>(tokens[3], "labelTokenAmount").text == "1"));
+				Assert.True(PPContext.Root.Get<PearlsPeril.BoosterTokens.IBoosterTokenService>().HasUnlimitedEnergyRunning);
+				Assert.Equal(1, (int)game.Server.Player["booster_token_inventory"]["unlimited_energy_5"]);
+
+				game.Press("closeButton");
+				Assert.False(inventory.gameObject.activeSelf);
 			}
 		}
 	}
