@@ -64,10 +64,25 @@ namespace PearlsPeril.Tests
 
 		/// The island's three scenes as their files hold them: the HUD's buttons and panels, the iso items' holder and
 		/// prefabs, the bubble prefab with its button, the friends bar's scroll view and cell.
-		static void IslandSceneFiles()
+		static System.IDisposable IslandSceneFiles()
 		{
+			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
+			var scenes = new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI", "InventoryTutorialUI", "TutorialOverlay", "IslandInventory", "IslandIsoUI", "IslandIso", "IslandUI" };
 			foreach (var scene in new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI" })
 				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = SceneFile;
+			// The inventory tutorial's intro closes by its button; the overlay draws on its canvas with its arrow.
+			UnityEngine.SceneManagement.SceneManager.SceneContent["InventoryTutorialUI"] = root =>
+			{
+				var popup = root.GetComponent<InventoryTutorialUIRoot>();
+				Child(root, "okButton").AddComponent<Button>().onClick.AddListener(popup.CloseView);
+			};
+			UnityEngine.SceneManagement.SceneManager.SceneContent["TutorialOverlay"] = root =>
+			{
+				var overlay = root.GetComponent<TutorialOverlayRoot>();
+				Set(overlay, "canvas", root.gameObject.AddComponent<Canvas>());
+				Set(overlay, "arrowManager", root.gameObject.AddComponent<PearlsPeril.Tutorial.ArrowManager>());
+				SceneFile(root);
+			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandInventory"] = root =>
 			{
 				SceneFile(root);
@@ -144,13 +159,29 @@ namespace PearlsPeril.Tests
 			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandUI"] = root =>
 			{
+				// The HUD draws on a canvas; its popup triggers sit on the trigger manager (here the inventory tutorial,
+				// pointing at the inventory button).
+				root.gameObject.AddComponent<Canvas>();
+				var hud = root.GetComponent<IslandUIRoot>();
+				hud.triggerManager.gameObject.AddComponent<IsoInventoryTutorialTrigger>();
 				SceneFile(root);
+				Set(hud.triggerManager.GetComponent<IsoInventoryTutorialTrigger>(), "buttonInventory", hud.islandUIView.inventoryBtn);
 				// The energy refill label sits in a box of its own, which shows while energy refills.
 				var resources = root.GetComponentInChildren<IslandUIRoot>(true).islandUIView.panelResources;
 				Get<TMPro.TMP_Text>(resources, "labelEnergyRefillProgress").transform.SetParent(Child(resources.transform, "energyRefill").transform, false);
 				var friends = root.GetComponentInChildren<IslandUIRoot>(true).islandUIView.panelFriends;
 				friends.islandFriendItemPrefab.sendEnergyBtn.gameObject.AddComponent<SendEnergyButton>();
 			};
+			return new SceneFilesGo(() => { foreach (var scene in scenes) content.Remove(scene); });
+		}
+
+		sealed class SceneFilesGo : System.IDisposable
+		{
+			readonly System.Action undo;
+
+			public SceneFilesGo(System.Action undo) { this.undo = undo; }
+
+			public void Dispose() { undo(); }
 		}
 
 		static void Blanks(Component part, int depth)
@@ -191,7 +222,6 @@ namespace PearlsPeril.Tests
 		static IslandRoot Arrive(GameRun game, System.Action<JObject> fill, System.Action<JObject> configure = null)
 		{
 			LogIn(game, configure);
-			IslandSceneFiles();
 			game.Server.Player["scenes"][0]["mastery"] = 1;
 			fill(game.Server.Player);
 			BootstrapRoot.Restart();
@@ -217,6 +247,7 @@ namespace PearlsPeril.Tests
 		public void I1_TheHomeIslandOpensFromTheSaveWithItsTimersContractsCloudsBlockersAndMonuments()
 		{
 			using (var game = new GameRun())
+			using (IslandSceneFiles())
 			{
 				Arrive(game, save =>
 				{
@@ -294,6 +325,7 @@ namespace PearlsPeril.Tests
 		public void I2_TheHudShowsTheResourcesAndItsButtonsOpenTheirScreens()
 		{
 			using (var game = new GameRun())
+			using (IslandSceneFiles())
 			{
 				Arrive(game, save => save["coins"] = 1234);
 				var hud = Object.FindObjectOfType<IslandUIRoot>().islandUIView;
@@ -316,6 +348,7 @@ namespace PearlsPeril.Tests
 		public void I3_TapsSelectChangeAndDeselectItemsShowTheirPanelAndCentreTheCameraAndATapCollectsAFinishedContract()
 		{
 			using (var game = new GameRun())
+			using (IslandSceneFiles())
 			{
 				Arrive(game, save =>
 				{
@@ -356,6 +389,7 @@ namespace PearlsPeril.Tests
 		public void I5_ADraggedItemMovesWhereItFitsOnDeselectAndGoesBackWhereItDoesNot()
 		{
 			using (var game = new GameRun())
+			using (IslandSceneFiles())
 			{
 				Arrive(game, save =>
 				{
@@ -394,6 +428,7 @@ namespace PearlsPeril.Tests
 		public void I12_TheInventoryShowsTheUnlockedTabsAndItsUnlimitedEnergyTabActivatesAToken()
 		{
 			using (var game = new GameRun())
+			using (IslandSceneFiles())
 			{
 				Arrive(game, save =>
 				{
@@ -424,6 +459,34 @@ namespace PearlsPeril.Tests
 
 				game.Press("closeButton");
 				Assert.False(inventory.gameObject.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void I13_WithEnoughBadgesTheInventoryTutorialUnlocksTheInventoryWhileTheHudWaits()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => save["badges"] = 150);
+				var hud = Object.FindObjectOfType<IslandUIRoot>();
+				var data = PPContext.Root.Get<IGameStateService>().GameData;
+				Assert.True(game.RunUntil(() => game.SceneLoaded("InventoryTutorialUI")));
+				Assert.True(hud.islandUIView.blockingPanel.activeSelf);
+
+				game.Press("okButton");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("TutorialOverlay") && !game.SceneLoaded("InventoryTutorialUI")));
+				game.Press("inventoryBtn(Clone)");
+				Assert.True(game.RunUntil(() => data.HasSeenInventoryTutorial));
+				Assert.True(data.iso_item_inventory.unlocked);
+				var container = Get<RectTransform>(Object.FindObjectOfType<InventoryTabNavigation>(), "contentContainer");
+				Assert.Equal("IsoItemsContent(Clone)", container.GetChild(0).name);
+				Assert.True(game.RunUntil(() => !game.SceneLoaded("TutorialOverlay") && !hud.islandUIView.blockingPanel.activeSelf));
+				Assert.True(game.RunUntil(() => (bool)game.Server.Player["iso_item_inventory"]["unlocked"]));
+
+				game.Press("closeButton");
+				game.Press("inventoryBtn");
+				Assert.True(game.RunUntil(() => Object.FindObjectsOfType<InventoryTab>().Any(t => t.TabType == InventoryTabType.IsoItems)));
 			}
 		}
 	}

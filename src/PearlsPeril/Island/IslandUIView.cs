@@ -172,8 +172,6 @@ namespace PearlsPeril.Island
                 boosterTokenService.OnBoosterTokenActivatedSignal.AddListener(SetupBoosterTokenUi);
                 SetupBoosterTokenUi();
             }
-
-            UnblockInteraction();
         }
 
         public SpriteLibrary BoosterSpriteLibrary
@@ -397,7 +395,7 @@ namespace PearlsPeril.Island
 
         /// <summary>
         /// Input stays blocked while the scene browser loads so a second tap cannot start another
-        /// transition; Start unblocks it when this view is built again.
+        /// transition.
         /// </summary>
         private void OnPlayBtnClicked()
         {
