@@ -489,5 +489,44 @@ namespace PearlsPeril.Tests
 				Assert.True(game.RunUntil(() => Object.FindObjectsOfType<InventoryTab>().Any(t => t.TabType == InventoryTabType.IsoItems)));
 			}
 		}
+
+		static PanelInfoBubble Bubble(IsoItem item) => Object.FindObjectsOfType<PanelInfoBubble>().SingleOrDefault(b => Get<IsoItem>(b, "isoItem") == item);
+
+		[Fact]
+		public void I16_BubblesShowTimersFinishedWorkContractsAndUnlockableRegionsAndATapOnOneActsOnItsItem()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 1, 0, 0, 0, finishedAt: Now + 2);
+					Add(save, 1, 5, 1, 0, contractFinishedAt: Now - 5);
+					Add(save, 2, 2, 2, 0);
+				});
+				var context = PPContext.Root;
+				var grid = context.Get<IGridMapService>();
+				var upgrading = grid.GetItemAt(0, 0);
+				var due = grid.GetItemAt(5, 1);
+				var cloud = grid.GetItemAt(5, 0, IsoCategory.CategoryNameToInt("clouds"));
+				Assert.Null(Bubble(grid.GetItemAt(2, 2)));
+				Assert.Same(Get<Sprite>(Bubble(due), "coinSprite"), Get<Image>(Bubble(due), "icon").sprite);
+				Assert.Same(Get<Sprite>(Bubble(cloud), "keySprite"), Get<Image>(Bubble(cloud), "icon").sprite);
+				var timer = Bubble(upgrading);
+				Assert.Same(Get<Sprite>(timer, "timerSprite"), Get<Image>(timer, "icon").sprite);
+				Assert.NotEqual("", Get<TMPro.TextMeshProUGUI>(timer, "textTimer").text);
+				Assert.True(game.RunUntil(() => Get<Image>(timer, "icon").sprite == Get<Sprite>(timer, "completeSprite")));
+
+				var dueBubble = Bubble(due);
+				Click(dueBubble);
+				Assert.False(due.IsContractFinished);
+				Assert.False(dueBubble.gameObject.activeSelf);
+				Assert.Equal(1030, context.Get<IResourceManager>().Coins);
+
+				Click(timer);
+				Assert.Equal(1, upgrading.Level);
+				Assert.True(game.RunUntil(() => (int)game.Server.Player["iso_items"].First(i => (int)i["x"] == 0 && (int)i["y"] == 0)["level"] == 1));
+			}
+		}
 	}
 }
