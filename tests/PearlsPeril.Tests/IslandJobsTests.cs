@@ -67,7 +67,7 @@ namespace PearlsPeril.Tests
 		static System.IDisposable IslandSceneFiles()
 		{
 			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
-			var scenes = new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI", "InventoryTutorialUI", "TutorialOverlay", "IslandInventory", "IslandIsoUI", "IslandIso", "IslandUI" };
+			var scenes = new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI", "InventoryTutorialUI", "BuildingInventoryTutorialUI", "TutorialOverlay", "IslandInventory", "IslandIsoUI", "IslandIso", "IslandUI" };
 			foreach (var scene in new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI" })
 				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = SceneFile;
 			// The inventory tutorial's intro closes by its button; the overlay draws on its canvas with its arrow.
@@ -76,9 +76,17 @@ namespace PearlsPeril.Tests
 				var popup = root.GetComponent<InventoryTutorialUIRoot>();
 				Child(root, "okButton").AddComponent<Button>().onClick.AddListener(popup.CloseView);
 			};
+			UnityEngine.SceneManagement.SceneManager.SceneContent["BuildingInventoryTutorialUI"] = root =>
+			{
+				var popup = root.GetComponent<BuildingInventoryTutorialUIRoot>();
+				Child(root, "okButton").AddComponent<Button>().onClick.AddListener(popup.CloseView);
+			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["TutorialOverlay"] = root =>
 			{
 				var overlay = root.GetComponent<TutorialOverlayRoot>();
+				overlay.collectionsButton = Child(root, "collectionsButton");
+				overlay.collectionsButton.AddComponent<Button>();
+				Set(overlay, "bubbleLayout", Child(root, "bubbleLayout").AddComponent<BubbleLayout>());
 				Set(overlay, "canvas", root.gameObject.AddComponent<Canvas>());
 				Set(overlay, "arrowManager", root.gameObject.AddComponent<PearlsPeril.Tutorial.ArrowManager>());
 				SceneFile(root);
@@ -122,7 +130,12 @@ namespace PearlsPeril.Tests
 				Child(panels.transform, "panelSelectionMiscellaneous").AddComponent<PanelSelectionMiscellaneous>();
 				Child(panels.transform, "panelSelectionMonuments").AddComponent<PanelSelectionMonuments>();
 				var preview = Child(panels.transform, "panelPreviewButtons").AddComponent<PanelPreviewButtons>();
+				root.gameObject.AddComponent<Canvas>();
 				SceneFile(root);
+				Get<GameObject>(root.GetComponent<IslandIsoUIRoot>(), "animationInventoryStoreItem").AddComponent<Animator>();
+				var store = Child(panels.PanelSelectionBuildings.transform, "buildingStore").AddComponent<PanelStoreButtonRenderer>();
+				Set(store, "buildingInventory", true);
+				Set(store, "buttonStore", Child(store.transform, "buttonStore").AddComponent<Button>());
 				foreach (var button in new[] { "buttonBuy", "buttonCancel" })
 					Get<Button>(preview, button).gameObject.AddComponent<CanvasGroup>();
 				panels.PrefabInfoBubble.gameObject.AddComponent<Button>();
@@ -164,6 +177,7 @@ namespace PearlsPeril.Tests
 				root.gameObject.AddComponent<Canvas>();
 				var hud = root.GetComponent<IslandUIRoot>();
 				hud.triggerManager.gameObject.AddComponent<IsoInventoryTutorialTrigger>();
+				hud.triggerManager.gameObject.AddComponent<BuildingInventoryPopupTrigger>();
 				SceneFile(root);
 				Set(hud.triggerManager.GetComponent<IsoInventoryTutorialTrigger>(), "buttonInventory", hud.islandUIView.inventoryBtn);
 				// The energy refill label sits in a box of its own, which shows while energy refills.
@@ -526,6 +540,44 @@ namespace PearlsPeril.Tests
 				Click(timer);
 				Assert.Equal(1, upgrading.Level);
 				Assert.True(game.RunUntil(() => (int)game.Server.Player["iso_items"].First(i => (int)i["x"] == 0 && (int)i["y"] == 0)["level"] == 1));
+			}
+		}
+
+		[Fact]
+		public void I13_WithEnoughPrestigeAndAMaxedBuildingTheBuildingInventoryTutorialUnlocksItAndStoresTheBuilding()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					save["prestige"] = 20000;
+					Add(save, 1, 5, 1, 1);
+				}, config => config["features"]["standard"] = JArray.Parse("""[ { "id": "building_inventory", "enabled": true } ]"""));
+				var data = PPContext.Root.Get<IGameStateService>().GameData;
+				Assert.True(game.RunUntil(() => game.SceneLoaded("BuildingInventoryTutorialUI")));
+				Assert.Equal(445, Camera.main.orthographicSize);
+
+				game.Press("okButton");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("TutorialOverlay") && !game.SceneLoaded("BuildingInventoryTutorialUI")));
+				Assert.True(data.building_inventory.unlocked);
+				game.Press("collectionsButton(Clone)");
+				Assert.True(game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "buttonStore(Clone)")));
+				Assert.Equal("1", PPContext.Root.Get<IIslandModel>().SelectedIsoItem.Config.id);
+				game.Press("buttonStore(Clone)");
+				Assert.True(game.RunUntil(() => data.HasSeenBuildingInventoryTutorial));
+				Assert.Equal(1, data.building_inventory.items.Single().type_id);
+				Assert.Empty(data.iso_items);
+
+				var hud = Object.FindObjectOfType<IslandUIRoot>();
+				Assert.True(hud.islandUIView.blockingPanel.activeSelf);
+				Assert.True(game.RunUntil(() => game.SceneLoaded("TutorialOverlay")));
+				Assert.True(game.RunUntil(() =>
+				{
+					UnityEngine.Input.ReleaseButton("Fire1");
+					return !game.SceneLoaded("TutorialOverlay") && !hud.islandUIView.blockingPanel.activeSelf;
+				}));
+				Assert.True(game.RunUntil(() => (bool)game.Server.Player["building_inventory"]["unlocked"] && game.Server.Player["building_inventory"]["items"].Any()));
 			}
 		}
 	}
