@@ -62,26 +62,27 @@ namespace PearlsPeril.Tests
 			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
 		}
 
-		/// The island's three scenes as their files hold them: the HUD's buttons and panels, the iso items' holder and
-		/// prefabs, the bubble prefab with its button, the friends bar's scroll view and cell.
+		/// The island's scenes and the screens its jobs open, as their files hold them (the HUD's buttons, panels and
+		/// popup triggers, the iso items' prefabs and camera, the bubble prefab, the inventory's tabs, the tutorials'
+		/// popups and overlay); they go again when the test ends.
 		static System.IDisposable IslandSceneFiles()
 		{
 			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
-			var scenes = new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI", "InventoryTutorialUI", "BuildingInventoryTutorialUI", "TutorialOverlay", "IslandInventory", "IslandIsoUI", "IslandIso", "IslandUI" };
 			foreach (var scene in new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI" })
-				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = SceneFile;
-			// The inventory tutorial's intro closes by its button; the overlay draws on its canvas with its arrow.
-			UnityEngine.SceneManagement.SceneManager.SceneContent["InventoryTutorialUI"] = root =>
+				content[scene] = SceneFile;
+			// The inventory tutorials' intros close by their button; the overlay draws on its canvas with its arrow,
+			// speech bubble and the button it moves over a building.
+			content["InventoryTutorialUI"] = root =>
 			{
 				var popup = root.GetComponent<InventoryTutorialUIRoot>();
 				Child(root, "okButton").AddComponent<Button>().onClick.AddListener(popup.CloseView);
 			};
-			UnityEngine.SceneManagement.SceneManager.SceneContent["BuildingInventoryTutorialUI"] = root =>
+			content["BuildingInventoryTutorialUI"] = root =>
 			{
 				var popup = root.GetComponent<BuildingInventoryTutorialUIRoot>();
 				Child(root, "okButton").AddComponent<Button>().onClick.AddListener(popup.CloseView);
 			};
-			UnityEngine.SceneManagement.SceneManager.SceneContent["TutorialOverlay"] = root =>
+			content["TutorialOverlay"] = root =>
 			{
 				var overlay = root.GetComponent<TutorialOverlayRoot>();
 				overlay.collectionsButton = Child(root, "collectionsButton");
@@ -91,12 +92,11 @@ namespace PearlsPeril.Tests
 				Set(overlay, "arrowManager", root.gameObject.AddComponent<PearlsPeril.Tutorial.ArrowManager>());
 				SceneFile(root);
 			};
-			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandInventory"] = root =>
+			content["IslandInventory"] = root =>
 			{
 				SceneFile(root);
 				// A tab per type under the navigation's toggle group (which the navigation may leave with none on), each
-				// with its content prefab; the unlimited
-				// energy content is a snapping scroll view of the four token views.
+				// with its content prefab; the unlimited energy content is a snapping scroll view of the four token views.
 				var group = root.GetComponentInChildren<InventoryTabNavigation>(true).GetComponentInChildren<ToggleGroup>(true);
 				group.allowSwitchOff = true;
 				var prefabs = Child(root, "prefabs");
@@ -123,9 +123,10 @@ namespace PearlsPeril.Tests
 					tab.GetComponent<Toggle>().group = group;
 				}
 			};
-			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandIsoUI"] = root =>
+			content["IslandIsoUI"] = root =>
 			{
-				// The selection panels under the iso UI, each showing for its kind of item.
+				// The iso UI's canvas and the selection panels under it, each showing for its kind of item; the buildings'
+				// panel has a store button, the preview panel fades its buttons.
 				var panels = Get<IslandIsoUIController>(root.GetComponent<IslandIsoUIRoot>(), "islandIsoUiController");
 				Child(panels.transform, "panelSelectionMiscellaneous").AddComponent<PanelSelectionMiscellaneous>();
 				Child(panels.transform, "panelSelectionMonuments").AddComponent<PanelSelectionMonuments>();
@@ -140,7 +141,7 @@ namespace PearlsPeril.Tests
 					Get<Button>(preview, button).gameObject.AddComponent<CanvasGroup>();
 				panels.PrefabInfoBubble.gameObject.AddComponent<Button>();
 			};
-			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandIso"] = root =>
+			content["IslandIso"] = root =>
 			{
 				SceneFile(root);
 				// An item view's prefab holds its sprite in a sorting group; the animation and construction overlays are
@@ -170,10 +171,10 @@ namespace PearlsPeril.Tests
 				camera.AddComponent<PositionClamper>();
 				camera.AddComponent<EdgeScrollBehaviour>();
 			};
-			UnityEngine.SceneManagement.SceneManager.SceneContent["IslandUI"] = root =>
+			content["IslandUI"] = root =>
 			{
-				// The HUD draws on a canvas; its popup triggers sit on the trigger manager (here the inventory tutorial,
-				// pointing at the inventory button).
+				// The HUD draws on a canvas; its popup triggers sit on the trigger manager (here the two inventory
+				// tutorials, the first pointing at the inventory button).
 				root.gameObject.AddComponent<Canvas>();
 				var hud = root.GetComponent<IslandUIRoot>();
 				hud.triggerManager.gameObject.AddComponent<IsoInventoryTutorialTrigger>();
@@ -181,11 +182,11 @@ namespace PearlsPeril.Tests
 				SceneFile(root);
 				Set(hud.triggerManager.GetComponent<IsoInventoryTutorialTrigger>(), "buttonInventory", hud.islandUIView.inventoryBtn);
 				// The energy refill label sits in a box of its own, which shows while energy refills.
-				var resources = root.GetComponentInChildren<IslandUIRoot>(true).islandUIView.panelResources;
+				var resources = hud.islandUIView.panelResources;
 				Get<TMPro.TMP_Text>(resources, "labelEnergyRefillProgress").transform.SetParent(Child(resources.transform, "energyRefill").transform, false);
-				var friends = root.GetComponentInChildren<IslandUIRoot>(true).islandUIView.panelFriends;
-				friends.islandFriendItemPrefab.sendEnergyBtn.gameObject.AddComponent<SendEnergyButton>();
+				hud.islandUIView.panelFriends.islandFriendItemPrefab.sendEnergyBtn.gameObject.AddComponent<SendEnergyButton>();
 			};
+			var scenes = content.Keys.Where(scene => scene != "Bootstrap").ToList();
 			return new SceneFilesGo(() => { foreach (var scene in scenes) content.Remove(scene); });
 		}
 
