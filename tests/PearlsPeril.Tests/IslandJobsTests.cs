@@ -33,6 +33,8 @@ namespace PearlsPeril.Tests
 			game.Server.Config["definitions_materials"]["standard"] = JArray.Parse("""[ { "id": 1, "name": "wood", "rarity": "common", "cash": 2, "max": 99 } ]""");
 			game.Server.Config["definitions_scenes"]["standard"]["scenes"] = JArray.Parse("""[ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] }, { "id": "01-01-02", "unlock": 50, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] } ]""");
 			configure?.Invoke(game.Server.Config);
+			// A new process of the game: no session callback of an earlier run's tracking stays set.
+			Alsanor.Services.Tracking.Tracking.onSessionStart = null;
 			game.Boot();
 			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
 			game.Press("playButton");
@@ -41,7 +43,8 @@ namespace PearlsPeril.Tests
 		}
 
 		/// What a scene file holds under its root beyond the engine's one level of blanks: each empty scene field
-		/// of the root's parts, and of their parts in turn, a blank object or asset of its type.
+		/// of the root's parts, and of their parts in turn, a blank object or asset of its type (an empty array for
+		/// a list).
 		static void SceneFile(Transform root)
 		{
 			foreach (var part in root.GetComponentsInChildren<MonoBehaviour>(true).ToList())
@@ -57,6 +60,11 @@ namespace PearlsPeril.Tests
 			return go;
 		}
 
+		static PanelMaterial[] MaterialPanels(Transform root)
+		{
+			return Enumerable.Range(0, 3).Select(i => Child(root, "material" + i).AddComponent<PanelMaterial>()).ToArray();
+		}
+
 		static void Set(object target, string field, object value)
 		{
 			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
@@ -70,6 +78,17 @@ namespace PearlsPeril.Tests
 			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
 			foreach (var scene in new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI" })
 				content[scene] = SceneFile;
+			// The building and region popups list a price's three resources (currency, badges, material) in panels.
+			content["BuildingUpgrade"] = root =>
+			{
+				Set(root.GetComponent<BuildingUpgradeRoot>(), "materials", MaterialPanels(root));
+				SceneFile(root);
+			};
+			content["RegionUnlock"] = root =>
+			{
+				Set(root.GetComponent<RegionUnlockRoot>(), "requirements", MaterialPanels(root));
+				SceneFile(root);
+			};
 			// The inventory tutorials' intros close by their button; the overlay draws on its canvas with its arrow,
 			// speech bubble and the button it moves over a building.
 			content["InventoryTutorialUI"] = root =>
@@ -210,6 +229,12 @@ namespace PearlsPeril.Tests
 						|| field.GetValue(part) is Object set && set != null)
 						continue;
 					var type = field.FieldType;
+					if (type.IsArray)
+					{
+						if (field.GetValue(part) == null)
+							field.SetValue(part, System.Array.CreateInstance(type.GetElementType(), 0));
+						continue;
+					}
 					if (type.IsAbstract && (type.Namespace == "TMPro" || type.Namespace == "UnityEngine.UI"))
 						type = type.Assembly.GetTypes().First(c => !c.IsAbstract && type.IsAssignableFrom(c));
 					if (type == typeof(GameObject))
@@ -515,7 +540,7 @@ namespace PearlsPeril.Tests
 			{
 				Arrive(game, save =>
 				{
-					Add(save, 1, 0, 0, 0, finishedAt: Now + 2);
+					Add(save, 1, 0, 0, 0, finishedAt: Now + 4);
 					Add(save, 1, 5, 1, 0, contractFinishedAt: Now - 5);
 					Add(save, 2, 2, 2, 0);
 				});
@@ -579,6 +604,22 @@ namespace PearlsPeril.Tests
 					return !game.SceneLoaded("TutorialOverlay") && !hud.islandUIView.blockingPanel.activeSelf;
 				}));
 				Assert.True(game.RunUntil(() => (bool)game.Server.Player["building_inventory"]["unlocked"] && game.Server.Player["building_inventory"]["items"].Any()));
+			}
+		}
+
+		[Fact]
+		public void I3_TappingACloudNextToTheIslandOrAnUnbuiltBuildingOpensItsPopup()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => Add(save, 1, 2, 2, IsoItem.UNDER_CONSTRUCTION_LEVEL));
+				Tap(game, 2, 2);
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<BuildingUpgradeRoot>() != null));
+
+				Tap(game, 6, 1);
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<RegionUnlockRoot>() != null));
+				Assert.True(PPContext.Root.Get<IIslandModel>().SelectedIsoItem.IsCloud);
 			}
 		}
 	}

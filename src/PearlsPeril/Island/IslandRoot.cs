@@ -47,6 +47,9 @@ namespace PearlsPeril.Island
 			var islandUIWoo = sceneManager.LoadSceneAndAwaitInitialization<IslandUIRoot>(true);
 			yield return islandUIWoo;
 			var islandUIRoot = islandUIWoo.ReturnValue;
+			// The building and region popups wait hidden until a selection shows them.
+			yield return sceneManager.LoadSceneAndAwaitInitialization<BuildingUpgradeRoot>(true);
+			yield return sceneManager.LoadSceneAndAwaitInitialization<RegionUnlockRoot>(true);
 
 			var loaderScene = sceneManager.Get<LoaderSceneUIRoot>();
 			if (loaderScene != null)
