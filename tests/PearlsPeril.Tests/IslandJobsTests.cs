@@ -258,7 +258,7 @@ namespace PearlsPeril.Tests
 
 		/// Logs a new player in, gives the server's save the island that fill makes (the first scene mastered, so the
 		/// start goes to the island) and restarts the game, which opens the home island from that save; waits until
-		/// the island has loaded and its arrival popups have run.
+		/// the island has loaded, with no exception on the way (its arrival popups start then).
 		static IslandRoot Arrive(GameRun game, System.Action<JObject> fill, System.Action<JObject> configure = null)
 		{
 			LogIn(game, configure);
