@@ -1,0 +1,626 @@
+using System.Collections.Generic;
+using System.Linq;
+using Alsanor.MinMVC;
+using Newtonsoft.Json.Linq;
+using PearlsPeril.GameState;
+using PearlsPeril.GameStateServices;
+using PearlsPeril.Island;
+using PearlsPeril.Shared;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace PearlsPeril.Tests
+{
+	public class IslandJobsTests
+	{
+		const string Items = """
+		[
+			{ "id": "1", "name": "bakery", "category": "buildings", "width": 2, "height": 2, "coins": 100, "sales_revenue": 40, "sellable": 1,
+			  "complete_timer": 60000, "complete_cost": 20, "discount": 20,
+			  "level": [ { "prestige": 10, "costs": [ { "1": 2 } ] }, { "prestige": 25, "costs": [ { "1": 3 } ] } ], "contract": { "coins": 30, "time": 60000 } },
+			{ "id": "2", "name": "bench", "category": "decorations", "width": 1, "height": 1, "coins": 50, "sales_revenue": 20, "prestige": 5, "sellable": 1 },
+			{ "id": "3", "name": "statue", "category": "decorations", "width": 1, "height": 1, "cash": 5, "prestige": 8, "sellable": 0 },
+			{ "id": "30", "name": "lighthouse", "category": "monuments", "width": 2, "height": 2, "level": [ { "prestige": 50, "costs": [] }, { "prestige": 80, "costs": [] } ] },
+			{ "id": "25", "name": "town hall", "category": "buildings", "width": 2, "height": 2, "level": [ { "prestige": 1, "costs": [] }, { "prestige": 2, "costs": [] } ] }
+		]
+		""";
+
+		static IContext LogIn(GameRun game, System.Action<JObject> configure = null)
+		{
+			game.Server.Config["definitions_iso_items"]["standard"] = JArray.Parse(Items);
+			game.Server.Config["definitions_regions"]["standard"]["regions"] = JArray.Parse("""[ { "x": 1, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 2, "unlock": 50, "coins": 100, "materials": 0 } ]""");
+			game.Server.Config["definitions_materials"]["standard"] = JArray.Parse("""[ { "id": 1, "name": "wood", "rarity": "common", "cash": 2, "max": 99 } ]""");
+			game.Server.Config["definitions_scenes"]["standard"]["scenes"] = JArray.Parse("""[ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] }, { "id": "01-01-02", "unlock": 50, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] } ]""");
+			configure?.Invoke(game.Server.Config);
+			// A new process of the game: no session callback of an earlier run's tracking stays set.
+			Alsanor.Services.Tracking.Tracking.onSessionStart = null;
+			game.Boot();
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
+			game.Press("playButton");
+			Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger") || game.SceneLoaded("Island")));
+			return PPContext.Root;
+		}
+
+		/// What a scene file holds under its root beyond the engine's one level of blanks: each empty scene field
+		/// of the root's parts, and of their parts in turn, a blank object or asset of its type (an empty array for
+		/// a list).
+		static void SceneFile(Transform root)
+		{
+			foreach (var part in root.GetComponentsInChildren<MonoBehaviour>(true).ToList())
+				Blanks(part, 3);
+			foreach (var scroll in root.GetComponentsInChildren<ScrollRect>(true).Where(s => s.content == null))
+				scroll.content = (RectTransform)Child(scroll.transform, "content").transform;
+		}
+
+		static GameObject Child(Transform parent, string name)
+		{
+			var go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		static PanelMaterial[] MaterialPanels(Transform root)
+		{
+			return Enumerable.Range(0, 3).Select(i => Child(root, "material" + i).AddComponent<PanelMaterial>()).ToArray();
+		}
+
+		static void Set(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+		}
+
+		/// The island's scenes and the screens its jobs open, as their files hold them (the HUD's buttons, panels and
+		/// popup triggers, the iso items' prefabs and camera, the bubble prefab, the inventory's tabs, the tutorials'
+		/// popups and overlay); they go again when the test ends.
+		static System.IDisposable IslandSceneFiles()
+		{
+			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
+			foreach (var scene in new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI" })
+				content[scene] = SceneFile;
+			// The building and region popups list a price's three resources (currency, badges, material) in panels.
+			content["BuildingUpgrade"] = root =>
+			{
+				Set(root.GetComponent<BuildingUpgradeRoot>(), "materials", MaterialPanels(root));
+				SceneFile(root);
+			};
+			content["RegionUnlock"] = root =>
+			{
+				Set(root.GetComponent<RegionUnlockRoot>(), "requirements", MaterialPanels(root));
+				SceneFile(root);
+			};
+			// The inventory tutorials' intros close by their button; the overlay draws on its canvas with its arrow,
+			// speech bubble and the button it moves over a building.
+			content["InventoryTutorialUI"] = root =>
+			{
+				var popup = root.GetComponent<InventoryTutorialUIRoot>();
+				Child(root, "okButton").AddComponent<Button>().onClick.AddListener(popup.CloseView);
+			};
+			content["BuildingInventoryTutorialUI"] = root =>
+			{
+				var popup = root.GetComponent<BuildingInventoryTutorialUIRoot>();
+				Child(root, "okButton").AddComponent<Button>().onClick.AddListener(popup.CloseView);
+			};
+			content["TutorialOverlay"] = root =>
+			{
+				var overlay = root.GetComponent<TutorialOverlayRoot>();
+				overlay.collectionsButton = Child(root, "collectionsButton");
+				overlay.collectionsButton.AddComponent<Button>();
+				Set(overlay, "bubbleLayout", Child(root, "bubbleLayout").AddComponent<BubbleLayout>());
+				Set(overlay, "canvas", root.gameObject.AddComponent<Canvas>());
+				Set(overlay, "arrowManager", root.gameObject.AddComponent<PearlsPeril.Tutorial.ArrowManager>());
+				SceneFile(root);
+			};
+			content["IslandInventory"] = root =>
+			{
+				SceneFile(root);
+				// A tab per type under the navigation's toggle group (which the navigation may leave with none on), each
+				// with its content prefab; the unlimited energy content is a snapping scroll view of the four token views.
+				var group = root.GetComponentInChildren<InventoryTabNavigation>(true).GetComponentInChildren<ToggleGroup>(true);
+				group.allowSwitchOff = true;
+				var prefabs = Child(root, "prefabs");
+				prefabs.SetActive(false);
+				foreach (var type in new[] { InventoryTabType.Materials, InventoryTabType.UnlimitedEnergy, InventoryTabType.IsoItems, InventoryTabType.Buildings, InventoryTabType.Rewardables })
+				{
+					var content = Child(prefabs.transform, type + "Content");
+					if (type == InventoryTabType.UnlimitedEnergy)
+					{
+						var tokens = Child(content.transform, "tokens");
+						content.AddComponent<ScrollRect>().content = (RectTransform)tokens.transform;
+						content.AddComponent<EasySnapper>();
+						var view = content.AddComponent<InventoryUnlimitedEnergyContentView>();
+						foreach (var field in new[] { "ue60View", "ue15View", "ue10View", "ue5View" })
+						{
+							var token = Child(tokens.transform, field).AddComponent<InventoryUnlimitedEnergyView>();
+							Blanks(token, 2);
+							Set(view, field, token);
+						}
+					}
+					var tab = Child(group.transform, "tab" + type).AddComponent<InventoryTab>();
+					Set(tab, "tabType", type);
+					Set(tab, "contentPrefab", content);
+					tab.GetComponent<Toggle>().group = group;
+				}
+			};
+			content["IslandIsoUI"] = root =>
+			{
+				// The iso UI's canvas and the selection panels under it, each showing for its kind of item; the buildings'
+				// panel has a store button, the preview panel fades its buttons.
+				var panels = Get<IslandIsoUIController>(root.GetComponent<IslandIsoUIRoot>(), "islandIsoUiController");
+				Child(panels.transform, "panelSelectionMiscellaneous").AddComponent<PanelSelectionMiscellaneous>();
+				Child(panels.transform, "panelSelectionMonuments").AddComponent<PanelSelectionMonuments>();
+				var preview = Child(panels.transform, "panelPreviewButtons").AddComponent<PanelPreviewButtons>();
+				root.gameObject.AddComponent<Canvas>();
+				SceneFile(root);
+				Get<GameObject>(root.GetComponent<IslandIsoUIRoot>(), "animationInventoryStoreItem").AddComponent<Animator>();
+				var store = Child(panels.PanelSelectionBuildings.transform, "buildingStore").AddComponent<PanelStoreButtonRenderer>();
+				Set(store, "buildingInventory", true);
+				Set(store, "buttonStore", Child(store.transform, "buttonStore").AddComponent<Button>());
+				foreach (var button in new[] { "buttonBuy", "buttonCancel" })
+					Get<Button>(preview, button).gameObject.AddComponent<CanvasGroup>();
+				panels.PrefabInfoBubble.gameObject.AddComponent<Button>();
+			};
+			content["IslandIso"] = root =>
+			{
+				SceneFile(root);
+				// An item view's prefab holds its sprite in a sorting group; the animation and construction overlays are
+				// made when an item needs them.
+				foreach (var prefab in root.GetComponentsInChildren<PearlsPeril.Island.IsoItems.IsoItemView>(true))
+				{
+					prefab.gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>();
+					Object.DestroyImmediate(prefab.spriteAnimator.gameObject);
+					Object.DestroyImmediate(prefab.constructionOverlay.gameObject);
+					prefab.spriteAnimator = null;
+					prefab.constructionOverlay = null;
+				}
+				// The effects' prefabs: a text and a particle system per currency, kept out of the live scene.
+				var effects = root.GetComponent<IslandIsoRoot>().isoItemEffectsController;
+				effects.textEffect.AddComponent<TMPro.TextMeshPro>();
+				var prefabs = Child(effects.transform, "prefabs");
+				prefabs.SetActive(false);
+				foreach (var prefab in new Component[] { effects.textEffect.transform, effects.coinsParticleSystem, effects.cashParticleSystem, effects.energyParticleSystem, effects.prestigeParticleSystem })
+					prefab.transform.SetParent(prefabs.transform, false);
+				// The island's camera, looking at the island from the front, kept over it while it pans.
+				var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+				camera.transform.SetParent(root, false);
+				camera.transform.position = new Vector3(0, 0, -1000);
+				var lens = camera.AddComponent<Camera>();
+				lens.orthographic = true;
+				lens.orthographicSize = 600;
+				camera.AddComponent<PositionClamper>();
+				camera.AddComponent<EdgeScrollBehaviour>();
+			};
+			content["IslandUI"] = root =>
+			{
+				// The HUD draws on a canvas; its popup triggers sit on the trigger manager (here the two inventory
+				// tutorials, the first pointing at the inventory button).
+				root.gameObject.AddComponent<Canvas>();
+				var hud = root.GetComponent<IslandUIRoot>();
+				hud.triggerManager.gameObject.AddComponent<IsoInventoryTutorialTrigger>();
+				hud.triggerManager.gameObject.AddComponent<BuildingInventoryPopupTrigger>();
+				SceneFile(root);
+				Set(hud.triggerManager.GetComponent<IsoInventoryTutorialTrigger>(), "buttonInventory", hud.islandUIView.inventoryBtn);
+				// The energy refill label sits in a box of its own, which shows while energy refills.
+				var resources = hud.islandUIView.panelResources;
+				Get<TMPro.TMP_Text>(resources, "labelEnergyRefillProgress").transform.SetParent(Child(resources.transform, "energyRefill").transform, false);
+				hud.islandUIView.panelFriends.islandFriendItemPrefab.sendEnergyBtn.gameObject.AddComponent<SendEnergyButton>();
+			};
+			var scenes = content.Keys.Where(scene => scene != "Bootstrap").ToList();
+			return new SceneFilesGo(() => { foreach (var scene in scenes) content.Remove(scene); });
+		}
+
+		sealed class SceneFilesGo : System.IDisposable
+		{
+			readonly System.Action undo;
+
+			public SceneFilesGo(System.Action undo) { this.undo = undo; }
+
+			public void Dispose() { undo(); }
+		}
+
+		static void Blanks(Component part, int depth)
+		{
+			if (depth == 0)
+				return;
+			for (var t = part.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (var field in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.IsDefined(typeof(InjectAttribute), true)
+						|| field.GetValue(part) is Object set && set != null)
+						continue;
+					var type = field.FieldType;
+					if (type.IsArray)
+					{
+						if (field.GetValue(part) == null)
+							field.SetValue(part, System.Array.CreateInstance(type.GetElementType(), 0));
+						continue;
+					}
+					if (type.IsAbstract && (type.Namespace == "TMPro" || type.Namespace == "UnityEngine.UI"))
+						type = type.Assembly.GetTypes().First(c => !c.IsAbstract && type.IsAssignableFrom(c));
+					if (type == typeof(GameObject))
+					{
+						var go = new GameObject(field.Name);
+						go.transform.SetParent(part.transform, false);
+						field.SetValue(part, go);
+					}
+					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+					{
+						var go = new GameObject(field.Name, typeof(RectTransform));
+						go.transform.SetParent(part.transform, false);
+						var blank = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
+						field.SetValue(part, blank);
+						Blanks(blank, depth - 1);
+					}
+					else if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
+						field.SetValue(part, Placeholders.Asset(type, field.Name));
+				}
+		}
+
+		/// Logs a new player in, gives the server's save the island that fill makes (the first scene mastered, so the
+		/// start goes to the island) and restarts the game, which opens the home island from that save; waits until
+		/// the island has loaded, with no exception on the way (its arrival popups start then).
+		static IslandRoot Arrive(GameRun game, System.Action<JObject> fill, System.Action<JObject> configure = null)
+		{
+			LogIn(game, configure);
+			game.Server.Player["scenes"][0]["mastery"] = 1;
+			fill(game.Server.Player);
+			BootstrapRoot.Restart();
+			Assert.True(game.RunUntil(() => game.SceneLoaded("Island")));
+			var thrown = new List<string>();
+			System.Action<string, LogType> log = (message, type) => { if (type == LogType.Exception) thrown.Add(message); };
+			UnityEngine.Engine.Logged += log;
+			IslandRoot island = null;
+			bool loaded = game.RunUntil(() => (island = Object.FindObjectOfType<IslandRoot>()) != null && island.onFinishedLoading.WasDispatched);
+			UnityEngine.Engine.Logged -= log;
+			Assert.True(loaded && thrown.Count == 0, string.Join("\n", thrown));
+			return island;
+		}
+
+		static void Add(JObject save, int typeId, int x, int y, int level, int finishedAt = -1, int contractFinishedAt = -1)
+		{
+			((JArray)save["iso_items"]).Add(new JObject { ["type_id"] = typeId, ["x"] = x, ["y"] = y, ["level"] = level, ["finished_at"] = finishedAt, ["contract_finished_at"] = contractFinishedAt });
+		}
+
+		static int Now => (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+		[Fact]
+		public void I1_TheHomeIslandOpensFromTheSaveWithItsTimersContractsCloudsBlockersAndMonuments()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 1, 0, 0, 0, finishedAt: Now + 100);
+					Add(save, 1, 5, 1, 0, contractFinishedAt: Now - 5);
+					Add(save, 1, 8, 1, 0, contractFinishedAt: Now + 100);
+					Add(save, 2, 2, 2, 0);
+					save["regions"] = JArray.Parse("[ [ 1, 1, 0 ], [ 0, 0, 0 ], [ 0, 0, 0 ] ]");
+				}, config =>
+				{
+					var rows = (JArray)config["definitions_iso_config"]["standard"]["access_map"];
+					rows[20] = (((1L << 40) - 1) & ~(1L << 21)).ToString();
+					config["definitions_iso_config"]["standard"]["iso_items"] = JArray.Parse("""[ { "type_id": "30", "x": 20, "y": 10, "level": 0 } ]""");
+				});
+				var context = PPContext.Root;
+				var grid = context.Get<IGridMapService>();
+				Assert.True(context.Get<IIsoLoaderService>().IsReady);
+
+				var upgrading = grid.GetItemAt(1, 1);
+				Assert.Equal(IsoItemState.Upgrading, upgrading.State);
+				Assert.True(context.Get<IIsoItemUpgradeTimerService>().HasTimer(upgrading));
+				var due = grid.GetItemAt(5, 1);
+				Assert.True(due.IsContractFinished);
+				Assert.True(context.Get<IIsoItemContractTimerService>().HasTimer(grid.GetItemAt(8, 1)));
+				Assert.Equal("2", grid.GetItemAt(2, 2).Config.id);
+
+				int clouds = IsoCategory.CategoryNameToInt("clouds");
+				Assert.Null(grid.GetItemAt(5, 0, clouds));
+				Assert.NotNull(grid.GetItemAt(0, 5, clouds));
+				Assert.Equal(7, grid.GetAllItems(i => i.IsCloud).Count);
+				Assert.True(grid.GetItemAt(21, 20).IsBlocker);
+				Assert.Null(grid.GetItemAt(22, 20));
+				var monument = grid.GetItemAt(20, 10);
+				Assert.Equal(IsoItem.MONUMENT_LOCKED_LEVEL, monument.Level);
+
+				var views = context.Get<PearlsPeril.Island.IsoItems.IIsoItemViewControllerService>();
+				Assert.All(new[] { upgrading, due, monument }, item => Assert.NotNull(views.GetViewController(item)));
+				var bubbles = context.Get<PearlsPeril.Island.Tooltip.IPanelInfoBubbleService>();
+				Assert.True(bubbles.HasPanel(upgrading));
+				Assert.True(bubbles.HasPanel(due));
+				Assert.False(bubbles.HasPanel(grid.GetItemAt(2, 2)));
+			}
+		}
+
+		/// A tap on the island at the middle of a tile, as the input module delivers it to the iso scene.
+		static void Tap(GameRun game, int x, int y)
+		{
+			var screen = PPContext.Root.Get<IGridService>().GridToScreenPosition(x + 0.5f, y + 0.5f);
+			var iso = Object.FindObjectOfType<IslandIsoRoot>();
+			UnityEngine.EventSystems.ExecuteEvents.Execute(iso.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = screen }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+		}
+
+		/// A drag on the island from the middle of one tile to the middle of another, as the input module delivers it.
+		static void Drag(int fromX, int fromY, int toX, int toY)
+		{
+			var grid = PPContext.Root.Get<IGridService>();
+			var iso = Object.FindObjectOfType<IslandIsoRoot>().gameObject;
+			var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pressPosition = grid.GridToScreenPosition(fromX + 0.5f, fromY + 0.5f) };
+			drag.position = drag.pressPosition;
+			UnityEngine.EventSystems.ExecuteEvents.Execute(iso, drag, UnityEngine.EventSystems.ExecuteEvents.beginDragHandler);
+			drag.dragging = true;
+			drag.position = grid.GridToScreenPosition(toX + 0.5f, toY + 0.5f);
+			UnityEngine.EventSystems.ExecuteEvents.Execute(iso, drag, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+			UnityEngine.EventSystems.ExecuteEvents.Execute(iso, drag, UnityEngine.EventSystems.ExecuteEvents.endDragHandler);
+		}
+
+		static void Click(Component target)
+		{
+			UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+		}
+
+		static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+
+		[Fact]
+		public void I2_TheHudShowsTheResourcesAndItsButtonsOpenTheirScreens()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => save["coins"] = 1234);
+				var hud = Object.FindObjectOfType<IslandUIRoot>().islandUIView;
+				Assert.False(hud.blockingPanel.activeSelf);
+				var coins = Get<TMPro.TMP_Text>(hud.panelResources, "labelCoins");
+				Assert.Equal(1234.ToString("N0"), coins.text);
+				Assert.True(PPContext.Root.Get<IResourceManager>().Pay(new Price(Resource.Coins(34)), null, PearlsPeril.Tracking.TrackingSource.FROM_ISLAND, null));
+				Assert.Equal(1200.ToString("N0"), coins.text);
+
+				game.Press("buttonShop");
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandShopRoot>()?.isActiveAndEnabled == true));
+				game.Press("inventoryBtn");
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandInventoryRoot>()?.isActiveAndEnabled == true));
+				game.Press("buttonEnergy");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("EnergyShopUI")));
+			}
+		}
+
+		[Fact]
+		public void I3_TapsSelectChangeAndDeselectItemsShowTheirPanelAndCentreTheCameraAndATapCollectsAFinishedContract()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 2, 2, 2, 0);
+					Add(save, 1, 5, 1, 0);
+					Add(save, 1, 8, 1, 0, contractFinishedAt: Now - 5);
+				});
+				var context = PPContext.Root;
+				var model = context.Get<IIslandModel>();
+				var grid = context.Get<IGridMapService>();
+				var bench = grid.GetItemAt(2, 2);
+
+				Tap(game, 2, 2);
+				Assert.Same(bench, model.SelectedIsoItem);
+				Assert.Single(Object.FindObjectsOfType<PanelSelectionMiscellaneous>());
+				var target = context.Get<IGridService>().GridToWorldPosition(2, 2);
+				Assert.True(game.RunUntil(() => Vector2.Distance(Camera.main.transform.position, target) < 1f));
+
+				Tap(game, 5, 1);
+				Assert.Same(grid.GetItemAt(5, 1), model.SelectedIsoItem);
+				Assert.Empty(Object.FindObjectsOfType<PanelSelectionMiscellaneous>());
+				Assert.Single(Object.FindObjectsOfType<PanelSelectionBuildings>());
+
+				Tap(game, 12, 12);
+				Assert.Null(model.SelectedIsoItem);
+				Assert.Empty(Object.FindObjectsOfType<PanelSelectionBuildings>());
+
+				var due = grid.GetItemAt(8, 1);
+				Tap(game, 8, 1);
+				Assert.Null(model.SelectedIsoItem);
+				Assert.False(due.IsContractFinished);
+				Assert.Equal(1030, context.Get<IResourceManager>().Coins);
+				Assert.True(game.RunUntil(() => (int)game.Server.Player["coins"] == 1030));
+			}
+		}
+
+		[Fact]
+		public void I5_ADraggedItemMovesWhereItFitsOnDeselectAndGoesBackWhereItDoesNot()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 2, 2, 2, 0);
+					Add(save, 1, 5, 1, 0);
+				});
+				var context = PPContext.Root;
+				var grid = context.Get<IGridMapService>();
+				var bench = grid.GetItemAt(2, 2);
+
+				Tap(game, 2, 2);
+				Drag(2, 2, 3, 4);
+				Assert.True(bench.IsInMovementMode);
+				Assert.Equal(new IntVector2(3, 4), bench.DisplayedGridPosition);
+				Assert.Same(bench, grid.GetItemAt(2, 2));
+				Tap(game, 12, 12);
+				Assert.Null(context.Get<IIslandModel>().SelectedIsoItem);
+				Assert.False(bench.IsInMovementMode);
+				Assert.Same(bench, grid.GetItemAt(3, 4));
+				Assert.Null(grid.GetItemAt(2, 2));
+				Assert.Contains(context.Get<IGameStateService>().GameData.iso_items, i => i.type_id == 2 && i.x == 3 && i.y == 4);
+				Assert.True(game.RunUntil(() => game.Server.Player["iso_items"].Any(i => (int)i["type_id"] == 2 && (int)i["x"] == 3 && (int)i["y"] == 4)));
+
+				Tap(game, 3, 4);
+				Drag(3, 4, 5, 1);
+				Assert.Equal(new IntVector2(5, 1), bench.DisplayedGridPosition);
+				Tap(game, 12, 12);
+				Assert.Equal(new IntVector2(3, 4), bench.GridPosition);
+				Assert.Equal(new IntVector2(3, 4), bench.DisplayedGridPosition);
+				Assert.Same(bench, grid.GetItemAt(3, 4));
+				Assert.Equal("1", grid.GetItemAt(5, 1).Config.id);
+			}
+		}
+
+		[Fact]
+		public void I12_TheInventoryShowsTheUnlockedTabsAndItsUnlimitedEnergyTabActivatesAToken()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					save["booster_token_inventory"]["unlimited_energy_5"] = 2;
+					save["iso_item_inventory"]["unlocked"] = true;
+					save["rewardable_iso_inventory"]["items"]["2"] = 1;
+				}, config => config["packs"]["standard"]["packs"]["unlimited_energy"] = JArray.Parse("""[ { "id": "unlimited_energy_60", "duration": 3600, "costs": 10, "wday": 0 } ]"""));
+				game.Press("inventoryBtn");
+				IslandInventoryRoot inventory = null;
+				Assert.True(game.RunUntil(() => (inventory = Object.FindObjectOfType<IslandInventoryRoot>()) != null && Object.FindObjectsOfType<InventoryTab>().Any(t => t.IsSelected)));
+				var tabs = Object.FindObjectsOfType<InventoryTab>();
+				Assert.Equal(new[] { InventoryTabType.Materials, InventoryTabType.UnlimitedEnergy, InventoryTabType.IsoItems, InventoryTabType.Rewardables }, tabs.Select(t => t.TabType));
+				Assert.Equal(InventoryTabType.Rewardables, tabs.Single(t => t.IsSelected).TabType);
+				var container = Get<RectTransform>(Object.FindObjectOfType<InventoryTabNavigation>(), "contentContainer");
+				Assert.Equal("RewardablesContent(Clone)", container.GetChild(0).name);
+
+				Click(tabs.Single(t => t.TabType == InventoryTabType.UnlimitedEnergy));
+				Assert.Equal(1, container.childCount);
+				var tokens = container.GetComponentsInChildren<InventoryUnlimitedEnergyView>();
+				Assert.True(game.RunUntil(() => Get<TMPro.TextMeshProUGUI>(tokens[3], "labelTokenAmount").text != ""));
+				Assert.Equal(new[] { "0", "0", "0", "2" }, tokens.Select(t => Get<TMPro.TextMeshProUGUI>(t, "labelTokenAmount").text));
+				Assert.False(Get<Button>(tokens[0], "buttonActivate").interactable);
+
+				Click(Get<Button>(tokens[3], "buttonActivate"));
+				Assert.True(game.RunUntil(() => Get<TMPro.TextMeshProUGUI>(tokens[3], "labelTokenAmount").text == "1"));
+				Assert.True(PPContext.Root.Get<PearlsPeril.BoosterTokens.IBoosterTokenService>().HasUnlimitedEnergyRunning);
+				Assert.Equal(1, (int)game.Server.Player["booster_token_inventory"]["unlimited_energy_5"]);
+
+				game.Press("closeButton");
+				Assert.False(inventory.gameObject.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void I13_WithEnoughBadgesTheInventoryTutorialUnlocksTheInventoryWhileTheHudWaits()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => save["badges"] = 150);
+				var hud = Object.FindObjectOfType<IslandUIRoot>();
+				var data = PPContext.Root.Get<IGameStateService>().GameData;
+				Assert.True(game.RunUntil(() => game.SceneLoaded("InventoryTutorialUI")));
+				Assert.True(hud.islandUIView.blockingPanel.activeSelf);
+
+				game.Press("okButton");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("TutorialOverlay") && !game.SceneLoaded("InventoryTutorialUI")));
+				game.Press("inventoryBtn(Clone)");
+				Assert.True(game.RunUntil(() => data.HasSeenInventoryTutorial));
+				Assert.True(data.iso_item_inventory.unlocked);
+				var container = Get<RectTransform>(Object.FindObjectOfType<InventoryTabNavigation>(), "contentContainer");
+				Assert.Equal("IsoItemsContent(Clone)", container.GetChild(0).name);
+				Assert.True(game.RunUntil(() => !game.SceneLoaded("TutorialOverlay") && !hud.islandUIView.blockingPanel.activeSelf));
+				Assert.True(game.RunUntil(() => (bool)game.Server.Player["iso_item_inventory"]["unlocked"]));
+
+				game.Press("closeButton");
+				game.Press("inventoryBtn");
+				Assert.True(game.RunUntil(() => Object.FindObjectsOfType<InventoryTab>().Any(t => t.TabType == InventoryTabType.IsoItems)));
+			}
+		}
+
+		static PanelInfoBubble Bubble(IsoItem item) => Object.FindObjectsOfType<PanelInfoBubble>().SingleOrDefault(b => Get<IsoItem>(b, "isoItem") == item);
+
+		[Fact]
+		public void I16_BubblesShowTimersFinishedWorkContractsAndUnlockableRegionsAndATapOnOneActsOnItsItem()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 1, 0, 0, 0, finishedAt: Now + 4);
+					Add(save, 1, 5, 1, 0, contractFinishedAt: Now - 5);
+					Add(save, 2, 2, 2, 0);
+				});
+				var context = PPContext.Root;
+				var grid = context.Get<IGridMapService>();
+				var upgrading = grid.GetItemAt(0, 0);
+				var due = grid.GetItemAt(5, 1);
+				var cloud = grid.GetItemAt(5, 0, IsoCategory.CategoryNameToInt("clouds"));
+				Assert.Null(Bubble(grid.GetItemAt(2, 2)));
+				Assert.Same(Get<Sprite>(Bubble(due), "coinSprite"), Get<Image>(Bubble(due), "icon").sprite);
+				Assert.Same(Get<Sprite>(Bubble(cloud), "keySprite"), Get<Image>(Bubble(cloud), "icon").sprite);
+				var timer = Bubble(upgrading);
+				Assert.Same(Get<Sprite>(timer, "timerSprite"), Get<Image>(timer, "icon").sprite);
+				Assert.NotEqual("", Get<TMPro.TextMeshProUGUI>(timer, "textTimer").text);
+				Assert.True(game.RunUntil(() => Get<Image>(timer, "icon").sprite == Get<Sprite>(timer, "completeSprite")));
+
+				var dueBubble = Bubble(due);
+				Click(dueBubble);
+				Assert.False(due.IsContractFinished);
+				Assert.False(dueBubble.gameObject.activeSelf);
+				Assert.Equal(1030, context.Get<IResourceManager>().Coins);
+
+				Click(timer);
+				Assert.Equal(1, upgrading.Level);
+				Assert.True(game.RunUntil(() => (int)game.Server.Player["iso_items"].First(i => (int)i["x"] == 0 && (int)i["y"] == 0)["level"] == 1));
+			}
+		}
+
+		[Fact]
+		public void I13_WithEnoughPrestigeAndAMaxedBuildingTheBuildingInventoryTutorialUnlocksItAndStoresTheBuilding()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					save["prestige"] = 20000;
+					Add(save, 1, 5, 1, 1);
+				}, config => config["features"]["standard"] = JArray.Parse("""[ { "id": "building_inventory", "enabled": true } ]"""));
+				var data = PPContext.Root.Get<IGameStateService>().GameData;
+				Assert.True(game.RunUntil(() => game.SceneLoaded("BuildingInventoryTutorialUI")));
+				Assert.Equal(445, Camera.main.orthographicSize);
+
+				game.Press("okButton");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("TutorialOverlay") && !game.SceneLoaded("BuildingInventoryTutorialUI")));
+				Assert.True(data.building_inventory.unlocked);
+				game.Press("collectionsButton(Clone)");
+				Assert.True(game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "buttonStore(Clone)")));
+				Assert.Equal("1", PPContext.Root.Get<IIslandModel>().SelectedIsoItem.Config.id);
+				game.Press("buttonStore(Clone)");
+				Assert.True(game.RunUntil(() => data.HasSeenBuildingInventoryTutorial));
+				Assert.Equal(1, data.building_inventory.items.Single().type_id);
+				Assert.Empty(data.iso_items);
+
+				var hud = Object.FindObjectOfType<IslandUIRoot>();
+				Assert.True(hud.islandUIView.blockingPanel.activeSelf);
+				Assert.True(game.RunUntil(() => game.SceneLoaded("TutorialOverlay")));
+				Assert.True(game.RunUntil(() =>
+				{
+					UnityEngine.Input.ReleaseButton("Fire1");
+					return !game.SceneLoaded("TutorialOverlay") && !hud.islandUIView.blockingPanel.activeSelf;
+				}));
+				Assert.True(game.RunUntil(() => (bool)game.Server.Player["building_inventory"]["unlocked"] && game.Server.Player["building_inventory"]["items"].Any()));
+			}
+		}
+
+		[Fact]
+		public void I3_TappingACloudNextToTheIslandOrAnUnbuiltBuildingOpensItsPopup()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => Add(save, 1, 2, 2, IsoItem.UNDER_CONSTRUCTION_LEVEL));
+				Tap(game, 2, 2);
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<BuildingUpgradeRoot>() != null));
+
+				Tap(game, 6, 1);
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<RegionUnlockRoot>() != null));
+				Assert.True(PPContext.Root.Get<IIslandModel>().SelectedIsoItem.IsCloud);
+			}
+		}
+	}
+}
