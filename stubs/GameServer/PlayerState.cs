@@ -14,6 +14,10 @@ namespace GameServer
 		public readonly Dictionary<string, Dictionary<string, int>> Gifts = new Dictionary<string, Dictionary<string, int>>();
 		readonly HashSet<string> claimedGifts = new HashSet<string>();
 
+		/// Other players by Facebook id, each with their badges, regions and iso items; a test's own call may add them.
+		/// A visit reward collected there is kept on the friend, as the item ids the player collected and the visitors.
+		public readonly Dictionary<string, JObject> Friends = new Dictionary<string, JObject>();
+
 		object Session(string route, JObject d, NameValueCollection form)
 		{
 			var p = Player;
@@ -188,9 +192,20 @@ namespace GameServer
 					return new { highscores = new object[0], position = 0, medals = new int[0] };
 
 				case "game/friends":
-					return new { friends = new object[0] };
+					return new { friends = (d["players"] ?? new JArray()).Select(id => (string)id).Where(Friends.ContainsKey).Select(id => new { uid = id, badges = (int?)Friends[id]["badges"] ?? 0, last_active = Now }).ToArray() };
 				case "game/visit_friend":
-					throw new Refusal(404, "unknown friend");
+					if (!Friends.TryGetValue((string)d["friend_id"] ?? "", out var visited)) throw new Refusal(404, "unknown friend");
+					return new { regions = visited["regions"], iso_items = visited["iso_items"], friend_actions = visited["friend_actions"] ?? new JArray(), object_actions = visited["object_actions"] ?? new JObject() };
+				case "game/reward_visit":
+					if (!Friends.TryGetValue((string)d["friend_id"] ?? "", out var rewarding)) throw new Refusal(404, "unknown friend");
+					var actions = (JObject)(rewarding["object_actions"] ??= new JObject());
+					if (actions[(string)d["id"]] != null) throw new Refusal(400, "reward already collected");
+					actions[(string)d["id"]] = Now;
+					var visitors = (JArray)(rewarding["friend_actions"] ??= new JArray());
+					if (!visitors.Any(v => (string)v == playerId)) visitors.Add(playerId);
+					var visitReward = (Section("visit_reward") as JArray)?.FirstOrDefault(r => (string)r["type"] == (string)d["reward"]);
+					Reward(visitReward == null ? "material" : "currency", (string)d["reward"], (int?)visitReward?["amount"] ?? 0);
+					return Ok;
 				case "fb_request/prepare":
 					return new { data = new { created_at = Now, expire_at = 7 * 86400, sender = playerId, type = form["type"], spec = form["spec"], sig = Md5(form["type"] + form["spec"] + Now) } };
 				case "fb_request/create":
