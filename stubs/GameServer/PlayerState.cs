@@ -164,7 +164,10 @@ namespace GameServer
 					collections["pending_delivery"] = null;
 					return Ok;
 				case "achievement/claim":
+					if (p["achievements"].Any(a => (string)a == (string)d["achievement_id"])) throw new Refusal(400, "achievement already claimed");
 					((JArray)p["achievements"]).Add(d["achievement_id"]);
+					var achievement = (Section("achievement_config") as JArray)?.SelectMany(g => g["achievements"]).FirstOrDefault(a => (string)a["id"] == (string)d["achievement_id"]);
+					Add("cash", (int?)achievement?["cash"] ?? 0);
 					return Ok;
 				case "video_ad/reward_user":
 					Add((string)d["reward"], (int)d["amount"]);
