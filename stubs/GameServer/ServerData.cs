@@ -19,6 +19,7 @@ namespace GameServer
 			["iso_items/iso_1.hd"] = "",
 			["iso_items/iso_2.hd"] = "",
 			["audio/music/epic_cinematic_intro.mp3"] = "",
+			["tutorials/island_decoration_tutorial.mp4"] = "",
 			["seasonal_ui/seasonal_ui.hd"] = "seasonal_icon.png\nseasonal_teaser.png",
 		};
 

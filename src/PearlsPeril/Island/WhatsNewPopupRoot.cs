@@ -189,9 +189,7 @@ namespace PearlsPeril.Island
 		{
 			for (var i = 0; i < pageIndicatorContainer.transform.childCount; i++)
 			{
-				// Destroy is deferred to the end of the frame, so child 0 stays present; each pass
-				// queues the same child.
-				Destroy(pageIndicatorContainer.GetChild(0).gameObject);
+				Destroy(pageIndicatorContainer.GetChild(i).gameObject);
 			}
 			
 			for (var i = 0; i < pageCount; i++)

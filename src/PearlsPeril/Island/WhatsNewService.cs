@@ -42,6 +42,7 @@ namespace PearlsPeril.Island
 
             lastShownData[ActiveConfigEntry.entryKey].timesShown++;
             lastShownData[ActiveConfigEntry.entryKey].lastShownAt = ppTime.UtcNow;
+            playerPrefsService.WriteData();
         }
 
         /// <summary>

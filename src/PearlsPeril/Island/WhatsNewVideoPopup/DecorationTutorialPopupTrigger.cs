@@ -35,9 +35,7 @@ namespace PearlsPeril.Island.WhatsNewVideoPopup
 
         public override bool IsPending
         {
-            // Never reports itself pending, so this trigger only runs when something fires it
-            // explicitly.
-            get { return false; }
+            get { return !gameStateService.GameData.IsDecorationTutorialCompleted; }
         }
 
         public override void Trigger()
