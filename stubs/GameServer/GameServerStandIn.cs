@@ -102,7 +102,7 @@ namespace GameServer
 			{
 				if (path == ConfigPath) return config.ToString(Formatting.None);
 				if (path == ManifestPath) return Manifest();
-				if (path.StartsWith("/assets/") && ServerData.Assets.TryGetValue(path.Substring(8), out string asset)) return asset;
+				if (path.StartsWith("/assets/") && Assets().TryGetValue(path.Substring(8), out string asset)) return asset;
 				if (path.StartsWith("/predictions/")) return PredictionsReply(path.Substring(13), form["name"]);
 				throw new Refusal(404, "no such file");
 			}
@@ -128,10 +128,42 @@ namespace GameServer
 		{
 			var entry = new { url = Url + ConfigPath, fileVersion = 1, fileSize = Encoding.UTF8.GetByteCount(config.ToString(Formatting.None)), crc = "" };
 			var manifest = new Dictionary<string, object[]> { [ConfigPath.TrimStart('/')] = new object[] { entry } };
-			foreach (var asset in ServerData.Assets)
+			foreach (var asset in Assets())
 				manifest[asset.Key] = new object[] { new { url = Url + "/assets/" + asset.Key, fileVersion = 1, fileSize = Encoding.UTF8.GetByteCount(asset.Value), crc = "" } };
 			return JsonConvert.SerializeObject(manifest);
 		}
+
+		/// The files besides the config, with the island's blank bundles for the items of the served config, named as the
+		/// game asks for them, each naming its sprites (one per line, "id.category.name[.levelN|.locked]"): the shared
+		/// ones of plants and of decorations (and their first-session variants), and one per level of each building or
+		/// monument, plus a monument's locked one.
+		Dictionary<string, string> Assets()
+		{
+			var assets = new Dictionary<string, string>(ServerData.Assets);
+			var shared = new Dictionary<string, string> { ["1"] = "", ["2"] = "" };
+			var bundles = new Dictionary<string, string>();
+			foreach (var item in Section("definitions_iso_items") as JArray ?? new JArray())
+			{
+				string sprite = $"{item["id"]}.{Category((string)item["category"])}.{((string)item["name"])?.Replace(' ', '_')}";
+				int category = Category((string)item["category"]);
+				if (category < 3)
+					shared[category.ToString()] += sprite + "\n";
+				else
+				{
+					for (int level = 0; level < ((item["level"] as JArray)?.Count ?? 1); level++) bundles[$"{category}_{item["id"]}_level{level}"] = $"{sprite}.level{level}\n";
+					if (category == 4) bundles[$"{category}_{item["id"]}_locked"] = sprite + ".locked\n";
+				}
+			}
+			foreach (var bundle in shared)
+			{
+				bundles[bundle.Key] = bundle.Value;
+				bundles[bundle.Key + "_funnel"] = bundle.Value;
+			}
+			foreach (var bundle in bundles) assets[$"iso_items/iso_{bundle.Key}.hd"] = bundle.Value;
+			return assets;
+		}
+
+		static int Category(string name) => name switch { "plants" => 1, "decorations" or "rewardables" => 2, "buildings" => 3, "monuments" => 4, _ => 0 };
 
 		string Bootstrap()
 		{

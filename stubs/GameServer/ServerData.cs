@@ -27,7 +27,7 @@ namespace GameServer
 		{
 			"definitions_materials": { "standard": [] },
 			"definitions_regions": { "standard": { "regions": [] } },
-			"definitions_iso_config": { "standard": {} },
+			"definitions_iso_config": { "standard": { "iso_items": [] } },
 			"definitions_chapters": { "standard": { "chapters": [] } },
 			"definitions_scenes": { "standard": { "default_values": {}, "scenes": [ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] } ] } },
 			"collections": { "standard": { "rewards": [], "sets": [] } },
@@ -79,7 +79,8 @@ namespace GameServer
 		}
 		""";
 
-		/// The config with the dated parts set around today: the tournament that ended, the running one and the next.
+		/// The config with the dated parts set around today: the tournament that ended, the running one and the next;
+		/// and the island's access map.
 		public static JObject CurrentConfig()
 		{
 			var config = JObject.Parse(Config);
@@ -88,6 +89,8 @@ namespace GameServer
 			for (int i = 0; i < 3; i++)
 				dates.Add(new JObject { ["id"] = i + 1, ["scene_id"] = "01-01-01", ["end_date"] = now + (i - 1) * 7 * 86400 + 3 * 86400, ["npcs"] = new JObject() });
 			config["tournament"]["standard"]["tournament_dates"] = dates;
+			// The island's 40 rows, each tile open (bit x of row y set).
+			config["definitions_iso_config"]["standard"]["access_map"] = new JArray(System.Linq.Enumerable.Repeat(((1L << 40) - 1).ToString(), 40));
 			return config;
 		}
 

@@ -133,6 +133,7 @@ namespace Alsanor.TriggerManager
 
 		public void Init()
 		{
+			ContextBehaviour.Context.Inject(this);
 			StartCoroutine(InitRoutine());
 		}
 

@@ -152,6 +152,7 @@ namespace UnityEngine
 				Try(due.Value);
 			}
 			SceneManager.ProcessLoads();
+			ResumeLoaded();
 			foreach (MonoBehaviour b in Behaviours())
 				if (!b.started && b.awoken)
 				{
@@ -170,6 +171,16 @@ namespace UnityEngine
 				DestroyNow(o);
 			toDestroy.Clear();
 			Time.EndFrame();
+		}
+
+		/// A coroutine waiting on a load resumes as the load completes, before the loaded scene's scripts start.
+		static void ResumeLoaded()
+		{
+			foreach (GameObject go in objects.Where(o => !o.destroyed).ToList())
+				foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList())
+					foreach (Coroutine c in b.coroutines.ToList())
+						if (!c.finished && c.LoadDone)
+							c.Step();
 		}
 
 		static void ResumeCoroutines(bool endOfFrame)

@@ -17,6 +17,7 @@ namespace UnityEngine
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
 			Engine.Message(so, "Awake", null);
+			Engine.Message(so, "OnEnable", null);
 			return so;
 		}
 	}
@@ -120,7 +121,7 @@ namespace UnityEngine
 			}
 			if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null && type.GetConstructors(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).All(c => c.GetParameters().Length > 0))
 				return null;
-			var asset = (Object)Activator.CreateInstance(type, true);
+			var asset = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type, true);
 			asset.name = name;
 			return asset;
 		}
