@@ -7,9 +7,6 @@ using Alsanor.Signals;
 
 namespace PearlsPeril.Shared.Iso
 {
-    /// <summary>
-    /// The pointer handlers are empty, so Hovered is never dispatched from here.
-    /// </summary>
     public class FeatureIsoTooltipIcon : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
         [SerializeField]
@@ -70,10 +67,12 @@ namespace PearlsPeril.Shared.Iso
 
         public void OnPointerEnter(PointerEventData eventData)
         {
+            Hovered.Dispatch(true);
         }
 
         public void OnPointerExit(PointerEventData eventData)
         {
+            Hovered.Dispatch(false);
         }
     }
 }
