@@ -144,8 +144,8 @@ namespace GameServer
 			var bundles = new Dictionary<string, string>();
 			foreach (var item in Section("definitions_iso_items") as JArray ?? new JArray())
 			{
-				string sprite = $"{item["id"]}.{Category((string)item["category"])}.{((string)item["name"])?.Replace(' ', '_')}";
 				int category = Category((string)item["category"]);
+				string sprite = $"{item["id"]}.{category}.{((string)item["name"])?.Replace(' ', '_')}";
 				if (category < 3)
 					shared[category.ToString()] += sprite + "\n";
 				else
