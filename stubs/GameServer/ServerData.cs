@@ -11,6 +11,10 @@ namespace GameServer
 		public static readonly Dictionary<string, string> Assets = new Dictionary<string, string>
 		{
 			["locale/general.localization"] = "",
+			// The tournament's hidden-object scene and its item names, and the chapter's scene browser art with its preview.
+			["chapters/01/sbrowser/sbrowser_01.hd"] = "",
+			["chapters/01/scenes/01-01-01.hd"] = "",
+			["chapters/01/scenes/01-01-01.localization"] = "{ \"assets/content/01-01-01/locale/en.json\": \"{ \\\"items\\\": { \\\"compass\\\": \\\"Compass\\\", \\\"lantern\\\": \\\"Lantern\\\", \\\"anchor\\\": \\\"Anchor\\\", \\\"shell\\\": \\\"Shell\\\" } }\" }",
 			["chapters/00/scenes/00-00-00_cliffhanger.mp4"] = "",
 			["chapters/00/scenes/00-00-00_cliffhanger_texts.json"] = "[]",
 			["chapters/01/prologue/01-01-01_prologue.hd"] = "",

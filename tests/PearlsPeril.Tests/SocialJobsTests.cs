@@ -64,12 +64,16 @@ namespace PearlsPeril.Tests
 				var tournament = root.GetComponent<PearlsPeril.Tournament.TournamentUIRoot>();
 				Fill(tournament, 0);
 				foreach (var scrolled in root.GetComponentsInChildren<Component>(true).Where(c => c is HorizontalScrollRectSnap || c is Alsanor.UI.TableView))
-				{
-					var content = new GameObject("content", typeof(RectTransform));
-					content.transform.SetParent(scrolled.transform, false);
-					scrolled.gameObject.AddComponent<UnityEngine.UI.ScrollRect>().content = (RectTransform)content.transform;
-					scrolled.gameObject.AddComponent<CanvasGroup>();
-				}
+					Scrolling(scrolled);
+				// The round rewards' plaques snap in the milestones strip, whose content holds them.
+				var snap = (HorizontalScrollRectSnap)Field(tournament, "horizontalScrollSnap");
+				snap.scrollablePanel = snap.GetComponent<UnityEngine.UI.ScrollRect>().content;
+				Set(tournament, "milestonesContainer", snap.scrollablePanel.gameObject);
+				Set(tournament, "milestonePrefab", PlaquePrefab());
+				// The leaderboard scrolls its table, whose rows are made from the leaderboard cell prefab.
+				var leaderboard = (PearlsPeril.Tournament.TournamentLeaderboardPanel)Field(tournament, "leaderboard");
+				leaderboard.scrollRect = leaderboard.tableView.GetComponent<UnityEngine.UI.ScrollRect>();
+				leaderboard.cellPrefab = LeaderboardCellPrefab();
 				var play = (UnityEngine.UI.Button)Field(tournament, "playSceneButton");
 				play.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
 				Set(tournament.TournamentTutorial, "playButton", play);
@@ -104,6 +108,38 @@ namespace PearlsPeril.Tests
 			};
 		}
 
+		// A tournament leaderboard row as its prefab holds it: a send-tickets button and no send-energy button, the medal
+		// sprites, and the row's size.
+		static PearlsPeril.Tournament.TournamentLeaderboardItemCell LeaderboardCellPrefab()
+		{
+			var cell = Prefab<PearlsPeril.Tournament.TournamentLeaderboardItemCell>();
+			cell.reusableId = "TournamentLeaderboardCell";
+			UnityEngine.Object.DestroyImmediate(cell.sendEnergyBtn.gameObject);
+			cell.sendEnergyBtn = null;
+			Fill(((Component)Field(cell, "sendTicketsBtn")).gameObject.AddComponent<PearlsPeril.Tournament.SendTicketsButton>(), 1);
+			cell.medalsLibrary = cell.gameObject.AddComponent<Alsanor.UguiExtensions.SpriteLibrary.SpriteLibrary>();
+			cell.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
+			return cell;
+		}
+
+		// A round reward's plaque as its prefab holds it: a snap item with its progress bar's mask, and a reward icon prefab
+		// with its amount and picture.
+		static GameObject PlaquePrefab()
+		{
+			var plaque = Prefab<PearlsPeril.Tournament.TournamentRoundRewardUIPlaque>();
+			plaque.gameObject.AddComponent<SnapItem>();
+			var mask = new GameObject("mask", typeof(RectTransform));
+			mask.transform.SetParent(((GameObject)Field(plaque, "progressBar")).transform, false);
+			mask.AddComponent<UnityEngine.UI.Mask>();
+			var icon = (GameObject)Field(plaque, "tournamentRewardPrefab");
+			icon.AddComponent<UnityEngine.UI.Image>();
+			icon.AddComponent<TMPro.TextMeshProUGUI>();
+			((GameObject)Field(plaque, "rewardsContainer")).AddComponent<CanvasGroup>();
+			((GameObject)Field(plaque, "progressBarGroup")).AddComponent<CanvasGroup>();
+			((GameObject)Field(plaque, "checkmark")).AddComponent<UnityEngine.UI.Image>();
+			return plaque.gameObject;
+		}
+
 		// The crest and Facebook picture sprite libraries, prefabs under Resources/SpriteLibraries that hold art (not shipped).
 		static void HandInCrests()
 		{
@@ -117,7 +153,7 @@ namespace PearlsPeril.Tests
 		}
 
 		// The scenes whose content these tests hand in: first those that only need their scene fields filled.
-		internal static readonly string[] ScenesHandedIn = { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "CollectionsUnlockUI", "CollectionsUI", "CollectionsIntro", "TournamentUI", "TutorialOverlay", "SimpleTutorialOverlay", "AdventureClubsUI" };
+		internal static readonly string[] ScenesHandedIn = { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "CollectionsUnlockUI", "CollectionsUI", "CollectionsIntro", "TournamentUI", "TutorialOverlay", "SimpleTutorialOverlay", "AdventureClubsUI", "TournamentHOSceneGame", "01-01-01", "TournamentHOSceneUI", "HOSceneLoading", "TapToStartPopup", "HOScenePauseUI", "HOSceneScoreUI", "HOSceneEndScoreUI" };
 
 		static T Get<T>() => PPContext.Root.Get<T>();
 
@@ -583,40 +619,267 @@ namespace PearlsPeril.Tests
 			UnityEngine.Object.Destroy(trigger.gameObject);
 		}
 
-		[Fact]
-		public void TheTournamentShipOpensTheTournamentWherePlayCostsATicketAndTheRoundsPatternFollowsTheHighscore()
+		// What a scene file holds under a screen (as the gameplay tests hand it in): each empty scene field of the component
+		// gets an object of its type, arrays three of them, buttons their labels, to the given depth.
+		static T Deep<T>(T component, int depth) where T : Component
 		{
+			for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.IsNotSerialized
+						|| field.GetCustomAttributes().Any(a => a.GetType().Name == "InjectAttribute"))
+						continue;
+					Type type = field.FieldType;
+					object value = field.GetValue(component);
+					if (value is Component existing && existing.transform.parent == component.transform)
+					{
+						if (existing is UnityEngine.UI.Button && existing.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Length == 0)
+							Child(existing.transform, "label").AddComponent<TMPro.TextMeshProUGUI>();
+						if (depth > 1)
+							Deep(existing, depth - 1);
+					}
+					if (type.IsArray && typeof(Component).IsAssignableFrom(type.GetElementType()) && (!type.GetElementType().IsAbstract || type.GetElementType() == typeof(TMPro.TMP_Text)) && (value == null || ((Array)value).Length == 0))
+					{
+						Array many = Array.CreateInstance(type.GetElementType(), 3);
+						for (int i = 0; i < 3; i++)
+							many.SetValue(Part(component.transform, field.Name + i, type.GetElementType(), depth - 1), i);
+						field.SetValue(component, many);
+						continue;
+					}
+					if (value != null)
+						continue;
+					if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract)
+						field.SetValue(component, Placeholders.Asset(type, field.Name));
+					else if (type == typeof(GameObject))
+						field.SetValue(component, Child(component.transform, field.Name));
+					else if (typeof(Component).IsAssignableFrom(type) && (!type.IsAbstract || type == typeof(TMPro.TMP_Text)) && !type.ContainsGenericParameters)
+						field.SetValue(component, Part(component.transform, field.Name, type, depth - 1));
+				}
+			return component;
+		}
+
+		static GameObject Child(Transform parent, string name)
+		{
+			var go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		static Component Part(Transform parent, string name, Type type, int depth)
+		{
+			GameObject go = Child(parent, name);
+			if (type == typeof(TMPro.TMP_Text))
+				type = typeof(TMPro.TextMeshProUGUI);
+			Component c = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type);
+			if (c is UnityEngine.UI.Button)
+				Child(go.transform, "label").AddComponent<TMPro.TextMeshProUGUI>();
+			if (c is Alsanor.UI.TableView)
+				Scrolling(c);
+			return depth > 0 ? Deep(c, depth) : c;
+		}
+
+		// A table or a snapping strip scrolls a content of its own inside its viewport.
+		static void Scrolling(Component scrolled)
+		{
+			var viewport = Child(scrolled.transform, "viewport");
+			var scroll = scrolled.GetComponent<UnityEngine.UI.ScrollRect>() ?? scrolled.gameObject.AddComponent<UnityEngine.UI.ScrollRect>();
+			scroll.content = (RectTransform)Child(viewport.transform, "content").transform;
+			scroll.viewport = (RectTransform)viewport.transform;
+			if (!scrolled.GetComponent<CanvasGroup>())
+				scrolled.gameObject.AddComponent<CanvasGroup>();
+		}
+
+		// A screen's scene: its root with the scene fields filled to the given depth.
+		static void Screen(string scene, int depth, Action<Transform> more = null, Action<Transform> after = null)
+		{
+			UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root =>
+			{
+				more?.Invoke(root);
+				Deep(root.GetComponents<MonoBehaviour>()[0], depth);
+				foreach (var table in root.GetComponentsInChildren<Alsanor.UI.TableView>(true).Where(t => !t.GetComponent<UnityEngine.UI.ScrollRect>()?.content))
+					Scrolling(table);
+				after?.Invoke(root);
+			};
+		}
+
+		// The tournament's hidden-object scene 01-01-01 as its bundle holds it: four items of difficulty 0 and 1 apart from
+		// each other, each with its sprite, and the scene's three clues.
+		static void HiddenObjectScene(Transform holder)
+		{
+			var scene = new GameObject("HO_SCENE_ROOT").AddComponent<PearlsPeril.HOScene.AssetBundleHOScene>();
+			scene.transform.SetParent(holder, false);
+			scene.width = 1000;
+			scene.height = 800;
+			string[] names = { "compass", "lantern", "anchor", "shell", "clue1", "clue2", "clue3" };
+			for (int i = 0; i < names.Length; i++)
+			{
+				var item = new GameObject(names[i]).AddComponent<PearlsPeril.HOScene.AssetBundleHOItem>();
+				item.transform.SetParent(scene.transform, false);
+				item.transform.localPosition = new Vector3(100 + 120 * i, -400, 0);
+				item.itemName = names[i];
+				item.clue = i >= 4;
+				item.clueOrder = i >= 4 ? i - 3 : 0;
+				item.difficulty = i >= 4 ? -1 : i % 2;
+				item.itemSprite = new GameObject(names[i] + "_sprite").AddComponent<SpriteRenderer>();
+				item.itemSprite.transform.SetParent(item.transform, false);
+				item.itemSprite.sprite = (Sprite)Placeholders.Asset(typeof(Sprite), names[i]);
+				scene.items.Add(item);
+			}
+		}
+
+		// The screens and the scenes a tournament round opens, as their files hold them.
+		static void HandInTournamentRound()
+		{
+			Screen("TournamentHOSceneGame", 2, root =>
+			{
+				var game = root.GetComponent<PearlsPeril.Tournament.Game.TournamentHOSceneGameRoot>();
+				var controller = root.gameObject.AddComponent<PearlsPeril.Tournament.Game.TournamentHOSceneController>();
+				var effects = Deep(Child(root, "effects").AddComponent<HOEffectsPrefabs>(), 1);
+				effects.itemPickup.AddComponent<SpriteRenderer>();
+				effects.itemPickup.AddComponent<PearlsPeril.Shared.DestroyOnAnimationEvent>();
+				effects.itemFoundParticleEffect.AddComponent<ParticleSystemRenderer>();
+				effects.scoreParticles.AddComponent<MeshRenderer>();
+				effects.scoreParticles.AddComponent<PearlsPeril.HOScene.FloatingPoints>();
+				Set(controller, "effectsPrefabs", effects);
+				var hints = Deep(root.gameObject.AddComponent<PearlsPeril.Tournament.Game.TournamentHOSceneHintController>(), 2);
+				Set(game, "hoSceneHintController", hints);
+				Set(game, "penaltyScreenController", Deep(root.gameObject.AddComponent<PearlsPeril.GameScenes.PenaltyScreenController>(), 1));
+				Set(game, "scenesGeneralConfigAsset", new TextAsset(Newtonsoft.Json.JsonConvert.SerializeObject(new
+				{
+					scene_reward = new { compare = new { } },
+					objects_list = new[] { new { mastery = "0", items_for_difficulty = new[] { 2, 2, 0, 0, 0 } } },
+				})));
+			});
+			UnityEngine.SceneManagement.SceneManager.SceneContent["01-01-01"] = HiddenObjectScene;
+			Screen("TournamentHOSceneUI", 4, after: root =>
+			{
+				foreach (var element in root.GetComponentsInChildren<PearlsPeril.HOScene.HiddenObjectToFindElement>(true))
+					element.gameObject.AddComponent<CanvasGroup>();
+				// The hint buttons are buttons of the screen's canvas.
+				foreach (var panel in root.GetComponentsInChildren<PearlsPeril.HOScene.HiddenObjectsToFindPanel>(true))
+					foreach (string hint in new[] { "hintButton", "oldHintButton" })
+						Set(panel, hint, Part(panel.transform, hint, typeof(PearlsPeril.HOScene.HOHintButton), 1));
+			});
+			Screen("HOSceneLoading", 3);
+			Screen("TapToStartPopup", 2, root =>
+			{
+				var popup = root.GetComponent<PearlsPeril.HOScene.TapToStartPopupRoot>();
+				foreach (string panel in new[] { "standardPanel", "boosterTokenPanel" })
+					Set(popup, panel, Part(root, panel, typeof(UnityEngine.UI.Button), 1).gameObject);
+			});
+			Screen("HOScenePauseUI", 3);
+			Screen("HOSceneScoreUI", 3);
+			Screen("HOSceneEndScoreUI", 3, root => root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController());
+		}
+
+		// The tournament's config as the server serves it: the scoring of a round with its difficulty patterns by
+		// highscore, the hint cooldowns of a tournament round, and the rewards for the rounds played; the scene config of
+		// its scene and the extra rewards' slots.
+		static void ServeTournament()
+		{
+			var scoring = Get<PearlsPeril.Tournament.Service.TournamentService>().TournamentScoringConfig;
+			scoring.difficulty_patterns = new List<PearlsPeril.Tournament.Config.TournamentDifficultyPattern>
+			{
+				new PearlsPeril.Tournament.Config.TournamentDifficultyPattern { id = "hard", min_score = 500, max_score = 1000, values = new List<int> { 3, 4 } },
+				new PearlsPeril.Tournament.Config.TournamentDifficultyPattern { id = "easy", min_score = 0, max_score = 499, values = new List<int> { 0, 1 } },
+			};
+			scoring.difficulty_item_score = new List<int> { 10, 20, 30, 40, 50 };
+			scoring.chain = new Dictionary<string, List<int>> { ["times_ios"] = new List<int> { 3000, 2000 } };
+			scoring.completion = new PearlsPeril.Tournament.Config.TournamentCompletionConfig { score = 100, time_bonus = 1 };
+			scoring.time = new PearlsPeril.Tournament.Config.TournamentTimeConfig { start_score = 100, update_interval = 1000, decrease_score = 5, minimum_score = 0 };
+			scoring.accuracy = new PearlsPeril.Tournament.Config.TournamentAccuracyConfig { start_accuracy = 70, decrease_accuracy = 10, minimum_accuracy = 0 };
+			scoring.hints = new PearlsPeril.Tournament.Config.TournamentHintsConfig { start_hint = 50, decrease_hint = 10, minimum_hint = 0 };
+			var config = Get<PearlsPeril.Config.IConfigService>();
+			config.Get<PearlsPeril.Config.HintsConfig>()["tournament"] = new PearlsPeril.Config.HintsConfigEntry
+			{
+				manualHints = new List<PearlsPeril.Config.HintsConfigCooldownEntry> { new PearlsPeril.Config.HintsConfigCooldownEntry { cooldown = 10 } },
+				automatedHints = new List<PearlsPeril.Config.HintsConfigCooldownEntry> { new PearlsPeril.Config.HintsConfigCooldownEntry { cooldown = 20 } },
+			};
+			var roundRewards = Get<PearlsPeril.Tournament.Service.TournamentService>().TournamentRoundReward;
+			roundRewards.Clear();
+			roundRewards.Add(new PearlsPeril.Tournament.Config.TournamentRoundReward { round = 1, rewards = new Dictionary<string, int> { ["coins"] = 100 } });
+			roundRewards.Add(new PearlsPeril.Tournament.Config.TournamentRoundReward { round = 3, rewards = new Dictionary<string, int> { ["cash"] = 2 } });
+			var scene = config.Get<PearlsPeril.Config.ScenesConfig>().scenes.Single(c => c.id == "01-01-01");
+			scene.mastery = new[] { 100, 200, 300, 400, 500 };
+			scene.clues = new[] { 0, 50, 100 };
+			// One slot combination of extra rewards, which hides none.
+			var extraRewards = config.Get<PearlsPeril.Config.ExtraRewardsConfig>();
+			if (extraRewards.slots.Count == 0)
+				extraRewards.slots.Add(new Dictionary<string, int>());
+		}
+
+		int ServerTickets() => (int?)game.Server.Player["inventory"].FirstOrDefault(e => (int)e["id"] == 25)?["amount"] ?? 0;
+
+		[Fact]
+		public void TheTournamentShipOpensTheTournamentWhereARoundCostsATicketIsPlayedByItsPatternAndCountsItsScoreOnTheServer()
+		{
+			ServeTournament();
+			HandInTournamentRound();
 			PlayChapters(3);
 			var gameData = Get<IGameStateService>().GameData;
 			int flags = gameData.flags;
 			gameData.MarkTournamentTutorialCompleted();
 			var tournaments = Get<PearlsPeril.Tournament.Service.TournamentService>();
-			tournaments.TournamentScoringConfig.difficulty_patterns = new List<PearlsPeril.Tournament.Config.TournamentDifficultyPattern>
-			{
-				new PearlsPeril.Tournament.Config.TournamentDifficultyPattern { id = "hard", min_score = 500, max_score = 1000, values = new List<int> { 3, 4 } },
-				new PearlsPeril.Tournament.Config.TournamentDifficultyPattern { id = "easy", min_score = 0, max_score = 499, values = new List<int> { 0, 1 } },
-			};
 			Assert.Equal(new[] { "easy", "hard", "hard" }, new[] { 0, 700, 5000 }.Select(hscore =>
 			{
 				tournaments.TournamentData.hscore = hscore;
 				return tournaments.TournamentDifficultyPattern.id;
 			}));
 			tournaments.TournamentData.hscore = 0;
+			// An error popup that the island's blank content raised pauses the game's time.
+			Time.timeScale = 1f;
 
 			var ship = IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
 			Assert.True(ship.gameObject.activeSelf);
+			// Two tickets, on the device and on the server.
 			Get<IResourceManager>().AddResources(new[] { PearlsPeril.GameState.Resource.Material(25, 2) });
-			int tickets = Get<IResourceManager>().Tickets;
+			var inventory = (Newtonsoft.Json.Linq.JArray)game.Server.Player["inventory"];
+			if (!inventory.Any(e => (int)e["id"] == 25))
+				inventory.Add(new Newtonsoft.Json.Linq.JObject { ["cat"] = "material", ["id"] = 25, ["amount"] = 0 });
+			var serverEntry = inventory.First(e => (int)e["id"] == 25);
+			serverEntry["amount"] = (int)serverEntry["amount"] + 2;
+			int tickets = Get<IResourceManager>().Tickets, serverTickets = ServerTickets();
 			Click((Component)Field(ship, "featureIsoButton"));
 			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
 			Assert.False(game.SceneLoaded("IslandIso"));
 			((UnityEngine.UI.Button)Field(screen, "playSceneButton")).onClick.Invoke();
 			Assert.Equal(tickets - 1, Get<IResourceManager>().Tickets);
-			var blocking = (GameObject)Field(screen, "blockingPanel");
-			Assert.True(blocking.activeSelf);
-			// The round's scene is not played here: the ticket's flight to it is stopped and the screen left.
-			foreach (Transform flying in blocking.transform)
-				DG.Tweening.DOTween.Kill(flying);
+			Assert.True(((GameObject)Field(screen, "blockingPanel")).activeSelf);
+
+			// The round opens on its tap to start, once the server has taken the ticket for it.
+			var sceneManager = Get<Alsanor.UnityFramework.ISceneManager>();
+			PearlsPeril.HOScene.TapToStartPopupRoot tapToStart = null;
+			Assert.True(game.RunUntil(() => (tapToStart = sceneManager.Get<PearlsPeril.HOScene.TapToStartPopupRoot>()) != null && tapToStart.gameObject.activeSelf));
+			Assert.True(game.RunUntil(() => ServerTickets() == serverTickets - 1));
+			Click(((GameObject)Field(tapToStart, "standardPanel")).GetComponent<UnityEngine.UI.Button>());
+			var round = sceneManager.Get<PearlsPeril.Tournament.Game.TournamentHOSceneGameRoot>();
+			var controller = round.GetComponent<PearlsPeril.Tournament.Game.TournamentHOSceneController>();
+			var model = (PearlsPeril.Tournament.Game.TournamentHOSceneModel)Field(round, "tournamentSceneModel");
+			// The easy pattern: one item of difficulty 0, then one of difficulty 1; each is found by a tap on it.
+			Assert.Equal(new[] { 0, 1 }, model.allFindableItems.Select(item => item.difficulty));
+			while (model.allFindableItems.Count > 0)
+			{
+				var item = model.GetCurrentlyFindableItems()[0];
+				var tap = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = controller.sceneCamera.WorldToScreenPoint(item.itemSprite.bounds.center) };
+				UnityEngine.EventSystems.ExecuteEvents.Execute(controller.gameObject, tap, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+				Assert.False(item.gameObject.activeSelf);
+				game.RunUntil(() => true);
+			}
+
+			// All found: the score shows, and the server keeps it as the highscore with the round counted.
+			var endScore = sceneManager.Get<PearlsPeril.HOScene.HOSceneEndScoreUIRoot>();
+			Assert.True(game.RunUntil(() => endScore.isActiveAndEnabled));
+			int score = model.TotalScore;
+			Assert.True(score > 10 + 20);
+			Assert.True(game.RunUntil(() => (int)game.Server.Player["tournament"]["rounds"] == 1));
+			Assert.Equal((score, 1), ((int)game.Server.Player["tournament"]["hscore"], (int)game.Server.Player["tournament"]["rounds"]));
+			Assert.Equal((score, 1), (tournaments.TournamentData.hscore, tournaments.TournamentData.rounds));
+			int coins = gameData.coins;
+			Click((Component)Field(endScore, "continueButton"));
+			// Back on the tournament screen the first round's reward is granted.
+			Assert.True(game.RunUntil(() => game.SceneLoaded("TournamentUI") && !game.SceneLoaded("TournamentHOSceneGame")));
+			Assert.True(game.RunUntil(() => gameData.coins == coins + 100));
+			screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
 			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
 			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
 			gameData.flags = flags;

@@ -157,7 +157,7 @@ namespace PearlsPeril.Tournament
 			
 			audioController.PlaySFX("ho_highscore_chest.mp3", true);
 
-			var checkmarkImage = checkmark.GetComponentInChildren<Image>();
+			var checkmarkImage = checkmark.GetComponentInChildren<Image>(true);
 			var color = checkmarkImage.color;
 			// The checkmark is turned on while transparent and fades in near the end.
 			color.a = 0;
