@@ -84,14 +84,15 @@ namespace GameServer
 		}
 		""";
 
-		/// The config with the dated parts set around today: the tournament that ended, the running one and the next.
+		/// The config with the dated parts set around today: the tournament that ended, the running one and the next, each
+		/// with two rivals of the game on its leaderboard.
 		public static JObject CurrentConfig()
 		{
 			var config = JObject.Parse(Config);
 			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			var dates = new JArray();
 			for (int i = 0; i < 3; i++)
-				dates.Add(new JObject { ["id"] = i + 1, ["scene_id"] = "01-01-01", ["end_date"] = now + (i - 1) * 7 * 86400 + 3 * 86400, ["npcs"] = new JObject() });
+				dates.Add(new JObject { ["id"] = i + 1, ["scene_id"] = "01-01-01", ["end_date"] = now + (i - 1) * 7 * 86400 + 3 * 86400, ["npcs"] = new JObject { ["thomas"] = 1500, ["molly"] = 1200 } });
 			config["tournament"]["standard"]["tournament_dates"] = dates;
 			return config;
 		}

@@ -808,6 +808,47 @@ namespace PearlsPeril.Tests
 				extraRewards.slots.Add(new Dictionary<string, int>());
 		}
 
+		[Fact]
+		public void TheTournamentLeaderboardTableShowsACellPerRowAndReusesItsCellsWhenTheyScrollBackIntoView()
+		{
+			ServeTournament();
+			PlayChapters(3);
+			var gameData = Get<IGameStateService>().GameData;
+			int flags = gameData.flags;
+			gameData.MarkTournamentTutorialCompleted();
+			// An error popup that the island's blank content raised pauses the game's time.
+			Time.timeScale = 1f;
+			var ship = IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
+			Click((Component)Field(ship, "featureIsoButton"));
+			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
+			var leaderboard = (PearlsPeril.Tournament.TournamentLeaderboardPanel)Field(screen, "leaderboard");
+			var table = leaderboard.tableView;
+
+			// The player and the tournament's two rivals, highest score first: a cell for each, showing its row.
+			Assert.True(game.RunUntil(() => table.virtualCells.Count(c => c.IsActive) == 3));
+			Assert.Equal(3, table.virtualCells.Count);
+			var entries = (List<PearlsPeril.Leaderboard.LeaderboardEntry>)Field(leaderboard, "entries");
+			Assert.Equal(new[] { 1500, 1200, 0 }, entries.Select(e => e.highscore));
+			var cells = table.virtualCells.Select(c => c.DataCell).ToList();
+			Assert.Equal(entries, cells.Select(c => (PearlsPeril.Leaderboard.LeaderboardEntry)Field(c, "entry")));
+			Assert.All(cells.Zip(table.virtualCells), pair => Assert.Same(pair.Second.transform, pair.First.transform.parent));
+
+			// Scrolled far away, the rows leave the view and their cells go to the pool; springing back, the rows take
+			// their cells from the pool again and no new cell is made.
+			var scroll = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { scrollDelta = new Vector2(0, -1000) };
+			game.RunUntil(() => true);
+			UnityEngine.EventSystems.ExecuteEvents.Execute(table.gameObject, scroll, UnityEngine.EventSystems.ExecuteEvents.scrollHandler);
+			Assert.True(game.RunUntil(() => table.virtualCells.All(c => !c.IsActive && c.DataCell == null)));
+			Assert.True(game.RunUntil(() => table.virtualCells.All(c => c.IsActive)));
+			Assert.Equal(cells.ToHashSet(), table.virtualCells.Select(c => c.DataCell).ToHashSet());
+			Assert.Equal(entries, table.virtualCells.Select(c => (PearlsPeril.Leaderboard.LeaderboardEntry)Field(c.DataCell, "entry")));
+			Assert.Equal(3, (int)Field(leaderboard, "numInstancesCreated"));
+
+			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
+			gameData.flags = flags;
+		}
+
 		int ServerTickets() => (int?)game.Server.Player["inventory"].FirstOrDefault(e => (int)e["id"] == 25)?["amount"] ?? 0;
 
 		[Fact]
