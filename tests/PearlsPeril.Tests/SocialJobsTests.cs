@@ -921,6 +921,9 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => game.SceneLoaded("TournamentUI") && !game.SceneLoaded("TournamentHOSceneGame")));
 			Assert.True(game.RunUntil(() => gameData.coins == coins + 100));
 			screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
+			// Its plaque opens its chest and gets its checkmark.
+			var plaque = ((GameObject)Field(screen, "milestonesContainer")).GetComponentsInChildren<PearlsPeril.Tournament.TournamentRoundRewardUIPlaque>().Single(p => p.Reward.round == 1);
+			Assert.True(game.RunUntil(() => ((GameObject)Field(plaque, "checkmark")).activeSelf && ((UnityEngine.UI.Image)Field(plaque, "progressBarChestOpened")).gameObject.activeSelf));
 			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
 			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
 			gameData.flags = flags;
