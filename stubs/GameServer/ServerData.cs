@@ -11,6 +11,10 @@ namespace GameServer
 		public static readonly Dictionary<string, string> Assets = new Dictionary<string, string>
 		{
 			["locale/general.localization"] = "",
+			// The tournament's hidden-object scene and its item names, and the chapter's scene browser art with its preview.
+			["chapters/01/sbrowser/sbrowser_01.hd"] = "",
+			["chapters/01/scenes/01-01-01.hd"] = "",
+			["chapters/01/scenes/01-01-01.localization"] = "{ \"assets/content/01-01-01/locale/en.json\": \"{ \\\"items\\\": { \\\"compass\\\": \\\"Compass\\\", \\\"lantern\\\": \\\"Lantern\\\", \\\"anchor\\\": \\\"Anchor\\\", \\\"shell\\\": \\\"Shell\\\" } }\" }",
 			["chapters/00/scenes/00-00-00_cliffhanger.mp4"] = "",
 			["chapters/00/scenes/00-00-00_cliffhanger_texts.json"] = "[]",
 			["chapters/01/prologue/01-01-01_prologue.hd"] = "",
@@ -82,15 +86,15 @@ namespace GameServer
 		}
 		""";
 
-		/// The config with the dated parts set around today: the tournament that ended, the running one and the next;
-		/// and the island's access map.
+		/// The config with the dated parts set around today: the tournament that ended, the running one and the next, each
+		/// with two rivals of the game on its leaderboard; and the island's access map.
 		public static JObject CurrentConfig()
 		{
 			var config = JObject.Parse(Config);
 			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			var dates = new JArray();
 			for (int i = 0; i < 3; i++)
-				dates.Add(new JObject { ["id"] = i + 1, ["scene_id"] = "01-01-01", ["end_date"] = now + (i - 1) * 7 * 86400 + 3 * 86400, ["npcs"] = new JObject() });
+				dates.Add(new JObject { ["id"] = i + 1, ["scene_id"] = "01-01-01", ["end_date"] = now + (i - 1) * 7 * 86400 + 3 * 86400, ["npcs"] = new JObject { ["thomas"] = 1500, ["molly"] = 1200 } });
 			config["tournament"]["standard"]["tournament_dates"] = dates;
 			// The island's 40 rows, each tile open (bit x of row y set).
 			config["definitions_iso_config"]["standard"]["access_map"] = new JArray(System.Linq.Enumerable.Repeat(((1L << 40) - 1).ToString(), 40));
