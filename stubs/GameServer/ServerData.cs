@@ -19,6 +19,12 @@ namespace GameServer
 			["iso_items/iso_1.hd"] = "",
 			["iso_items/iso_2.hd"] = "",
 			["audio/music/epic_cinematic_intro.mp3"] = "",
+			["chapters/01/sbrowser/sbrowser_01.hd"] = "",
+			["chapters/01/scenes/01-01-06.hd"] = "",
+			["chapters/01/scenes/01-01-06.localization"] = "",
+			["chapters/01/scenes/01-01-06_cliffhanger.mp4"] = "",
+			["chapters/01/scenes/01-01-06_cliffhanger_texts.json"] = "[]",
+			["chapters/01/journal/01-01-01_journal.hd"] = "",
 		};
 
 		public const string Config = """
