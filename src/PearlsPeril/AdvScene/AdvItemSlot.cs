@@ -37,7 +37,7 @@ namespace PearlsPeril.AdvScene {
 			get;
 			private set;
 		}
-		private Coroutine animationRoutine;
+		private bool isAnimating;
 		private const float TWEEN_DURATION = 0.5f;
 
 		public readonly PPSignal<AssetBundleAdvSceneCompleteItem,Vector2> CompleteItemDragEndSignal = new PPSignal<AssetBundleAdvSceneCompleteItem,Vector2> ();
@@ -131,7 +131,7 @@ namespace PearlsPeril.AdvScene {
 		public Coroutine UpdateWithItem (AssetBundleAdvSceneCompleteItem completeItem, List<AssetBundleAdvObject> foundParts, float delay =0)
 		{
 			if(gameObject.activeInHierarchy)
-				return animationRoutine = StartCoroutine(UpdateWithItemRoutine(completeItem, foundParts, delay));
+				return StartCoroutine(UpdateWithItemRoutine(completeItem, foundParts, delay));
 			else
 				CurrentItem = completeItem;
 			return null;
@@ -141,9 +141,10 @@ namespace PearlsPeril.AdvScene {
 		{
 			// Each call waits for the previous animation to finish, so overlapping updates run in
 			// order instead of fighting over the cover.
-			while (animationRoutine != null) {
+			while (isAnimating) {
 				yield return null;
 			}
+			isAnimating = true;
 			AssetBundleAdvSceneCompleteItem previousItem = CurrentItem;
 			CurrentItem = item;
 
@@ -184,7 +185,7 @@ namespace PearlsPeril.AdvScene {
 
 			// Cleared last, which releases any routine waiting in the loop above.
 			wasItemComplete = isItemComplete;
-			animationRoutine = null;
+			isAnimating = false;
 		}
 
 		private Tween SetItems (List<AssetBundleAdvObject> foundParts)

@@ -184,7 +184,17 @@ namespace UnityEngine.SceneManagement
 			Engine.Write("Scene loaded: " + sceneName, LogType.Log);
 			Type rootType = RootType(sceneName + "Root");
 			if (rootType == null)
+			{
 				Debug.LogWarning("Scene " + sceneName + " has no root component " + sceneName + "Root");
+				// A scene of a downloaded bundle holds only its content.
+				if (SceneContent.TryGetValue(sceneName, out Action<Transform> content))
+				{
+					var holder = new GameObject(sceneName, false, true) { scene = scene };
+					holder.activeSelfValue = false;
+					content(holder.transform);
+					holder.SetActive(true);
+				}
+			}
 			else
 				CreateRoot(scene, rootType);
 			operation.Complete();
