@@ -23,7 +23,7 @@ namespace GameServer
 			["chapters/01/scenes/01-01-06.hd"] = "",
 			["chapters/01/scenes/01-01-06.localization"] = "",
 			["chapters/01/scenes/01-01-06_cliffhanger.mp4"] = "",
-			["chapters/01/scenes/01-01-06_cliffhanger_texts.json"] = "[]",
+			["chapters/01/scenes/01-01-06_cliffhanger_texts.json"] = "[ { \"name\": \"left_npc_1\", \"x\": 100, \"y\": 100, \"duration\": 60, \"bubbleName\": \"shared.BubbleUp\", \"time\": 0 } ]",
 			["chapters/01/journal/01-01-01_journal.hd"] = "",
 		};
 
