@@ -151,13 +151,15 @@ namespace UnityEngine
 				delayed.Remove(due);
 				Try(due.Value);
 			}
-			SceneManager.ProcessLoads();
 			foreach (MonoBehaviour b in Behaviours())
 				if (!b.started && b.awoken)
 				{
 					b.started = true;
 					Message(b, "Start", null);
 				}
+			// A scene's objects wake as its load completes; their Start comes on the next frame, after the
+			// coroutines waiting for the load went on.
+			SceneManager.ProcessLoads();
 			foreach (MonoBehaviour b in Behaviours())
 				if (b.started && b.isActiveAndEnabled)
 					Message(b, "Update", null);

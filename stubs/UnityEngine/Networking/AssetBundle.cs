@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: asset bundles. A bundle is blank: its loads return blank placeholders of the
 // asked type. Bundle bytes that are plain text name the bundle's assets, one per line; other bytes name none.
+// Bytes that are a JSON object hold the bundle's text files, name and content, which load as text assets.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,11 +15,18 @@ namespace UnityEngine
 		readonly string[] assetNames;
 		readonly List<Object> loaded = new List<Object>();
 
+		readonly Dictionary<string, string> texts = new Dictionary<string, string>();
+
 		internal AssetBundle(byte[] data)
 		{
 			string text = Encoding.UTF8.GetString(data);
+			// A bundle that holds text files lists them as a JSON object of name and content.
+			if (text.TrimStart().StartsWith("{"))
+				foreach (var entry in Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(text))
+					texts[entry.Key.ToLowerInvariant()] = entry.Value;
 			assetNames = text.IndexOf('\0') >= 0 || text.IndexOf('\uFFFD') >= 0
 				? new string[0]
+				: texts.Count > 0 ? texts.Keys.ToArray()
 				: text.Split('\n').Select(line => line.Trim().ToLowerInvariant()).Where(line => line.Length > 0).ToArray();
 			bundles.Add(this);
 		}
@@ -64,7 +72,9 @@ namespace UnityEngine
 
 		Object Load(string name, Type type)
 		{
-			Object asset = Placeholders.Asset(type, Path.GetFileNameWithoutExtension(name));
+			Object asset = type == typeof(TextAsset) && texts.TryGetValue(name.ToLowerInvariant(), out string content)
+				? new TextAsset(content) { name = Path.GetFileNameWithoutExtension(name) }
+				: Placeholders.Asset(type, Path.GetFileNameWithoutExtension(name));
 			if (asset != null)
 				loaded.Add(asset);
 			return asset;
