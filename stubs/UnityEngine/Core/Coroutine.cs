@@ -52,6 +52,8 @@ namespace UnityEngine
 			}
 		}
 
+		internal bool WaitsOnCompletedLoad { get { return waitingOn is AsyncOperation a && a.isDone; } }
+
 		internal void Step()
 		{
 			try

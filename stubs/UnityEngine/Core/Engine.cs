@@ -151,15 +151,19 @@ namespace UnityEngine
 				delayed.Remove(due);
 				Try(due.Value);
 			}
+			SceneManager.ProcessLoads();
+			// As the host does, what waits for a scene load goes on as the load completes, before the scene's Start.
+			foreach (GameObject go in objects.Where(o => !o.destroyed).ToList())
+				foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList())
+					foreach (Coroutine c in b.coroutines.ToList())
+						if (!c.finished && c.WaitsOnCompletedLoad)
+							c.Step();
 			foreach (MonoBehaviour b in Behaviours())
 				if (!b.started && b.awoken)
 				{
 					b.started = true;
 					Message(b, "Start", null);
 				}
-			// A scene's objects wake as its load completes; their Start comes on the next frame, after the
-			// coroutines waiting for the load went on.
-			SceneManager.ProcessLoads();
 			foreach (MonoBehaviour b in Behaviours())
 				if (b.started && b.isActiveAndEnabled)
 					Message(b, "Update", null);
