@@ -24,6 +24,9 @@ namespace GameServer
 			["chapters/01/scenes/01-01-06.localization"] = "{ \"assets/content/01-01-06/locale/en.json\": \"{ \\\"items\\\": {}, \\\"prologue\\\": { \\\"npc_1\\\": \\\"Who goes there?\\\" } }\" }",
 			["chapters/01/scenes/01-01-06_cliffhanger.mp4"] = "",
 			["chapters/01/scenes/01-01-06_cliffhanger_texts.json"] = "[ { \"name\": \"left_npc_1\", \"x\": 100, \"y\": 100, \"duration\": 60, \"bubbleName\": \"shared.BubbleUp\", \"time\": 0 } ]",
+			["chapters/01/prologue/01-01-04_prologue.hd"] = "{ \"map.json\": \"{ \\\"chars\\\": [ \\\"pearl\\\", \\\"\\\", \\\"\\\", \\\"jack\\\" ], \\\"parts\\\": [ [ { \\\"character\\\": \\\"pearl\\\", \\\"animation\\\": \\\"normal\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p1\\\" } ], [ { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"appear\\\" }, { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p2\\\" }, { \\\"character\\\": \\\"pearl\\\", \\\"action\\\": \\\"disappear\\\" } ] ] }\" }",
+			["characters/pearl.hd"] = "",
+			["characters/jack.hd"] = "",
 			["chapters/01/journal/01-01-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A torn map\\\", \\\"caption_2\\\": \\\"A brass key\\\", \\\"caption_3\\\": \\\"A letter\\\" }\" }",
 			["chapters/01/journal/01-01-02_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
 		};
