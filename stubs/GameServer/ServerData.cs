@@ -21,7 +21,7 @@ namespace GameServer
 			["audio/music/epic_cinematic_intro.mp3"] = "",
 			["chapters/01/sbrowser/sbrowser_01.hd"] = "",
 			["chapters/01/scenes/01-01-06.hd"] = "",
-			["chapters/01/scenes/01-01-06.localization"] = "{ \"assets/content/01-01-06/locale/en.json\": \"{ \\\"items\\\": {}, \\\"prologue\\\": { \\\"npc_1\\\": \\\"Who goes there?\\\" } }\" }",
+			["chapters/01/scenes/01-01-06.localization"] = "{ \"assets/content/01-01-06/locale/en.json\": \"{ \\\"items\\\": { \\\"tutorial.pearlnew1\\\": \\\"Take a picture!\\\", \\\"tutorial.pearlnew2\\\": \\\"Make a juice.\\\" }, \\\"prologue\\\": { \\\"npc_1\\\": \\\"Who goes there?\\\" } }\" }",
 			["chapters/01/scenes/01-01-06_cliffhanger.mp4"] = "",
 			["chapters/01/scenes/01-01-06_cliffhanger_texts.json"] = "[ { \"name\": \"left_npc_1\", \"x\": 100, \"y\": 100, \"duration\": 60, \"bubbleName\": \"shared.BubbleUp\", \"time\": 0 } ]",
 			["chapters/01/prologue/01-01-04_prologue.hd"] = "{ \"map.json\": \"{ \\\"chars\\\": [ \\\"pearl\\\", \\\"\\\", \\\"\\\", \\\"jack\\\" ], \\\"parts\\\": [ [ { \\\"character\\\": \\\"pearl\\\", \\\"animation\\\": \\\"normal\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p1\\\" } ], [ { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"appear\\\" }, { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p2\\\" }, { \\\"character\\\": \\\"pearl\\\", \\\"action\\\": \\\"disappear\\\" } ] ] }\" }",
