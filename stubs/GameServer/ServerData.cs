@@ -27,6 +27,15 @@ namespace GameServer
 			["events/summer.hd"] = "assets/content/events/hd/texts-en.json\nassets/content/events/hd/tmp_fonticon.png\nassets/content/events/hd/ev-main-icon.png\nassets/content/events/hd/ev-main-icon-small.png\nassets/content/events/hd/ev-popup-frame.png\nassets/content/events/hd/ev-item-icon-shell.png\nassets/content/events/hd/ev-item-icon-star.png\n",
 			["tutorials/island_decoration_tutorial.mp4"] = "",
 			["seasonal_ui/seasonal_ui.hd"] = "seasonal_icon.png\nseasonal_teaser.png",
+			["chapters/01/scenes/01-01-06.hd"] = "",
+			["chapters/01/scenes/01-01-06.localization"] = "{ \"assets/content/01-01-06/locale/en.json\": \"{ \\\"items\\\": { \\\"tutorial.pearlnew1\\\": \\\"Take a picture!\\\", \\\"tutorial.pearlnew2\\\": \\\"Make a juice.\\\" }, \\\"prologue\\\": { \\\"npc_1\\\": \\\"Who goes there?\\\" } }\" }",
+			["chapters/01/scenes/01-01-06_cliffhanger.mp4"] = "",
+			["chapters/01/scenes/01-01-06_cliffhanger_texts.json"] = "[ { \"name\": \"left_npc_1\", \"x\": 100, \"y\": 100, \"duration\": 60, \"bubbleName\": \"shared.BubbleUp\", \"time\": 0 } ]",
+			["chapters/01/prologue/01-01-04_prologue.hd"] = "{ \"map.json\": \"{ \\\"chars\\\": [ \\\"pearl\\\", \\\"\\\", \\\"\\\", \\\"jack\\\" ], \\\"parts\\\": [ [ { \\\"character\\\": \\\"pearl\\\", \\\"animation\\\": \\\"normal\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p1\\\" } ], [ { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"appear\\\" }, { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p2\\\" }, { \\\"character\\\": \\\"pearl\\\", \\\"action\\\": \\\"disappear\\\" } ] ] }\" }",
+			["characters/pearl.hd"] = "",
+			["characters/jack.hd"] = "",
+			["chapters/01/journal/01-01-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A torn map\\\", \\\"caption_2\\\": \\\"A brass key\\\", \\\"caption_3\\\": \\\"A letter\\\" }\" }",
+			["chapters/01/journal/01-01-02_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
 		};
 
 		public const string Config = """
