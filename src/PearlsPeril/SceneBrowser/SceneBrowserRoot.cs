@@ -46,7 +46,7 @@ namespace PearlsPeril.SceneBrowser
 				yield break;
 			}
 
-			string sceneId = SceneIdToFocus ?? sceneService.LastPlayedSceneId ?? sceneService.FurthestUnlockedPlayableScene;
+			string sceneId = string.IsNullOrEmpty(SceneIdToFocus) ? sceneService.LastPlayedSceneId ?? sceneService.FurthestUnlockedPlayableScene : SceneIdToFocus;
 			AwaitSignal populated = new AwaitSignal(SceneBrowserView.scenesPopulatedSignal);
 			SceneBrowserView.SnapChapter(SceneService.GetChapterNumber(sceneId));
 			yield return populated.Await();
