@@ -48,9 +48,11 @@ namespace Player
 			server.Stop();
 		}
 
-		/// The Bootstrap scene holds the audio controller beside its root, with a mixer of one group per audio group.
+		/// The Bootstrap scene holds the main-thread queue and the audio controller beside its root, the controller with a
+		/// mixer of one group per audio group.
 		public static void BootstrapSceneContent(Transform root)
 		{
+			new GameObject("MainThreadComputationQueue").AddComponent<Alsanor.ThreadSafe.MainThreadComputationQueue>().transform.SetParent(root, false);
 			var holder = new GameObject("AudioController");
 			holder.transform.SetParent(root, false);
 			var mixer = (AudioMixer)Placeholders.Asset(typeof(AudioMixer), "Mixer");
