@@ -453,10 +453,12 @@ namespace PearlsPeril.Tests
 
 		T IslandBuilding<T>() where T : Component
 		{
-			// The island a screen's back button went to, or else the island opened anew.
+			// The island a screen's back button went to, or else the island opened anew; up once it has finished loading
+			// and its loading screen (whose scene a new object would otherwise go to) has closed.
 			if (!game.SceneLoaded("Island"))
 				PPAdapters.SceneManager.LoadScene<PearlsPeril.Island.IslandRoot>(false);
-			Assert.True(game.RunUntil(() => game.SceneLoaded("IslandIso") && game.SceneLoaded("IslandUI")));
+			PearlsPeril.Island.IslandRoot root = null;
+			Assert.True(game.RunUntil(() => (root = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && root.onFinishedLoading.WasDispatched));
 			var island = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>();
 			var existing = island.GetComponentInChildren<T>(true);
 			if (existing)
