@@ -33,6 +33,7 @@ namespace PearlsPeril.Tests
 			PearlsPeril.Shared.PPAdapters.Routines.PrepareForReset();
 			Alsanor.Coroutines.CoroutineRunner.Shutdown();
 			PearlsPeril.Bootstrap.GameContext.Purge();
+			Alsanor.Services.Tracking.Tracking.onSessionStart = null;
 			// The settings point the game at this machine; each run takes a free port of its own.
 			string resources = Path.Combine(dataFolder, "Resources");
 			CopyFolder(Path.Combine(AppContext.BaseDirectory, "Resources"), resources);

@@ -30,8 +30,6 @@ namespace PearlsPeril.Tests
 
 		public BootedGame()
 		{
-			// A new process of the game: no session callback of an earlier run's tracking stays set.
-			Alsanor.Services.Tracking.Tracking.onSessionStart = null;
 			Game.Boot();
 			Assert.True(Game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
 			Game.Press("playButton");

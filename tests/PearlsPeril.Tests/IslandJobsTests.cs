@@ -33,8 +33,6 @@ namespace PearlsPeril.Tests
 			game.Server.Config["definitions_materials"]["standard"] = JArray.Parse("""[ { "id": 1, "name": "wood", "rarity": "common", "cash": 2, "max": 99 } ]""");
 			game.Server.Config["definitions_scenes"]["standard"]["scenes"] = JArray.Parse("""[ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] }, { "id": "01-01-02", "unlock": 50, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] } ]""");
 			configure?.Invoke(game.Server.Config);
-			// A new process of the game: no session callback of an earlier run's tracking stays set.
-			Alsanor.Services.Tracking.Tracking.onSessionStart = null;
 			game.Boot();
 			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
 			game.Press("playButton");
