@@ -17,10 +17,11 @@ namespace PearlsPeril.Shared.Iso
                 return;
             }
 
-            // Hours count the days in: 90061 seconds (1 day, 1 h, 1 min) shows as "25:01h".
+            // Only hours and minutes are shown and days are dropped: 90061 seconds (1 day, 1 h, 1
+            // min) shows as "01:01h".
             TimeSpan ts = TimeSpan.FromSeconds(secondsLeft);
             string timeWithFormat = String.Format(
-                "{0:D2}:{1:D2}h", (int)ts.TotalHours, ts.Minutes);
+                "{0:D2}:{1:D2}h", ts.Hours, ts.Minutes);
             timerLabel.text = timeWithFormat;
         }
     }
