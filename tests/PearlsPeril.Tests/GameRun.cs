@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using GameServer;
 using Newtonsoft.Json.Linq;
@@ -93,6 +94,90 @@ namespace PearlsPeril.Tests
 		{
 			Engine.Reset();
 			Server.Stop();
+		}
+	}
+	/// What a scene file holds under a screen, for the tests that hand scene content in.
+	public static class SceneFiles
+	{
+		// Each empty scene field of the component gets an object of its type, arrays three of them, buttons their labels,
+		// to the given depth (the engine stand-in's blank placeholders lack what a scene puts beside them).
+		public static T Fill<T>(T component, int depth) where T : Component
+		{
+			for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.IsNotSerialized
+						|| field.GetCustomAttributes().Any(a => a.GetType().Name == "InjectAttribute"))
+						continue;
+					Type type = field.FieldType;
+					object value = field.GetValue(component);
+					if (value is Component existing && existing.transform.parent == component.transform)
+					{
+						if (existing is UnityEngine.UI.Button && existing.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Length == 0)
+							Child(existing.transform, "label").AddComponent<TMPro.TextMeshProUGUI>();
+						if (depth > 1)
+							Fill(existing, depth - 1);
+					}
+					if (type.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(type.GetElementType()) && !typeof(Component).IsAssignableFrom(type.GetElementType()) && type.GetElementType() != typeof(GameObject) && (value == null || ((Array)value).Length == 0))
+					{
+						Array assets = Array.CreateInstance(type.GetElementType(), 3);
+						for (int i = 0; i < 3; i++)
+							assets.SetValue(Placeholders.Asset(type.GetElementType(), field.Name + i), i);
+						field.SetValue(component, assets);
+						continue;
+					}
+					if (type.IsArray && typeof(Component).IsAssignableFrom(type.GetElementType()) && (!type.GetElementType().IsAbstract || type.GetElementType() == typeof(TMPro.TMP_Text)) && (value == null || ((Array)value).Length == 0))
+					{
+						Array many = Array.CreateInstance(type.GetElementType(), 3);
+						for (int i = 0; i < 3; i++)
+							many.SetValue(Add(component.transform, field.Name + i, type.GetElementType(), depth - 1), i);
+						field.SetValue(component, many);
+						continue;
+					}
+					if (value != null)
+						continue;
+					if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract)
+						field.SetValue(component, Placeholders.Asset(type, field.Name));
+					else if (type == typeof(GameObject))
+						field.SetValue(component, Child(component.transform, field.Name));
+					else if (typeof(Component).IsAssignableFrom(type) && (!type.IsAbstract || type == typeof(TMPro.TMP_Text)) && !type.ContainsGenericParameters)
+						field.SetValue(component, Add(component.transform, field.Name, type, depth - 1));
+				}
+			return component;
+		}
+
+		public static GameObject Child(Transform parent, string name)
+		{
+			var go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		public static Component Add(Transform parent, string name, Type type, int depth)
+		{
+			GameObject go = Child(parent, name);
+			if (type == typeof(TMPro.TMP_Text))
+				type = typeof(TMPro.TextMeshProUGUI);
+			// What the component finds beside it on its object.
+			if (type == typeof(HorizontalScrollRectSnap) || type == typeof(Alsanor.UI.TableView))
+				Scrolling(go.transform);
+			if (type == typeof(PearlsPeril.AdvScene.AdvItemSlot))
+				go.AddComponent<UnityEngine.UI.Image>();
+			Component c = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type);
+			if (c is UnityEngine.UI.Button)
+				Child(go.transform, "label").AddComponent<TMPro.TextMeshProUGUI>();
+			return depth > 0 ? Fill(c, depth) : c;
+		}
+
+		// A table or a snapping strip scrolls a content of its own inside its viewport.
+		public static void Scrolling(Component scrolled)
+		{
+			var viewport = Child(scrolled.transform, "viewport");
+			var scroll = scrolled.GetComponent<UnityEngine.UI.ScrollRect>() ?? scrolled.gameObject.AddComponent<UnityEngine.UI.ScrollRect>();
+			scroll.content = (RectTransform)Child(viewport.transform, "content").transform;
+			scroll.viewport = (RectTransform)viewport.transform;
+			if (!scrolled.GetComponent<CanvasGroup>())
+				scrolled.gameObject.AddComponent<CanvasGroup>();
 		}
 	}
 }

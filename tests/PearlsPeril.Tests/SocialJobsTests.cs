@@ -64,7 +64,7 @@ namespace PearlsPeril.Tests
 				var tournament = root.GetComponent<PearlsPeril.Tournament.TournamentUIRoot>();
 				Fill(tournament, 0);
 				foreach (var scrolled in root.GetComponentsInChildren<Component>(true).Where(c => c is HorizontalScrollRectSnap || c is Alsanor.UI.TableView))
-					Scrolling(scrolled);
+					SceneFiles.Scrolling(scrolled);
 				// The round rewards' plaques snap in the milestones strip, whose content holds them.
 				var snap = (HorizontalScrollRectSnap)Field(tournament, "horizontalScrollSnap");
 				snap.scrollablePanel = snap.GetComponent<UnityEngine.UI.ScrollRect>().content;
@@ -621,85 +621,15 @@ namespace PearlsPeril.Tests
 			UnityEngine.Object.Destroy(trigger.gameObject);
 		}
 
-		// What a scene file holds under a screen (as the gameplay tests hand it in): each empty scene field of the component
-		// gets an object of its type, arrays three of them, buttons their labels, to the given depth.
-		static T Deep<T>(T component, int depth) where T : Component
-		{
-			for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.IsNotSerialized
-						|| field.GetCustomAttributes().Any(a => a.GetType().Name == "InjectAttribute"))
-						continue;
-					Type type = field.FieldType;
-					object value = field.GetValue(component);
-					if (value is Component existing && existing.transform.parent == component.transform)
-					{
-						if (existing is UnityEngine.UI.Button && existing.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Length == 0)
-							Child(existing.transform, "label").AddComponent<TMPro.TextMeshProUGUI>();
-						if (depth > 1)
-							Deep(existing, depth - 1);
-					}
-					if (type.IsArray && typeof(Component).IsAssignableFrom(type.GetElementType()) && (!type.GetElementType().IsAbstract || type.GetElementType() == typeof(TMPro.TMP_Text)) && (value == null || ((Array)value).Length == 0))
-					{
-						Array many = Array.CreateInstance(type.GetElementType(), 3);
-						for (int i = 0; i < 3; i++)
-							many.SetValue(Part(component.transform, field.Name + i, type.GetElementType(), depth - 1), i);
-						field.SetValue(component, many);
-						continue;
-					}
-					if (value != null)
-						continue;
-					if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract)
-						field.SetValue(component, Placeholders.Asset(type, field.Name));
-					else if (type == typeof(GameObject))
-						field.SetValue(component, Child(component.transform, field.Name));
-					else if (typeof(Component).IsAssignableFrom(type) && (!type.IsAbstract || type == typeof(TMPro.TMP_Text)) && !type.ContainsGenericParameters)
-						field.SetValue(component, Part(component.transform, field.Name, type, depth - 1));
-				}
-			return component;
-		}
-
-		static GameObject Child(Transform parent, string name)
-		{
-			var go = new GameObject(name, typeof(RectTransform));
-			go.transform.SetParent(parent, false);
-			return go;
-		}
-
-		static Component Part(Transform parent, string name, Type type, int depth)
-		{
-			GameObject go = Child(parent, name);
-			if (type == typeof(TMPro.TMP_Text))
-				type = typeof(TMPro.TextMeshProUGUI);
-			Component c = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type);
-			if (c is UnityEngine.UI.Button)
-				Child(go.transform, "label").AddComponent<TMPro.TextMeshProUGUI>();
-			if (c is Alsanor.UI.TableView)
-				Scrolling(c);
-			return depth > 0 ? Deep(c, depth) : c;
-		}
-
-		// A table or a snapping strip scrolls a content of its own inside its viewport.
-		static void Scrolling(Component scrolled)
-		{
-			var viewport = Child(scrolled.transform, "viewport");
-			var scroll = scrolled.GetComponent<UnityEngine.UI.ScrollRect>() ?? scrolled.gameObject.AddComponent<UnityEngine.UI.ScrollRect>();
-			scroll.content = (RectTransform)Child(viewport.transform, "content").transform;
-			scroll.viewport = (RectTransform)viewport.transform;
-			if (!scrolled.GetComponent<CanvasGroup>())
-				scrolled.gameObject.AddComponent<CanvasGroup>();
-		}
-
 		// A screen's scene: its root with the scene fields filled to the given depth.
 		static void Screen(string scene, int depth, Action<Transform> more = null, Action<Transform> after = null)
 		{
 			UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root =>
 			{
 				more?.Invoke(root);
-				Deep(root.GetComponents<MonoBehaviour>()[0], depth);
+				SceneFiles.Fill(root.GetComponents<MonoBehaviour>()[0], depth);
 				foreach (var table in root.GetComponentsInChildren<Alsanor.UI.TableView>(true).Where(t => !t.GetComponent<UnityEngine.UI.ScrollRect>()?.content))
-					Scrolling(table);
+					SceneFiles.Scrolling(table);
 				after?.Invoke(root);
 			};
 		}
@@ -736,16 +666,16 @@ namespace PearlsPeril.Tests
 			{
 				var game = root.GetComponent<PearlsPeril.Tournament.Game.TournamentHOSceneGameRoot>();
 				var controller = root.gameObject.AddComponent<PearlsPeril.Tournament.Game.TournamentHOSceneController>();
-				var effects = Deep(Child(root, "effects").AddComponent<HOEffectsPrefabs>(), 1);
+				var effects = SceneFiles.Fill(SceneFiles.Child(root, "effects").AddComponent<HOEffectsPrefabs>(), 1);
 				effects.itemPickup.AddComponent<SpriteRenderer>();
 				effects.itemPickup.AddComponent<PearlsPeril.Shared.DestroyOnAnimationEvent>();
 				effects.itemFoundParticleEffect.AddComponent<ParticleSystemRenderer>();
 				effects.scoreParticles.AddComponent<MeshRenderer>();
 				effects.scoreParticles.AddComponent<PearlsPeril.HOScene.FloatingPoints>();
 				Set(controller, "effectsPrefabs", effects);
-				var hints = Deep(root.gameObject.AddComponent<PearlsPeril.Tournament.Game.TournamentHOSceneHintController>(), 2);
+				var hints = SceneFiles.Fill(root.gameObject.AddComponent<PearlsPeril.Tournament.Game.TournamentHOSceneHintController>(), 2);
 				Set(game, "hoSceneHintController", hints);
-				Set(game, "penaltyScreenController", Deep(root.gameObject.AddComponent<PearlsPeril.GameScenes.PenaltyScreenController>(), 1));
+				Set(game, "penaltyScreenController", SceneFiles.Fill(root.gameObject.AddComponent<PearlsPeril.GameScenes.PenaltyScreenController>(), 1));
 				Set(game, "scenesGeneralConfigAsset", new TextAsset(Newtonsoft.Json.JsonConvert.SerializeObject(new
 				{
 					scene_reward = new { compare = new { } },
@@ -760,14 +690,14 @@ namespace PearlsPeril.Tests
 				// The hint buttons are buttons of the screen's canvas.
 				foreach (var panel in root.GetComponentsInChildren<PearlsPeril.HOScene.HiddenObjectsToFindPanel>(true))
 					foreach (string hint in new[] { "hintButton", "oldHintButton" })
-						Set(panel, hint, Part(panel.transform, hint, typeof(PearlsPeril.HOScene.HOHintButton), 1));
+						Set(panel, hint, SceneFiles.Add(panel.transform, hint, typeof(PearlsPeril.HOScene.HOHintButton), 1));
 			});
 			Screen("HOSceneLoading", 3);
 			Screen("TapToStartPopup", 2, root =>
 			{
 				var popup = root.GetComponent<PearlsPeril.HOScene.TapToStartPopupRoot>();
 				foreach (string panel in new[] { "standardPanel", "boosterTokenPanel" })
-					Set(popup, panel, Part(root, panel, typeof(UnityEngine.UI.Button), 1).gameObject);
+					Set(popup, panel, SceneFiles.Add(root, panel, typeof(UnityEngine.UI.Button), 1).gameObject);
 			});
 			Screen("HOScenePauseUI", 3);
 			Screen("HOSceneScoreUI", 3);
