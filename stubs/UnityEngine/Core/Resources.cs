@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: assets. Resources.Load reads the files that the game ships (src/Resources,
 // copied beside the program): a TextAsset from .json/.txt/.bytes, a ScriptableObject from the JSON of its
-// serialized fields. Art and prefabs are not shipped: they load as blank placeholders.
+// serialized fields, a prefab (.prefab) as an object holding the components its JSON names by class, with their
+// serialized fields. Art and other prefabs are not shipped: they load as blank placeholders.
 using System;
 using System.IO;
 using System.Linq;
@@ -67,12 +68,19 @@ namespace UnityEngine
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				if (file == null)
-					return null;
+					return Placeholders.Asset(type, Path.GetFileName(path));
 				var so = (ScriptableObject)Activator.CreateInstance(type, true);
 				JsonConvert.PopulateObject(File.ReadAllText(file), so, new JsonSerializerSettings { ContractResolver = JsonUtility.FieldResolver.Instance });
 				so.name = Path.GetFileName(path);
 				Engine.Message(so, "Awake", null);
 				return so;
+			}
+			if (file != null && file.EndsWith(".prefab") && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+			{
+				var prefab = (GameObject)Placeholders.Asset(typeof(GameObject), Path.GetFileName(path));
+				foreach (var component in Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)))
+					JsonConvert.PopulateObject(component.Value.ToString(), prefab.AddComponent(SceneManager.RootType(component.Key)), new JsonSerializerSettings { ContractResolver = JsonUtility.FieldResolver.Instance });
+				return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
 			}
 			if (type == typeof(TextAsset) || (type == typeof(Object) && file != null))
 				return file == null ? null : new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };

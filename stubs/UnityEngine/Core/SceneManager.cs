@@ -201,7 +201,7 @@ namespace UnityEngine.SceneManagement
 			sceneLoaded?.Invoke(scene, mode);
 		}
 
-		static Type RootType(string typeName)
+		internal static Type RootType(string typeName)
 		{
 			// As the host loads every script assembly of the build, not only those already in use.
 			foreach (string file in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
