@@ -91,7 +91,7 @@ namespace GameServer
 			"shops": { "standard": { "energy": { "standard_offer": [ { "product": "regular", "id": 2 }, { "product": "unlimited", "id": 2 } ] } } },
 			"xpromos": { "standard": {} },
 			"daily_deal_offers": { "standard": [] },
-			"buyer_segmentation": { "standard": {} }
+			"buyer_segmentation": { "standard": { "big_spender": { "min_money_spent": 50 }, "vip": { "min_money_spent": 200 } } }
 		}
 		""";
 
