@@ -124,6 +124,8 @@ namespace GameServer
 				if (path.StartsWith("/predictions/")) return PredictionsReply(path.Substring(13), form["name"]);
 				throw new Refusal(404, "no such file");
 			}
+			// While the served features switch maintenance on, the server is down and says so.
+			if (Section("features") is JArray features && features.Any(f => (string)f["id"] == "maintenance" && (bool)f["enabled"])) return "TheServerIsDownAndWeAreWorkingOnIt";
 			switch (path)
 			{
 				case "/android/bootstrap": return Bootstrap();
@@ -134,7 +136,7 @@ namespace GameServer
 			}
 			var parts = path.TrimStart('/').Split('/', 3);
 			if (parts.Length < 3 || !int.TryParse(parts[1], out _)) throw new Refusal(404, "no such route");
-			if (sessionId == null || parts[0] != sessionId) throw new Refusal(401, "invalid session");
+			if (sessionId == null || parts[0] != sessionId) throw new Refusal(401, "invalid session token");
 			var text = form["data"];
 			if (text != null && form["sig"] != Md5(text + sessionId)) throw new Refusal(400, "invalid signature");
 			var data = text == null ? new JObject() : JToken.Parse(text) as JObject ?? new JObject();
@@ -218,6 +220,7 @@ namespace GameServer
 		string Setup(string id, string sig)
 		{
 			if (string.IsNullOrEmpty(id)) throw new Refusal(400, "user id missing");
+			if (Merged.Contains(id)) return JsonConvert.SerializeObject(new { error = "user_merged" });
 			if (tokens.TryGetValue(id, out var token) && sig != Md5(id + "gnine" + token))
 			{
 				return JsonConvert.SerializeObject(new { error = "invalid_signature" });
@@ -246,6 +249,10 @@ namespace GameServer
 				["days_since_install"] = days, ["last_purchase"] = 0, ["last_purchase_amount"] = 0, ["money_spent_total"] = 0,
 			};
 		}
+
+		/// The device accounts merged into a Facebook account, as a sync of the chosen game state merges its device account;
+		/// a test's own call may add one, as a sync on another device would.
+		public readonly HashSet<string> Merged = new HashSet<string>();
 
 		/// The sales it runs (the start reply's auto_sales); a test's own call may add them.
 		public readonly JArray Sales = new JArray();

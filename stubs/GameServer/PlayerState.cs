@@ -30,6 +30,7 @@ namespace GameServer
 					p["session_count"] = (int)p["session_count"] + 1;
 					return StartReply(form);
 				case "android/sync":
+					Merged.Add((string)d["dev_user_id"]);
 					return StartReply(form);
 				case "scene/reset_progression":
 					p["badges_at_progression_reset"] = p["badges"];

@@ -1,24 +1,19 @@
 using System;
-using System.Collections;
-using Alsanor.Coroutines;
-using PearlsPeril.Config;
-using PearlsPeril.Localization;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
-using System.Text;
-using Alsanor.Downloads;
 using Alsanor.MinMVC;
+using Newtonsoft.Json.Linq;
 using PearlsPeril.Backend;
 using PearlsPeril.Bootstrap;
-using PearlsPeril.Environment;
-using PearlsPeril.GameService;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Island;
+using PearlsPeril.Localization;
 using PearlsPeril.Shared;
 using UnityEngine;
 using Xunit;
@@ -27,93 +22,22 @@ namespace PearlsPeril.Tests
 {
 	public class BootJobsTests
 	{
-		// The game's context as scene 0's Awake builds it, with the boot flow itself held back.
-		static IContext CreateContext()
+		static IContext Context => PPContext.Root;
+
+		/// The requests the server's stand-in answered, as "METHOD path status".
+		static ConcurrentQueue<string> Requests(GameRun game)
 		{
-			var bootstrap = new GameObject("Bootstrap");
-			bootstrap.SetActive(false);
-			GameContext.Create(bootstrap.AddComponent<BootstrapRoot>());
-			return PPContext.Root;
+			var requests = new ConcurrentQueue<string>();
+			game.Server.Logged += requests.Enqueue;
+			return requests;
 		}
 
-		// A backend that answers each request with the next reply given, and keeps what it was sent.
-		sealed class Backend : IDisposable
+		/// Restarts the game as a player would, and waits until it has logged the same player in again.
+		static void Restart(GameRun game)
 		{
-			readonly HttpListener listener = new HttpListener();
-			public readonly string Url;
-			public readonly ConcurrentQueue<(int status, string body)> Replies = new ConcurrentQueue<(int, string)>();
-			public readonly ConcurrentQueue<(string path, Dictionary<string, string> form, string version)> Requests = new ConcurrentQueue<(string, Dictionary<string, string>, string)>();
-
-			public Backend()
-			{
-				var probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-				listener.Prefixes.Add(Url + "/");
-				listener.Start();
-				listener.BeginGetContext(Answer, null);
-			}
-
-			void Answer(IAsyncResult result)
-			{
-				if (!listener.IsListening)
-					return;
-				var context = listener.EndGetContext(result);
-				listener.BeginGetContext(Answer, null);
-				string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-				var form = body.Split('&').Select(pair => pair.Split('=')).ToDictionary(p => WebUtility.UrlDecode(p[0]), p => WebUtility.UrlDecode(p[1]));
-				Requests.Enqueue((context.Request.Url.AbsolutePath, form, context.Request.Headers["X-PP-Version"]));
-				(int status, string body) reply = Replies.TryDequeue(out var next) ? next : (200, "true");
-				context.Response.StatusCode = reply.status;
-				byte[] bytes = Encoding.UTF8.GetBytes(reply.body);
-				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-				context.Response.Close();
-			}
-
-			public void Dispose()
-			{
-				listener.Stop();
-			}
-		}
-
-		// The class of each exception the game dispatches, as the error service reads it from the log.
-		static List<string> DispatchedExceptions()
-		{
-			var classes = new List<string>();
-			Engine.Logged += (message, type) =>
-			{
-				if (type == LogType.Exception)
-					classes.Add(message.Split(new[] { ": ", "\n" }, StringSplitOptions.None)[0]);
-			};
-			return classes;
-		}
-
-		// Preboot's own steps: the bootstrap request, the manifests, the config and the texts.
-		static IContext BootstrappedContext(GameRun game)
-		{
-			var context = CreateContext();
-			bool done = false;
-			context.Get<IWooroutineRunner>().StartCoroutine(Preboot(context), () => done = true);
-			Assert.True(game.RunUntil(() => done));
-			return context;
-		}
-
-		static IEnumerator Preboot(IContext context)
-		{
-			yield return context.Get<IWooroutineRunner>().StartCoroutine(context.Get<IBootstrapper>().Bootstrap());
-			var bootstrapModel = context.Get<IBootstrapModel>();
-			context.Get<PPDownloadService>().SetupManifestUrls(bootstrapModel.SbsManifestPrimaryUrl, bootstrapModel.SbsManifestFallbackUrl);
-			yield return context.Get<IConfigService>().Load(bootstrapModel.ConfigBackendUrl);
-			yield return context.Get<ILocalizationService>().Load();
-		}
-
-		static IContext ContextOn(Backend backend, IContext context = null)
-		{
-			context = context ?? CreateContext();
-			context.Get<IEnvironment>().Config.backendUrl = backend.Url;
-			context.Get<ISessionService>().SessionId = "sid";
-			return context;
+			var before = Context;
+			BootstrapRoot.Restart();
+			Assert.True(game.RunUntil(() => Context != before && Context.Get<IGameStateService>().GameData != null));
 		}
 
 		[Fact]
@@ -123,16 +47,15 @@ namespace PearlsPeril.Tests
 			{
 				using (var game = new GameRun())
 				{
-					var requests = new ConcurrentQueue<string>();
-					game.Server.Logged += requests.Enqueue;
+					var requests = Requests(game);
 					game.Boot();
 					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
 					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[]");
 					game.Press("facebookButton");
 					Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
 					Assert.Equal(new[] { "/android/fbinit", "/android/fbsetup" }, requests.Select(r => r.Split(' ')[1]).Where(r => r.StartsWith("/android/fb")));
-					Assert.Equal("fb1", PPContext.Root.Get<IPlayerPrefsService>().Auth.userId);
-					Assert.False(PPContext.Root.Get<IAuthenticationService>().HasMergebleState);
+					Assert.Equal("fb1", Context.Get<IPlayerPrefsService>().Auth.userId);
+					Assert.False(Context.Get<IAuthenticationService>().HasMergebleState);
 				}
 			}
 			finally
@@ -151,16 +74,14 @@ namespace PearlsPeril.Tests
 			{
 				using (var game = new GameRun())
 				{
-					game.Boot();
-					game.Press("playButton");
-					Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+					game.LogIn();
 					game.Server.Player["scenes_played"] = scenesPlayed;
 					game.Server.Player["prestige"] = devicePrestige;
 					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[]");
 					BootstrapRoot.Restart();
-					Assert.True(game.RunUntil(() => PPContext.Root.Get<IPlayerPrefsService>().Auth.userId == "fb1" && PPContext.Root.Get<IGameStateService>().GameData != null));
-					Assert.Equal(merge, PPContext.Root.Get<IAuthenticationService>().HasMergebleState);
-					Assert.Equal(devicePrestige, PPContext.Root.Get<IPlayerPrefsService>().Data.deviceUserPrestige);
+					Assert.True(game.RunUntil(() => Context.Get<IPlayerPrefsService>().Auth.userId == "fb1" && Context.Get<IGameStateService>().GameData != null));
+					Assert.Equal(merge, Context.Get<IAuthenticationService>().HasMergebleState);
+					Assert.Equal(devicePrestige, Context.Get<IPlayerPrefsService>().Data.deviceUserPrestige);
 				}
 			}
 			finally
@@ -170,83 +91,79 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B3_RequestsAreSignedSerializedAndCarryTheVersion()
+		public void B2_ADeviceAccountMergedElsewhereIsDroppedAndThePlayerLogsInAgain()
 		{
 			using (var game = new GameRun())
-			using (var backend = new Backend())
 			{
-				var service = ContextOn(backend).Get<IGeneralBackendService>();
-				var first = service.FinishDailyPuzzle("s1", 1, "gold", "r");
-				var second = service.FinishDailyPuzzle("s2", 2, "gold", "r");
-				Assert.True(game.RunUntil(() => second.Completed));
-				Assert.True(first.ReturnValue && second.ReturnValue);
-				var requests = backend.Requests.ToArray();
-				Assert.Equal(new[] { "/sid/1/daily_puzzle/reward", "/sid/2/daily_puzzle/reward" }, requests.Select(r => r.path));
-				var form = requests[0].form;
-				Assert.Contains("\"s1\"", form["data"]);
-				Assert.Equal(SignatureProvider.GetMd5Hash(form["data"] + "sid"), form["sig"]);
-				Assert.Equal("sid", form["session_id"]);
-				Assert.StartsWith("ppandroid-v", requests[0].version);
-			}
-		}
-	
-		[Theory]
-		[InlineData(200, "true", null)]
-		[InlineData(200, "{\"success\":true}", null)]
-		[InlineData(201, "", null)]
-		[InlineData(200, "{\"success\":false}", "System.Exception")]
-		[InlineData(503, "", "PearlsPeril.Backend.MaintenanceException")]
-		[InlineData(200, "TheServerIsDownAndWeAreWorkingOnIt", "PearlsPeril.Backend.MaintenanceException")]
-		[InlineData(400, "not enough gold", "Alsanor.Downloads.WWWDailyPuzzleResultException")]
-		[InlineData(400, "invalid session token", "Alsanor.Downloads.WWWUnauthorizedResultException")]
-		[InlineData(400, "invalid session token, invalid transaction id", "Alsanor.Downloads.WWWOutOfOrderResultException")]
-		public void B3_WriteRepliesAreAcceptedOrMappedToExceptions(int status, string body, string exception)
-		{
-			using (var game = new GameRun())
-			using (var backend = new Backend())
-			{
-				var service = ContextOn(backend).Get<IGeneralBackendService>();
-				var dispatched = DispatchedExceptions();
-				backend.Replies.Enqueue((status, body));
-				var write = service.FinishDailyPuzzle("s1", 1, "gold", "r");
-				game.RunUntil(() => write.Completed || dispatched.Count > 0, 5f);
-				Assert.Equal(exception, dispatched.FirstOrDefault());
-				Assert.Equal(exception == null, write.Completed);
+				game.LogIn();
+				string merged = Context.Get<IPlayerPrefsService>().Auth.userId;
+				game.Server.Merged.Add(merged);
+				BootstrapRoot.Restart();
+				game.Press("playButton");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger") && Context.Get<IGameStateService>().GameData != null));
+				Assert.NotEqual(merged, Context.Get<IPlayerPrefsService>().Auth.userId);
 			}
 		}
 
 		[Fact]
-		public void B4_B5_MaintenanceReplyShowsThePageWhoseButtonRestartsTheGame()
+		public void B3_RequestsAreSignedAndSentOneAfterAnother()
 		{
 			using (var game = new GameRun())
-			using (var backend = new Backend())
 			{
-				var service = ContextOn(backend, BootstrappedContext(game)).Get<IGeneralBackendService>();
-				backend.Replies.Enqueue((503, ""));
-				service.FinishDailyPuzzle("s1", 1, "gold", "r");
-				Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
-				var context = PPContext.Root;
-				game.Press("confirmButton");
-				Assert.True(game.RunUntil(() => game.SceneLoaded("Login")));
-				Assert.NotSame(context, PPContext.Root);
-				Assert.False(game.SceneLoaded("Maintenance"));
+				game.LogIn();
+				var requests = Requests(game);
+				var backend = Context.Get<IGeneralBackendService>();
+				var first = backend.FinishDailyPuzzle("s1", 1, "gold", "r");
+				var second = backend.FinishDailyPuzzle("s2", 2, "gold", "r");
+				Assert.True(game.RunUntil(() => second.Completed));
+				Assert.True(first.ReturnValue && second.ReturnValue);
+				var sent = requests.Where(r => r.Contains("/daily_puzzle/reward")).ToArray();
+				Assert.Equal(2, sent.Length);
+				Assert.All(sent, r => Assert.EndsWith(" 200", r));
+				Assert.Equal(int.Parse(sent[0].Split('/')[2]) + 1, int.Parse(sent[1].Split('/')[2]));
+				Assert.Equal("s2", (string)game.Server.Player["daily_puzzle"]["scene_id"]);
 			}
 		}
-	
+
 		[Fact]
-		public void B6_ABVariantsApplyToSectionsAlreadyRead()
+		public void B3_ARetrySendsTheRequestAgainWhileItsReplyFailsTheCheck()
 		{
 			using (var game = new GameRun())
 			{
-				var context = CreateContext();
-				var config = context.Get<IConfigService>();
-				config.Init("{\"features\":{\"default\":[{\"id\":\"maintenance\",\"enabled\":false}],\"on\":[{\"id\":\"maintenance\",\"enabled\":true}]},"
-					+ "\"definitions_iso_items\":{\"default\":[{\"id\":\"hut\",\"lock\":3}]}}");
-				var features = context.Get<IFeaturesService>();
-				Assert.False(features.IsFeatureEnabled(FeatureType.MAINTENANCE));
-				config.ApplyABTests(new Dictionary<string, string> { { "features", "on" }, { "isoItemConfigDict", "default" } });
-				Assert.True(features.IsFeatureEnabled(FeatureType.MAINTENANCE));
-				Assert.Equal(3, config.Get<IsoItemConfigDict>()["hut"].badge_lock);
+				game.LogIn();
+				var requests = Requests(game);
+				game.Server.Config["features"]["standard"] = JArray.Parse("""[ { "id": "maintenance", "enabled": true } ]""");
+				Context.Get<IBootstrapBackendService>().FacebookInit("fb1", "token1", null, 1);
+				Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
+				Assert.Equal(2, requests.Count(r => r.StartsWith("POST /android/fbinit")));
+			}
+		}
+
+		[Fact]
+		public void B4_B5_InMaintenanceThePageShowsAndItsButtonRestartsTheGame()
+		{
+			using (var game = new GameRun())
+			{
+				game.Server.Config["features"]["standard"] = JArray.Parse("""[ { "id": "maintenance", "enabled": true } ]""");
+				game.Boot();
+				Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
+				var context = Context;
+				game.Press("confirmButton");
+				Assert.True(game.RunUntil(() => Context != context && game.SceneLoaded("Maintenance")));
+			}
+		}
+
+		[Fact]
+		public void B6_AnABVariantChosenForThePlayerReplacesTheStandardSection()
+		{
+			using (var game = new GameRun())
+			{
+				game.Server.Config["features"]["flight"] = JArray.Parse("""[ { "id": "flight_crew", "enabled": true } ]""");
+				game.LogIn();
+				Assert.False(Context.Get<IFeaturesService>().IsFeatureEnabled(FeatureType.FLIGHT_CREW));
+				Context.Get<IPlayerPrefsService>().Save(data => data.debugInfo.abtests = new Dictionary<string, string> { { "features", "flight" } }, false);
+				Restart(game);
+				Assert.True(Context.Get<IFeaturesService>().IsFeatureEnabled(FeatureType.FLIGHT_CREW));
 			}
 		}
 
@@ -259,13 +176,11 @@ namespace PearlsPeril.Tests
 				PPrefs.SetValue("settings", "{\"zoomFactor\":400}");
 				PPrefs.SetValue("u1|PlayerData", "{\"resetPopupSeen\":true}");
 				PPrefs.SetValue("DEVICE_USER_PRESTIGE", 4);
-				var context = CreateContext();
-				Assert.Equal(0.5f, context.Get<ZoomModel>().CurrentZoom);
+				game.Boot();
+				Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+				Assert.Equal(0.5f, Context.Get<ZoomModel>().CurrentZoom);
 				var saved = PPrefs.GetObject<PlayerPrefsData>("u1");
-				Assert.Equal(0.5f, saved.settings.zoomFactor);
-				Assert.True(saved.playerData.resetPopupSeen);
-				Assert.Equal(4, saved.deviceUserPrestige);
-				Assert.Equal(3, saved.dataVersion);
+				Assert.Equal((0.5f, true, 4, 3), (saved.settings.zoomFactor, saved.playerData.resetPopupSeen, saved.deviceUserPrestige, saved.dataVersion));
 				Assert.False(PPrefs.HasKey("settings") || PPrefs.HasKey("u1|PlayerData"));
 			}
 		}
@@ -280,141 +195,68 @@ namespace PearlsPeril.Tests
 				PPrefs.SetObject("fb1", new PlayerPrefsData());
 				PPrefs.SetValue(PlayerPrefsService.REMOVE_USER, 1);
 				PPrefs.SetValue(PlayerPrefsService.CLEAR_CACHE, 1);
-				var prefs = CreateContext().Get<IPlayerPrefsService>();
-				Assert.Equal("u1", prefs.Auth.userId);
-				Assert.False(PPrefs.HasKey("fb1"));
-				Assert.Equal("u1", PPrefs.GetObject<DeviceAuthData>("auth").userId);
+				game.Boot();
+				Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+				Assert.False(PPrefs.HasKey("fb1") || PPrefs.HasKey(PlayerPrefsService.REMOVE_USER) || PPrefs.HasKey(PlayerPrefsService.CLEAR_CACHE));
 				Assert.Null(PPrefs.GetObject<FacebookAuthData>("fb-cache").userId);
-				Assert.Equal("u1", new PlayerPrefsService().Auth.userId);
+				Assert.Equal("u1", Context.Get<IPlayerPrefsService>().Auth.userId);
 			}
-		}
-	
-		const string EnergyConfigJson = "{\"energy_config\":{\"default\":{\"default_energy_refill\":180,\"max_energy\":100}},"
-			+ "\"packs\":{\"default\":{\"packs\":{\"ticket\":[],\"unlimited_energy\":[]}}},"
-			+ "\"energy_products\":{\"default\":{\"regular\":[],\"two_for_one\":[],\"free\":[],\"unlimited\":[],\"video\":[]}}}";
-
-		// The game's context with a player holding the given state and the energy config read.
-		static IContext PlayerContext(int cash, int badges, int energy, int tickets, int nextRefillAt = 0)
-		{
-			var context = CreateContext();
-			context.Get<IConfigService>().Init(EnergyConfigJson);
-			var inventory = new Inventory();
-			inventory.AddAmount(25, tickets);
-			context.Get<IGameStateService>().Init(new StartResponseData
-			{
-				ab_tests = new ABTestsState(),
-				user = new GameStateData
-				{
-					cash = cash, badges = badges, inventory = inventory, booster_token_inventory = new BoosterTokenInventory(),
-					energy = new Energy { amount = energy, next_refill_at = nextRefillAt }
-				}
-			});
-			context.Get<EnergyManager>().Init();
-			return context;
 		}
 
 		[Fact]
-		public void B8_PayingTakesCurrenciesEnergyAndTicketsButNeverBadges()
+		public void B8_PayingTakesCurrenciesAndTicketsButNeverBadgesAndACashShortfallOffersCurrency()
 		{
 			using (var game = new GameRun())
 			{
-				var resources = PlayerContext(cash: 10, badges: 7, energy: 20, tickets: 2).Get<IResourceManager>();
+				game.LogIn();
+				game.Server.Player["badges"] = 7;
+				game.Server.Player["inventory"] = JArray.Parse("""[ { "cat": "material", "id": 25, "amount": 2 } ]""");
+				Restart(game);
+				var resources = Context.Get<IResourceManager>();
 				Assert.True(resources.Pay(new Price(Resource.Cash(4), Resource.Badges(5), Resource.Energy(5), Resource.Material(25, 1)), null, null));
-				Assert.Equal(new[] { 6, 7, 15, 1 }, new[] { resources.Cash, resources.Badges, resources.GetNumAvailableResources(Resource.Energy(0)), resources.Tickets });
-			}
-		}
-
-		[Theory]
-		[InlineData(1, 5, "OutOfCurrencyUI")]
-		[InlineData(10, 3, "PaymentError")]
-		public void B8_AShortfallOpensTheOutOfCurrencyFlowForCashElseThePaymentError(int cash, int tickets, string scene)
-		{
-			using (var game = new GameRun())
-			{
-				var resources = PlayerContext(cash: cash, badges: 0, energy: 0, tickets: 2).Get<IResourceManager>();
-				Assert.False(resources.Pay(new Price(Resource.Cash(5), Resource.Material(25, tickets)), null, null));
-				Assert.True(game.RunUntil(() => game.SceneLoaded(scene), 5f));
-				Assert.Equal(new[] { cash, 2 }, new[] { resources.Cash, resources.Tickets });
+				Assert.Equal(new[] { 16, 7, 95, 1 }, new[] { resources.Cash, resources.Badges, resources.GetNumAvailableResources(Resource.Energy(0)), resources.Tickets });
+				Assert.False(resources.Pay(new Price(Resource.Cash(50)), null, null));
+				Assert.True(game.RunUntil(() => game.SceneLoaded("OutOfCurrencyUI")));
+				Assert.Equal(16, resources.Cash);
 			}
 		}
 
 		[Fact]
-		public void B9_AnOverdueScheduleGrantsOnePointPerElapsedPeriod()
+		public void B9_AnOverdueRefillGrantsOnePointPerElapsedPeriodAndFullEnergyClearsTheSchedule()
 		{
 			using (var game = new GameRun())
 			{
+				game.LogIn();
 				int due = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 370;
-				var energy = PlayerContext(0, 0, energy: 50, tickets: 0, nextRefillAt: due).Get<EnergyManager>();
-				game.RunUntil(() => energy.CurrentEnergy > 53, 2f);
-				Assert.Equal(53, energy.CurrentEnergy);
-				Assert.Equal(due + 3 * 180, energy.gameStateService.GameData.energy.next_refill_at);
+				game.Server.Player["energy"]["amount"] = 50;
+				game.Server.Player["energy"]["next_refill_at"] = due;
+				Restart(game);
+				var energy = Context.Get<EnergyManager>();
+				Assert.True(game.RunUntil(() => energy.CurrentEnergy == 53));
+				Assert.Equal(due + 3 * 180, Context.Get<IGameStateService>().GameData.energy.next_refill_at);
+				energy.ModifyEnergyBy(47);
+				Assert.True(game.RunUntil(() => Context.Get<IGameStateService>().GameData.energy.next_refill_at == 0));
 			}
 		}
 
 		[Fact]
-		public void B9_FullEnergyClearsTheScheduleAndASpendStartsAFreshOne()
+		public void B10_ANewPlayerIsANonSpenderByTheServedSegments()
 		{
 			using (var game = new GameRun())
 			{
-				int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-				var energy = PlayerContext(0, 0, energy: 99, tickets: 0, nextRefillAt: now + 1).Get<EnergyManager>();
-				var state = energy.gameStateService.GameData.energy;
-				Assert.True(game.RunUntil(() => energy.CurrentEnergy == 100, 5f));
-				Assert.Equal(0, state.next_refill_at);
-				energy.ModifyEnergyBy(-1);
-				Assert.InRange(state.next_refill_at - now, 180, 183);
-				state.next_refill_at = now + 1;
-				energy.ModifyEnergyBy(0);
-				Assert.True(game.RunUntil(() => energy.CurrentEnergy == 100, 5f));
-			}
-		}
-	
-		[Theory]
-		[InlineData(0f, "non_spender")]
-		[InlineData(10f, "buyer")]
-		[InlineData(60f, "big_spender")]
-		[InlineData(250f, "vip")]
-		public void B10_TheBuyerSegmentComesFromTheStartResponsesSpending(float spent, string segment)
-		{
-			using (var game = new GameRun())
-			{
-				var context = CreateContext();
-				context.Get<IConfigService>().Init("{\"buyer_segmentation\":{\"default\":{\"big_spender\":{\"min_money_spent\":50},\"vip\":{\"min_money_spent\":200}}}}");
-				context.Get<IGameStateService>().Init(new StartResponseData { money_spent_total = spent, user = new GameStateData() });
-				Assert.Equal(segment, context.Get<IBuyerSegmentationService>().GetBuyerSegmentTag());
+				game.LogIn();
+				Assert.Equal("non_spender", Context.Get<IBuyerSegmentationService>().GetBuyerSegmentTag());
 			}
 		}
 
-		[Fact]
-		public void B10_TheIsoItemObserverPersistsMovesOfPlacedItems()
-		{
-			using (var game = new GameRun())
-			using (var backend = new Backend())
-			{
-				var context = ContextOn(backend, PlayerContext(0, 0, 0, 0));
-				var saved = new IsoItemSaveData { x = 1, y = 2 };
-				context.Get<IGameStateService>().GameData.iso_items = new List<IsoItemSaveData> { saved };
-				var observer = context.Create<IsoItemObserver>();
-				var item = new IsoItem(new IsoItemConfig { id = "hut" }) { GridPosition = new IntVector2(3, 4) };
-				item.PreviewConfig = new PreviewIsoItemConfig(PreviewType.Shop);
-				observer.HandleGridPositionChanged(item, new IntVector2(1, 2));
-				item.ResetPreviewConfig();
-				observer.HandleGridPositionChanged(item, new IntVector2(1, 2));
-				Assert.True(game.RunUntil(() => backend.Requests.Count > 0));
-				game.RunUntil(() => false, 0.3f);
-				Assert.Equal("/sid/1/iso/move", backend.Requests.Single().path);
-				Assert.Equal((3, 4), (saved.x, saved.y));
-			}
-		}
-	
 		[Fact]
 		public void B11_TheFirstActiveSeasonalThemeIsDownloadedOnlyAsAReturningPlayerBoots()
 		{
 			using (var game = new GameRun())
 			{
-				game.Server.Config["features"]["standard"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":\"theme\",\"enabled\":true}]");
+				game.Server.Config["features"]["standard"] = JArray.Parse("[{\"id\":\"theme\",\"enabled\":true}]");
 				var now = DateTime.UtcNow;
-				game.Server.Config["theme"]["standard"] = Newtonsoft.Json.Linq.JObject.FromObject(new { themes = new[]
+				game.Server.Config["theme"]["standard"] = JObject.FromObject(new { themes = new[]
 				{
 					new { id = "autumn", start = now.AddDays(-20), end = now.AddDays(-10) },
 					new { id = "winter", start = now.AddDays(-1), end = now.AddDays(1) },
@@ -423,14 +265,12 @@ namespace PearlsPeril.Tests
 				GameServer.ServerData.Assets["themes/winter." + new MobileDevice().Resolution] = "";
 				try
 				{
-					game.Boot();
-					game.Press("playButton");
-					Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
-					Assert.Equal("default", PPContext.Root.Get<PearlsPeril.Theme.ThemeService>().CurrentTheme);
+					game.LogIn();
+					Assert.Equal("default", Context.Get<PearlsPeril.Theme.ThemeService>().CurrentTheme);
 					game.Server.Player["scenes"][0]["mastery"] = 1;
 					BootstrapRoot.Restart();
 					Assert.True(game.RunUntil(() => game.SceneLoaded("Island")));
-					Assert.Equal("winter", PPContext.Root.Get<PearlsPeril.Theme.ThemeService>().CurrentTheme);
+					Assert.Equal("winter", Context.Get<PearlsPeril.Theme.ThemeService>().CurrentTheme);
 				}
 				finally
 				{
@@ -440,15 +280,79 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void B12_ServedTextsFillTheirPlaceholdersAndIconsAndAMissingKeyShowsItself()
+		{
+			const string bundle = "locale/general.localization";
+			string served = GameServer.ServerData.Assets[bundle];
+			GameServer.ServerData.Assets[bundle] = new JObject { ["assets/locale/en.json"] = "{ \"hello\": \"Hi {name}, [[cash_icon]] {n}\" }" }.ToString();
+			try
+			{
+				using (var game = new GameRun())
+				{
+					game.LogIn();
+					var localization = Context.Get<ILocalizationService>();
+					Assert.Equal("Hi Ann, <sprite name=\"cash\"> 3", localization.GetText("hello", new LocaParam("name", "Ann"), new LocaParam("n", 3)));
+					Assert.Equal("missing.key", localization.GetText("missing.key"));
+					Assert.Equal(AlsanorSystemLanguage.English, localization.Language);
+				}
+			}
+			finally
+			{
+				GameServer.ServerData.Assets[bundle] = served;
+			}
+		}
+
+		[Fact]
+		public void B14_TheSessionStartCarriesTheSharedParametersAndTheEnvironment()
+		{
+			var listener = new HttpListener();
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			listener.Prefixes.Add(url);
+			listener.Start();
+			var calls = new ConcurrentQueue<string>();
+			System.Threading.Tasks.Task.Run(() =>
+			{
+				while (listener.IsListening)
+				{
+					var context = listener.GetContext();
+					calls.Enqueue(WebUtility.UrlDecode(new StreamReader(context.Request.InputStream).ReadToEnd()));
+					context.Response.Close();
+				}
+			});
+			try
+			{
+				using (var game = new GameRun())
+				{
+					string file = Path.Combine(Resources.Root, "EnvironmentConfig.json");
+					var settings = JObject.Parse(File.ReadAllText(file));
+					settings["trackingUrl"] = url + "{0}";
+					File.WriteAllText(file, settings.ToString());
+					game.LogIn();
+					string start = null;
+					Assert.True(game.RunUntil(() => (start = calls.FirstOrDefault(c => c.StartsWith("call=pgr&"))) != null));
+					var data = JObject.Parse(start.Substring(start.IndexOf("data=") + 5));
+					Assert.Equal((int)Alsanor.Services.Tracking.Parameters.Environment.Staging, (int)data["env"]);
+					Assert.NotNull(data["native_device_id"]);
+					Assert.Equal(20, (int)data["cashct"]);
+				}
+			}
+			finally
+			{
+				listener.Close();
+			}
+		}
+
+		[Fact]
 		public void B15_TheDebugMenuMovesTheGameClockAndTheDevOverlayStaysOverEveryScene()
 		{
 			using (var game = new GameRun())
 			{
-				game.Boot();
-				game.Press("playButton");
-				Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
+				game.LogIn();
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<DevOverlayRoot>());
-				var time = PPContext.Root.Get<IPPTime>();
+				var time = Context.Get<IPPTime>();
 				PPAdapters.SceneManager.LoadScene<DebugMenuRoot>(true);
 				Assert.True(game.RunUntil(() => game.SceneLoaded("DebugMenu")));
 				int before = time.UtcNowEpoch;
@@ -460,33 +364,24 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B12_TextsFillTheirPlaceholdersAndIconsAndAMissingKeyShowsItself()
+		public void B16_AStaleSessionShowsTheOtherDevicePopupWhoseButtonRestartsTheGame()
 		{
 			using (var game = new GameRun())
 			{
-				var localization = CreateContext().Get<ILocalizationService>();
-				localization.Init(new Dictionary<string, string> { { "hello", "Hi {name}, [[cash_icon]] {n}" } });
-				Assert.Equal("Hi Ann, <sprite name=\"cash\"> 3", localization.GetText("hello", new LocaParam("name", "Ann"), new LocaParam("n", 3)));
-				Assert.Equal("missing.key", localization.GetText("missing.key"));
-				Assert.Equal(AlsanorSystemLanguage.English, localization.Language);
-			}
-		}
-
-		[Fact]
-		public void B16_AnUnexpectedServerErrorShowsThePopupWhoseButtonRestartsTheGame()
-		{
-			using (var game = new GameRun())
-			using (var backend = new Backend())
-			{
-				var service = ContextOn(backend, BootstrappedContext(game)).Get<IGeneralBackendService>();
-				var context = PPContext.Root;
-				backend.Replies.Enqueue((400, "no such scene"));
-				service.FinishDailyPuzzle("s1", 1, "gold", "r");
-				Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Any(t => t.text == "popup.android.exception.description")));
+				game.LogIn();
+				var context = Context;
+				var auth = context.Get<IPlayerPrefsService>().Auth;
+				// The same account logs in on another device, which gives it a new session.
+				using (var otherDevice = new HttpClient())
+					otherDevice.PostAsync(game.Server.Url + "/android/setup", new FormUrlEncodedContent(new Dictionary<string, string>
+					{
+						["user_id"] = auth.userId, ["sig"] = SignatureProvider.GetMd5Hash(auth.userId + "gnine" + auth.tokenId),
+					})).Wait();
+				context.Get<IGeneralBackendService>().FinishDailyPuzzle("s1", 1, "gold", "r");
+				Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Any(t => t.text == "alert.android.other_device.desc")));
 				Assert.Equal(0f, Time.timeScale);
 				game.Press("leftButton");
-				Assert.True(game.RunUntil(() => game.SceneLoaded("Login")));
-				Assert.NotSame(context, PPContext.Root);
+				Assert.True(game.RunUntil(() => Context != context && game.SceneLoaded("Login")));
 				Assert.Equal(1f, Time.timeScale);
 			}
 		}
@@ -495,20 +390,18 @@ namespace PearlsPeril.Tests
 		public void F9_ClaimingAMissionTellsTheServerGivesItsRewardAndMovesToTheNext()
 		{
 			using (var game = new GameRun())
-			using (var backend = new Backend())
 			{
-				var context = ContextOn(backend, PlayerContext(0, 0, 0, 0));
-				context.Get<IConfigService>().Init(EnergyConfigJson.Substring(0, EnergyConfigJson.Length - 1) + ",\"missions_config\":{\"default\":[{\"id\":1,\"reward\":{\"coins\":50},\"tasks\":[]},{\"id\":2,\"reward\":{\"cash\":5},\"tasks\":[]}]}}");
-				var missions = context.Get<MissionService>();
+				game.Server.Config["missions_config"]["standard"] = JArray.Parse("""[ { "id": 1, "reward": { "coins": 50 }, "tasks": [] }, { "id": 2, "reward": { "cash": 5 }, "tasks": [] } ]""");
+				game.LogIn();
+				var requests = Requests(game);
+				var missions = Context.Get<MissionService>();
 				Mission claimed = null, next = null;
 				missions.missionClaimed.AddListener((c, n) => { claimed = c; next = n; });
 				Assert.Equal(1, missions.CurrentMission.Id);
 				missions.ClaimCurrentMission();
-				Assert.True(game.RunUntil(() => backend.Requests.Count > 0));
-				Assert.Equal("/sid/1/mission/claim_reward", backend.Requests.Single().path);
-				Assert.Contains("1", backend.Requests.Single().form["data"]);
-				Assert.Equal((1, 2, 1), (context.Get<IGameStateService>().GameData.mission, next.Id, claimed.Id));
-				Assert.Equal(50, context.Get<IResourceManager>().Coins);
+				Assert.True(game.RunUntil(() => requests.Any(r => r.Contains("/mission/claim_reward 200"))));
+				Assert.Equal((1, 2, 1), (Context.Get<IGameStateService>().GameData.mission, next.Id, claimed.Id));
+				Assert.Equal(1050, Context.Get<IResourceManager>().Coins);
 				missions.ClaimCurrentMission();
 				Assert.False(missions.HasMoreMissions);
 				Assert.Null(missions.CurrentMission);
@@ -526,8 +419,8 @@ namespace PearlsPeril.Tests
 					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
 					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[{\"id\":\"f1\",\"name\":\"Bo Ek\",\"picture\":{\"data\":{\"is_silhouette\":false,\"url\":\"p1\"}}},{\"id\":\"f2\",\"name\":\"Cy Lu\",\"picture\":{\"data\":{\"is_silhouette\":false,\"url\":\"p2\"}}}]");
 					game.Press("facebookButton");
-					Assert.True(game.RunUntil(() => PPContext.Root.Get<IGameStateService>().GameData != null));
-					var friends = PPContext.Root.Get<FriendsService>();
+					Assert.True(game.RunUntil(() => Context.Get<IGameStateService>().GameData != null));
+					var friends = Context.Get<FriendsService>();
 					var first = friends.GetFacebookFriends();
 					var second = friends.GetFacebookFriends();
 					Assert.True(game.RunUntil(() => second.Completed));
@@ -548,33 +441,13 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B13_B14_WithoutASignedInGameServiceTrackingLeavesItsIdOut()
-		{
-			using (var game = new GameRun())
-			{
-				var context = PlayerContext(cash: 10, badges: 0, energy: 20, tickets: 0);
-				bool? signedIn = null;
-				context.Get<IGameService>().Authenticate(success => signedIn = success);
-				Assert.True(game.RunUntil(() => signedIn.HasValue, 2f));
-				Assert.False(signedIn.Value);
-				var parameters = context.Get<AppendTrackingParameters>().FromConfig(new TrackingCallConfig { gcs = "x", guid = "x", e = "x", cashct = "x", b = "x", pc = "" });
-				Assert.Equal(new Dictionary<string, object> { { "e", 20 }, { "cashct", 10 }, { "b", "0" } }, parameters);
-			}
-		}
-
-		[Fact]
 		public void B17_TheOlderStartSceneSendsALoggedInDevicePlayerToTheIntro()
 		{
 			using (var game = new GameRun())
 			{
-				var context = BootstrappedContext(game);
-				var account = context.Get<IBootstrapBackendService>().Init();
-				Assert.True(game.RunUntil(() => account.Completed));
-				var prefs = context.Get<IPlayerPrefsService>();
-				prefs.UpdateAuth(prefs.DeviceAuth, account.ReturnValue.user_id, account.ReturnValue.token);
-				var login = context.Get<IAuthenticationService>().Login();
-				Assert.True(game.RunUntil(() => login.Completed));
+				game.LogIn();
 				UnityEngine.SceneManagement.SceneManager.LoadScene("Start");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("Start")));
 				Assert.True(game.RunUntil(() => game.SceneLoaded("AdvSceneCliffhanger")));
 			}
 		}

@@ -64,6 +64,14 @@ namespace PearlsPeril.Tests
 			SceneManager.LoadScene(0);
 		}
 
+		/// Boots and logs a new player in on this device by the login screen's play button, up to the intro.
+		public void LogIn()
+		{
+			Boot();
+			Press("playButton");
+			Assert.True(RunUntil(() => SceneLoaded("AdvSceneCliffhanger")));
+		}
+
 		public bool RunUntil(Func<bool> done, float seconds = 20f)
 		{
 			var end = DateTime.UtcNow.AddSeconds(seconds);

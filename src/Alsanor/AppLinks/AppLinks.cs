@@ -18,6 +18,7 @@ namespace Alsanor.AppLinks
             {
                 // Add listener object
                 AppLinksListener = new GameObject(GO_NAME);
+                UnityEngine.Object.DontDestroyOnLoad(AppLinksListener);
 
                 var receiver = AppLinksListener.AddComponent<AppLinksReceiver>();
                 if (callback != null)

@@ -7,13 +7,14 @@ using UnityEngine;
 namespace Alsanor.Coroutines
 {
 	/// <summary>
-	/// A coroutine whose last yielded value is its result. Nested enumerators are stepped in
-	/// place, so an exception anywhere in the chain ends it with HasError. Yielding a Wooroutine
-	/// waits until it has completed.
+	/// A coroutine whose last yielded value is its result; a routine that ends by yielding
+	/// another Wooroutine takes that one's result. Nested enumerators are stepped in place, so an
+	/// exception anywhere in the chain ends it with HasError. Yielding a Wooroutine waits until it
+	/// has completed.
 	/// </summary>
 	public class Wooroutine<T> : CustomYieldInstruction
 	{
-		private readonly IEnumerator routine;
+		private IEnumerator routine;
 		private readonly MonoBehaviour driver;
 		private Action<Wooroutine<T>> onComplete;
 		private Coroutine coroutine;
@@ -40,6 +41,11 @@ namespace Alsanor.Coroutines
 		public bool Canceled { get; private set; }
 
 		public Exception Exception { get; private set; }
+
+		/// <summary>
+		/// When set, Start on a completed routine runs it again from the routine this returns.
+		/// </summary>
+		public Func<IEnumerator> Repeat { get; set; }
 
 		public bool HasError
 		{
@@ -87,6 +93,13 @@ namespace Alsanor.Coroutines
 
 		public Wooroutine<T> Start()
 		{
+			if (Completed && Repeat != null)
+			{
+				routine = Repeat();
+				Started = Completed = false;
+				Exception = null;
+				returnValue = default(T);
+			}
 			if (!Started)
 			{
 				Started = true;
@@ -139,6 +152,12 @@ namespace Alsanor.Coroutines
 				}
 				last = enumerator.Current;
 				yield return last;
+			}
+			var yielded = last as Wooroutine<T>;
+			if (yielded != null)
+			{
+				Exception = Exception ?? yielded.Exception;
+				last = yielded.returnValue;
 			}
 			if (last is T)
 			{

@@ -21,7 +21,7 @@ namespace PearlsPeril.Backend
 		Wooroutine<PearlsPeril.Backend.InitResponse> Init();
 
 		/// <summary>
-		/// retries is passed to the server with the request.
+		/// The request is sent again, up to retries times, while its reply fails the check.
 		/// </summary>
 		Wooroutine<FacebookInitResponse> FacebookInit(string facebookId, string facebookToken, string deviceUserId, int retries = 0);
 

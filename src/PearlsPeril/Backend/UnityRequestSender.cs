@@ -41,7 +41,10 @@ namespace PearlsPeril.Backend
 
 		public Wooroutine<RequestResponse> CreateRequestToEndpoint(string endPoint, BackendRequestAction backendRequestAction, Dictionary<string, string> form = null, int timeoutInSeconds = -1)
 		{
-			return currentRequestRoutine = wooroutineRunner.StartWooroutine<RequestResponse>(SendRequest(endPoint, backendRequestAction, form, timeoutInSeconds));
+			var request = wooroutineRunner.StartWooroutine<RequestResponse>(SendRequest(endPoint, backendRequestAction, form, timeoutInSeconds));
+			// A retry of the response check sends the request again, after the requests queued before it.
+			request.Repeat = () => Coroutines.Yield(CreateRequestToEndpoint(endPoint, backendRequestAction, form, timeoutInSeconds));
+			return currentRequestRoutine = request;
 		}
 
 		private IEnumerator SendRequest(string endPoint, BackendRequestAction backendRequestAction, Dictionary<string, string> form, int timeoutInSeconds)

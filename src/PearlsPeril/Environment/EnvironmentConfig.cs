@@ -40,6 +40,7 @@ namespace PearlsPeril.Environment
         public string fbNamespace;
         public string fbAppId;
         public string backendUrl;
+        public string pingAddress;
         public string trackingPlatform;
         public string trackingUrl;
 		public string storeRatingUrl;

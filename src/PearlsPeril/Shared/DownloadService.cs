@@ -130,7 +130,9 @@ namespace PearlsPeril.Shared
 			// If the reachability flag has changed, check to see if we're connected by performing a ping
 			if (Time.time < timeout)
 			{
-				var ping = new Ping(PING_GOOGLE_DNS_IP);
+				// The address the settings name; where they name none, the DNS server's.
+				string address = EnvironmentConfig.Load().pingAddress;
+				var ping = new Ping(string.IsNullOrEmpty(address) ? PING_GOOGLE_DNS_IP : address);
 
 				while (!ping.isDone && (Time.time < timeout))
 				{

@@ -183,7 +183,7 @@ namespace PearlsPeril.Shared
 			}
 			else if (IsGamestateConflict(errorText))
 			{
-				yield return ShowNativeErrorPopup("alert.android.other_device.title ", "alert.android.other_device.desc ", "popup.error.button_label");
+				yield return ShowNativeErrorPopup("alert.android.other_device.title", "alert.android.other_device.desc", "popup.error.button_label");
 			}
 			else if (IsOutdatedClient(errorText))
 			{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Alsanor.Services.Tracking.Calls;
 using Alsanor.Services.Tracking.LifeCycle;
@@ -40,11 +41,21 @@ namespace Alsanor.Services.Tracking
 				Track(CallId.APP_INSTALL, new Dictionary<string, object>());
 				MarkAsSent(CallId.APP_INSTALL);
 			}
-			StartSession();
+			host.StartCoroutine(StartSessionNextFrame());
 			while (waiting.Count > 0)
 			{
 				Send(waiting.Dequeue());
 			}
+		}
+
+		/// <summary>
+		/// The session starts a frame after Init, once its caller has set the session callbacks and
+		/// the environment.
+		/// </summary>
+		static IEnumerator StartSessionNextFrame()
+		{
+			yield return null;
+			StartSession();
 		}
 
 		public static void Track(string callId, Dictionary<string, object> parameters)
