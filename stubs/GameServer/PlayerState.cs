@@ -37,7 +37,10 @@ namespace GameServer
 					return Ok;
 
 				case "iso/create":
-					Pay(ItemConfig(d["type_id"]));
+					var createdConfig = ItemConfig(d["type_id"]);
+					Pay(createdConfig);
+					// A bought plant is credited its prestige at once, as the game does.
+					if ((string)createdConfig?["category"] == "plants") Add("prestige", PrestigeAt(createdConfig, MaxLevel(createdConfig)));
 					items.Add(NewItem(d, d["type_id"]));
 					return Ok;
 				case "iso/move":
@@ -97,12 +100,11 @@ namespace GameServer
 				case "iso/instant_finish":
 					var finished = ItemAt(d);
 					var finishedConfig = ItemConfig(finished["type_id"]);
-					int level = (int)finished["level"];
-					if (IsUpgradeable(finishedConfig) && level < MaxLevel(finishedConfig))
-					{
-						finished["level"] = level + 1;
-						Add("prestige", PrestigeAt(finishedConfig, level + 1) - PrestigeAt(finishedConfig, level));
-					}
+					if (route == "iso/instant_finish") Add("cash", -SpeedUpCash(finishedConfig, (int)finished["finished_at"], d));
+					// The next level, up to the top one; the game credits that level's prestige over the one below it.
+					int level = System.Math.Min((int)finished["level"] + 1, MaxLevel(finishedConfig));
+					finished["level"] = level;
+					Add("prestige", PrestigeAt(finishedConfig, level) - PrestigeAt(finishedConfig, level - 1));
 					finished["finished_at"] = -1;
 					return Ok;
 				case "iso/contract_finish":
@@ -315,6 +317,17 @@ namespace GameServer
 			int cash = (int?)itemConfig?["cash"] ?? 0;
 			if (cash > 0) Add("cash", -cash);
 			else Add("coins", -((int?)itemConfig?["coins"] ?? 0));
+		}
+
+		/// The cash a speed-up takes: the offer's discount on the full cost (33% for a player who spent no money, as this
+		/// player is), else the full cost less a saving by the share of the timer left at the request's time.
+		static int SpeedUpCash(JToken itemConfig, int finishedAt, JObject d)
+		{
+			int cost = (int?)itemConfig?["complete_cost"] ?? 0;
+			if ((bool?)d["discount"] == true) return (int)System.Math.Floor(cost - cost * 33f / 100);
+			float left = (float)System.Math.Round((finishedAt - (int)d["time"]) * 1000f / ((int?)itemConfig?["complete_timer"] ?? 1), 2);
+			float saved = left <= 0.1f ? 0.75f : left <= 0.25f ? 0.4f : left <= 0.5f ? 0.3f : left <= 0.75f ? 0.1f : 0f;
+			return (int)System.Math.Ceiling(cost - cost * saved);
 		}
 
 		void Reward(string type, string subtype, int amount)

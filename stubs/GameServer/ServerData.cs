@@ -41,7 +41,7 @@ namespace GameServer
 		public const string Config = """
 		{
 			"definitions_materials": { "standard": [] },
-			"definitions_regions": { "standard": { "regions": [] } },
+			"definitions_regions": { "standard": { "regions": [ { "x": 0, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 0, "y": 1, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 0, "y": 2, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 1, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 1, "y": 1, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 1, "y": 2, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 1, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 2, "unlock": 0, "coins": 100, "materials": 0 } ] } },
 			"definitions_iso_config": { "standard": { "iso_items": [] } },
 			"definitions_chapters": { "standard": { "chapters": [] } },
 			"definitions_scenes": { "standard": { "default_values": {}, "scenes": [ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] } ] } },

@@ -60,8 +60,8 @@ namespace PearlsPeril.Backend
 
         private void HandleItemSelected(bool state, IsoItem item)
         {
-            // Deselecting on a new cell ends the sequence and clears the marker. Deselecting back
-            // on the start cell keeps listening.
+            // Deselecting on a new cell ends the sequence and clears the start cell. Deselecting
+            // back on the start cell keeps it, so the next move still counts from there.
             if (!state && item.GridPosition != startingPosition)
             {
                 startingPosition = IntVector2.zero;

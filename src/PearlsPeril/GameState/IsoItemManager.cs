@@ -293,13 +293,22 @@ namespace PearlsPeril.GameState
         public void CollectFriendReward(IsoItem isoItem)
         {
             var savedItem = this.GetSavedItem(isoItem.GridPosition);
-            if (savedItem != null) { savedItem.isFriendReward = false; }
+            if (savedItem != null)
+            {
+                savedItem.isFriendReward = false;
+            }
         }
 
         public void Finish(IsoItem isoItem, bool isDiscounted, bool instant)
         {
-            if (instant) { this.backendService.InstantFinish(isoItem, isDiscounted, null, null); }
-            else { this.backendService.Finish(isoItem, isDiscounted, null, null); }
+            if (instant)
+            {
+                this.backendService.InstantFinish(isoItem, isDiscounted, null, null);
+            }
+            else
+            {
+                this.backendService.Finish(isoItem, isDiscounted, null, null);
+            }
         }
 
         public void StartUpgrade(IsoItem isoItem, bool isPurchase)

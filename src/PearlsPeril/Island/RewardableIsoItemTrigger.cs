@@ -44,9 +44,8 @@ namespace PearlsPeril.Island
 				}
 
 				GameState.RewardedIsoItemsState rewardable_iso_inventory = gameDataService.GameData.rewardable_iso_inventory;
-                // An item with an unseen popup that is no longer in the rewardable inventory is
-                // not pending. Because it stays unseen, it keeps blocking later entries in the
-                // dictionary.
+                // Items no longer in the rewardable inventory were passed over when looking for
+                // the unseen one, so they do not hold back later rewards.
                 return rewardable_iso_inventory.HasItem(_rewardedItemToShow);
 			}
 		}
@@ -66,9 +65,9 @@ namespace PearlsPeril.Island
             var popupsSeen = playerPrefsService.Data.playerData.rewardedIsoItemsPopupSeen;
             foreach (var popupSeen in popupsSeen)
             {
-                // Returns the first unseen key in dictionary enumeration order, or null when every
-                // item has been seen or the dictionary is empty.
-                if (!popupSeen.Value)
+                // Returns the first unseen key of an item still held, in dictionary enumeration
+                // order, or null when there is none.
+                if (!popupSeen.Value && gameDataService.GameData.rewardable_iso_inventory.HasItem(popupSeen.Key))
                 {
                     return popupSeen.Key;
                 }
