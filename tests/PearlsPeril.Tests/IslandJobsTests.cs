@@ -29,7 +29,6 @@ namespace PearlsPeril.Tests
 		static IContext LogIn(GameRun game, System.Action<JObject> configure = null)
 		{
 			game.Server.Config["definitions_iso_items"]["standard"] = JArray.Parse(Items);
-			game.Server.Config["definitions_regions"]["standard"]["regions"] = JArray.Parse("""[ { "x": 1, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 2, "unlock": 50, "coins": 100, "materials": 0 } ]""");
 			game.Server.Config["definitions_materials"]["standard"] = JArray.Parse("""[ { "id": 1, "name": "wood", "rarity": "common", "cash": 2, "max": 99 } ]""");
 			game.Server.Config["definitions_scenes"]["standard"]["scenes"] = JArray.Parse("""[ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] }, { "id": "01-01-02", "unlock": 50, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] } ]""");
 			configure?.Invoke(game.Server.Config);
@@ -74,8 +73,27 @@ namespace PearlsPeril.Tests
 		static System.IDisposable IslandSceneFiles()
 		{
 			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
-			foreach (var scene in new[] { "LoaderSceneUI", "IslandShop", "EnergyShopUI", "CurrencyShopUI" })
+			foreach (var scene in new[] { "LoaderSceneUI", "EnergyShopUI", "CurrencyShopUI" })
 				content[scene] = SceneFile;
+			// The shop's category tabs, named as the shop reads them, in its toggle group; its table scrolls a content of its own.
+			content["IslandShop"] = root =>
+			{
+				var group = Child(root, "tabs").AddComponent<ToggleGroup>();
+				Set(root.GetComponent<IslandShopRoot>(), "toggleGroup", group);
+				Set(root.GetComponent<IslandShopRoot>(), "toggles", new[] { "Buildings", "Decorations", "Plants", "Seasonal" }.Select(category =>
+				{
+					var toggle = Child(group.transform, "Button - " + category).AddComponent<Toggle>();
+					toggle.group = group;
+					return toggle;
+				}).ToArray());
+				SceneFile(root);
+				foreach (var table in root.GetComponentsInChildren<Alsanor.UI.TableView>(true))
+					SceneFiles.Scrolling(table);
+				// The spinner and the cells are laid out on the screen.
+				Get<GameObject>(Get<ShopContentView>(root.GetComponent<IslandShopRoot>(), "contentView"), "prefabSpinner").AddComponent<RectTransform>();
+				foreach (var cell in root.GetComponentsInChildren<ShopItemView>(true).Where(c => c.GetComponent<RectTransform>() == null))
+					cell.gameObject.AddComponent<RectTransform>();
+			};
 			// The building and region popups list a price's three resources (currency, badges, material) in panels.
 			content["BuildingUpgrade"] = root =>
 			{
@@ -134,6 +152,16 @@ namespace PearlsPeril.Tests
 							Set(view, field, token);
 						}
 					}
+					else if (type != InventoryTabType.Materials)
+					{
+						// The stored or rewarded items, a button each, made from a prefab kept out of the live content.
+						var view = content.AddComponent<InventoryIsoItemsContentView>();
+						var item = Child(prefabs.transform, type + "Item").AddComponent<Button>();
+						Child(item.transform, "label").AddComponent<TMPro.TextMeshProUGUI>();
+						Set(view, "tabType", type);
+						Set(view, "itemPrefab", item);
+						Set(view, "itemContainer", Child(content.transform, "items").transform);
+					}
 					var tab = Child(group.transform, "tab" + type).AddComponent<InventoryTab>();
 					Set(tab, "tabType", type);
 					Set(tab, "contentPrefab", content);
@@ -145,7 +173,8 @@ namespace PearlsPeril.Tests
 				// The iso UI's canvas and the selection panels under it, each showing for its kind of item; the buildings'
 				// panel has a store button, the preview panel fades its buttons.
 				var panels = Get<IslandIsoUIController>(root.GetComponent<IslandIsoUIRoot>(), "islandIsoUiController");
-				Child(panels.transform, "panelSelectionMiscellaneous").AddComponent<PanelSelectionMiscellaneous>();
+				var items = Child(panels.transform, "panelSelectionMiscellaneous").AddComponent<PanelSelectionMiscellaneous>();
+				Child(panels.transform, "panelBuildingTimer").AddComponent<PanelBuildingTimer>();
 				Child(panels.transform, "panelSelectionMonuments").AddComponent<PanelSelectionMonuments>();
 				var preview = Child(panels.transform, "panelPreviewButtons").AddComponent<PanelPreviewButtons>();
 				root.gameObject.AddComponent<Canvas>();
@@ -154,6 +183,10 @@ namespace PearlsPeril.Tests
 				var store = Child(panels.PanelSelectionBuildings.transform, "buildingStore").AddComponent<PanelStoreButtonRenderer>();
 				Set(store, "buildingInventory", true);
 				Set(store, "buttonStore", Child(store.transform, "buttonStore").AddComponent<Button>());
+				// The buildings' panel has an upgrade button; the other items' panel a sell and a store button.
+				foreach (var renderer in new Component[] { Child(panels.PanelSelectionBuildings.transform, "buildingUpgrade").AddComponent<PanelUpgradeButtonRenderer>(),
+					Child(items.transform, "itemSell").AddComponent<PanelSellButtonRenderer>(), Child(items.transform, "itemStore").AddComponent<PanelStoreButtonRenderer>() })
+					Blanks(renderer, 2);
 				foreach (var button in new[] { "buttonBuy", "buttonCancel" })
 					Get<Button>(preview, button).gameObject.AddComponent<CanvasGroup>();
 				panels.PrefabInfoBubble.gameObject.AddComponent<Button>();
@@ -171,6 +204,11 @@ namespace PearlsPeril.Tests
 					prefab.spriteAnimator = null;
 					prefab.constructionOverlay = null;
 				}
+				// The construction overlays' library holds one for each item size and kind of overlay.
+				var overlays = Get<ConstructionOverlayLibrary>(root.GetComponent<IslandIsoRoot>(), "constructionOverlayLibrary");
+				foreach (var size in new[] { 1, 2 })
+					foreach (PearlsPeril.Island.IsoItems.ConstructionOverlayType kind in System.Enum.GetValues(typeof(PearlsPeril.Island.IsoItems.ConstructionOverlayType)))
+						overlays.Add(new ConstructionOverlayData { size = size, id = (int)kind, sprite = (Sprite)Placeholders.Asset(typeof(Sprite), "construction" + size + kind) });
 				// The effects' prefabs: a text and a particle system per currency, kept out of the live scene.
 				var effects = root.GetComponent<IslandIsoRoot>().isoItemEffectsController;
 				effects.textEffect.AddComponent<TMPro.TextMeshPro>();
@@ -257,8 +295,12 @@ namespace PearlsPeril.Tests
 		/// Logs a new player in, gives the server's save the island that fill makes (the first scene mastered, so the
 		/// start goes to the island) and restarts the game, which opens the home island from that save; waits until
 		/// the island has loaded, with no exception on the way (its arrival popups start then).
-		static IslandRoot Arrive(GameRun game, System.Action<JObject> fill, System.Action<JObject> configure = null)
+		static IslandRoot Arrive(GameRun game, System.Action<JObject> fill, System.Action<JObject> configure = null, System.Action<GameObject> hud = null)
 		{
+			// The popup triggers the HUD's trigger manager holds besides the scene file's.
+			var content = UnityEngine.SceneManagement.SceneManager.SceneContent["IslandUI"];
+			if (hud != null)
+				UnityEngine.SceneManagement.SceneManager.SceneContent["IslandUI"] = root => { hud(root.GetComponent<IslandUIRoot>().triggerManager.gameObject); content(root); };
 			LogIn(game, configure);
 			game.Server.Player["scenes"][0]["mastery"] = 1;
 			fill(game.Server.Player);
@@ -374,7 +416,7 @@ namespace PearlsPeril.Tests
 				Assert.Equal(1200.ToString("N0"), coins.text);
 
 				game.Press("buttonShop");
-				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandShopRoot>()?.isActiveAndEnabled == true));
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandShopRoot>()?.contentLoadedSignal.WasDispatched == true));
 				game.Press("inventoryBtn");
 				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandInventoryRoot>()?.isActiveAndEnabled == true));
 				game.Press("buttonEnergy");
@@ -383,7 +425,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I3_TapsSelectChangeAndDeselectItemsShowTheirPanelAndCentreTheCameraAndATapCollectsAFinishedContract()
+		public void I3_TapsSelectChangeAndDeselectItemsShowTheirPanelAndCentreTheCamera()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -392,7 +434,6 @@ namespace PearlsPeril.Tests
 				{
 					Add(save, 2, 2, 2, 0);
 					Add(save, 1, 5, 1, 0);
-					Add(save, 1, 8, 1, 0, contractFinishedAt: Now - 5);
 				});
 				var context = PPContext.Root;
 				var model = context.Get<IIslandModel>();
@@ -413,13 +454,25 @@ namespace PearlsPeril.Tests
 				Tap(game, 12, 12);
 				Assert.Null(model.SelectedIsoItem);
 				Assert.Empty(Object.FindObjectsOfType<PanelSelectionBuildings>());
+			}
+		}
 
-				var due = grid.GetItemAt(8, 1);
+		[Fact]
+		public void I9_ATapOnADueContractCollectsItsCoinsAndRestartsIt()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => Add(save, 1, 8, 1, 0, contractFinishedAt: Now - 5));
+				var context = PPContext.Root;
+				var due = context.Get<IGridMapService>().GetItemAt(8, 1);
 				Tap(game, 8, 1);
-				Assert.Null(model.SelectedIsoItem);
+				Assert.Null(context.Get<IIslandModel>().SelectedIsoItem);
 				Assert.False(due.IsContractFinished);
+				Assert.True(context.Get<IIsoItemContractTimerService>().HasTimer(due));
 				Assert.Equal(1030, context.Get<IResourceManager>().Coins);
-				Assert.True(game.RunUntil(() => (int)game.Server.Player["coins"] == 1030));
+				Assert.InRange(context.Get<IGameStateService>().GameData.iso_items.Single().contract_finished_at - Now, 59, 60);
+				Assert.True(game.RunUntil(() => (int)game.Server.Player["coins"] == 1030 && (int)game.Server.Player["iso_items"][0]["contract_finished_at"] > Now));
 			}
 		}
 
@@ -618,6 +671,197 @@ namespace PearlsPeril.Tests
 				Tap(game, 6, 1);
 				Assert.True(game.RunUntil(() => Object.FindObjectOfType<RegionUnlockRoot>() != null));
 				Assert.True(PPContext.Root.Get<IIslandModel>().SelectedIsoItem.IsCloud);
+			}
+		}
+
+		/// The player's coins, cash and prestige in the game and on the server.
+		static void AssertBothHave(GameRun game, int coins, int cash, int prestige)
+		{
+			var data = PPContext.Root.Get<IGameStateService>().GameData;
+			Assert.Equal((coins, cash, prestige), (data.coins, data.cash, data.prestige));
+			Assert.True(game.RunUntil(() => (int)game.Server.Player["coins"] == coins && (int)game.Server.Player["cash"] == cash && (int)game.Server.Player["prestige"] == prestige),
+				$"the server has {game.Server.Player["coins"]} coins, {game.Server.Player["cash"]} cash, {game.Server.Player["prestige"]} prestige");
+		}
+
+		/// Waits for the preview of an item, then confirms it by the preview's buy button.
+		static IsoItem ConfirmPreview(GameRun game)
+		{
+			IsoItem preview = null;
+			Assert.True(game.RunUntil(() => (preview = PPContext.Root.Get<IIslandModel>().SelectedIsoItem)?.IsInPreviewMode == true));
+			game.Press("buttonBuy");
+			Assert.False(preview.IsInPreviewMode);
+			return preview;
+		}
+
+		[Fact]
+		public void I6_AShopItemEntersThePreviewWhoseBuyButtonPaysAndPlacesItAndATapFinishesIt()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => Add(save, 25, 10, 10, 0));
+				game.Press("buttonShop");
+				IslandShopRoot shop = null;
+				Assert.True(game.RunUntil(() => (shop = Object.FindObjectOfType<IslandShopRoot>()) != null && shop.contentLoadedSignal.WasDispatched));
+				game.Press("Button - Decorations");
+				ShopItemView bench = null;
+				Assert.True(game.RunUntil(() => (bench = Object.FindObjectsOfType<ShopItemView>().FirstOrDefault(v => v.Config?.id == "2")) != null));
+				Click(bench.buyButton);
+				Assert.False(shop.gameObject.activeSelf);
+
+				var placed = ConfirmPreview(game);
+				var data = PPContext.Root.Get<IGameStateService>().GameData;
+				Assert.Contains(data.iso_items, i => i.type_id == 2 && i.x == placed.GridPosition.x && i.y == placed.GridPosition.y);
+				Assert.True(game.RunUntil(() => placed.State == IsoItemState.UpgradeComplete));
+				Tap(game, placed.GridPosition.x, placed.GridPosition.y);
+				AssertBothHave(game, 950, 20, 5);
+				Assert.Contains(game.Server.Player["iso_items"], i => (int)i["type_id"] == 2 && (int)i["x"] == placed.GridPosition.x);
+			}
+		}
+
+		[Fact]
+		public void I7_TheUpgradeButtonPaysTheMaterialsRunsTheTimerAndATapFinishesTheNextLevel()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 1, 5, 1, 0);
+					save["inventory"] = JArray.Parse("""[ { "cat": "material", "id": 1, "amount": 3 } ]""");
+				}, config => config["definitions_iso_items"]["standard"][0]["complete_timer"] = 1000);
+				var bakery = PPContext.Root.Get<IGridMapService>().GetItemAt(5, 1);
+				Tap(game, 5, 1);
+				game.Press("buttonUpgrade");
+				BuildingUpgradeRoot popup = null;
+				Assert.True(game.RunUntil(() => (popup = Object.FindObjectOfType<BuildingUpgradeRoot>()) != null && popup.isActiveAndEnabled));
+				Click(Get<Button>(popup, "buttonUpgrade"));
+				Assert.Equal(IsoItemState.Upgrading, bakery.State);
+				Assert.Equal(0, PPContext.Root.Get<IResourceManager>().GetNumAvailableResources(Resource.Material(1, 3)));
+
+				Assert.True(game.RunUntil(() => bakery.State == IsoItemState.UpgradeComplete));
+				Tap(game, 5, 1);
+				Assert.Equal(1, bakery.Level);
+				AssertBothHave(game, 1000, 20, 15);
+				Assert.True(game.RunUntil(() => (int)game.Server.Player["iso_items"][0]["level"] == 1));
+			}
+		}
+
+		[Fact]
+		public void I8_TheTimerPanelsFinishButtonPaysTheSpeedUpByTheTimeLeftAndFinishesTheUpgrade()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				// A fifth of the minute's upgrade is left, so the speed-up saves 40% of its 20 cash.
+				Arrive(game, save => Add(save, 1, 5, 1, 0, finishedAt: Now + 12));
+				Tap(game, 5, 1);
+				game.Press("buttonFinish");
+				Assert.Equal(1, PPContext.Root.Get<IGridMapService>().GetItemAt(5, 1).Level);
+				AssertBothHave(game, 1000, 8, 15);
+			}
+		}
+
+		[Fact]
+		public void I10_TheSellButtonsPopupSellsTheItemForItsRevenueAndTakesItsPrestige()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 2, 3, 3, 0);
+					save["prestige"] = 5;
+				});
+				Tap(game, 3, 3);
+				game.Press("buttonSell");
+				Assert.True(game.RunUntil(() => game.SceneLoaded("GenericNotificationPopup")));
+				game.Press("rightButton");
+				Assert.Null(PPContext.Root.Get<IGridMapService>().GetItemAt(3, 3));
+				Assert.Empty(PPContext.Root.Get<IGameStateService>().GameData.iso_items);
+				AssertBothHave(game, 1020, 20, 0);
+				Assert.Empty(game.Server.Player["iso_items"]);
+			}
+		}
+
+		[Fact]
+		public void I11_TheStoreButtonStoresTheItemAndItsInventoryButtonPlacesItBack()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 2, 3, 3, 0);
+					save["prestige"] = 5;
+					save["iso_item_inventory"] = JObject.Parse("""{ "items": [], "purchased": 3, "unlocked": true }""");
+				});
+				var data = PPContext.Root.Get<IGameStateService>().GameData;
+				Tap(game, 3, 3);
+				game.Press("buttonStore");
+				Assert.Empty(data.iso_items);
+				Assert.Equal(2, data.iso_item_inventory.items.Single().type_id);
+				Assert.True(game.RunUntil(() => game.Server.Player["iso_item_inventory"]["items"].Any()));
+
+				game.Press("inventoryBtn");
+				game.Press("tabIsoItems");
+				game.Press("IsoItemsItem(Clone)");
+				var placed = ConfirmPreview(game);
+				Assert.Empty(data.iso_item_inventory.items);
+				Assert.Contains(data.iso_items, i => i.type_id == 2 && i.x == placed.GridPosition.x && i.y == placed.GridPosition.y);
+				AssertBothHave(game, 1000, 20, 5);
+				Assert.True(game.RunUntil(() => game.Server.Player["iso_items"].Any(i => (int)i["x"] == placed.GridPosition.x && (int)i["y"] == placed.GridPosition.y)));
+				Assert.Empty(game.Server.Player["iso_item_inventory"]["items"]);
+			}
+		}
+
+		[Fact]
+		public void I14_TheRewardPopupPassesOverAnItemNoLongerHeldAndLeadsToItsInventoryWhoseButtonPlacesTheItem()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				// The statue's popup was never seen, but the statue is no longer held; the bench is.
+				Arrive(game, save =>
+				{
+					save["rewardable_iso_inventory"]["items"]["2"] = 1;
+					PPContext.Root.Get<IPlayerPrefsService>().Save(prefs =>
+					{
+						prefs.playerData.rewardedIsoItemsPopupSeen["3"] = false;
+						prefs.playerData.rewardedIsoItemsPopupSeen["2"] = false;
+					});
+				}, hud: triggers => triggers.AddComponent<RewardableIsoItemTrigger>());
+				Assert.True(game.RunUntil(() => game.SceneLoaded("RewardableIsoItemUI")));
+				Assert.True(game.RunUntil(() => PPContext.Root.Get<IPlayerPrefsService>().Data.playerData.rewardedIsoItemsPopupSeen["2"]));
+				game.Press("claimButton");
+				Assert.True(game.RunUntil(() => Object.FindObjectsOfType<InventoryTab>().Any(t => t.IsSelected && t.TabType == InventoryTabType.Rewardables)));
+
+				game.Press("RewardablesItem(Clone)");
+				var placed = ConfirmPreview(game);
+				var data = PPContext.Root.Get<IGameStateService>().GameData;
+				Assert.True(data.rewardable_iso_inventory.IsEmpty());
+				Assert.Contains(data.iso_items, i => i.type_id == 2 && i.x == placed.GridPosition.x);
+				AssertBothHave(game, 1000, 20, 5);
+				Assert.Empty(game.Server.Player["rewardable_iso_inventory"]["items"]);
+			}
+		}
+
+		[Fact]
+		public void I15_ACloudNextToTheIslandOpensItsRegionWhoseButtonPaysAndUnlocksIt()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => { });
+				Tap(game, 6, 1);
+				RegionUnlockRoot popup = null;
+				Assert.True(game.RunUntil(() => (popup = Object.FindObjectOfType<RegionUnlockRoot>()) != null && popup.isActiveAndEnabled));
+				Click(Get<Button>(popup, "buttonUpgrade"));
+				Assert.False(popup.gameObject.activeSelf);
+				Assert.Equal(1, PPContext.Root.Get<IGameStateService>().GameData.regions[0][1]);
+				Assert.Null(PPContext.Root.Get<IGridMapService>().GetItemAt(5, 0, IsoCategory.CategoryNameToInt("clouds")));
+				AssertBothHave(game, 900, 20, 0);
+				Assert.Equal(1, (int)game.Server.Player["regions"][0][1]);
 			}
 		}
 	}
