@@ -694,6 +694,38 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void I4_DraggingTheGroundPansTheCameraAndScrollingZoomsItNoNearerOrFartherThanItsBounds()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				// The iso scene's ground pans its camera, which zooms as the scene file sets it up.
+				var content = UnityEngine.SceneManagement.SceneManager.SceneContent["IslandIso"];
+				PanGroundBehaviour ground = null;
+				UnityEngine.SceneManagement.SceneManager.SceneContent["IslandIso"] = root =>
+				{
+					content(root);
+					var camera = root.GetComponentsInChildren<Camera>(true).Single(c => c.tag == "MainCamera");
+					camera.gameObject.AddComponent<ZoomBehaviour>();
+					ground = Child(root, "ground").AddComponent<PanGroundBehaviour>();
+					ground.target = camera.transform;
+				};
+				Arrive(game, save => { });
+				var lens = Camera.main;
+				var start = lens.transform.position;
+				var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(500, 400), delta = new Vector2(100, 0) };
+				UnityEngine.EventSystems.ExecuteEvents.Execute(ground.gameObject, drag, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+				Assert.True(lens.transform.position.x < start.x, lens.transform.position.ToString());
+
+				foreach (var (scroll, size) in new[] { (-100f, 800f), (100f, 200f) })
+				{
+					UnityEngine.EventSystems.ExecuteEvents.Execute(lens.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { scrollDelta = new Vector2(0, scroll) }, UnityEngine.EventSystems.ExecuteEvents.scrollHandler);
+					Assert.Equal(size, lens.orthographicSize);
+				}
+			}
+		}
+
+		[Fact]
 		public void I6_AShopItemEntersThePreviewWhoseBuyButtonPaysAndPlacesItAndATapFinishesIt()
 		{
 			using (var game = new GameRun())
