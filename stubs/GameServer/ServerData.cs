@@ -14,10 +14,12 @@ namespace GameServer
 			// The tournament's hidden-object scene and its item names, and the chapter's scene browser art with its preview.
 			["chapters/01/sbrowser/sbrowser_01.hd"] = "",
 			["chapters/01/scenes/01-01-01.hd"] = "",
-			["chapters/01/scenes/01-01-01.localization"] = "{ \"assets/content/01-01-01/locale/en.json\": \"{ \\\"items\\\": { \\\"compass\\\": \\\"Compass\\\", \\\"lantern\\\": \\\"Lantern\\\", \\\"anchor\\\": \\\"Anchor\\\", \\\"shell\\\": \\\"Shell\\\" } }\" }",
+			["chapters/01/scenes/01-01-01.localization"] = "{ \"assets/content/01-01-01/locale/en.json\": \"{ \\\"items\\\": { \\\"compass\\\": \\\"Compass\\\", \\\"lantern\\\": \\\"Lantern\\\", \\\"anchor\\\": \\\"Anchor\\\", \\\"shell\\\": \\\"Shell\\\" }, \\\"prologue\\\": { \\\"p1\\\": \\\"The beach!\\\" } }\" }",
 			["chapters/00/scenes/00-00-00_cliffhanger.mp4"] = "",
 			["chapters/00/scenes/00-00-00_cliffhanger_texts.json"] = "[]",
-			["chapters/01/prologue/01-01-01_prologue.hd"] = "",
+			["chapters/00/scenes/00-00-06_cliffhanger.mp4"] = "",
+			["audio/music/salon_ingame.mp3"] = "",
+			["chapters/01/prologue/01-01-01_prologue.hd"] = "{ \"map.json\": \"{ \\\"chars\\\": [ \\\"pearl\\\", \\\"\\\", \\\"\\\", \\\"\\\" ], \\\"parts\\\": [ [ { \\\"character\\\": \\\"pearl\\\", \\\"animation\\\": \\\"normal\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p1\\\" } ] ] }\" }",
 			["chapters/01/prologue/01-01-02_prologue.hd"] = "",
 			["chapters/01/prologue/01-01-03_prologue.hd"] = "",
 			["iso_items/iso_1.hd"] = "",
@@ -43,13 +45,13 @@ namespace GameServer
 			"definitions_materials": { "standard": [] },
 			"definitions_regions": { "standard": { "regions": [] } },
 			"definitions_iso_config": { "standard": { "iso_items": [] } },
-			"definitions_chapters": { "standard": { "chapters": [] } },
+			"definitions_chapters": { "standard": { "chapters": [ { "id": "01-01", "cliffhanger_music": "epic_cinematic_intro.mp3" } ] } },
 			"definitions_scenes": { "standard": { "default_values": {}, "scenes": [ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] } ] } },
 			"collections": { "standard": { "rewards": [], "sets": [] } },
 			"monument_reward": { "standard": [] },
-			"scoring": { "standard": {} },
+			"scoring": { "standard": { "difficulty_item_score": [ 10, 20, 30, 40, 50 ], "mastery": [ { "time": { "start_score": 100, "update_interval": 1000, "decrease_score": 5, "minimum_score": 0 }, "chain": { "start_time": 5000, "decrease_time": 1000, "minimum_time": 2000 }, "hints": { "start_hint": 50, "decrease_hint": 10, "minimum_hint": 0 }, "accuracy": { "start_accuracy": 70, "decrease_accuracy": 10, "minimum_accuracy": 0 } }, { "time": { "start_score": 100, "update_interval": 1000, "decrease_score": 5, "minimum_score": 0 }, "chain": { "start_time": 5000, "decrease_time": 1000, "minimum_time": 2000 }, "hints": { "start_hint": 50, "decrease_hint": 10, "minimum_hint": 0 }, "accuracy": { "start_accuracy": 70, "decrease_accuracy": 10, "minimum_accuracy": 0 } }, { "time": { "start_score": 100, "update_interval": 1000, "decrease_score": 5, "minimum_score": 0 }, "chain": { "start_time": 5000, "decrease_time": 1000, "minimum_time": 2000 }, "hints": { "start_hint": 50, "decrease_hint": 10, "minimum_hint": 0 }, "accuracy": { "start_accuracy": 70, "decrease_accuracy": 10, "minimum_accuracy": 0 } }, { "time": { "start_score": 100, "update_interval": 1000, "decrease_score": 5, "minimum_score": 0 }, "chain": { "start_time": 5000, "decrease_time": 1000, "minimum_time": 2000 }, "hints": { "start_hint": 50, "decrease_hint": 10, "minimum_hint": 0 }, "accuracy": { "start_accuracy": 70, "decrease_accuracy": 10, "minimum_accuracy": 0 } }, { "time": { "start_score": 100, "update_interval": 1000, "decrease_score": 5, "minimum_score": 0 }, "chain": { "start_time": 5000, "decrease_time": 1000, "minimum_time": 2000 }, "hints": { "start_hint": 50, "decrease_hint": 10, "minimum_hint": 0 }, "accuracy": { "start_accuracy": 70, "decrease_accuracy": 10, "minimum_accuracy": 0 } }, { "time": { "start_score": 100, "update_interval": 1000, "decrease_score": 5, "minimum_score": 0 }, "chain": { "start_time": 5000, "decrease_time": 1000, "minimum_time": 2000 }, "hints": { "start_hint": 50, "decrease_hint": 10, "minimum_hint": 0 }, "accuracy": { "start_accuracy": 70, "decrease_accuracy": 10, "minimum_accuracy": 0 } } ] } },
 			"booster_tokens": { "standard": { "unlimited_energy_5": { "duration": 300, "type": "unlimited_energy" }, "unlimited_energy_10": { "duration": 600, "type": "unlimited_energy" }, "unlimited_energy_15": { "duration": 900, "type": "unlimited_energy" }, "unlimited_energy_60": { "duration": 3600, "type": "unlimited_energy" } } },
-			"extra_rewards_android": { "standard": { "slots": [], "probabilities": {} } },
+			"extra_rewards_android": { "standard": { "slots": [ {} ], "probabilities": {} } },
 			"events_android": { "standard": {} },
 			"mastery_modifier": { "standard": {} },
 			"definitions_iso_items": { "standard": [] },
@@ -80,7 +82,7 @@ namespace GameServer
 			"features": { "standard": [] },
 			"teasers": { "standard": {} },
 			"whats_new_popup": { "standard": {} },
-			"hints": { "standard": {} },
+			"hints": { "standard": { "standard": { "manualHints": [ { "cooldown": 30 } ], "automatedHints": [ { "cooldown": 60 } ] }, "adventure": { "manualHints": [ { "cooldown": 30 } ], "automatedHints": [ { "cooldown": 60 } ] } } },
 			"tournament": { "standard": { "tournament_dates": [], "tournament_rewards": [], "tournament_round_rewards": [], "tournament_rewards_nofb": [], "tournament_round_rewards_nofb": [] } },
 			"tournament_scoring": { "standard": {} },
 			"theme": { "standard": {} },
@@ -107,6 +109,20 @@ namespace GameServer
 			config["tournament"]["standard"]["tournament_dates"] = dates;
 			// The island's 40 rows, each tile open (bit x of row y set).
 			config["definitions_iso_config"]["standard"]["access_map"] = new JArray(System.Linq.Enumerable.Repeat(((1L << 40) - 1).ToString(), 40));
+			// The daily jigsaw's five variations for phones (12 pieces, 4 x 3) and tablets (24, 6 x 4): pieces 100 apart,
+			// each joined to the ones beside it.
+			foreach (var (pieces, columns) in new[] { (12, 4), (24, 6) })
+				for (int v = 1; v <= 5; v++)
+				{
+					var puzzle = new JObject { ["pieces"] = new JArray(), ["neighbors"] = new JObject() };
+					for (int id = 1; id <= pieces; id++)
+					{
+						int column = (id - 1) % columns, row = (id - 1) / columns;
+						((JArray)puzzle["pieces"]).Add(new JObject { ["id"] = id, ["x"] = column * 100, ["y"] = row * 100 });
+						puzzle["neighbors"][id.ToString()] = new JArray(System.Linq.Enumerable.Where(new[] { id - columns, column > 0 ? id - 1 : 0, column < columns - 1 ? id + 1 : 0, id + columns }, n => n >= 1 && n <= pieces));
+					}
+					config[$"dailypuzzle_{pieces}_v{v}"] = new JObject { ["standard"] = puzzle };
+				}
 			return config;
 		}
 

@@ -76,7 +76,10 @@ namespace UnityEngine
 				Message(c, "Awake", null);
 			}
 			if (c is Behaviour b && b.enabledValue && c.gameObject.activeInHierarchy && !c.destroyed)
+			{
 				Message(c, "OnEnable", null);
+				(c as Animation)?.PlayAutomatically();
+			}
 		}
 
 		internal static void DeactivateTree(GameObject go)

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: animators and legacy animations. Nothing animates: parameters and states
-// are kept as set, clips are blank (length 0), every state is at its end and no animation is ever playing.
+// are kept as set, clips are blank (length 0), every state is at its end and no animation is ever playing; an animation
+// that plays automatically sends its clip's events on the frame after it comes on.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -89,6 +90,19 @@ namespace UnityEngine
 		public AnimationClip clip { get; set; } = new AnimationClip();
 
 		public bool isPlaying { get { return false; } }
+
+		public bool playAutomatically { get; set; } = true;
+
+		internal void PlayAutomatically()
+		{
+			if (playAutomatically && clip != null)
+				Engine.Delay(clip.length, () =>
+				{
+					if (this != null && isActiveAndEnabled)
+						foreach (AnimationEvent evt in clip.events)
+							SendMessage(evt.functionName, null, SendMessageOptions.DontRequireReceiver);
+				});
+		}
 
 		public AnimationState this[string name]
 		{
