@@ -257,7 +257,8 @@ namespace GameServer
 			if (product == null) return new { status = 404, success = false, error = "unknown product" };
 			if (product["cost"] is JObject cost) Add((string)cost["currency"], -(int)cost["amount"]);
 			if (product["reward"] is JObject reward) Add((string)reward["currency"], (int)reward["amount"]);
-			if (product["duration"] != null) Player["energy"]["unlimited_to"] = Now + (int)product["duration"];
+			// Unlimited energy comes as the booster token of its duration, which the player activates later.
+			if (product["duration"] != null) Count((JObject)Player["booster_token_inventory"], ((JObject)Section("booster_tokens")).Properties().First(t => (string)t.Value["type"] == "unlimited_energy" && (int)t.Value["duration"] == (int)product["duration"]).Name, 1);
 			return new { status = 200, success = true };
 		}
 

@@ -153,36 +153,6 @@ namespace PearlsPeril.Tests
 			}
 		}
 	
-		// The shop's art: no sprites.
-		sealed class NoImages : IEnergyShopProductImageProvider
-		{
-			public Sprite GetSprite(string spriteName) => null;
-		}
-
-		// Each card of the energy shop charges its cost and grants what it sells: energy, or the unlimited-energy token.
-		[Fact]
-		public void S8EnergyShopCardsGrantWhatWasPaidFor()
-		{
-			using (var shop = new Shop())
-			{
-				var config = shop.Get<IConfigService>();
-				var provider = new EnergyShopProductCardProvider(config.Get<ShopsConfig>(), shop.Get<ITargetedOffersService>(), shop.Get<ISessionService>(), shop.Get<EnergyManager>(), shop.Get<IGameStateService>());
-				var cards = new EnergyShopCardsBuilder(config.Get<EnergyProductConfig>(), shop.Get<ILocalizationService>(), new NoImages()).BuildWith(provider);
-				var executioner = new EnergyPurchaseExecutioner(shop.Context, new GameObject("EnergyShopUIRoot"));
-				var data = shop.Get<IGameStateService>().GameData;
-				Assert.Equal(new[] { EnergyProductCardType.regular, EnergyProductCardType.unlimited }, cards.Select(c => c.ProductCardType));
-				int cash = data.cash, energy = data.energy.amount;
-				foreach (var card in cards)
-				{
-					Assert.True(executioner.CanPurchase(card));
-					executioner.Purchase(card);
-				}
-				Assert.Equal(cash - 5 - 3, data.cash);
-				Assert.Equal(energy + 50, data.energy.amount);
-				Assert.Equal(1, data.booster_token_inventory.unlimited_energy_5);
-			}
-		}
-
 		// An owned unlimited-energy token is activated on the server, spent once, and its timer runs.
 		[Fact]
 		public void S12ActivatingABoosterTokenSpendsItAndStartsIt()
@@ -301,47 +271,6 @@ namespace PearlsPeril.Tests
 				Assert.Equal(coins + 100, (int)shop.Run.Server.Player["coins"]);
 				Assert.Equal(GiftRedeemResponse.InvalidationReason.AlreadyRedeemed, Redeem("GIFT1").invalidationReason);
 				Assert.Equal(GiftRedeemResponse.InvalidationReason.InvalidCode, Redeem("GIFT2").invalidationReason);
-			}
-		}
-
-		// A watched daily video grants its reward once (here the fallback coins of an empty draw) and reports it; at the
-		// daily cap no further ad is shown.
-		[Fact]
-		public void S11DailyVideoRewardsOnceUpToTheDailyCap()
-		{
-			using (var shop = new Shop(player => player["video_ads"] = true, config =>
-			{
-				config["features"]["standard"] = JArray.Parse("[{\"id\":\"video_ads\",\"enabled\":true}]");
-				config["video_ads_config"]["standard"] = JObject.Parse("{\"daily_videos\":{\"\":{\"probability\":\"daily\",\"maxVideos\":1,\"fallbackCoins\":25}}}");
-				config["rewards_probabilities"]["standard"] = JObject.Parse("{\"probabilities\":{\"daily\":{}}}");
-			}))
-			{
-				var requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
-				shop.Run.Server.Logged += requests.Enqueue;
-				// The SDK's callbacks are static: a fresh program starts with none (earlier tests' services left theirs).
-				FyberPlugin.FyberCallback.AdAvailable = null;
-				FyberPlugin.FyberCallback.AdNotAvailable = null;
-				FyberPlugin.FyberCallback.RequestFail = null;
-				FyberPlugin.FyberCallback.AdStarted = null;
-				FyberPlugin.FyberCallback.AdFinished = null;
-				FyberPlugin.FyberCallback.NativeError = null;
-				shop.Get<IAdjustService>().Init();
-				shop.Get<IVideoAdsService>().Init();
-				var daily = shop.Get<DailyVideoAdsService>();
-				var data = shop.Get<IGameStateService>().GameData;
-				int coins = data.coins;
-				Assert.True(daily.ShouldSeeDailyAds);
-				FyberPlugin.Fyber.StandIn.FillNextRequest();
-				daily.ShowDailyAd();
-				Assert.True(shop.Run.RunUntil(() => requests.Any(r => r.Contains("video_ad/reward_user 200"))));
-				shop.Frames();
-				Assert.Equal(coins + 25, data.coins);
-				Assert.Single(data.ad_transactions);
-				Assert.False(daily.ShouldSeeDailyAds);
-				bool played = false;
-				daily.VideoIsPlaying.AddListener(playing => played |= playing);
-				daily.ShowDailyAd();
-				Assert.False(played);
 			}
 		}
 

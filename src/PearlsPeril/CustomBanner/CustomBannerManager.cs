@@ -1,49 +1,48 @@
-using System;
-using System.Collections.Generic;
-using PearlsPeril.CustomBanner;
-
-namespace CustomBanner
+namespace PearlsPeril.CustomBanner
 {
-	/// <summary>
-	/// The custom banner ad format's end in the game: the ad network asks the current manager for a
-	/// banner drawn by the game (OnCreateBanner with the banner's fields, OnDestroyBanner) and
-	/// reads back how it went from State.
-	/// </summary>
-	public class CustomBannerManager : IPPCustomBannerManager
-	{
-		public enum BannerState
-		{
-			None,
-			Loaded,
-			Failed,
-			Clicked
-		}
+    using System.Collections.Generic;
+    using System;
 
-		public static CustomBannerManager Current { get; private set; }
+    /// <summary>
+    /// The custom banner ad format's end in the game: the ad network asks the current manager for a
+    /// banner drawn by the game (OnCreateBanner with the banner's fields, OnDestroyBanner) and
+    /// reads back how it went from State.
+    /// </summary>
+    public class CustomBannerManager : IPPCustomBannerManager
+    {
+        public enum BannerState
+        {
+            None,
+            Loaded,
+            Failed,
+            Clicked
+        }
 
-		public CustomBannerManager()
-		{
-			Current = this;
-		}
+        public static CustomBannerManager Current { get; private set; }
 
-		public Action<Dictionary<string, string>> OnCreateBanner { get; set; }
-		public Action OnDestroyBanner { get; set; }
+        public CustomBannerManager()
+        {
+            Current = this;
+        }
 
-		public BannerState State { get; private set; }
+        public Action<Dictionary<string, string>> OnCreateBanner { get; set; }
+        public Action OnDestroyBanner { get; set; }
 
-		public void BannerLoaded()
-		{
-			State = BannerState.Loaded;
-		}
+        public BannerState State { get; private set; }
 
-		public void BannerFailed()
-		{
-			State = BannerState.Failed;
-		}
+        public void BannerLoaded()
+        {
+            State = BannerState.Loaded;
+        }
 
-		public void BannerClicked()
-		{
-			State = BannerState.Clicked;
-		}
-	}
+        public void BannerFailed()
+        {
+            State = BannerState.Failed;
+        }
+
+        public void BannerClicked()
+        {
+            State = BannerState.Clicked;
+        }
+    }
 }

@@ -1,10 +1,10 @@
 namespace PearlsPeril.CustomBanner
 {
-	public class PPCustomBannerFactory
-	{
-		public IPPCustomBannerManager Create()
-		{
-			return new global::CustomBanner.CustomBannerManager();
-		}
-	}
+    public class PPCustomBannerFactory
+    {
+        public IPPCustomBannerManager Create()
+        {
+            return new CustomBannerManager();
+        }
+    }
 }

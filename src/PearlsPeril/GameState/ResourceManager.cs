@@ -503,12 +503,12 @@ namespace PearlsPeril.GameState
 		{
 			IEnumerable<Resource> missingResources = GetMissingResources(price);
 
-			// When cash or coins are short, the flow is given the first cash or coins entry in the
-			// price, with only the missing amount. Any other shortfall opens the payment error
+			// When cash or coins are short, the flow is given the first short cash or coins entry in
+			// the price, with only the missing amount. Any other shortfall opens the payment error
 			// scene.
 			if (missingResources.Any(r => r.IsOfId(CurrencyId.CASH, CurrencyId.COINS)))
 			{
-				Resource resourceToCompare = price.Resources.First(r => r.IsOfId(CurrencyId.CASH, CurrencyId.COINS));
+				Resource resourceToCompare = missingResources.First(r => r.IsOfId(CurrencyId.CASH, CurrencyId.COINS));
 
 				int missingResourceAmount = resourceToCompare.Amount - GetNumAvailableResources(resourceToCompare);
 				Resource missingResource =

@@ -5,22 +5,22 @@ using UnityEngine.UI;
 
 namespace PearlsPeril.Shop
 {
-	public class SalesBundleItemView : MonoBehaviour
-	{
-		[SerializeField]
-		private TextMeshProUGUI titleLabel;
+    public class SalesBundleItemView : MonoBehaviour
+    {
+        [SerializeField]
+        private TextMeshProUGUI titleLabel;
 
-		[SerializeField]
-		private TextMeshProUGUI amountLabel;
+        [SerializeField]
+        private TextMeshProUGUI amountLabel;
 
-		[SerializeField]
-		private Image image;
+        [SerializeField]
+        private Image image;
 
-		public void Setup(SalesBundleItemViewModel viewModel)
-		{
-			titleLabel.text = viewModel.title;
-			amountLabel.text = viewModel.amount;
-			image.SetSprite(viewModel.sprite);
-		}
-	}
+        public void Setup(SalesBundleItemViewModel viewModel)
+        {
+            titleLabel.text = viewModel.title;
+            amountLabel.text = viewModel.amount;
+            image.SetSprite(viewModel.sprite);
+        }
+    }
 }
