@@ -12,6 +12,12 @@ namespace GameServer
 		/// The invites and join requests waiting for the player; a test's own call may add some.
 		public readonly JArray ClubRequests = new JArray();
 
+		/// The invites the player sent to other players, each with the club it invites to.
+		public readonly JArray SentInvites = new JArray();
+
+		/// The player's club as kept here (its members by id); a test's own call may change it.
+		public JObject PlayersClub => club;
+
 		object Club(string route, JObject d)
 		{
 			var membership = (JObject)Player["adventure_clubs"];
@@ -47,6 +53,8 @@ namespace GameServer
 						club = challenge = quest = null;
 						membership["club_id"] = null;
 					}
+					else if (myClub != null && (string)club["head_id"] == playerId && ((JObject)club["members"]).Remove((string)d["user_id"]))
+						club["current_members"] = (int)club["current_members"] - 1;
 					return Ok;
 				case "adventure_clubs/join":
 					if (club == null || myClub != null || (int)d["club_id"] != (int)club["club_id"]) return new { success = false, my_club_id = myClub };
@@ -85,6 +93,8 @@ namespace GameServer
 					}
 					return new { success = true, my_club_id = (int?)membership["club_id"], results };
 				case "adventure_clubs_requests/send_invites":
+					if (myClub == null) return new { success = false, my_club_id = myClub };
+					foreach (var invited in d["invited_user_ids"] ?? new JArray()) SentInvites.Add(new JObject { ["user_id"] = invited, ["club_id"] = myClub });
 					return new { success = true, my_club_id = myClub };
 			}
 			return route.StartsWith("adventure_clubs_quest") ? ClubQuest(route, d) : Ok;

@@ -14,7 +14,8 @@ namespace GameServer
 		public readonly Dictionary<string, Dictionary<string, int>> Gifts = new Dictionary<string, Dictionary<string, int>>();
 		readonly HashSet<string> claimedGifts = new HashSet<string>();
 
-		/// Other players by Facebook id, each with their badges, regions and iso items; a test's own call may add them.
+		/// Other players by Facebook id, each with their badges, regions, iso items, scenes and tournament (as the player's
+		/// state keeps them); a test's own call may add them.
 		/// A visit reward collected there is kept on the friend, as the item ids the player collected and the visitors.
 		public readonly Dictionary<string, JObject> Friends = new Dictionary<string, JObject>();
 
@@ -130,9 +131,11 @@ namespace GameServer
 					return Ok;
 
 				case "scene/start":
-				case "scene/highscores":
-				case "tournament/highscores":
 					return new { highscores = new object[0] };
+				case "scene/highscores":
+					return new { highscores = FriendScores(d["friends"], f => f["scenes"]?.FirstOrDefault(s => (string)s["id"] == (string)d["scene_id"])) };
+				case "tournament/highscores":
+					return new { highscores = FriendScores(d["friends"], f => (int?)f["tournament"]?["id"] == (int?)d["tournament_id"] ? f["tournament"] : null) };
 				case "scene/finish":
 					var scenes = (JArray)p["scenes"];
 					var scene = scenes.FirstOrDefault(s => (string)s["id"] == (string)d["scene_id"]);
@@ -222,7 +225,10 @@ namespace GameServer
 					tournament["rounds"] = (int)tournament["rounds"] + 1;
 					return new { video_ads_available = false };
 				case "tournament/reward":
-					return new { highscores = new object[0], position = 0, medals = new int[0] };
+					var played = (int?)p["tournament"]["id"] == (int?)d["tournament_id"] ? (int)p["tournament"]["hscore"] : 0;
+					var rivals = ((JArray)config["tournament"]["standard"]["tournament_dates"]).FirstOrDefault(t => (int)t["id"] == (int)d["tournament_id"])?["npcs"]?.Values<int>() ?? new int[0];
+					var friendScores = FriendScores(d["friends"], f => (int?)f["tournament"]?["id"] == (int?)d["tournament_id"] ? f["tournament"] : null);
+					return new { highscores = friendScores, position = friendScores.Count(s => (int)s["hscore"] > played) + rivals.Count(score => score > played), medals = p["tournament"]["medals"] };
 
 				case "game/friends":
 					return new { friends = (d["players"] ?? new JArray()).Select(id => (string)id).Where(Friends.ContainsKey).Select(id => new { uid = id, badges = (int?)Friends[id]["badges"] ?? 0, last_active = Now }).ToArray() };
@@ -249,6 +255,13 @@ namespace GameServer
 			if (route.StartsWith("purchase/energy/")) return PurchaseEnergy(route.Split('/'));
 			if (route.StartsWith("adventure_clubs")) return Club(route, d);
 			return Ok;
+		}
+
+		// The highscores the named friends keep where the picker finds one (an entry with its hscore).
+		JObject[] FriendScores(JToken friendIds, System.Func<JObject, JToken> pick)
+		{
+			return (friendIds ?? new JArray()).Select(id => (string)id).Where(Friends.ContainsKey).Select(id => (id, score: pick(Friends[id])))
+				.Where(f => f.score != null).Select(f => new JObject { ["uid"] = long.Parse(f.id), ["hscore"] = f.score["hscore"] }).ToArray();
 		}
 
 		object PurchaseEnergy(string[] parts)

@@ -15,27 +15,28 @@ using Xunit;
 
 namespace PearlsPeril.Tests
 {
-	// One player's game, booted once through login and then taken to the home island (as IslandTests open it), signed in
-	// to Facebook, with the social features on and the club services started as the bootstrap starts them.
+	// One Facebook player's game as it starts: the served config has the social features on, the player has played the
+	// first scene, so the Facebook login on the login screen goes straight to the home island, where the bootstrap has
+	// started the club services and their socket. Friend 200 plays too.
 	public sealed class SocialIslandGame : IDisposable
 	{
+		public const string Friend = "{ id: '200', name: 'Bo Li', first_name: 'Bo', picture: { data: { url: 'http://pic/200', is_silhouette: false } } }";
+
 		public readonly GameRun Game = new GameRun();
 
 		public SocialIslandGame()
 		{
+			var features = (JArray)Game.Server.Config["features"]["standard"];
+			foreach (var feature in new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS })
+				features.Add(new JObject { ["id"] = feature.FeatureId, ["enabled"] = true });
+			Game.Server.Player["scenes"][0]["mastery"] = 1;
+			Game.Server.Friends["200"] = new JObject { ["badges"] = 3 };
 			Game.Boot();
-			Assert.True(Game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "playButton")));
-			Game.Press("playButton");
-			Assert.True(Game.RunUntil(() => Game.SceneLoaded("AdvSceneCliffhanger") && PPContext.Root.Get<IGameStateService>().GameData != null));
-			PPAdapters.SceneManager.LoadScene<PearlsPeril.Island.IslandRoot>(false);
-			Assert.True(Game.RunUntil(() => Game.SceneLoaded("IslandIso") && Game.SceneLoaded("IslandUI")));
-			var features = PPContext.Root.Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Config.FeaturesConfig>();
-			features.AddRange(new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS }.Select(f => new PearlsPeril.Config.FeatureConfigEntry { id = f.FeatureId, enabled = true }));
-			Facebook.Unity.FB.StandIn.SignIn(PPContext.Root.Get<IPlayerPrefsService>().Auth.userId, "Ann Lee", "token1", "[]");
-			var setup = PPContext.Root.Get<FacebookService>().FacebookUserSetup();
-			Assert.True(Game.RunUntil(() => setup.Completed));
-			PPContext.Root.Get<AdventureClubsService>().Init();
-			PPContext.Root.Get<AdventureClubsRequestService>().Init();
+			Assert.True(Game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
+			Facebook.Unity.FB.StandIn.SignIn("100", "Ann Lee", "token1", "[" + Friend + "]");
+			Game.Press("facebookButton");
+			PearlsPeril.Island.IslandRoot island = null;
+			Assert.True(Game.RunUntil(() => (island = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && island.onFinishedLoading.WasDispatched));
 			Assert.True(Game.RunUntil(() => Game.Server.SocketOpens == 1));
 		}
 
@@ -55,7 +56,6 @@ namespace PearlsPeril.Tests
 		public SocialJobsTests(SocialIslandGame social)
 		{
 			game = social.Game;
-			HandInCrests();
 			// What these scenes' files hold under their roots.
 			foreach (string scene in ScenesHandedIn.Take(7))
 				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root => Fill(root.GetComponents<MonoBehaviour>().First(), 0);
@@ -138,18 +138,6 @@ namespace PearlsPeril.Tests
 			((GameObject)Field(plaque, "progressBarGroup")).AddComponent<CanvasGroup>();
 			((GameObject)Field(plaque, "checkmark")).AddComponent<UnityEngine.UI.Image>();
 			return plaque.gameObject;
-		}
-
-		// The crest and Facebook picture sprite libraries, prefabs under Resources/SpriteLibraries that hold art (not shipped).
-		static void HandInCrests()
-		{
-			var libraries = (System.Collections.IDictionary)Field(Get<Alsanor.UguiExtensions.SpriteLibrary.ISpriteLibraryService>(), "libraries");
-			foreach (var id in new[] { Alsanor.UguiExtensions.SpriteLibrary.SpriteLibraryId.AdventureClubCrests, Alsanor.UguiExtensions.SpriteLibrary.SpriteLibraryId.FacebookPictures })
-				if (!libraries.Contains(id))
-				{
-					libraries[id] = new GameObject(id.ToString()).AddComponent<Alsanor.UguiExtensions.SpriteLibrary.SpriteLibrary>();
-					UnityEngine.Object.DontDestroyOnLoad(((Component)libraries[id]).gameObject);
-				}
 		}
 
 		// The scenes whose content these tests hand in: first those that only need their scene fields filled.
@@ -430,7 +418,6 @@ namespace PearlsPeril.Tests
 
 			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
 			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("LoaderSceneUI")));
-			HandInCrests();
 			LeaveClub();
 		}
 
@@ -507,7 +494,6 @@ namespace PearlsPeril.Tests
 
 			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
 			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("LoaderSceneUI")));
-			HandInCrests();
 			UnityEngine.Object.Destroy(trigger.gameObject);
 		}
 

@@ -44,6 +44,7 @@ namespace PearlsPeril.Island
             // then unblocks.
             triggerManager.triggersFinished.AddListenerOnce(HandlePopupTriggerSignals);
             islandUIView.BlockInteraction(false);
+            sessionService.IslandVisits++;
 
             // Sidebar buttons are set up at once; the sale and season art loads asynchronously
             // afterwards.
