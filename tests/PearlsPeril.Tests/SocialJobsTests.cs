@@ -24,6 +24,9 @@ namespace PearlsPeril.Tests
 
 		public readonly GameRun Game = new GameRun();
 
+		// The host's scene content, which goes back as it was once these tests have handed in theirs.
+		readonly Dictionary<string, Action<Transform>> sceneContent = new Dictionary<string, Action<Transform>>(UnityEngine.SceneManagement.SceneManager.SceneContent);
+
 		public SocialIslandGame()
 		{
 			var features = (JArray)Game.Server.Config["features"]["standard"];
@@ -43,8 +46,9 @@ namespace PearlsPeril.Tests
 		public void Dispose()
 		{
 			Facebook.Unity.FB.StandIn.SignOut();
-			foreach (string scene in SocialJobsTests.ScenesHandedIn)
-				UnityEngine.SceneManagement.SceneManager.SceneContent.Remove(scene);
+			UnityEngine.SceneManagement.SceneManager.SceneContent.Clear();
+			foreach (var content in sceneContent)
+				UnityEngine.SceneManagement.SceneManager.SceneContent[content.Key] = content.Value;
 			Game.Dispose();
 		}
 	}
@@ -56,8 +60,9 @@ namespace PearlsPeril.Tests
 		public SocialJobsTests(SocialIslandGame social)
 		{
 			game = social.Game;
+			Engine.Logged += (m, t) => { if (t != LogType.Log) System.IO.File.AppendAllText("/tmp/social.log", t + ": " + m + "\n"); };
 			// What these scenes' files hold under their roots.
-			foreach (string scene in ScenesHandedIn.Take(7))
+			foreach (string scene in PlainScenes)
 				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root => Fill(root.GetComponents<MonoBehaviour>().First(), 0);
 			UnityEngine.SceneManagement.SceneManager.SceneContent["TournamentUI"] = root =>
 			{
@@ -140,8 +145,8 @@ namespace PearlsPeril.Tests
 			return plaque.gameObject;
 		}
 
-		// The scenes whose content these tests hand in: first those that only need their scene fields filled.
-		internal static readonly string[] ScenesHandedIn = { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "CollectionsUnlockUI", "CollectionsUI", "CollectionsIntro", "TournamentUI", "TutorialOverlay", "SimpleTutorialOverlay", "AdventureClubsUI", "TournamentHOSceneGame", "01-01-01", "TournamentHOSceneUI", "HOSceneLoading", "TapToStartPopup", "HOScenePauseUI", "HOSceneScoreUI", "HOSceneEndScoreUI" };
+		// The scenes whose content only needs their scene fields filled.
+		static readonly string[] PlainScenes = { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "CollectionsUnlockUI", "CollectionsUI", "CollectionsIntro" };
 
 		static T Get<T>() => PPContext.Root.Get<T>();
 
@@ -189,6 +194,9 @@ namespace PearlsPeril.Tests
 						continue;
 					if (field.GetValue(component) is Component existing && existing && existing.transform.parent == component.transform && depth <= 6 && !(existing is Transform))
 						Fill(existing, depth + 1);
+					// A club's crest prefab holds its crest view.
+					if (field.Name == "crestPrefab" && field.GetValue(component) is GameObject crest && !crest.GetComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsCrestView>())
+						Fill(crest.AddComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsCrestView>(), depth + 1);
 					if (field.GetValue(component) != null)
 						continue;
 					Type type = field.FieldType;
@@ -217,7 +225,11 @@ namespace PearlsPeril.Tests
 					else
 						child.transform.SetParent(component.transform, false);
 					if (type == typeof(GameObject))
+					{
 						field.SetValue(component, child);
+						if (field.Name == "crestPrefab")
+							Fill(child.AddComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsCrestView>(), depth + 1);
+					}
 					else if (typeof(Transform).IsAssignableFrom(type))
 						field.SetValue(component, child.transform);
 					else
@@ -354,10 +366,15 @@ namespace PearlsPeril.Tests
 		static void Set(object owner, string name, object value) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
 
 		// The clubs screen as its scene holds it: a tab per kind in the tab bar, each with the content it shows (the quest
-		// tab the team quest screen), and the landing page with its view.
+		// tab the team quest screen, the club's tab its profile with its member list, the community its list of clubs, the
+		// chat its view, the new club its form), and the landing page with its view.
 		void HandInClubsScreen()
 		{
-			var quest = OpenQuestScreenPrefab();
+			var contents = new Dictionary<PearlsPeril.AdventureClubs.Components.AdventureClubTabType, GameObject>
+			{
+				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest] = OpenQuestScreenPrefab().gameObject,
+				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub] = ClubProfilePrefab().gameObject,
+			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["AdventureClubsUI"] = root =>
 			{
 				var clubsRoot = root.GetComponent<AdventureClubsUIRoot>();
@@ -373,14 +390,106 @@ namespace PearlsPeril.Tests
 					Fill(tab, 2);
 					Set(tab, "tabType", type);
 					((UnityEngine.UI.Toggle)Field(tab, "toggle")).group = group;
-					var content = type == PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest ? quest.gameObject : new GameObject(type + "Content", typeof(RectTransform));
-					content.transform.SetParent(quest.transform.parent, false);
-					Set(tab, "contentPrefab", content);
+					Set(tab, "contentPrefab", contents.TryGetValue(type, out var content) ? content : Prefab<RectTransform>().gameObject);
 				}
 				var landing = (GameObject)Field(clubsRoot, "landingPage");
 				Fill(landing.AddComponent<PearlsPeril.AdventureClubs.Scripts.LandingPage.AdventureClubsLandingPageView>(), 1);
 				Fill((Component)Field(clubsRoot, "inboxButton"), 1);
 			};
+		}
+
+		// A club's profile as its prefab holds it: its member table with the member row prefab.
+		static PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView ClubProfilePrefab()
+		{
+			var profile = Prefab<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>();
+			SceneFiles.Scrolling((Component)Field(profile, "tableView"));
+			return profile;
+		}
+
+		[Fact]
+		public void C1_PushesOnTheIslandKeepTheOwnClubsNoticesAckTheOthersAndMarkTheUnreadChatOnTheClubsScreen()
+		{
+			int club = CreateClub("Pushers");
+			var acks = new List<string>();
+			game.Server.SocketReceived += acks.Add;
+			game.Server.Push("{ notifications: { n1: { family_id: 99, type: 'family_new_challenge' }, n2: { family_id: " + club + ", type: 'family_unread_chat_messages' }, n3: { family_id: " + club + ", type: 'family_task_completed' } } }");
+			Assert.True(game.RunUntil(() => acks.Count == 1));
+			game.Server.SocketReceived -= acks.Add;
+			Assert.Equal(new[] { "n1" }, JObject.Parse(acks[0])["request_ids"].Values<string>());
+			Assert.Equal(new[] { "n2", "n3" }, Get<AdventureClubsRequestService>().AdventureClubNotifications.Select(n => n.notificationId));
+
+			Get<IGameStateService>().GameData.adventure_clubs.unlock_tutorial_completed_at = 1;
+			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
+			HandInClubsScreen();
+			PlayFirstChapter();
+			Click((Component)Field(ClubsBuilding(), "featureIsoButton"));
+			var clubsScreen = Shown<AdventureClubsUIRoot>();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest, Field(clubsScreen.TabNavigation, "activeTab"));
+			var tabs = clubsScreen.TabNavigation.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>(true);
+			Assert.Equal(new[] { "Chat" }, tabs.Where(t => ((GameObject)Field(t, "notification")).activeSelf).Select(t => t.TabType.ToString()));
+
+			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("LoaderSceneUI")));
+			LeaveClub();
+		}
+
+		// The clubs screen opened from its building on the island, with the unlock tutorial seen and the team quest introduced.
+		AdventureClubsUIRoot OpenClubsScreen()
+		{
+			Get<IGameStateService>().GameData.adventure_clubs.unlock_tutorial_completed_at = 1;
+			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
+			HandInClubsScreen();
+			PlayFirstChapter();
+			Click((Component)Field(ClubsBuilding(), "featureIsoButton"));
+			return Shown<AdventureClubsUIRoot>();
+		}
+
+		void BackToIsland(Component screen)
+		{
+			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded(screen.gameObject.scene.name) && game.SceneLoaded("LoaderSceneUI")));
+		}
+
+		[Fact]
+		public void C8_InvitesPushedOnTheIslandShowInTheInboxOncePerClubAndAcceptingOneMakesItThePlayersClub()
+		{
+			if (Get<AdventureClubsService>().HasClub)
+				LeaveClub();
+			foreach (var (id, club) in new[] { ("i1", 7), ("i2", 7), ("i3", 5) })
+				game.Server.ClubRequests.Add(JObject.Parse($"{{ request_id: '{id}', club_id: {club}, club_name: 'Club {club}', sender_id: '200', type: 'club_invite' }}"));
+			game.Server.Push("{ user: 'changed' }");
+			Assert.True(game.RunUntil(() => Get<AdventureClubsRequestService>().AdventureClubRequests.Count == 2));
+			Screen("AdventureClubsInboxUI", 0, fill: Fill, after: root => Set(root.GetComponent<AdventureClubsInboxUIRoot>(), "requestCellPrefab", Prefab<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell>()));
+			Screen("AdventureClubsRequestDialoguePopupUI", 0, fill: Fill, after: root => Set(root.GetComponent<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot>(), "prefabSpinner", Prefab<RectTransform>().gameObject));
+
+			var clubsScreen = OpenClubsScreen();
+			var landing = (GameObject)Field(clubsScreen, "landingPage");
+			Assert.True(game.RunUntil(() => landing.activeSelf));
+			((UnityEngine.UI.Button)Field(landing.GetComponent<PearlsPeril.AdventureClubs.Scripts.LandingPage.AdventureClubsLandingPageView>(), "okButton")).onClick.Invoke();
+			var inboxButton = (PearlsPeril.AdventureClubs.Inbox.AdventureClubsInboxButton)Field(clubsScreen, "inboxButton");
+			Assert.True(game.RunUntil(() => inboxButton.gameObject.activeSelf));
+			Assert.Equal("2", ((TMPro.TextMeshProUGUI)Field(inboxButton, "counterLabel")).text);
+			((UnityEngine.UI.Button)Field(inboxButton, "button")).onClick.Invoke();
+			var inbox = Shown<AdventureClubsInboxUIRoot>();
+			var table = (Alsanor.UI.TableView)Field(inbox, "tableView");
+			PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell[] rows = null;
+			Assert.True(game.RunUntil(() => (rows = table.GetComponentsInChildren<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell>()).Length == 2));
+			Assert.Equal(new[] { "Club 7", "Club 5" }, rows.Select(r => ((UnityEngine.UI.Text)Field(r, "headlineLabel")).text));
+
+			((UnityEngine.UI.Button)Field(rows[0], "acceptButton")).onClick.Invoke();
+			var dialogue = Shown<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot>();
+			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(dialogue, "confirmationButton")).gameObject.activeSelf));
+			Assert.Equal(7, Get<AdventureClubsService>().MyClubId);
+			Assert.Equal(7, (int)game.Server.Player["adventure_clubs"]["club_id"]);
+			dialogue.CloseView();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsInboxUI")));
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub, Field(clubsScreen.TabNavigation, "activeTab"));
+
+			BackToIsland(clubsScreen);
+			game.Server.ClubRequests.Clear();
+			game.Server.Player["adventure_clubs"]["club_id"] = null;
+			Get<AdventureClubsService>().MyClubId = 0;
 		}
 
 		[Fact]
@@ -608,12 +717,12 @@ namespace PearlsPeril.Tests
 		}
 
 		// A screen's scene: its root with the scene fields filled to the given depth.
-		static void Screen(string scene, int depth, Action<Transform> more = null, Action<Transform> after = null)
+		static void Screen(string scene, int depth, Action<Transform> more = null, Action<Transform> after = null, Action<Component, int> fill = null)
 		{
 			UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root =>
 			{
 				more?.Invoke(root);
-				SceneFiles.Fill(root.GetComponents<MonoBehaviour>()[0], depth);
+				(fill ?? ((c, d) => SceneFiles.Fill(c, d)))(root.GetComponents<MonoBehaviour>()[0], depth);
 				foreach (var table in root.GetComponentsInChildren<Alsanor.UI.TableView>(true).Where(t => !t.GetComponent<UnityEngine.UI.ScrollRect>()?.content))
 					SceneFiles.Scrolling(table);
 				after?.Invoke(root);
