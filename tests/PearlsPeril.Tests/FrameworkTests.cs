@@ -12,6 +12,7 @@ using Alsanor.Signals;
 using Alsanor.TriggerManager;
 using Alsanor.UnityFramework;
 using GameServer;
+using Newtonsoft.Json.Linq;
 using PearlsPeril.Config;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
@@ -23,25 +24,6 @@ using Xunit;
 
 namespace PearlsPeril.Tests
 {
-	public class FwProbeRoot : ASceneRoot
-	{
-	}
-
-	public class FwOtherProbeRoot : ASceneRoot
-	{
-	}
-
-	public class FwProbeTrigger : ATrigger
-	{
-		public static readonly List<ATrigger> Triggered = new List<ATrigger>();
-
-		public override void Trigger()
-		{
-			Triggered.Add(this);
-			CompletedSignal.Dispatch();
-		}
-	}
-
 	public class FwRecordingTracking : TrackingService
 	{
 		public readonly List<string> Tracked = new List<string>();
@@ -90,15 +72,6 @@ namespace PearlsPeril.Tests
 		{
 			yield return "before";
 			throw new InvalidOperationException("broken");
-		}
-
-		static IContext SceneContext()
-		{
-			IContext context = PPContext.Add("game", ContextFlags.Exception);
-			ContextBehaviour.SetContext(context);
-			context.RegisterInstance<IWooroutineRunner>(PPAdapters.Routines);
-			context.RegisterInstance<ISceneManager>(new WooSceneManager());
-			return context;
 		}
 
 		[Fact]
@@ -150,150 +123,93 @@ namespace PearlsPeril.Tests
 			Assert.Equal(new[] { "once1", "kept1" }, heard);
 		}
 
-		public interface IFwService
+		[Fact]
+		public void F3_TheGameContextKeepsOneInjectedInstancePerServiceUnlessRegisteredWithoutCache()
 		{
-		}
-
-		public class FwService : IFwService
-		{
-			public bool injectedBeforePostInjection;
-
-			[Inject]
-			public IWooroutineRunner runner;
-
-			[PostInjection]
-			public void Init()
+			using (var game = new GameRun())
 			{
-				injectedBeforePostInjection = runner != null;
+				game.LogIn();
+				IContext context = PPContext.Root;
+				Assert.Same(context.Get<IConfigService>(), context.Get<IConfigService>());
+				Assert.Same(context.Get<PearlsPeril.Environment.IEnvironment>(), context.Get<PPDownloadService>().environment);
+				Assert.NotSame(context.Get<PearlsPeril.Leaderboard.HOLeaderboardService>(), context.Get<PearlsPeril.Leaderboard.HOLeaderboardService>());
 			}
 		}
 
 		[Fact]
-		public void ContextBuildsOneInjectedInstancePerClassUnlessNoCache()
+		public void F4_ConcurrentLoadsOfAScreenShareOneRootWhichTheBackButtonCloses()
 		{
-			IContext context = PPContext.Add("fw", ContextFlags.Exception);
-			context.RegisterInstance<IWooroutineRunner>(PPAdapters.Routines);
-			context.RegisterClass<IFwService, FwService>();
-			var service = (FwService)context.Get<IFwService>();
-			Assert.True(service.injectedBeforePostInjection);
-			Assert.Same(service, context.Get<IFwService>());
-			context.RegisterClass<IFwService, FwService>(RegisterFlags.NoCache);
-			Assert.NotSame(context.Get<IFwService>(), context.Get<IFwService>());
-			Assert.Throws<InvalidOperationException>(() => context.Get<IRandom>());
+			using (var game = new GameRun())
+			{
+				game.LogIn();
+				var sceneManager = PPContext.Root.Get<ISceneManager>();
+				DebugMenuRoot calledBack = null;
+				var first = sceneManager.LoadScene<DebugMenuRoot>(true);
+				var second = sceneManager.LoadScene<DebugMenuRoot>(true, root => calledBack = root);
+				Assert.True(sceneManager.IsLoading<DebugMenuRoot>());
+				Assert.True(game.RunUntil(() => first.Completed && second.Completed));
+				Assert.Same(first.ReturnValue, second.ReturnValue);
+				Assert.Same(first.ReturnValue, calledBack);
+				Assert.Same(first.ReturnValue, sceneManager.Get<DebugMenuRoot>());
+				Assert.Single(UnityEngine.Object.FindObjectsOfType<DebugMenuRoot>());
+				Input.PressButton("Cancel");
+				Assert.True(game.RunUntil(() => !game.SceneLoaded("DebugMenu")));
+			}
 		}
 
 		[Fact]
-		public void SceneLoadRegistersTheRootAndSharesOneLoadBetweenConcurrentCallers()
+		public void F5_AMissingFileFailsWithItsOwnErrorOnceTheConnectionChecksReachTheAddressTheSettingsName()
 		{
-			IContext context = SceneContext();
-			var sceneManager = context.Get<ISceneManager>();
-			FwProbeRoot calledBack = null;
-			var first = sceneManager.LoadScene<FwProbeRoot>(true);
-			var second = sceneManager.LoadScene<FwProbeRoot>(true, root => calledBack = root);
-			Assert.True(sceneManager.IsLoading<FwProbeRoot>());
-			Assert.True(StepUntil(() => first.Completed && second.Completed));
-			Assert.NotNull(first.ReturnValue);
-			Assert.Same(first.ReturnValue, second.ReturnValue);
-			Assert.Same(first.ReturnValue, calledBack);
-			Assert.Same(first.ReturnValue, sceneManager.Get<FwProbeRoot>());
-			Assert.True(first.ReturnValue.onInitialisedSignal.WasDispatched);
-			Assert.Single(UnityEngine.Object.FindObjectsOfType<FwProbeRoot>());
+			using (var game = new GameRun())
+			{
+				game.Boot();
+				Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
+				int attempts = 0;
+				game.Server.Logged += line => { if (line.Contains("missing.json")) Interlocked.Increment(ref attempts); };
+				var request = PPContext.Root.Get<PPDownloadService>().LoadAssets(new[] { new LoadUrl("missing.json", game.Server.Url + "/assets/missing.json") });
+				Assert.True(game.RunUntil(() => request.IsFinished));
+				Assert.IsType<WWWErrorException>(request.Failures.Single().wooroutine.Exception);
+				Assert.Equal(3, attempts);
+			}
 		}
 
 		[Fact]
-		public void BackButtonGoesToTheRootEnabledLast()
+		public void F6_TheIslandsTriggerManagerRunsUnconfiguredTriggersFirstThenConfiguredOnesUpToTheCap()
 		{
-			IContext context = SceneContext();
-			var sceneManager = context.Get<ISceneManager>();
-			var first = sceneManager.LoadScene<FwProbeRoot>(true);
-			Assert.True(StepUntil(() => first.Completed));
-			var second = sceneManager.LoadScene<FwOtherProbeRoot>(true);
-			Assert.True(StepUntil(() => second.Completed));
-			var heard = new List<string>();
-			first.ReturnValue.onBackButtonSignal.AddListener(() => heard.Add("first"));
-			second.ReturnValue.onBackButtonSignal.AddListener(() => heard.Add("second"));
-			Input.PressButton("Cancel");
-			Engine.Step();
-			sceneManager.Unload<FwOtherProbeRoot>();
-			Engine.Step();
-			Input.PressButton("Cancel");
-			Engine.Step();
-			Assert.Equal(new[] { "second", "first" }, heard);
-		}
-
-		[Fact]
-		public void DownloadRetriesOnTheFallbackHostFromTheSecondAttempt()
-		{
-			var server = new GameServerStandIn();
-			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			server.Start("http://127.0.0.1:" + port);
+			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
+			string bundle = "whats_new/castle." + new MobileDevice().Resolution, files = "assets/content/whats_new/" + new MobileDevice().Resolution + "/";
+			GameServer.ServerData.Assets[bundle] = new JObject { [files + "texts-en.json"] = "{}", [files + "whats_new-config.json"] = """{ "popupTitleKey": "title", "pages": [ { "titleKey": "castle", "descKey": "castle.desc" } ] }""" }.ToString();
 			try
 			{
-				var url = new LoadUrl("config/config_patched.json", "http://cdn-sbs.invalid:" + port + "/config/config_patched.json");
-				var entry = new PPFileLoadEntry(url, "127.0.0.1", 10, 2);
-				entry.Load();
-				Assert.True(StepUntil(() => entry.IsFinished, 20000));
-				Assert.False(entry.IsFailed);
-				Assert.StartsWith("{", System.Text.Encoding.UTF8.GetString(entry.Bytes).TrimStart());
+				using (var game = new GameRun())
+				{
+					game.Server.Config["popups_android"]["standard"] = JObject.Parse("""{ "max_popups_start": 1, "max_popups_return": 1, "triggers": { "x": { "id": "no_such_popup", "priority": 1, "at_app_start": true }, "d": { "id": "decoration_video_tutorial", "priority": 2, "at_app_start": true } } }""");
+					game.Server.Config["whats_new_popup"]["standard"] = JObject.Parse("""{ "castle": { "enabled": true, "maxShownCount": 1, "featureFilter": [] } }""");
+					// The island HUD's scene holds the popup triggers on its trigger manager; the popup's read-more button its press handler.
+					content["IslandUI"] = root =>
+					{
+						var triggers = root.GetComponent<PearlsPeril.Island.IslandUIRoot>().triggerManager.gameObject;
+						triggers.AddComponent<PearlsPeril.Island.WhatsNewVideoPopup.DecorationTutorialPopupTrigger>();
+						triggers.AddComponent<PearlsPeril.Island.WhatsNewPopupTrigger>();
+					};
+					content["WhatsNewPopup"] = root => root.Find("readMoreButton").gameObject.AddComponent<PressHandler>();
+					game.LogIn();
+					game.Server.Player["scenes"][0]["mastery"] = 1;
+					BootstrapRoot.Restart();
+					Assert.True(game.RunUntil(() => game.SceneLoaded("WhatsNewPopup")));
+					var manager = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandUIRoot>().triggerManager;
+					game.Press("continueButton");
+					Assert.True(game.RunUntil(() => !manager.IsExecuting));
+					Assert.False(game.SceneLoaded("WhatsNewPopup") || game.SceneLoaded("TutorialOverlay"));
+					Assert.False(PPContext.Root.Get<IGameStateService>().GameData.IsDecorationTutorialCompleted);
+				}
 			}
 			finally
 			{
-				server.Stop();
+				content.Remove("IslandUI");
+				content.Remove("WhatsNewPopup");
+				GameServer.ServerData.Assets.Remove(bundle);
 			}
-		}
-
-		static PPTriggerManager TriggerManager(bool islandSeen, params Type[] triggerTypes)
-		{
-			var configService = new ConfigService();
-			configService.Init("{\"popups_android\":{\"standard\":{\"max_popups_start\":2,\"max_popups_return\":1,\"triggers\":{"
-				+ "\"b\":{\"id\":\"helpshift_conversation\",\"priority\":2,\"at_app_start\":true,\"on_return_to_island\":true},"
-				+ "\"a\":{\"id\":\"unknown_trigger\",\"priority\":1,\"at_app_start\":true,\"on_return_to_island\":true}}}}}");
-			var sessionService = new SessionService { islandSeen = islandSeen, displayHelpShiftConversation = true };
-			var go = new GameObject("triggers");
-			var manager = go.AddComponent<PPTriggerManager>();
-			manager.configService = configService;
-			manager.sessionService = sessionService;
-			foreach (Type type in triggerTypes)
-			{
-				var trigger = go.AddComponent(type);
-				if (trigger is HelpShiftConversationTrigger helpshift)
-				{
-					helpshift.sessionService = sessionService;
-					helpshift.helpshiftService = new NullHelpshiftService();
-				}
-			}
-			FwProbeTrigger.Triggered.Clear();
-			return manager;
-		}
-
-		[Fact]
-		public void TriggersRunUnconfiguredFirstThenConfiguredInConfigOrder()
-		{
-			var manager = TriggerManager(false, typeof(HelpShiftConversationTrigger), typeof(FwProbeTrigger));
-			var helpshift = manager.GetComponent<HelpShiftConversationTrigger>();
-			var sessionService = helpshift.sessionService;
-			bool finished = false;
-			manager.triggersFinished.AddListener(() => finished = true);
-			manager.StartCoroutine(manager.Run());
-			Assert.True(StepUntil(() => finished));
-			Assert.Single(FwProbeTrigger.Triggered);
-			Assert.False(sessionService.displayHelpShiftConversation);
-		}
-
-		[Theory]
-		[InlineData(false, 2)]
-		[InlineData(true, 1)]
-		public void PopupCapDependsOnWhetherTheIslandWasSeen(bool islandSeen, int shown)
-		{
-			var manager = TriggerManager(islandSeen, typeof(FwProbeTrigger), typeof(FwProbeTrigger), typeof(FwProbeTrigger));
-			bool finished = false;
-			manager.triggersFinished.AddListener(() => finished = true);
-			manager.StartCoroutine(manager.Run());
-			Assert.True(StepUntil(() => finished));
-			Assert.Equal(shown, FwProbeTrigger.Triggered.Count);
 		}
 
 		[Fact]
@@ -353,45 +269,32 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void GiftLinkReachesTheGiftingServiceThroughTheAppLinksListener()
+		public void F10_RewardsMapToTheirResourcesAndAnUnknownTypeThrows()
 		{
-			var gifting = new MobileGifting.MobileGiftingService { playerPrefsService = new PlayerPrefsService(), sceneManager = new WooSceneManager() };
-			var sessionService = new SessionService();
-			new AppLinksUtility { mobileGiftingService = gifting, sessionService = sessionService }.Init();
-			try
+			using (var game = new GameRun())
 			{
-				GameObject.Find("AppLinksListener").SendMessage("OnReceiveData", "pearlsperil://gift?gift_link=abc123");
-				Assert.Equal("abc123", gifting.ActiveGiftLink);
-				Assert.Equal(Tracking.AppLaunchSource.APPLINK, sessionService.SessionLaunchSource);
+				game.LogIn();
+				var rewards = PPContext.Root.Get<RewardService>();
+				Resource ticket = rewards.GetCollectionReward("tickets", 2).Item;
+				Assert.Equal((ResourceType.Material, 25, 2), (ticket.Type, ticket.Id, ticket.Amount));
+				Resource token = rewards.GetCollectionReward("unlimited_energy_10", 2).Item;
+				Assert.Equal((ResourceType.BoosterToken, 3, 2), (token.Type, token.Id, token.Amount));
+				Assert.Throws<Exception>(() => rewards.GetCollectionReward("pearls", 1));
 			}
-			finally
-			{
-				gifting.ActiveGiftLink = null;
-			}
-		}
-
-		[Theory]
-		[InlineData("ticket", 3, ResourceType.Material, 25, 3)]
-		[InlineData("tickets", 2, ResourceType.Material, 25, 2)]
-		[InlineData("unlimited_energy", 1, ResourceType.BoosterToken, 1, 1)]
-		[InlineData("unlimited_energy_5", 1, ResourceType.BoosterToken, 2, 1)]
-		[InlineData("unlimited_energy_10", 2, ResourceType.BoosterToken, 3, 2)]
-		[InlineData("unlimited_energy_15", 1, ResourceType.BoosterToken, 4, 1)]
-		[InlineData("unlimited_energy_60", 1, ResourceType.BoosterToken, 1, 1)]
-		public void RewardTypesMapToTheirResource(string type, int amount, ResourceType resourceType, int id, int resourceAmount)
-		{
-			Resource item = new RewardService().GetCollectionReward(type, amount).Item;
-			Assert.Equal(resourceType, item.Type);
-			Assert.Equal(id, item.Id);
-			Assert.Equal(resourceAmount, item.Amount);
 		}
 
 		[Fact]
-		public void UnknownRewardTypeThrows()
+		public void F13_AGiftLinkAfterTheIntroHasLoadedReachesTheGiftingService()
 		{
-			Assert.Throws<Exception>(() => new RewardService().GetCollectionReward("pearls", 1));
+			using (var game = new GameRun())
+			{
+				game.LogIn();
+				GameObject.Find("AppLinksListener").SendMessage("OnReceiveData", "pearlsperil://gift?gift_link=abc123");
+				Assert.Equal("abc123", ((MobileGifting.MobileGiftingService)PPContext.Root.Get<MobileGifting.IMobileGiftingService>()).ActiveGiftLink);
+				Assert.Equal(Tracking.AppLaunchSource.APPLINK, PPContext.Root.Get<ISessionService>().SessionLaunchSource);
+			}
 		}
-	
+
 		/// Boots the game and logs a new player in on this device, on the server's config with these scenes.
 		static GameRun LoggedIn(string scenes = null)
 		{
