@@ -9,7 +9,6 @@ using System.Net.Sockets;
 using Alsanor.MinMVC;
 using Newtonsoft.Json.Linq;
 using PearlsPeril.Backend;
-using PearlsPeril.Bootstrap;
 using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
 using PearlsPeril.Island;
