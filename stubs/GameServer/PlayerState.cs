@@ -94,7 +94,11 @@ namespace GameServer
 					return Ok;
 				case "iso/upgrade":
 					var upgrading = ItemAt(d);
-					upgrading["finished_at"] = Now + ((int?)ItemConfig(upgrading["type_id"])?["complete_timer"] ?? 0) / 1000;
+					var upgradingConfig = ItemConfig(upgrading["type_id"]);
+					upgrading["finished_at"] = Now + ((int?)upgradingConfig?["complete_timer"] ?? 0) / 1000;
+					// The game pays the next level's materials (those it was short of, it bought first).
+					foreach (JObject cost in upgradingConfig?["level"]?.ElementAtOrDefault(System.Math.Max((int)upgrading["level"] + 1, 0))?["costs"] ?? new JArray())
+						foreach (var material in cost.Properties()) AddMaterial(int.Parse(material.Name), -(int)material.Value);
 					return Ok;
 				case "iso/finish":
 				case "iso/instant_finish":

@@ -775,7 +775,7 @@ namespace PearlsPeril.Tests
 				Tap(game, 5, 1);
 				Assert.Equal(1, bakery.Level);
 				AssertBothHave(game, 1000, 20, 15);
-				Assert.True(game.RunUntil(() => (int)game.Server.Player["iso_items"][0]["level"] == 1));
+				Assert.True(game.RunUntil(() => (int)game.Server.Player["iso_items"][0]["level"] == 1 && (int)game.Server.Player["inventory"][0]["amount"] == 0));
 			}
 		}
 
