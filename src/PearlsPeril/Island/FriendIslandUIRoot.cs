@@ -80,7 +80,7 @@ namespace PearlsPeril.Island
 			Alsanor.Coroutines.Wooroutine<FriendsVisitingAnimationRoot> friendVisitAnimationWoo = sceneManager.LoadScene<FriendsVisitingAnimationRoot>(true, root =>
 			{
 				root.startingVisit = false;
-			}, true);
+			}, false);
 			yield return friendVisitAnimationWoo;
 			FriendsVisitingAnimationRoot friendVisitAnimationRoot = friendVisitAnimationWoo.ReturnValue;
 

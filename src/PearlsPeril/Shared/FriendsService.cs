@@ -456,7 +456,7 @@ namespace PearlsPeril.Shared
 
 			var friendVisitAnimationWoo = sceneManager.LoadScene<FriendsVisitingAnimationRoot>(true, l => {
 				l.startingVisit = true;
-			});
+			}, false);
 
 			yield return friendVisitAnimationWoo;
 
