@@ -90,7 +90,7 @@ namespace GameServer
 			"energy_products": { "standard": { "regular": [ { "id": 2, "cost": { "currency": "cash", "amount": 5 }, "reward": { "currency": "energy", "amount": 50 } } ], "two_for_one": [], "free": [], "unlimited": [ { "id": 2, "cost": { "currency": "cash", "amount": 3 }, "duration": 300 } ], "video": [] } },
 			"shops": { "standard": { "energy": { "standard_offer": [ { "product": "regular", "id": 2 }, { "product": "unlimited", "id": 2 } ] } } },
 			"xpromos": { "standard": {} },
-			"daily_deal_offers": { "standard": [] },
+			"daily_deal_offers": { "standard": [ { "offer_id": 1, "bundle_id": "coins_1", "bonus_type": "cash", "bonus_subtype": "cash", "bonus_amount": 5 } ] },
 			"buyer_segmentation": { "standard": { "big_spender": { "min_money_spent": 50 }, "vip": { "min_money_spent": 200 } } }
 		}
 		""";
