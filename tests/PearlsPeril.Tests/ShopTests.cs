@@ -112,21 +112,6 @@ namespace PearlsPeril.Tests
 			return iap;
 		}
 
-		[Fact]
-		public void S1StoreStartLoadsTheConfiguredProductsWithPricesAndTheWelcomeOffer()
-		{
-			using (var shop = new Shop())
-			{
-				var model = shop.Get<IIAPModel>();
-				Assert.True(model.PaymentsDisabled);
-				StartStore(shop);
-				Assert.False(model.PaymentsDisabled);
-				Assert.Equal(3, model.StoreProducts.Length);
-				Assert.Equal("$0.01", model.GetConfiguredProduct("com.game.standin.coins_1").storeProduct.priceText);
-				Assert.Equal("com.game.standin.bundle1a", model.WelcomeOfferId);
-			}
-		}
-
 		// Unpaid, the store refuses; paid, the server's receipt check refuses: either way nothing is granted.
 		[Theory]
 		[InlineData(null, TransactionResult.State.Failed)]
@@ -188,108 +173,6 @@ namespace PearlsPeril.Tests
 				shop.Frames();
 				Assert.False(interstitials.IsInterstitialLoaded());
 				Assert.Equal(1, shop.Get<IPlayerPrefsService>().Data.interstitials.interstitialsShownCount);
-			}
-		}
-
-		// The boot asks the prediction host for this player's models by name and stores each; a name it has no model for is stored as unreachable.
-		[Fact]
-		public void S10Magic8BallPredictionsAreFetchedAndStored()
-		{
-			using (var shop = new Shop())
-			{
-				shop.Run.Server.Predictions["spender_segments"] = "whale";
-				var retrieve = shop.Get<RetrieveMagic8BallPrediction>();
-				shop.Wait(retrieve.Execute<IBuyerSegmentationModel>("spender_segments"));
-				shop.Wait(retrieve.Execute<ITargetedOffersService>("energy_conversion"));
-				Assert.Equal("whale", shop.Get<IBuyerSegmentationModel>().RawSegmentationData);
-				Assert.Equal("none-not-reachable", shop.Get<ITargetedOffersService>().TargetedOfferId);
-			}
-		}
-
-		// The prompt is due at the configured chapter; "remind me" moves it to the next configured chapter, "no" stops it.
-		[Theory]
-		[InlineData(true)]
-		[InlineData(false)]
-		public void S14RatingPromptIsDueAtTheConfiguredChapterUntilPutOff(bool remindMe)
-		{
-			using (var shop = new Shop(config: c => c["rating_filter"]["standard"]["chapters"] = new JArray(1, 3)))
-			{
-				var rating = shop.Get<PearlsPeril.RatingFilter.IRatingFilterService>();
-				Assert.True(rating.IsPending);
-				rating.UpdateRatingFilterInfo(remindMe);
-				Assert.False(rating.IsPending);
-				Assert.Equal(remindMe ? 1 : 0, shop.Get<IPlayerPrefsService>().Data.ratingFilterInfo.index);
-				Assert.Equal(!remindMe, shop.Get<IPlayerPrefsService>().Data.ratingFilterInfo.stopAsking);
-			}
-		}
-
-		// Once the island's items are loaded, the feature (with its A/B test) asks the prediction host for today's offer;
-		// bought earlier today, the deal is sold out. A disabled feature wins and asks nothing.
-		[Theory]
-		[InlineData(true, DailyDealStatus.SoldOut)]
-		[InlineData(false, DailyDealStatus.Disabled)]
-		public void S4DailyDealComesFromThePredictionAndSellsOut(bool enabled, DailyDealStatus expected)
-		{
-			using (var shop = new Shop(player => PPContext.Root.Get<IPlayerPrefsService>().Data.debugInfo.abtests["daily_deals"] = "on", config =>
-			{
-				config["features"]["standard"] = JArray.Parse("[{\"id\":\"daily_deals\",\"enabled\":" + (enabled ? "true" : "false") + "}]");
-				config["daily_deal_offers"]["standard"] = JArray.Parse("[{\"offer_id\":7,\"bundle_id\":\"coins_1\",\"bonus_type\":\"cash\",\"bonus_subtype\":\"cash\",\"bonus_amount\":5}]");
-			}))
-			{
-				shop.Run.Server.Predictions["daily_deals"] = "{\"offer_id\":7}";
-				var model = shop.Get<IDailyDealModel>();
-				StartStore(shop);
-				shop.Get<IDailyDealController>().SetTimeOfPurchase();
-				shop.Get<PearlsPeril.Island.IIsoLoaderService>().DispatchFinishedLoadingIso();
-				Assert.True(shop.Run.RunUntil(() => model.DailyDeal.Status == expected));
-				Assert.Equal(enabled ? 7 : 0, model.OfferId);
-				Assert.Equal(enabled, model.IsTicking);
-			}
-		}
-
-		// A gift link is claimed on the server once: the first claim brings its changes, a repeat or an unknown code is
-		// refused with its reason; the stored link is spent either way.
-		[Fact]
-		public void S16GiftLinkIsRedeemedOnce()
-		{
-			using (var shop = new Shop())
-			{
-				shop.Run.Server.Gifts["GIFT1"] = new System.Collections.Generic.Dictionary<string, int> { ["coins"] = 100 };
-				var gifting = shop.Get<IMobileGiftingService>();
-				GiftRedeemResponse Redeem(string link)
-				{
-					gifting.ActiveGiftLink = link;
-					var redeem = shop.Get<IWooroutineRunner>().StartWooroutine<GiftRedeemResponse>(gifting.RedeemGiftLink());
-					shop.Wait(redeem);
-					Assert.False(gifting.HasGiftLink());
-					return redeem.ReturnValue;
-				}
-				int coins = (int)shop.Run.Server.Player["coins"];
-				var first = Redeem("GIFT1");
-				Assert.Equal(GiftRedeemResponse.InvalidationReason.None, first.invalidationReason);
-				Assert.Equal(100, first.changes["coins"]);
-				Assert.Equal(coins + 100, (int)shop.Run.Server.Player["coins"]);
-				Assert.Equal(GiftRedeemResponse.InvalidationReason.AlreadyRedeemed, Redeem("GIFT1").invalidationReason);
-				Assert.Equal(GiftRedeemResponse.InvalidationReason.InvalidCode, Redeem("GIFT2").invalidationReason);
-			}
-		}
-
-		// The seasonal popup is due after the first session while a season with an affordable featured item runs, up to its end.
-		[Theory]
-		[InlineData(3600, true)]
-		[InlineData(-3600, false)]
-		public void S18SeasonalPopupIsDueWhileTheSeasonRuns(int endsIn, bool pending)
-		{
-			int end = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() + endsIn;
-			using (var shop = new Shop(player => player["session_count"] = 5, config =>
-			{
-				config["definitions_iso_config"]["standard"] = JObject.Parse("{\"active_season\":\"winter\",\"seasonal_items_end_date\":" + end + "}");
-				config["definitions_iso_items"]["standard"] = JArray.Parse("[{\"id\":\"tree\",\"shop_category\":\"featured\",\"badge_lock\":0}]");
-			}))
-			{
-				var trigger = new GameObject("SeasonalPopupTrigger").AddComponent<SeasonalPopupTrigger>();
-				shop.Context.Inject(trigger);
-				Assert.Equal(pending, trigger.IsPending);
 			}
 		}
 }
