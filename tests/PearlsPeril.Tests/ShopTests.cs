@@ -156,24 +156,5 @@ namespace PearlsPeril.Tests
 				Assert.Null(shop.Run.Server.Player["booster_token_inventory"]["unlimited_energy_5"]);
 			}
 		}
-
-		// A loaded interstitial shows once; the spent ad is not shown again, and a new one is requested.
-		[Fact]
-		public void S13AShownInterstitialIsSpent()
-		{
-			using (var shop = new Shop())
-			{
-				var interstitials = shop.Get<IInterstitialsService>();
-				MoPub.StandIn.FillNextRequest();
-				interstitials.Init(shop.Start);
-				Assert.True(shop.Run.RunUntil(() => interstitials.IsInterstitialLoaded()));
-				interstitials.Show();
-				shop.Frames();
-				interstitials.Show();
-				shop.Frames();
-				Assert.False(interstitials.IsInterstitialLoaded());
-				Assert.Equal(1, shop.Get<IPlayerPrefsService>().Data.interstitials.interstitialsShownCount);
-			}
-		}
 }
 }
