@@ -200,7 +200,7 @@ namespace GameServer
 					p["active_tokens"] = new JObject { [tokenType] = System.Math.Max((int?)p["active_tokens"][tokenType] ?? 0, Now) + ((int?)token?["duration"] ?? 0) };
 					return new { status = 200, success = true, active_tokens = p["active_tokens"] };
 				case "android/verify_receipt":
-					return new { success = false, old_receipt = false, reason = "receipt not verified", reservations = new object[0] };
+					return VerifyReceipt(d);
 				case "gifts/claim":
 					if (!Gifts.TryGetValue((string)d["code"] ?? "", out var gift)) return new { changes = new object(), error = "unknown code" };
 					if (!claimedGifts.Add((string)d["code"])) return new { changes = new object(), error = "already redeemed" };
@@ -249,6 +249,27 @@ namespace GameServer
 			if (route.StartsWith("purchase/energy/")) return PurchaseEnergy(route.Split('/'));
 			if (route.StartsWith("adventure_clubs")) return Club(route, d);
 			return Ok;
+		}
+
+		readonly HashSet<string> verifiedOrders = new HashSet<string>();
+
+		/// A Google Play receipt counts when the store's signature of its purchase data holds; its bundle is then added
+		/// once, and a repeat of its order is an old receipt.
+		object VerifyReceipt(JObject d)
+		{
+			var key = System.Security.Cryptography.RSA.Create();
+			key.ImportSubjectPublicKeyInfo(UnityEngine.Purchasing.StandInStore.PublicKey, out _);
+			string data = (string)d["receipt_data"] ?? "";
+			var signature = new byte[512];
+			if (!System.Convert.TryFromBase64String((string)d["signature"] ?? "", signature, out int length)
+				|| !key.VerifyData(System.Text.Encoding.UTF8.GetBytes(data), new System.ReadOnlySpan<byte>(signature, 0, length), System.Security.Cryptography.HashAlgorithmName.SHA1, System.Security.Cryptography.RSASignaturePadding.Pkcs1))
+				return new { success = false, old_receipt = false, reason = "receipt not verified", reservations = new object[0] };
+			if (!verifiedOrders.Add((string)JObject.Parse(data)["orderId"]))
+				return new { success = true, old_receipt = true, reservations = new object[0] };
+			var bundle = (Section("android_payment_bundles") as JArray)?.FirstOrDefault(b => (string)b["id"] == (string)d["product_id"]);
+			foreach (var entry in bundle?["bundle"] ?? new JArray())
+				Add((string)entry["type"], (int)entry["amount"]);
+			return new { success = true, old_receipt = false, reservations = new object[0] };
 		}
 
 		object PurchaseEnergy(string[] parts)

@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a store with the configured products and no payment.
 // A purchase fails as cancelled by the user, unless a test's own call set it to succeed with
-// StandInStore.NextPurchaseSucceeds; the listener then processes it with that receipt.
+// StandInStore.NextPurchaseSucceeds; the listener then processes it with that receipt, or with the purchase data the
+// store signs as Google Play does (the game's server checks the signature with the store's public key).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -191,6 +192,14 @@ namespace UnityEngine.Purchasing
 		// The next purchase is paid: the listener gets a receipt whose Payload is the given store receipt.
 		public static void NextPurchaseSucceeds(string receiptPayload) { nextReceiptPayload = receiptPayload; }
 
+		// Google Play's signing key of this app's purchases; the game's server holds its public half.
+		static readonly System.Security.Cryptography.RSA playKey = System.Security.Cryptography.RSA.Create(2048);
+
+		public static byte[] PublicKey => playKey.ExportSubjectPublicKeyInfo();
+
+		// The next purchase is paid: its receipt holds the purchase data (order id, product) and the store's signature of it.
+		public static void NextPurchaseSucceeds() { nextReceiptPayload = ""; }
+
 		public ProductCollection products { get; }
 
 		public void InitiatePurchase(string productId)
@@ -212,6 +221,12 @@ namespace UnityEngine.Purchasing
 			else
 			{
 				product.transactionID = Guid.NewGuid().ToString("N");
+				if (receiptPayload == "")
+				{
+					string json = JsonConvert.SerializeObject(new { orderId = "GPA." + product.transactionID, productId = product.definition.id, purchaseToken = product.transactionID });
+					string signature = Convert.ToBase64String(playKey.SignData(System.Text.Encoding.UTF8.GetBytes(json), System.Security.Cryptography.HashAlgorithmName.SHA1, System.Security.Cryptography.RSASignaturePadding.Pkcs1));
+					receiptPayload = JsonConvert.SerializeObject(new { json, signature });
+				}
 				product.receipt = JsonConvert.SerializeObject(new { Store = "fake", TransactionID = product.transactionID, Payload = receiptPayload });
 				if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending)
 					pending.Add(product);
