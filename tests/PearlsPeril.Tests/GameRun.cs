@@ -35,6 +35,9 @@ namespace PearlsPeril.Tests
 			Alsanor.Coroutines.CoroutineRunner.Shutdown();
 			PearlsPeril.Bootstrap.GameContext.Purge();
 			Alsanor.Services.Tracking.Tracking.onSessionStart = null;
+			FyberPlugin.FyberCallback.AdAvailable = null;
+			FyberPlugin.FyberCallback.AdStarted = null;
+			FyberPlugin.FyberCallback.AdFinished = null;
 			// The settings point the game at this machine; each run takes a free port of its own.
 			string resources = Path.Combine(dataFolder, "Resources");
 			CopyFolder(Path.Combine(AppContext.BaseDirectory, "Resources"), resources);
