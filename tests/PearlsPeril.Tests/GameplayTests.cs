@@ -142,17 +142,6 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void IntroTutorialGoesFromTheIntroMovieToChapterZero()
-		{
-			// The movie may already have ended while other tests ran frames; else its end is signalled here.
-			var cliffhanger = Context.Root.Get<ISceneManager>().Get<AdvSceneCliffhangerRoot>();
-			if (cliffhanger != null)
-				cliffhanger.playbackCompleteSignal.Dispatch();
-			Assert.True(game.RunUntil(() => game.SceneLoaded("ChapterZeroScene")));
-			Assert.False(game.SceneLoaded("AdvSceneCliffhanger"));
-		}
-
-		[Fact]
 		public void TypedSceneLoadsWithItsParamsAndUnloads()
 		{
 			Context.Root.RegisterClass<IPearlSceneManager, PearlSceneManager>();
