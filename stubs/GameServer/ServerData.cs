@@ -14,6 +14,9 @@ namespace GameServer
 			// The tournament's hidden-object scene and its item names, and the chapter's scene browser art with its preview.
 			["chapters/01/sbrowser/sbrowser_01.hd"] = "",
 			["chapters/01/scenes/01-01-01.hd"] = "",
+			["chapters/03/sbrowser/sbrowser_03.hd"] = "",
+			["chapters/03/scenes/01-03-01.hd"] = "",
+			["chapters/03/scenes/01-03-01.localization"] = "{ \"assets/content/01-03-01/locale/en.json\": \"{ \\\"items\\\": {} }\" }",
 			["chapters/01/scenes/01-01-01.localization"] = "{ \"assets/content/01-01-01/locale/en.json\": \"{ \\\"items\\\": { \\\"compass\\\": \\\"Compass\\\", \\\"lantern\\\": \\\"Lantern\\\", \\\"anchor\\\": \\\"Anchor\\\", \\\"shell\\\": \\\"Shell\\\" }, \\\"prologue\\\": { \\\"p1\\\": \\\"The beach!\\\" } }\" }",
 			["chapters/00/scenes/00-00-00_cliffhanger.mp4"] = "",
 			["chapters/00/scenes/00-00-00_cliffhanger_texts.json"] = "[]",
@@ -25,8 +28,8 @@ namespace GameServer
 			["iso_items/iso_1.hd"] = "",
 			["iso_items/iso_2.hd"] = "",
 			["audio/music/epic_cinematic_intro.mp3"] = "",
-			// A seasonal event's bundle names its assets: the event's texts, the icon sheet of its text sprites and its art.
-			["events/summer.hd"] = "assets/content/events/hd/texts-en.json\nassets/content/events/hd/tmp_fonticon.png\nassets/content/events/hd/ev-main-icon.png\nassets/content/events/hd/ev-main-icon-small.png\nassets/content/events/hd/ev-popup-frame.png\nassets/content/events/hd/ev-item-icon-shell.png\nassets/content/events/hd/ev-item-icon-star.png\n",
+			// A seasonal event's bundle holds its texts, and names the icon sheet of its text sprites and its art.
+			["events/summer.hd"] = "{ \"assets/content/events/hd/texts-en.json\": \"{ \\\"events.summer.title\\\": \\\"Summer\\\" }\", \"assets/content/events/hd/tmp_fonticon.png\": \"\", \"assets/content/events/hd/ev-main-icon.png\": \"\", \"assets/content/events/hd/ev-main-icon-small.png\": \"\", \"assets/content/events/hd/ev-popup-frame.png\": \"\", \"assets/content/events/hd/ev-item-icon-shell.png\": \"\", \"assets/content/events/hd/ev-item-icon-star.png\": \"\", \"assets/content/events/hd/ev-item-icon-1.png\": \"\", \"assets/content/events/hd/ev-item-icon-2.png\": \"\", \"assets/content/events/hd/ev-item-icon-3.png\": \"\", \"assets/content/events/hd/ev-item-icon-4.png\": \"\", \"assets/content/events/hd/ev-main-icon-scene-start.png\": \"\" }",
 			["tutorials/island_decoration_tutorial.mp4"] = "",
 			["seasonal_ui/seasonal_ui.hd"] = "seasonal_icon.png\nseasonal_teaser.png",
 			["chapters/01/scenes/01-01-06.hd"] = "",
@@ -38,6 +41,7 @@ namespace GameServer
 			["characters/jack.hd"] = "",
 			["chapters/01/journal/01-01-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A torn map\\\", \\\"caption_2\\\": \\\"A brass key\\\", \\\"caption_3\\\": \\\"A letter\\\" }\" }",
 			["chapters/01/journal/01-01-02_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
+			["chapters/03/journal/01-03-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
 		};
 
 		public const string Config = """
