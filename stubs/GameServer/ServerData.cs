@@ -14,9 +14,6 @@ namespace GameServer
 			// The tournament's hidden-object scene and its item names, and the chapter's scene browser art with its preview.
 			["chapters/01/sbrowser/sbrowser_01.hd"] = "",
 			["chapters/01/scenes/01-01-01.hd"] = "",
-			["chapters/03/sbrowser/sbrowser_03.hd"] = "",
-			["chapters/03/scenes/01-03-01.hd"] = "",
-			["chapters/03/scenes/01-03-01.localization"] = "{ \"assets/content/01-03-01/locale/en.json\": \"{ \\\"items\\\": {} }\" }",
 			["chapters/01/scenes/01-01-01.localization"] = "{ \"assets/content/01-01-01/locale/en.json\": \"{ \\\"items\\\": { \\\"compass\\\": \\\"Compass\\\", \\\"lantern\\\": \\\"Lantern\\\", \\\"anchor\\\": \\\"Anchor\\\", \\\"shell\\\": \\\"Shell\\\" }, \\\"prologue\\\": { \\\"p1\\\": \\\"The beach!\\\" } }\" }",
 			["chapters/00/scenes/00-00-00_cliffhanger.mp4"] = "",
 			["chapters/00/scenes/00-00-00_cliffhanger_texts.json"] = "[]",
@@ -52,6 +49,10 @@ namespace GameServer
 			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_5.hd"] = "",
 			["chapters/01/journal/01-01-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A torn map\\\", \\\"caption_2\\\": \\\"A brass key\\\", \\\"caption_3\\\": \\\"A letter\\\" }\" }",
 			["chapters/01/journal/01-01-02_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
+			// Chapter 3's scene browser art and its first scene, with its items' names and clues.
+			["chapters/03/sbrowser/sbrowser_03.hd"] = "",
+			["chapters/03/scenes/01-03-01.hd"] = "",
+			["chapters/03/scenes/01-03-01.localization"] = "{ \"assets/content/01-03-01/locale/en.json\": \"{ \\\"items\\\": {} }\" }",
 			["chapters/03/journal/01-03-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
 		};
 
