@@ -25,8 +25,8 @@ namespace GameServer
 			["iso_items/iso_1.hd"] = "",
 			["iso_items/iso_2.hd"] = "",
 			["audio/music/epic_cinematic_intro.mp3"] = "",
-			// A seasonal event's bundle names its assets: the event's texts, the icon sheet of its text sprites and its art.
-			["events/summer.hd"] = "assets/content/events/hd/texts-en.json\nassets/content/events/hd/tmp_fonticon.png\nassets/content/events/hd/ev-main-icon.png\nassets/content/events/hd/ev-main-icon-small.png\nassets/content/events/hd/ev-popup-frame.png\nassets/content/events/hd/ev-item-icon-shell.png\nassets/content/events/hd/ev-item-icon-star.png\n",
+			// A seasonal event's bundle holds its texts, and names the icon sheet of its text sprites and its art.
+			["events/summer.hd"] = "{ \"assets/content/events/hd/texts-en.json\": \"{ \\\"events.summer.title\\\": \\\"Summer\\\" }\", \"assets/content/events/hd/tmp_fonticon.png\": \"\", \"assets/content/events/hd/ev-main-icon.png\": \"\", \"assets/content/events/hd/ev-main-icon-small.png\": \"\", \"assets/content/events/hd/ev-popup-frame.png\": \"\", \"assets/content/events/hd/ev-item-icon-shell.png\": \"\", \"assets/content/events/hd/ev-item-icon-star.png\": \"\", \"assets/content/events/hd/ev-item-icon-1.png\": \"\", \"assets/content/events/hd/ev-item-icon-2.png\": \"\", \"assets/content/events/hd/ev-item-icon-3.png\": \"\", \"assets/content/events/hd/ev-item-icon-4.png\": \"\", \"assets/content/events/hd/ev-main-icon-scene-start.png\": \"\" }",
 			["tutorials/island_decoration_tutorial.mp4"] = "",
 			["seasonal_ui/seasonal_ui.hd"] = "seasonal_icon.png\nseasonal_teaser.png",
 			["chapters/01/scenes/01-01-06.hd"] = "",
@@ -36,8 +36,24 @@ namespace GameServer
 			["chapters/01/prologue/01-01-04_prologue.hd"] = "{ \"map.json\": \"{ \\\"chars\\\": [ \\\"pearl\\\", \\\"\\\", \\\"\\\", \\\"jack\\\" ], \\\"parts\\\": [ [ { \\\"character\\\": \\\"pearl\\\", \\\"animation\\\": \\\"normal\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p1\\\" } ], [ { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"appear\\\" }, { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p2\\\" }, { \\\"character\\\": \\\"pearl\\\", \\\"action\\\": \\\"disappear\\\" } ] ] }\" }",
 			["characters/pearl.hd"] = "",
 			["characters/jack.hd"] = "",
+			// The daily jigsaw of the first chapter's players, in each of its variations.
+			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_1.hd"] = "",
+			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_2.hd"] = "",
+			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_3.hd"] = "",
+			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_4.hd"] = "",
+			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_5.hd"] = "",
+			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_1.hd"] = "",
+			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_2.hd"] = "",
+			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_3.hd"] = "",
+			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_4.hd"] = "",
+			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_5.hd"] = "",
 			["chapters/01/journal/01-01-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A torn map\\\", \\\"caption_2\\\": \\\"A brass key\\\", \\\"caption_3\\\": \\\"A letter\\\" }\" }",
 			["chapters/01/journal/01-01-02_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
+			// Chapter 3's scene browser art and its first scene, with its items' names and clues.
+			["chapters/03/sbrowser/sbrowser_03.hd"] = "",
+			["chapters/03/scenes/01-03-01.hd"] = "",
+			["chapters/03/scenes/01-03-01.localization"] = "{ \"assets/content/01-03-01/locale/en.json\": \"{ \\\"items\\\": {} }\" }",
+			["chapters/03/journal/01-03-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
 		};
 
 		public const string Config = """
@@ -45,7 +61,7 @@ namespace GameServer
 			"definitions_materials": { "standard": [] },
 			"definitions_regions": { "standard": { "regions": [ { "x": 0, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 0, "y": 1, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 0, "y": 2, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 1, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 1, "y": 1, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 1, "y": 2, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 1, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 2, "unlock": 0, "coins": 100, "materials": 0 } ] } },
 			"definitions_iso_config": { "standard": { "iso_items": [] } },
-			"definitions_chapters": { "standard": { "chapters": [ { "id": "01-01", "cliffhanger_music": "epic_cinematic_intro.mp3" } ] } },
+			"definitions_chapters": { "standard": { "chapters": [ { "id": "01-01", "cliffhanger_music": "epic_cinematic_intro.mp3" }, { "id": "01-06", "character": "pearl" } ] } },
 			"definitions_scenes": { "standard": { "default_values": {}, "scenes": [ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3 ] } ] } },
 			"collections": { "standard": { "rewards": [], "sets": [] } },
 			"monument_reward": { "standard": [] },
@@ -56,7 +72,7 @@ namespace GameServer
 			"mastery_modifier": { "standard": {} },
 			"definitions_iso_items": { "standard": [] },
 			"visit_reward": { "standard": [] },
-			"daily_puzzle_rewards": { "standard": [] },
+			"daily_puzzle_rewards": { "standard": [ { "day": 1, "type": "coins", "amount": 10 }, { "day": 2, "type": "coins", "amount": 20 }, { "day": 3, "type": "coins", "amount": 30 }, { "day": 4, "type": "coins", "amount": 40 }, { "day": 5, "type": "coins", "amount": 50 } ] },
 			"daily_puzzle_random_rewards": { "standard": { "small_random": {}, "big_random": {} } },
 			"journal_puzzle": { "standard": {} },
 			"energy_config": { "standard": { "default_energy_refill": 180, "max_energy": 100, "viral_cap": 150 } },

@@ -1,20 +1,7 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Alsanor.Coroutines;
-using Alsanor.UnityFramework;
 using MinMVC;
-using PearlsPeril.AdvScene;
-using PearlsPeril.BoosterTokens;
-using PearlsPeril.Config;
-using PearlsPeril.DailyPuzzle;
-using PearlsPeril.GameScenes;
-using PearlsPeril.GameState;
 using PearlsPeril.GameStateServices;
-using PearlsPeril.HOScene;
-using PearlsPeril.Puzzle;
-using PearlsPeril.SceneFramework;
-using PearlsPeril.Shared;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -22,14 +9,28 @@ using Xunit;
 namespace PearlsPeril.Tests
 {
 	// A new player's game, booted once through login into the intro tutorial: the game's context with its
-	// services, the config and the player's state from the server stand-in. (A second boot in one process
-	// does not reach login yet, so the tests share this one.)
+	// services, the config and the player's state from the server stand-in, shared by the gameplay job tests.
 	public sealed class BootedGame : System.IDisposable
 	{
 		public readonly GameRun Game = new GameRun();
 
 		public BootedGame()
 		{
+			// A seasonal event runs, with its feature on; it counts for a player who has come to chapter 3. Each event item
+			// found is worth 10 points, the first milestone 20.
+			Game.Server.Config["features"]["standard"] = Newtonsoft.Json.Linq.JArray.FromObject(new[] { new { id = "events", enabled = true } });
+			Game.Server.Config["events_android"]["standard"] = Newtonsoft.Json.Linq.JObject.FromObject(new
+			{
+				events = new[]
+				{
+					new
+					{
+						id = "ev1", theme = "summer", start = System.DateTime.UtcNow.AddDays(-1), end = System.DateTime.UtcNow.AddDays(6), max_rewards = 4,
+						items = new[] { new { type = "item1", probability = 100, points = 10 } },
+						milestones = new[] { new { points = 20, points_trade = 0, rewards = new Dictionary<string, int> { ["coins"] = 100 } }, new { points = 100, points_trade = 0, rewards = new Dictionary<string, int> { ["cash"] = 5 } } },
+					},
+				},
+			});
 			Game.Boot();
 			Assert.True(Game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
 			Game.Press("playButton");
@@ -39,160 +40,6 @@ namespace PearlsPeril.Tests
 		public void Dispose()
 		{
 			Game.Dispose();
-		}
-	}
-
-	public class GameplayTests : IClassFixture<BootedGame>
-	{
-		readonly GameRun game;
-
-		public GameplayTests(BootedGame booted)
-		{
-			game = booted.Game;
-		}
-
-		static T Config<T>() where T : class
-		{
-			return Context.Root.Get<IConfigService>().Get<T>();
-		}
-
-		// The daily puzzle rewards as the server would serve them; day 1 draws a random special reward.
-		static void ServeDailyPuzzleRewards()
-		{
-			var rewards = Config<DailyPuzzleRewardsConfig>();
-			rewards.Clear();
-			for (int day = 1; day <= 7; day++)
-				rewards.Add(new DailyPuzzleRewardEntry { day = day, type = day == 1 ? DailyPuzzleRewardEntry.TYPE_SMALL_RANDOM : "coins", amount = 10 * day });
-			var random = Config<DailyPuzzleRandomRewardsConfig>();
-			random.small_random = Enumerable.Range(1, 20).ToDictionary(i => "reward" + i, i => new DailyPuzzleRandomRewardEntry { type = "coins", amount = i, weight = 1 });
-			Context.Root.Get<IDailyPuzzleModel>().Init(rewards, random);
-		}
-
-		[Fact]
-		public void DailyPuzzleGrantsTheSpecialRewardItPreviewed()
-		{
-			ServeDailyPuzzleRewards();
-			var controller = Context.Root.Get<IDailyPuzzleController>();
-			var model = Context.Root.Get<IDailyPuzzleModel>();
-			controller.UpdateModel();
-			var previewed = model.ActiveDay().reward.specialReward;
-			Assert.NotNull(previewed);
-			for (int i = 0; i < 5; i++)
-			{
-				controller.UpdateModel();
-				Assert.Same(previewed, model.ActiveDay().reward.specialReward);
-			}
-		}
-
-		[Theory]
-		[InlineData(0, null, 1, "01-06-01")]
-		[InlineData(7, "01-06-03", 8, "01-06-02")]
-		public void DailyPuzzlePagesFiveDaysFromTheLastPuzzleScene(int day, string lastScene, int today, string firstScene)
-		{
-			ServeDailyPuzzleRewards();
-			var state = Context.Root.Get<IGameStateService>().GameData.daily_puzzle;
-			state.day = day;
-			state.scene_id = lastScene;
-			Context.Root.Get<IDailyPuzzleController>().UpdateModel();
-			var days = Context.Root.Get<IDailyPuzzleModel>().DisplayDayVOs();
-			Assert.Equal(day / 5 * 5 + 1, days[0].day);
-			Assert.Equal(firstScene, days[0].sceneId);
-			Assert.Equal(today, Context.Root.Get<IDailyPuzzleModel>().ActiveDay().day);
-			Assert.All(days, d => Assert.Equal(d.day < today ? DailyPuzzleModel.DayState.PLAYED : d.day == today ? DailyPuzzleModel.DayState.TODAY : DailyPuzzleModel.DayState.LOCKED, d.state));
-		}
-
-		[Fact]
-		public void JigsawVariationDrawReachesTheLastVariation()
-		{
-			var drawn = new HashSet<int>();
-			for (int i = 0; i < 40 && drawn.Count < 3; i++)
-			{
-				Wooroutine<int> variation = Context.Root.Get<PuzzleLoader>().DetermineVariation("01-01-01", 3);
-				Assert.True(game.RunUntil(() => variation.Completed));
-				drawn.Add(variation.ReturnValue);
-			}
-			Assert.Equal(new[] { 1, 2, 3 }, drawn.OrderBy(v => v));
-		}
-
-		[Fact]
-		public void NextChapterUnlocksAfterSixPlayedScenesAndEnoughPrestige()
-		{
-			var config = Config<ScenesConfig>();
-			var data = Context.Root.Get<IGameStateService>().GameData;
-			var configScenes = config.scenes;
-			var playerScenes = data.scenes;
-			try
-			{
-				config.scenes = Enumerable.Range(0, 18).Select(i => new SceneConfigEntry { id = SceneService.GetSceneId(i / 6 + 1, i % 6 + 1), unlock = i == 6 ? 500 : 0, clues = new[] { 0 }, mastery = new[] { 1 } }).ToList();
-				data.scenes = config.scenes.Take(6).Select(c => new SceneGameData { id = c.id, mastery = 1 }).ToList();
-				data.prestige = 499;
-				var sceneService = Context.Root.Get<ISceneService>();
-				Assert.False(sceneService.CanTravel());
-				data.prestige = 500;
-				Assert.True(sceneService.CanTravel());
-				sceneService.UnlockChapter(2);
-				Assert.Equal("01-02-01", data.scenes.Last().id);
-				Assert.False(sceneService.CanTravel());
-			}
-			finally
-			{
-				config.scenes = configScenes;
-				data.scenes = playerScenes;
-			}
-		}
-
-		[Fact]
-		public void IntroTutorialGoesFromTheIntroMovieToChapterZero()
-		{
-			// The movie may already have ended while other tests ran frames; else its end is signalled here.
-			var cliffhanger = Context.Root.Get<ISceneManager>().Get<AdvSceneCliffhangerRoot>();
-			if (cliffhanger != null)
-				cliffhanger.playbackCompleteSignal.Dispatch();
-			Assert.True(game.RunUntil(() => game.SceneLoaded("ChapterZeroScene")));
-			Assert.False(game.SceneLoaded("AdvSceneCliffhanger"));
-		}
-
-		[Fact]
-		public void TypedSceneLoadsWithItsParamsAndUnloads()
-		{
-			Context.Root.RegisterClass<IPearlSceneManager, PearlSceneManager>();
-			var scenes = (PearlSceneManager)Context.Root.Get<IPearlSceneManager>();
-			var parameters = new GameplayProbeParams { sceneId = "01-01-01" };
-			var load = scenes.LoadScene<GameplayProbeRoot, GameplayProbeParams>(true, parameters);
-			Assert.Throws<SceneLoadingException>(() => scenes.LoadScene<GameplayProbeRoot, GameplayProbeParams>(true, parameters));
-			Assert.True(game.RunUntil(() => load.Completed));
-			Assert.Same(parameters, load.ReturnValue.given);
-			Assert.True(load.ReturnValue.initialized);
-			Assert.Same(load.ReturnValue, scenes.Get<GameplayProbeRoot, GameplayProbeParams>());
-			var reload = scenes.ReloadScene<GameplayProbeRoot, GameplayProbeParams>(true, new GameplayProbeParams());
-			Assert.True(game.RunUntil(() => reload.Completed));
-			Assert.NotSame(load.ReturnValue, reload.ReturnValue);
-			reload.ReturnValue.UnloadScene();
-			Assert.True(game.RunUntil(() => !game.SceneLoaded("GameplayProbe")));
-			Assert.False(scenes.IsLoadedOrCurrentlyLoading<GameplayProbeRoot, GameplayProbeParams>());
-		}
-	}
-
-	public class GameplayProbeParams : AParam
-	{
-		public string sceneId;
-	}
-
-	// A typed scene for the scene framework: nothing in the game derives from AParamSceneRoot yet.
-	public class GameplayProbeRoot : AParamSceneRoot<GameplayProbeParams>
-	{
-		public GameplayProbeParams given;
-		public bool initialized;
-
-		public override void SetupData(GameplayProbeParams parameters)
-		{
-			given = parameters;
-		}
-
-		public override IEnumerator InitSceneRoutine()
-		{
-			yield return null;
-			initialized = given != null;
 		}
 	}
 }
