@@ -148,7 +148,8 @@ namespace GameServer
 					var scene = scenes.FirstOrDefault(s => (string)s["id"] == (string)d["scene_id"]);
 					if (scene == null) scenes.Add(scene = new JObject { ["id"] = d["scene_id"], ["hscore"] = 0, ["mastery"] = 0, ["clues"] = 0 });
 					scene["hscore"] = System.Math.Max((int)scene["hscore"], (int?)d["score"] ?? 0);
-					scene["mastery"] = (int)scene["mastery"] + ((int?)d["mastery"] ?? 0);
+					// As the game keeps it: an adventure scene (its id ends in 6) is mastered once, a hidden-object scene adds the gain.
+					scene["mastery"] = ((string)d["scene_id"]).EndsWith("6") ? 1 : (int)scene["mastery"] + ((int?)d["mastery"] ?? 0);
 					p["scenes_played"] = (int)p["scenes_played"] + 1;
 					foreach (var reward in d["ho_rewards"] ?? new JArray()) Reward((string)reward["type"], (string)reward["subtype"], (int)reward["amount"]);
 					return Ok;
