@@ -60,7 +60,6 @@ namespace PearlsPeril.Tests
 		public SocialJobsTests(SocialIslandGame social)
 		{
 			game = social.Game;
-			Engine.Logged += (m, t) => { if (t != LogType.Log) System.IO.File.AppendAllText("/tmp/social.log", t + ": " + m + "\n"); };
 			// What these scenes' files hold under their roots.
 			foreach (string scene in PlainScenes)
 				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root => Fill(root.GetComponents<MonoBehaviour>().First(), 0);
@@ -194,9 +193,9 @@ namespace PearlsPeril.Tests
 						continue;
 					if (field.GetValue(component) is Component existing && existing && existing.transform.parent == component.transform && depth <= 6 && !(existing is Transform))
 						Fill(existing, depth + 1);
-					// A club's crest prefab holds its crest view.
-					if (field.Name == "crestPrefab" && field.GetValue(component) is GameObject crest && !crest.GetComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsCrestView>())
-						Fill(crest.AddComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsCrestView>(), depth + 1);
+					// A prefab of the screen's own is a screen object, not the blank object of the scene loader.
+					if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && field.GetValue(component) is GameObject blank && !blank.GetComponent<RectTransform>())
+						field.SetValue(component, null);
 					if (field.GetValue(component) != null)
 						continue;
 					Type type = field.FieldType;
@@ -365,7 +364,7 @@ namespace PearlsPeril.Tests
 
 		static void Set(object owner, string name, object value) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
 
-		// The clubs screen as its scene holds it: a tab per kind in the tab bar, each with the content it shows (the quest
+		// The clubs screen as its scene holds it: a tab per kind in the tab bar's toggle group, each with the content it shows (the quest
 		// tab the team quest screen, the club's tab its profile with its member list, the community its list of clubs, the
 		// chat its view, the new club its form), and the landing page with its view.
 		void HandInClubsScreen()
@@ -374,7 +373,16 @@ namespace PearlsPeril.Tests
 			{
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest] = OpenQuestScreenPrefab().gameObject,
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub] = ClubProfilePrefab().gameObject,
+				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.NewClub] = ClubCreationPrefab().gameObject,
 			};
+			foreach (string popup in new[] { "GenericNotificationPopup", "AdventureClubsGenericDialoguePopupUI", "AdventureClubsClubStartedPopupUnlockUI" })
+				Screen(popup, 0, fill: Fill);
+			Screen("AdventureClubsProfilePopupUI", 0, fill: Fill, after: root =>
+			{
+				var popup = root.GetComponent<PearlsPeril.AdventureClubs.Profile.AdventureClubsProfilePopupUIRoot>();
+				Set(popup, "clubProfilePrefab", ClubProfilePrefab());
+				Set(popup, "memberProfilePrefab", Prefab<AdventureClubsMemberProfileView>());
+			});
 			UnityEngine.SceneManagement.SceneManager.SceneContent["AdventureClubsUI"] = root =>
 			{
 				var clubsRoot = root.GetComponent<AdventureClubsUIRoot>();
@@ -385,8 +393,9 @@ namespace PearlsPeril.Tests
 				foreach (PearlsPeril.AdventureClubs.Components.AdventureClubTabType type in Enum.GetValues(typeof(PearlsPeril.AdventureClubs.Components.AdventureClubTabType)))
 				{
 					var tabObject = new GameObject(type + "Tab", typeof(RectTransform));
-					tabObject.transform.SetParent(navigation.transform, false);
+					tabObject.transform.SetParent(group.transform, false);
 					var tab = tabObject.AddComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>();
+					Set(tab, "toggle", tabObject.AddComponent<UnityEngine.UI.Toggle>());
 					Fill(tab, 2);
 					Set(tab, "tabType", type);
 					((UnityEngine.UI.Toggle)Field(tab, "toggle")).group = group;
@@ -404,6 +413,106 @@ namespace PearlsPeril.Tests
 			var profile = Prefab<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>();
 			SceneFiles.Scrolling((Component)Field(profile, "tableView"));
 			return profile;
+		}
+
+		// The club creation form as its prefab holds it: the crest strip with a crest per allowed crest, snapping.
+		static PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreationView ClubCreationPrefab()
+		{
+			var form = Prefab<PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreationView>();
+			var crests = (Alsanor.UI.TableView)Field(form, "crestTableView");
+			SceneFiles.Scrolling(crests);
+			var snap = (HorizontalScrollRectSnap)Field(form, "horizontalScrollRectSnap");
+			SceneFiles.Scrolling(snap);
+			snap.scrollablePanel = crests.GetComponent<UnityEngine.UI.ScrollRect>().content;
+			var crest = Prefab<PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreatorCrestContainerView>();
+			crest.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
+			crest.gameObject.AddComponent<SnapItem>();
+			Set(form, "crestContainerPrefab", crest);
+			return form;
+		}
+
+		void Tab(AdventureClubsUIRoot clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType type)
+		{
+			var tab = clubsScreen.TabNavigation.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>(true).Single(t => t.TabType == type);
+			Click((Component)Field(tab, "toggle"));
+			Assert.True(game.RunUntil(() => type.Equals(Field(clubsScreen.TabNavigation, "activeTab"))));
+		}
+
+		// The clubs screen past its landing page, for a player without a club.
+		AdventureClubsUIRoot OpenClubsScreenPastLanding()
+		{
+			var clubsScreen = OpenClubsScreen();
+			var landing = (GameObject)Field(clubsScreen, "landingPage");
+			Assert.True(game.RunUntil(() => landing.activeSelf));
+			((UnityEngine.UI.Button)Field(landing.GetComponent<PearlsPeril.AdventureClubs.Scripts.LandingPage.AdventureClubsLandingPageView>(), "okButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			return clubsScreen;
+		}
+
+		[Fact]
+		public void C6_TheNewClubFormCreatesTheClubOnTheServerChargesItsCostAfterwardsAndOpensItsQuest()
+		{
+			if (Get<AdventureClubsService>().HasClub)
+				LeaveClub();
+			var clubsScreen = OpenClubsScreenPastLanding();
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.NewClub);
+			var form = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreationView>();
+			((UnityEngine.UI.InputField)Field(form, "clubNameInputField")).text = "Pearl Divers";
+			((UnityEngine.UI.InputField)Field(form, "clubDescriptionInputField")).text = "We dive";
+			Click((Component)Field(form, "membershipTypeButtonRight"));
+			var gameData = Get<IGameStateService>().GameData;
+			int coins = gameData.coins;
+			Click((Component)Field(form, "createClubButton"));
+
+			var started = Shown<PearlsPeril.AdventureClubs.Community.AdventureClubsClubStartedPopupUnlockUIRoot>();
+			Assert.Equal("Pearl Divers", ((UnityEngine.UI.Text)Field(started, "clubNameTextField")).text);
+			Assert.Equal(coins - 100, gameData.coins);
+			var kept = game.Server.PlayersClub;
+			Assert.Equal(("Pearl Divers", "We dive", "open", "crest_1"), ((string)kept["name"], (string)kept["description"], (string)kept["membership_mode"], (string)kept["crest_id"]));
+			started.CloseView();
+			Assert.True(game.RunUntil(() => PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest.Equals(Field(clubsScreen.TabNavigation, "activeTab"))));
+
+			BackToIsland(clubsScreen);
+			LeaveClub();
+		}
+
+		[Fact]
+		public void C7_TheHeadExpelsAMemberFromTheClubsMemberListAndThenLeavesTheClub()
+		{
+			CreateClub("Expellers");
+			((JObject)game.Server.PlayersClub["members"])["200"] = new JObject { ["created_at"] = Now - 86400, ["badges"] = 3 };
+			game.Server.PlayersClub["current_members"] = 2;
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			var profile = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>();
+			PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView bo = null;
+			Assert.True(game.RunUntil(() => (bo = profile.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView>().FirstOrDefault(m => m.Member?.UID == "200")) != null));
+			((UnityEngine.UI.Button)Field(bo, "button")).onClick.Invoke();
+			var memberProfile = Shown<PearlsPeril.AdventureClubs.Profile.AdventureClubsProfilePopupUIRoot>().GetComponentInChildren<AdventureClubsMemberProfileView>();
+			Click((Component)Field(memberProfile, "expelButton"));
+			var confirm = Shown<GenericNotificationPopupRoot>();
+			Click((Component)Field(confirm, "rightButton"));
+			var done = Shown<PearlsPeril.AdventureClubs.Shared.AdventureClubsGenericDialoguePopupUIRoot>();
+			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(done, "confirmationButton")).gameObject.activeSelf));
+			Assert.Null(game.Server.PlayersClub["members"]["200"]);
+			Assert.Equal(1, (int)game.Server.PlayersClub["current_members"]);
+			done.CloseView();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsProfilePopupUI") && !game.SceneLoaded("GenericNotificationPopup")));
+
+			// The club's tab reloads its profile, which shows once the club's detail has come.
+			var expelled = profile;
+			Assert.True(game.RunUntil(() => (profile = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>()) != expelled && profile && ((CanvasGroup)Field(profile, "content")).alpha == 1f));
+			Click((Component)Field(profile, "leaveClubButton"));
+			confirm = Shown<GenericNotificationPopupRoot>();
+			Click((Component)Field(confirm, "rightButton"));
+			done = Shown<PearlsPeril.AdventureClubs.Shared.AdventureClubsGenericDialoguePopupUIRoot>();
+			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(done, "confirmationButton")).gameObject.activeSelf));
+			Assert.False(Get<AdventureClubsService>().HasClub);
+			Assert.Null(game.Server.Player["adventure_clubs"]["club_id"].ToObject<int?>());
+			done.CloseView();
+			Assert.True(game.RunUntil(() => PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub.Equals(Field(clubsScreen.TabNavigation, "activeTab"))));
+			BackToIsland(clubsScreen);
 		}
 
 		[Fact]
@@ -530,10 +639,9 @@ namespace PearlsPeril.Tests
 			LeaveClub();
 		}
 
-		// The first chapter's six scenes played, and the clubs open from the second chapter.
+		// The first chapter's six scenes played (the clubs open from the second chapter).
 		static void PlayFirstChapter()
 		{
-			Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Config.AdventureClubsConfig>().min_chapter = 2;
 			PlayChapters(1);
 		}
 

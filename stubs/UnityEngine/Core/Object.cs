@@ -179,6 +179,11 @@ namespace UnityEngine
 				{
 					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false) || t.Assembly == typeof(Object).Assembly))
 						continue;
+					// A field of a class Unity does not serialize (no [Serializable], such as a signal) keeps the copy's own value.
+					Type type = f.FieldType;
+					if (t.Assembly != typeof(Object).Assembly && type.IsClass && type != typeof(string) && !type.IsArray && !typeof(Object).IsAssignableFrom(type)
+						&& !(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) && !type.IsDefined(typeof(SerializableAttribute), false))
+						continue;
 					f.SetValue(to, CopyValue(f.GetValue(from), map, 0));
 				}
 			}
