@@ -374,6 +374,7 @@ namespace PearlsPeril.Tests
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest] = OpenQuestScreenPrefab().gameObject,
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub] = ClubProfilePrefab().gameObject,
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.NewClub] = ClubCreationPrefab().gameObject,
+				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Chat] = ChatPrefab().gameObject,
 			};
 			foreach (string popup in new[] { "GenericNotificationPopup", "AdventureClubsGenericDialoguePopupUI", "AdventureClubsClubStartedPopupUnlockUI" })
 				Screen(popup, 0, fill: Fill);
@@ -429,6 +430,54 @@ namespace PearlsPeril.Tests
 			crest.gameObject.AddComponent<SnapItem>();
 			Set(form, "crestContainerPrefab", crest);
 			return form;
+		}
+
+		// The club chat as its prefab holds it: its scrolled content, an entry's container that fades, and the entries of
+		// each kind of message.
+		static PearlsPeril.AdventureClubs.Chat.AdventureClubsChatView ChatPrefab()
+		{
+			var chat = Prefab<PearlsPeril.AdventureClubs.Chat.AdventureClubsChatView>();
+			var scroll = (UnityEngine.UI.ScrollRect)Field(chat, "scrollRect");
+			scroll.content = (RectTransform)((Transform)Field(chat, "content"));
+			Set(chat, "snappableScrollRect", scroll.gameObject.AddComponent<SnappableScrollRect>());
+			var container = Prefab<PearlsPeril.AdventureClubs.Chat.ChatEntryContainer>();
+			container.gameObject.AddComponent<CanvasGroup>();
+			Set(chat, "messageContainerPrefab", container.gameObject);
+			Set(chat, "memberMessagePrefab", Prefab<PearlsPeril.AdventureClubs.Chat.MemberChatEntry>().gameObject);
+			Set(chat, "myMessagePrefab", Prefab<PearlsPeril.AdventureClubs.Chat.MemberChatEntry>().gameObject);
+			Set(chat, "systemMessagePrefab", Prefab<PearlsPeril.AdventureClubs.Chat.SystemChatEntry>().gameObject);
+			Set(chat, "welcomeMessagePrefab", Prefab<PearlsPeril.AdventureClubs.Chat.WelcomeChatEntry>().gameObject);
+			return chat;
+		}
+
+		[Fact]
+		public void C9_TheChatTabSendsTheTypedMessagesAndShowsThemAfterTheWelcomeAsTheOwnDeletableOnes()
+		{
+			CreateClub("Chatters");
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Chat);
+			var chat = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.Chat.AdventureClubsChatView>();
+			var input = (UnityEngine.UI.InputField)Field(chat, "inputField");
+			var send = (UnityEngine.UI.Button)Field(chat, "sendButton");
+			Assert.False(send.interactable);
+			foreach (string message in new[] { "Hello club", "Anyone here?" })
+			{
+				input.text = message;
+				Click(send);
+				Assert.True(game.RunUntil(() => input.interactable && input.text == ""));
+			}
+
+			Assert.Equal(new[] { "Hello club", "Anyone here?" }, game.Server.PlayersClub["chat_messages"].Select(m => (string)m["body"]));
+			PearlsPeril.AdventureClubs.Chat.MemberChatEntry[] own = null;
+			Assert.True(game.RunUntil(() => (own = chat.GetComponentsInChildren<PearlsPeril.AdventureClubs.Chat.MemberChatEntry>()).Length == 2));
+			Assert.Equal(new[] { "Hello club", "Anyone here?" }, own.Select(e => ((UnityEngine.UI.Text)Field(e, "content")).text));
+			Assert.All(own, e => Assert.True(((UnityEngine.UI.Button)Field(e, "optionsButton")).gameObject.activeSelf));
+			Assert.Single(chat.GetComponentsInChildren<PearlsPeril.AdventureClubs.Chat.WelcomeChatEntry>());
+			Assert.Equal(0, chat.GetComponentsInChildren<PearlsPeril.AdventureClubs.Chat.ChatEntryContainer>().Single(c => c.GetComponentInChildren<PearlsPeril.AdventureClubs.Chat.WelcomeChatEntry>()).transform.GetSiblingIndex());
+
+			BackToIsland(clubsScreen);
+			LeaveClub();
 		}
 
 		void Tab(AdventureClubsUIRoot clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType type)
@@ -556,8 +605,10 @@ namespace PearlsPeril.Tests
 
 		void BackToIsland(Component screen)
 		{
+			string scene = screen.gameObject.scene.name;
 			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
-			Assert.True(game.RunUntil(() => !game.SceneLoaded(screen.gameObject.scene.name) && game.SceneLoaded("LoaderSceneUI")));
+			PearlsPeril.Island.IslandRoot island = null;
+			Assert.True(game.RunUntil(() => !game.SceneLoaded(scene) && (island = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && island.onFinishedLoading.WasDispatched));
 		}
 
 		[Fact]
@@ -655,14 +706,20 @@ namespace PearlsPeril.Tests
 		// The clubs building on the island, as the island's iso scene holds it.
 		PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton ClubsBuilding() => IslandBuilding<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>();
 
-		T IslandBuilding<T>() where T : Component
+		// The island a screen's back button went to, or else the island opened anew; up once it has finished loading
+		// and its loading screen (whose scene a new object would otherwise go to) has closed.
+		PearlsPeril.Island.IslandRoot Island()
 		{
-			// The island a screen's back button went to, or else the island opened anew; up once it has finished loading
-			// and its loading screen (whose scene a new object would otherwise go to) has closed.
 			if (!game.SceneLoaded("Island"))
 				PPAdapters.SceneManager.LoadScene<PearlsPeril.Island.IslandRoot>(false);
 			PearlsPeril.Island.IslandRoot root = null;
 			Assert.True(game.RunUntil(() => (root = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && root.onFinishedLoading.WasDispatched));
+			return root;
+		}
+
+		T IslandBuilding<T>() where T : Component
+		{
+			Island();
 			var island = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>();
 			var existing = island.GetComponentInChildren<T>(true);
 			if (existing)
@@ -677,24 +734,74 @@ namespace PearlsPeril.Tests
 			return button;
 		}
 
+		// The island the player comes back to, its scene files holding the clubs building and the tournament ship, a camera,
+		// the collections button in the HUD's sidebar and the given popup triggers on the HUD's trigger manager; up once
+		// its loading screen has closed.
+		PearlsPeril.Island.IslandUIRoot ArriveOnIsland(params Type[] triggers)
+		{
+			var left = Island();
+			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
+			content.TryGetValue("IslandIso", out var iso);
+			content.TryGetValue("IslandUI", out var hud);
+			content["IslandIso"] = root =>
+			{
+				iso?.Invoke(root);
+				SceneFiles.Child(root, "IslandCamera").AddComponent<Camera>().tag = "MainCamera";
+				foreach (var type in new[] { typeof(PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton), typeof(PearlsPeril.Tournament.Iso.TournamentIsoButton) })
+				{
+					var building = SceneFiles.Child(root, type.Name);
+					building.SetActive(false);
+					Fill(building.AddComponent(type), 0);
+					building.SetActive(true);
+				}
+			};
+			content["IslandUI"] = root =>
+			{
+				hud?.Invoke(root);
+				SceneFiles.Child(root, "CollectionsSidebarButton").tag = "feature - iso - collections";
+				foreach (var trigger in triggers)
+					root.GetComponent<PearlsPeril.Island.IslandUIRoot>().triggerManager.gameObject.AddComponent(trigger);
+			};
+			PPAdapters.SceneManager.ReloadScene<PearlsPeril.Island.IslandRoot>(false);
+			PearlsPeril.Island.IslandRoot island = null;
+			Assert.True(game.RunUntil(() => (island = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && island != left && island.onFinishedLoading.WasDispatched));
+			Restore(content, "IslandIso", iso);
+			Restore(content, "IslandUI", hud);
+			// An error popup that the island's blank content raised pauses the game's time.
+			Time.timeScale = 1f;
+			return PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>();
+		}
+
+		static void Restore(Dictionary<string, Action<Transform>> content, string scene, Action<Transform> was)
+		{
+			if (was == null)
+				content.Remove(scene);
+			else
+				content[scene] = was;
+		}
+
+		// Back on the island the HUD takes input once its popup triggers have run.
+		void HudTakesInput()
+		{
+			PearlsPeril.Island.IslandRoot island = null;
+			PearlsPeril.Island.IslandUIRoot hud = null;
+			Assert.True(game.RunUntil(() => (island = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && island.onFinishedLoading.WasDispatched
+				&& (hud = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>()) != null && !hud.triggerManager.IsExecuting && !hud.islandUIView.blockingPanel.activeSelf));
+		}
+
 		[Fact]
-		public void ClubsUnlockTutorialShowsTheUnlockPopupPointsAtTheBuildingAndOpensTheClubsScreenWithItsWelcome()
+		public void C2_OnArrivalTheClubsUnlockTutorialShowsItsPopupPointsAtTheBuildingOpensTheClubsScreenAndLeavesTheHudUsable()
 		{
 			if (Get<AdventureClubsService>().HasClub)
 				LeaveClub();
 			Get<IGameStateService>().GameData.adventure_clubs.unlock_tutorial_completed_at = null;
 			HandInClubsScreen();
-			var building = ClubsBuilding();
 			PlayFirstChapter();
-			if (!Camera.main)
-				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.AdventureClubs.Tutorial.AdventureClubsUnlockTutorialTrigger>();
-			PPContext.Root.Inject(trigger);
-			Assert.True(trigger.IsPending);
+			ArriveOnIsland(typeof(PearlsPeril.AdventureClubs.Tutorial.AdventureClubsUnlockTutorialTrigger));
 
-			trigger.Trigger();
 			Shown<PearlsPeril.AdventureClubs.Tutorial.AdventureClubsUnlockUIRoot>().CloseView();
 			var overlay = Shown<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
+			var building = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>().GetComponentInChildren<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>();
 			Assert.True(game.RunUntil(() => overlay.FeatureButton.activeSelf));
 			Assert.Equal(building.transform.position, overlay.FeatureButton.transform.position);
 			overlay.FeatureButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
@@ -705,13 +812,11 @@ namespace PearlsPeril.Tests
 			var clubsScreen = Shown<AdventureClubsUIRoot>();
 			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
 			Assert.True(Get<AdventureClubsService>().HasSeenUnlockTutorial);
-			Assert.False(trigger.IsPending);
 			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub, Field(clubsScreen.TabNavigation, "activeTab"));
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<AdventureClubsUIRoot>());
 
-			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
-			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("LoaderSceneUI")));
-			UnityEngine.Object.Destroy(trigger.gameObject);
+			BackToIsland(clubsScreen);
+			HudTakesInput();
 		}
 
 		[Fact]
@@ -752,23 +857,20 @@ namespace PearlsPeril.Tests
 		static void Click(Component button) => UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
 		[Fact]
-		public void TournamentTutorialGrantsTicketsLeadsToTheShipAndTheScreenAndCompletesOnlyOnPlay()
+		public void C13_OnArrivalTheTournamentTutorialGrantsTicketsLeadsToTheShipAndTheScreenCompletesOnlyOnPlayAndLeavesTheHudUsable()
 		{
+			ServeTournament();
+			HandInTournamentRound();
 			PlayChapters(3);
-			var ship = IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
-			if (!Camera.main)
-				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
 			var tournaments = Get<PearlsPeril.Tournament.Service.TournamentService>();
 			var resources = Get<IResourceManager>();
-			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.Tournament.Tutorial.TournamentTutorialTrigger>();
-			PPContext.Root.Inject(trigger);
-			Assert.True(trigger.IsPending);
 			int tickets = resources.Tickets;
+			ArriveOnIsland(typeof(PearlsPeril.Tournament.Tutorial.TournamentTutorialTrigger));
 
-			trigger.Trigger();
 			Shown<PearlsPeril.Tournament.TournamentUnlockUIRoot>().CloseView();
 			Assert.Equal(tickets + 5, resources.Tickets);
 			var overlay = Shown<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
+			var ship = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>().GetComponentInChildren<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
 			Assert.True(ship.gameObject.activeSelf);
 			Assert.Equal(ship.transform.position, overlay.FeatureButton.transform.position);
 			overlay.FeatureButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
@@ -781,47 +883,43 @@ namespace PearlsPeril.Tests
 				if (step != "characterStep3")
 					darkLayer.onClick.Invoke();
 			}
-			Assert.True(trigger.IsPending);
+			Assert.False(tournaments.IsTournamentTutorialCompleted);
 
+			Time.timeScale = 1f;
 			((UnityEngine.UI.Button)Field(screen, "playSceneButton")).onClick.Invoke();
 			Assert.True(tournaments.IsTournamentTutorialCompleted);
-			Assert.False(trigger.IsPending);
 			Assert.Equal(tickets + 4, resources.Tickets);
-			foreach (Transform flying in ((GameObject)Field(screen, "blockingPanel")).transform)
-				DG.Tweening.DOTween.Kill(flying);
-			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
-			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
-			UnityEngine.Object.Destroy(trigger.gameObject);
+
+			// The round takes the island's place; quitting it leads back to the tournament screen and from there to the island.
+			var sceneManager = Get<Alsanor.UnityFramework.ISceneManager>();
+			PearlsPeril.HOScene.TapToStartPopupRoot tapToStart = null;
+			Assert.True(game.RunUntil(() => (tapToStart = sceneManager.Get<PearlsPeril.HOScene.TapToStartPopupRoot>()) != null && tapToStart.gameObject.activeSelf));
+			Assert.False(game.SceneLoaded("IslandIso"));
+			Click(((GameObject)Field(tapToStart, "standardPanel")).GetComponent<UnityEngine.UI.Button>());
+			Click(sceneManager.Get<PearlsPeril.Tournament.Game.TournamentHOSceneUIRoot>().pauseButton);
+			Click((Component)Field(Shown<PearlsPeril.HOScene.HOScenePauseUIRoot>(), "quitButton"));
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentHOSceneGame")));
+			BackToIsland(Shown<PearlsPeril.Tournament.TournamentUIRoot>());
+			HudTakesInput();
 		}
 
 		[Fact]
-		public void CollectionsTutorialShowsTheUnlockPopupPointsAtTheCollectionsButtonAndOpensTheAlbumWithItsIntroduction()
+		public void C18_OnArrivalTheCollectionsTutorialShowsItsPopupPointsAtTheCollectionsButtonAndOpensTheAlbumWithItsIntroduction()
 		{
 			PlayChapters(3);
-			IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
-			if (!Camera.main)
-				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-			var sidebarButton = new GameObject("CollectionsSidebarButton", typeof(RectTransform)) { tag = "feature - iso - collections" };
-			sidebarButton.transform.SetParent(PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>().transform, false);
-			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.Collections.CollectionsTutorialTrigger>();
-			PPContext.Root.Inject(trigger);
-			Assert.True(trigger.IsPending);
-			bool completed = false;
-			trigger.CompletedSignal.AddListener(() => completed = true);
+			ArriveOnIsland(typeof(PearlsPeril.Collections.CollectionsTutorialTrigger));
 
-			trigger.Trigger();
 			Shown<PearlsPeril.Collections.CollectionsUnlockUIRoot>().CloseView();
 			var overlay = Shown<TutorialOverlayRoot>();
 			var highlighted = overlay.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name.StartsWith("collectionsButton("));
 			Assert.False(Get<PearlsPeril.Collections.CollectionsController>().HasSeenTutorial);
 			highlighted.onClick.Invoke();
-			Assert.True(game.RunUntil(() => completed));
-			Assert.True(Get<PearlsPeril.Collections.CollectionsController>().HasSeenTutorial);
-			Assert.False(trigger.IsPending);
 			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
 			Assert.True(game.RunUntil(() => album.introductionView.gameObject.activeSelf && game.SceneLoaded("CollectionsIntro")));
+			Assert.True(Get<PearlsPeril.Collections.CollectionsController>().HasSeenTutorial);
 			Assert.False(game.SceneLoaded("TutorialOverlay"));
-			UnityEngine.Object.Destroy(trigger.gameObject);
+			album.onBackButtonSignal.Dispatch();
+			HudTakesInput();
 		}
 
 		// A screen's scene: its root with the scene fields filled to the given depth.
