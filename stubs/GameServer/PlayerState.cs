@@ -226,7 +226,7 @@ namespace GameServer
 					return new { video_ads_available = false };
 				case "tournament/reward":
 					var played = (int?)p["tournament"]["id"] == (int?)d["tournament_id"] ? (int)p["tournament"]["hscore"] : 0;
-					var rivals = ((JArray)config["tournament"]["standard"]["tournament_dates"]).FirstOrDefault(t => (int)t["id"] == (int)d["tournament_id"])?["npcs"]?.Values<int>() ?? new int[0];
+					var rivals = ((JArray)config["tournament"]["standard"]["tournament_dates"]).FirstOrDefault(t => (int)t["id"] == (int)d["tournament_id"])?["npcs"]?.Children<JProperty>().Select(npc => (int)npc.Value) ?? new int[0];
 					var friendScores = FriendScores(d["friends"], f => (int?)f["tournament"]?["id"] == (int?)d["tournament_id"] ? f["tournament"] : null);
 					return new { highscores = friendScores, position = friendScores.Count(s => (int)s["hscore"] > played) + rivals.Count(score => score > played), medals = p["tournament"]["medals"] };
 

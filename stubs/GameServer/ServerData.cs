@@ -85,7 +85,7 @@ namespace GameServer
 			"tournament_scoring": { "standard": {} },
 			"theme": { "standard": {} },
 			"abtests": { "standard": {} },
-			"ellarix": { "standard": [] },
+			"ellarix": { "standard": [ { "entryPoint": "flyin", "platformSpecificConfig": { "android": { "enabled": true, "adUnitIdsPhone": { "staging": "ellarix_flyin" }, "adUnitIdsTablet": { "staging": "ellarix_flyin" } } } } ] },
 			"ellarix_banner": { "standard": {} },
 			"energy_products": { "standard": { "regular": [ { "id": 2, "cost": { "currency": "cash", "amount": 5 }, "reward": { "currency": "energy", "amount": 50 } } ], "two_for_one": [], "free": [], "unlimited": [ { "id": 2, "cost": { "currency": "cash", "amount": 3 }, "duration": 300 } ], "video": [] } },
 			"shops": { "standard": { "energy": { "standard_offer": [ { "product": "regular", "id": 2 }, { "product": "unlimited", "id": 2 } ] } } },

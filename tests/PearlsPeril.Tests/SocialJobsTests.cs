@@ -30,7 +30,7 @@ namespace PearlsPeril.Tests
 		public SocialIslandGame()
 		{
 			var features = (JArray)Game.Server.Config["features"]["standard"];
-			foreach (var feature in new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS })
+			foreach (var feature in new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS, FeatureType.ELLARIX })
 				features.Add(new JObject { ["id"] = feature.FeatureId, ["enabled"] = true });
 			Game.Server.Player["scenes"][0]["mastery"] = 1;
 			Game.Server.Friends["200"] = new JObject { ["badges"] = 3 };
@@ -74,14 +74,24 @@ namespace PearlsPeril.Tests
 				snap.scrollablePanel = snap.GetComponent<UnityEngine.UI.ScrollRect>().content;
 				Set(tournament, "milestonesContainer", snap.scrollablePanel.gameObject);
 				Set(tournament, "milestonePrefab", PlaquePrefab());
-				// The leaderboard scrolls its table, whose rows are made from the leaderboard cell prefab.
-				var leaderboard = (PearlsPeril.Tournament.TournamentLeaderboardPanel)Field(tournament, "leaderboard");
-				leaderboard.scrollRect = leaderboard.tableView.GetComponent<UnityEngine.UI.ScrollRect>();
-				leaderboard.cellPrefab = LeaderboardCellPrefab();
+				Leaderboard((PearlsPeril.Tournament.TournamentLeaderboardPanel)Field(tournament, "leaderboard"));
 				var play = (UnityEngine.UI.Button)Field(tournament, "playSceneButton");
 				play.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
 				Set(tournament.TournamentTutorial, "playButton", play);
 				((GameObject)Field(tournament.TournamentTutorial, "darkLayer")).AddComponent<UnityEngine.UI.Button>();
+			};
+			UnityEngine.SceneManagement.SceneManager.SceneContent["TournamentRewardsUI"] = root =>
+			{
+				var results = root.GetComponent<PearlsPeril.Tournament.TournamentRewardsUIRoot>();
+				Fill(results, 0);
+				foreach (string slot in new[] { "cashReward", "energyReward", "ticketReward" })
+				{
+					var reward = SceneFiles.Child(root, slot);
+					Set(results, slot, new PearlsPeril.Tournament.TournamentRewardUiComponent { gameObject = reward, amount = reward.AddComponent<TMPro.TextMeshProUGUI>() });
+				}
+				var leaderboard = (PearlsPeril.Tournament.TournamentLeaderboardPanel)Field(results, "leaderboardPanel");
+				SceneFiles.Scrolling(leaderboard.tableView);
+				Leaderboard(leaderboard);
 			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["TutorialOverlay"] = root =>
 			{
@@ -110,6 +120,75 @@ namespace PearlsPeril.Tests
 				Fill(overlay, 0);
 				overlay.FeatureButton.AddComponent<UnityEngine.UI.Button>();
 			};
+		}
+
+		// The leaderboard scrolls its table, whose rows are made from the leaderboard cell prefab.
+		static void Leaderboard(PearlsPeril.Tournament.TournamentLeaderboardPanel leaderboard)
+		{
+			leaderboard.scrollRect = leaderboard.tableView.GetComponent<UnityEngine.UI.ScrollRect>();
+			leaderboard.cellPrefab = LeaderboardCellPrefab();
+		}
+
+		[Fact]
+		public void C15_TheShipShowsTheLastTournamentsPlaceAmongFriendAndRivalsAndClaimingGrantsItsRewardAndOpensTheTournament()
+		{
+			PlayChapters(3);
+			var gameData = Get<IGameStateService>().GameData;
+			int flags = gameData.flags;
+			gameData.MarkTournamentTutorialCompleted();
+			// The player played two rounds of the tournament that ended, as did friend 200, who scored higher.
+			game.Server.Player["tournament"] = JObject.Parse("{ id: 1, hscore: 1300, rounds: 2, medals: [ 0, 1, 0 ] }");
+			game.Server.Friends["200"]["tournament"] = JObject.Parse("{ id: 1, hscore: 1400, rounds: 3 }");
+			gameData.tournament.id = 1;
+			gameData.tournament.hscore = 1300;
+			gameData.tournament.rounds = 2;
+			int cash = gameData.cash;
+			Time.timeScale = 1f;
+
+			Click((Component)Field(IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>(), "featureIsoButton"));
+			var results = Shown<PearlsPeril.Tournament.TournamentRewardsUIRoot>();
+			var claim = (UnityEngine.UI.Button)Field(results, "claimButton");
+			Assert.True(game.RunUntil(() => claim.enabled));
+			// Behind the friend's 1400 and rival Thomas's 1500: third, the bronze reward.
+			Assert.Equal("3", ((TMPro.TMP_Text)Field(results, "positionNumberLabel")).text);
+			var cashReward = (PearlsPeril.Tournament.TournamentRewardUiComponent)Field(results, "cashReward");
+			Assert.Equal(("3", true), (cashReward.amount.text, cashReward.gameObject.activeSelf));
+			Assert.False(((PearlsPeril.Tournament.TournamentRewardUiComponent)Field(results, "ticketReward")).gameObject.activeSelf);
+			Assert.Equal(new[] { 0, 1, 0 }, gameData.tournament.medals);
+
+			Click(claim);
+			Assert.Equal(cash + 3, gameData.cash);
+			Assert.Null(gameData.tournament.id);
+			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
+			Assert.False(game.SceneLoaded("TournamentRewardsUI"));
+			BackToIsland(screen);
+			gameData.flags = flags;
+			game.Server.Friends["200"].Remove("tournament");
+		}
+
+		[Fact]
+		public void C21_EachArrivalCountsAVisitAndFromTheSecondALowEnergyPlayerGetsTheEllaRixFlyInOnTheSidebarWhichHandsControlBack()
+		{
+			PlayChapters(3);
+			var energy = Get<IGameStateService>().GameData.energy;
+			int amount = energy.amount;
+			energy.amount = 1;
+			var session = Get<SessionService>();
+			int visits = session.IslandVisits;
+			Assert.True(visits >= 1);
+			var ellaRix = Get<PearlsPeril.EllaRix.IEllaRixInterstitialService>();
+			MoPub.StandIn.FillNextRequest();
+			var hud = ArriveOnIsland(typeof(PearlsPeril.EllaRix.EllaRixTrigger));
+			Assert.Equal(visits + 1, session.IslandVisits);
+
+			var flyIn = hud.islandLeftSidebar.ellaRixButton;
+			Assert.True(game.RunUntil(() => flyIn.gameObject.activeSelf));
+			Assert.True(game.RunUntil(() => !hud.islandUIView.blockingPanel.activeSelf));
+			Click(flyIn);
+			Assert.True(game.RunUntil(() => ellaRix.IsDismissed));
+			Assert.False(flyIn.gameObject.activeSelf);
+			Assert.False(hud.triggerManager.GetComponent<PearlsPeril.EllaRix.EllaRixTrigger>().IsPending);
+			energy.amount = amount;
 		}
 
 		// A tournament leaderboard row as its prefab holds it: a send-tickets button and no send-energy button, the medal

@@ -376,9 +376,10 @@ namespace PearlsPeril.Tournament
         private void HandleBackToIslandClick ()
         {
             tournamentService.ClosedTournamentUI ();
-            // The loader scene is loaded before the island so that it covers the transition.
+            // The loader scene is loaded before the island so that it covers the transition. The island is loaded anew:
+            // one still open under this screen (after the results or the tutorial) goes with the loader's load.
             sceneManager.LoadScene<LoaderSceneUIRoot>(false, null, true);
-            sceneManager.LoadScene<IslandRoot>(true, null, true);
+            sceneManager.LoadScene<IslandRoot>(true, null, false);
         }
 
         private void HandlePlayButtonClick ()
