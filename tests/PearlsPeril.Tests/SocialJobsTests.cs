@@ -454,7 +454,17 @@ namespace PearlsPeril.Tests
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub] = ClubProfilePrefab().gameObject,
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.NewClub] = ClubCreationPrefab().gameObject,
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Chat] = ChatPrefab().gameObject,
+				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub] = CommunityPrefab().gameObject,
+				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Community] = CommunityPrefab().gameObject,
 			};
+			Screen("AdventureClubsMFSUI", 0, fill: Fill, after: root =>
+			{
+				var grid = (PearlsPeril.AdventureClubs.AdventureClubsMFSInviteSendGrid)Field(root.GetComponent<AdventureClubsMFSUIRoot>(), "inviteSendGrid");
+				SceneFiles.Scrolling((Component)Field(grid, "tableView"));
+				var cell = Prefab<PearlsPeril.MultiFriendSelector.MFSSendGridCell>();
+				cell.toggle = cell.gameObject.AddComponent<UnityEngine.UI.Toggle>();
+				Set(grid, "cellPrefab", cell);
+			});
 			foreach (string popup in new[] { "GenericNotificationPopup", "AdventureClubsGenericDialoguePopupUI", "AdventureClubsClubStartedPopupUnlockUI" })
 				Screen(popup, 0, fill: Fill);
 			Screen("AdventureClubsProfilePopupUI", 0, fill: Fill, after: root =>
@@ -559,6 +569,83 @@ namespace PearlsPeril.Tests
 			LeaveClub();
 		}
 
+		// The clubs list as its prefab holds it: its scrolled table and the club row prefab, which scrolls its mutual friends.
+		static PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityView CommunityPrefab()
+		{
+			var community = Prefab<PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityView>();
+			SceneFiles.Scrolling((Component)Field(community, "tableView"));
+			var row = Prefab<PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityItemView>();
+			SceneFiles.Scrolling((Component)Field(row, "tableView"));
+			Set(community, "clubItemPrefab", row);
+			return community;
+		}
+
+		PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityItemView ClubRow(AdventureClubsUIRoot clubsScreen, int club)
+		{
+			PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityItemView row = null;
+			Assert.True(game.RunUntil(() => (row = clubsScreen.GetComponentsInChildren<PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityItemView>().FirstOrDefault(r => ((AdventureClubModel)Field(r, "club"))?.ClubId == club)) != null));
+			game.RunUntil(() => false, 0.2f);
+			return row;
+		}
+
+		[Fact]
+		public void C5_APlayerWithoutAClubJoinsAnOpenClubFromTheClubsListThroughItsProfileAndLandsOnItsQuest()
+		{
+			int club = CreateClub("Open Doors");
+			game.Server.Player["adventure_clubs"]["club_id"] = null;
+			Get<AdventureClubsService>().MyClubId = 0;
+			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.lastSeenJoinClubPopup = Now);
+			var clubsScreen = OpenClubsScreenPastLanding();
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub, Field(clubsScreen.TabNavigation, "activeTab"));
+			var row = ClubRow(clubsScreen, club);
+			Assert.Equal("Open Doors", ((UnityEngine.UI.Text)Field(row, "clubNameLabel")).text);
+			Click((Component)Field(row, "itemButton"));
+			var profile = Shown<PearlsPeril.AdventureClubs.Profile.AdventureClubsProfilePopupUIRoot>().GetComponentInChildren<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>();
+			var join = (UnityEngine.UI.Button)Field(profile, "joinButton");
+			Assert.True(game.RunUntil(() => join.gameObject.activeSelf && join.interactable && ((CanvasGroup)Field(profile, "content")).alpha == 1f));
+			Click(join);
+			var done = Shown<PearlsPeril.AdventureClubs.Shared.AdventureClubsGenericDialoguePopupUIRoot>();
+			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(done, "confirmationButton")).gameObject.activeSelf));
+			Assert.Equal((club, club), (Get<AdventureClubsService>().MyClubId, (int)game.Server.Player["adventure_clubs"]["club_id"]));
+			done.CloseView();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsProfilePopupUI")));
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest, Field(clubsScreen.TabNavigation, "activeTab"));
+
+			BackToIsland(clubsScreen);
+			LeaveClub();
+		}
+
+		[Fact]
+		public void C4_TheClubsListShowsTheOwnClubFirstOpensItsTabAndItsInviteSendsTheChosenFriendAnInvite()
+		{
+			int club = CreateClub("Browsers");
+			game.Server.SentInvites.Clear();
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Community);
+			var row = ClubRow(clubsScreen, club);
+			Assert.True(((Component)Field(row, "myClubState")).gameObject.activeSelf);
+			Click((Component)Field(row, "myClubItemButton"));
+			Assert.True(game.RunUntil(() => PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub.Equals(Field(clubsScreen.TabNavigation, "activeTab"))));
+			PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView profile = null;
+			Assert.True(game.RunUntil(() => (profile = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>()) && ((CanvasGroup)Field(profile, "content")).alpha == 1f));
+			Assert.Equal("Browsers", ((UnityEngine.UI.Text)Field(profile, "clubNameLabel")).text);
+
+			Click((Component)Field(profile, "inviteButton"));
+			var invite = Shown<AdventureClubsMFSUIRoot>();
+			PearlsPeril.MultiFriendSelector.MFSSendGridCell bo = null;
+			Assert.True(game.RunUntil(() => (bo = invite.GetComponentsInChildren<PearlsPeril.MultiFriendSelector.MFSSendGridCell>().SingleOrDefault()) != null));
+			// The whole list chosen: the friend not yet in the club.
+			Click(((PearlsPeril.MultiFriendSelector.MFSSendGrid)Field(invite, "inviteSendGrid")).selectAllToggle);
+			Click((Component)Field(invite, "sendButton"));
+			Assert.True(game.RunUntil(() => game.Server.SentInvites.Count == 1));
+			Assert.Equal(("200", club), ((string)game.Server.SentInvites[0]["user_id"], (int)game.Server.SentInvites[0]["club_id"]));
+			invite.CloseView();
+
+			BackToIsland(clubsScreen);
+			LeaveClub();
+		}
+
 		void Tab(AdventureClubsUIRoot clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType type)
 		{
 			var tab = clubsScreen.TabNavigation.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>(true).Single(t => t.TabType == type);
@@ -654,6 +741,10 @@ namespace PearlsPeril.Tests
 			game.Server.SocketReceived -= acks.Add;
 			Assert.Equal(new[] { "n1" }, JObject.Parse(acks[0])["request_ids"].Values<string>());
 			Assert.Equal(new[] { "n2", "n3" }, Get<AdventureClubsRequestService>().AdventureClubNotifications.Select(n => n.notificationId));
+			// A planned restart of the server closes the socket normally: the game connects again, so later pushes still come.
+			int opens = game.Server.SocketOpens;
+			game.Server.CloseSockets();
+			Assert.True(game.RunUntil(() => game.Server.SocketOpens == opens + 1));
 
 			Get<IGameStateService>().GameData.adventure_clubs.unlock_tutorial_completed_at = 1;
 			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
@@ -1121,8 +1212,10 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void TheTournamentLeaderboardTableShowsACellPerRowAndReusesItsCellsWhenTheyScrollBackIntoView()
+		public void C16_TheTournamentLeaderboardRanksTheFriendsScoreAmongTheRivalsWithACellPerRowReusedWhenTheyScrollBackIntoView()
 		{
+			// Friend 200 has played the running tournament.
+			game.Server.Friends["200"]["tournament"] = JObject.Parse("{ id: 2, hscore: 1250, rounds: 1 }");
 			ServeTournament();
 			PlayChapters(3);
 			var gameData = Get<IGameStateService>().GameData;
@@ -1136,11 +1229,12 @@ namespace PearlsPeril.Tests
 			var leaderboard = (PearlsPeril.Tournament.TournamentLeaderboardPanel)Field(screen, "leaderboard");
 			var table = leaderboard.tableView;
 
-			// The player and the tournament's two rivals, highest score first: a cell for each, showing its row.
-			Assert.True(game.RunUntil(() => table.virtualCells.Count(c => c.IsActive) == 3));
-			Assert.Equal(3, table.virtualCells.Count);
+			// The player, the friend and the tournament's two rivals, highest score first: a cell for each, showing its row.
+			Assert.True(game.RunUntil(() => table.virtualCells.Count(c => c.IsActive) == 4));
+			Assert.Equal(4, table.virtualCells.Count);
 			var entries = (List<PearlsPeril.Leaderboard.LeaderboardEntry>)Field(leaderboard, "entries");
-			Assert.Equal(new[] { 1500, 1200, 0 }, entries.Select(e => e.highscore));
+			Assert.Equal(new[] { 1500, 1250, 1200, 0 }, entries.Select(e => e.highscore));
+			Assert.Equal("Bo", entries[1].user.first_name);
 			var cells = table.virtualCells.Select(c => c.DataCell).ToList();
 			Assert.Equal(entries, cells.Select(c => (PearlsPeril.Leaderboard.LeaderboardEntry)Field(c, "entry")));
 			Assert.All(cells.Zip(table.virtualCells), pair => Assert.Same(pair.Second.transform, pair.First.transform.parent));
@@ -1154,10 +1248,11 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => table.virtualCells.All(c => c.IsActive)));
 			Assert.Equal(cells.ToHashSet(), table.virtualCells.Select(c => c.DataCell).ToHashSet());
 			Assert.Equal(entries, table.virtualCells.Select(c => (PearlsPeril.Leaderboard.LeaderboardEntry)Field(c.DataCell, "entry")));
-			Assert.Equal(3, (int)Field(leaderboard, "numInstancesCreated"));
+			Assert.Equal(4, (int)Field(leaderboard, "numInstancesCreated"));
 
 			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
 			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
+			game.Server.Friends["200"].Remove("tournament");
 			gameData.flags = flags;
 		}
 
