@@ -15,7 +15,7 @@ using Xunit;
 
 namespace PearlsPeril.Tests
 {
-	// One Facebook player's game as it starts: the served config has the social features on, the player has played the
+	// One Facebook player's game as it starts: the served config has the social features on and an event running, the player has played the
 	// first scene, so the Facebook login on the login screen goes straight to the home island, where the bootstrap has
 	// started the club services and their socket. Friend 200 plays too.
 	public sealed class SocialIslandGame : IDisposable
@@ -30,8 +30,22 @@ namespace PearlsPeril.Tests
 		public SocialIslandGame()
 		{
 			var features = (JArray)Game.Server.Config["features"]["standard"];
-			foreach (var feature in new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS, FeatureType.ELLARIX })
+			foreach (var feature in new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS, FeatureType.ELLARIX, FeatureType.EVENTS })
 				features.Add(new JObject { ["id"] = feature.FeatureId, ["enabled"] = true });
+			// A summer event runs this week: shells and stars to find, two milestones.
+			var day = TimeSpan.FromDays(1);
+			Game.Server.Config["events_android"]["standard"] = JObject.FromObject(new
+			{
+				events = new[]
+				{
+					new
+					{
+						id = "ev1", theme = "summer", start = DateTime.UtcNow - day, end = DateTime.UtcNow + 6 * day, max_rewards = 2,
+						items = new[] { new { type = "shell", probability = 5, points = 10 }, new { type = "star", probability = 1, points = 25 } },
+						milestones = new[] { new { points = 50, points_trade = 0, rewards = new Dictionary<string, int> { ["coins"] = 100 } }, new { points = 100, points_trade = 0, rewards = new Dictionary<string, int> { ["cash"] = 5 } } },
+					},
+				},
+			});
 			Game.Server.Player["scenes"][0]["mastery"] = 1;
 			Game.Server.Friends["200"] = new JObject { ["badges"] = 3 };
 			Game.Boot();
@@ -990,25 +1004,9 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void ASeasonalEventLoadsItsBundleCountsItsPointsToTheMilestonesAndFinishesOnTheServer()
+		public void C20_TheSeasonalEventTheBootstrapStartedLoadsItsBundleCountsItsPointsToTheMilestonesAndFinishesOnTheServer()
 		{
-			// The event's text sprite asset, a resource of the game's build (art, not shipped).
-			System.IO.File.WriteAllText(System.IO.Path.Combine(Resources.Root, "EventSpriteAsset.json"), "{}");
-			var day = TimeSpan.FromDays(1);
-			var events = Newtonsoft.Json.JsonConvert.DeserializeObject<PearlsPeril.Config.EventConfig>(Newtonsoft.Json.JsonConvert.SerializeObject(new
-			{
-				events = new[]
-				{
-					new
-					{
-						id = "ev1", theme = "summer", start = DateTime.UtcNow - day, end = DateTime.UtcNow + 6 * day, max_rewards = 2,
-						items = new[] { new { type = "shell", probability = 5, points = 10 }, new { type = "star", probability = 1, points = 25 } },
-						milestones = new[] { new { points = 50, points_trade = 0, rewards = new Dictionary<string, int> { ["coins"] = 100 } }, new { points = 100, points_trade = 0, rewards = new Dictionary<string, int> { ["cash"] = 5 } } },
-					},
-				},
-			}));
 			var service = Get<PearlsPeril.Events.EventService>();
-			service.Init(events);
 			Assert.True(game.RunUntil(() => service.ActiveEventBundle != null));
 			Assert.Equal("ev1", service.ActiveEventState.id);
 			Assert.NotNull(service.ActiveEventBundle.GetSprite(PearlsPeril.Events.EventBundle.MAIN_ICON));
