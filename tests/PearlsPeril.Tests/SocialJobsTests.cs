@@ -136,6 +136,76 @@ namespace PearlsPeril.Tests
 			};
 		}
 
+		[Fact]
+		public void C19_OpeningTheAlbumTakesInTheItemsFriendsSentOfThoseAskedForAndTheDueDeliveryAndSendsItToTheServer()
+		{
+			PlayChapters(3);
+			var model = Get<PearlsPeril.Collections.CollectionsModel>();
+			var items = Get<PearlsPeril.Collections.CollectionsItemController>();
+			// Earlier the player asked friends for a shell and a coral, of which a friend sent the shell, and had a pearl
+			// and a coral delivered, of which one delivery, the pearl's, is due.
+			items.StoreRequestedItem("shell");
+			items.StoreRequestedItem("coral");
+			Get<IGameStateService>().GameData.collection_inventory.items["shell"] = 1;
+			items.ScheduleCollectionItemDelivery("pearl", "sea");
+			items.ScheduleCollectionItemDelivery("coral", "sea");
+			model.GetPendingDelivery().delivery_at -= 1;
+			Island();
+
+			Get<PearlsPeril.Collections.CollectionsController>().OpenCollectionsUI();
+			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
+			Assert.Equal(new[] { true, false, true }, new[] { "shell", "coral", "pearl" }.Select(model.IsNewItem));
+			Assert.Equal(new[] { "coral" }, Get<IPlayerPrefsService>().Data.collectionsInfo.requestedItems);
+			Assert.Equal((false, 1), (model.HasPendingDelivery, Get<IGameStateService>().GameData.collection_inventory.items["pearl"]));
+			Assert.True(game.RunUntil(() => (int?)game.Server.Player["collection_inventory"]["items"]["pearl"] == 1));
+			album.onBackButtonSignal.Dispatch();
+			HudTakesInput();
+			Get<IPlayerPrefsService>().Save(data => data.collectionsInfo.requestedItems.Clear());
+			model.ClearNewItems();
+		}
+
+		// A friend picker's grid scrolls its table, whose rows are made from the row prefab with its toggle.
+		static void FriendGrid(PearlsPeril.MultiFriendSelector.MFSSendGrid grid)
+		{
+			SceneFiles.Scrolling((Component)Field(grid, "tableView"));
+			var cell = Prefab<PearlsPeril.MultiFriendSelector.MFSSendGridCell>();
+			cell.toggle = cell.gameObject.AddComponent<UnityEngine.UI.Toggle>();
+			Set(grid, "cellPrefab", cell);
+		}
+
+		[Fact]
+		public void C17_TheHudsInboxOpensTheFriendPickerWhoseSendTabListsTheFriendWhoPlays()
+		{
+			Screen("NotificationsInboxPopup", 0, fill: Fill, after: root =>
+			{
+				var popup = root.GetComponent<PearlsPeril.MultiFriendSelector.NotificationsInboxPopupRoot>();
+				FriendGrid((PearlsPeril.MultiFriendSelector.MFSSendGrid)Field(popup, "sendGrid"));
+				var inbox = (Component)Field(popup, "inboxGrid");
+				SceneFiles.Scrolling((Component)Field(inbox, "tableView"));
+				Set(inbox, "cellPrefab", Prefab<PearlsPeril.MultiFriendSelector.MFSInboxGridCell>());
+				// The tabs are toggles of the tab group, named after the content they show.
+				var group = (UnityEngine.UI.ToggleGroup)Field(popup, "tabsGroup");
+				foreach (var (field, name) in new[] { ("sendTab", "Send"), ("inboxTab", "Inbox") })
+				{
+					var tab = (Component)Field(popup, field);
+					tab.name = name;
+					tab.transform.SetParent(group.transform, false);
+				}
+			});
+			Island();
+			var hud = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>();
+			Click(hud.islandUIView.notificationInboxBtn);
+			var picker = Shown<PearlsPeril.MultiFriendSelector.NotificationsInboxPopupRoot>();
+			Click((Component)Field(picker, "sendTab"));
+			Assert.True(game.RunUntil(() => ((GameObject)Field(picker, "contentSend")).activeSelf));
+			var grid = (Component)Field(picker, "sendGrid");
+			PearlsPeril.MultiFriendSelector.MFSSendGridCell[] rows = null;
+			Assert.True(game.RunUntil(() => (rows = grid.GetComponentsInChildren<PearlsPeril.MultiFriendSelector.MFSSendGridCell>()).Length == 1));
+			Assert.Equal("Bo", ((UnityEngine.UI.Text)Field(rows[0], "nameLabel")).text);
+			picker.CloseView();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("NotificationsInboxPopup")));
+		}
+
 		// The leaderboard scrolls its table, whose rows are made from the leaderboard cell prefab.
 		static void Leaderboard(PearlsPeril.Tournament.TournamentLeaderboardPanel leaderboard)
 		{
@@ -471,14 +541,7 @@ namespace PearlsPeril.Tests
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub] = CommunityPrefab().gameObject,
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Community] = CommunityPrefab().gameObject,
 			};
-			Screen("AdventureClubsMFSUI", 0, fill: Fill, after: root =>
-			{
-				var grid = (PearlsPeril.AdventureClubs.AdventureClubsMFSInviteSendGrid)Field(root.GetComponent<AdventureClubsMFSUIRoot>(), "inviteSendGrid");
-				SceneFiles.Scrolling((Component)Field(grid, "tableView"));
-				var cell = Prefab<PearlsPeril.MultiFriendSelector.MFSSendGridCell>();
-				cell.toggle = cell.gameObject.AddComponent<UnityEngine.UI.Toggle>();
-				Set(grid, "cellPrefab", cell);
-			});
+			Screen("AdventureClubsMFSUI", 0, fill: Fill, after: root => FriendGrid((PearlsPeril.MultiFriendSelector.MFSSendGrid)Field(root.GetComponent<AdventureClubsMFSUIRoot>(), "inviteSendGrid")));
 			foreach (string popup in new[] { "GenericNotificationPopup", "AdventureClubsGenericDialoguePopupUI", "AdventureClubsClubStartedPopupUnlockUI" })
 				Screen(popup, 0, fill: Fill);
 			Screen("AdventureClubsProfilePopupUI", 0, fill: Fill, after: root =>
