@@ -53,7 +53,7 @@ namespace GameServer
 						club = challenge = quest = null;
 						membership["club_id"] = null;
 					}
-					else if (myClub != null && (string)club["head_id"] == playerId && ((JObject)club["members"]).Remove((string)d["user_id"]))
+					else if (club != null && myClub != null && (string)club["head_id"] == playerId && ((JObject)club["members"]).Remove((string)d["user_id"]))
 						club["current_members"] = (int)club["current_members"] - 1;
 					return Ok;
 				case "adventure_clubs/join":
