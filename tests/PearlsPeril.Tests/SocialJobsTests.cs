@@ -15,12 +15,12 @@ using Xunit;
 
 namespace PearlsPeril.Tests
 {
-	// One Facebook player's game as it starts: the served config has the social features on and an event running, the player has played the
-	// first scene, so the Facebook login on the login screen goes straight to the home island, where the bootstrap has
-	// started the club services and their socket. Friend 200 plays too.
+	// One Facebook player's game as it starts: the served config has the social features on and an event running, the
+	// player has played the first scene, so the Facebook login on the login screen goes straight to the home island, where
+	// the bootstrap has started the club services and their socket. Friend 200 plays too.
 	public sealed class SocialIslandGame : IDisposable
 	{
-		public const string Friend = "{ id: '200', name: 'Bo Li', first_name: 'Bo', picture: { data: { url: 'http://pic/200', is_silhouette: false } } }";
+		const string Friend = "{ id: '200', name: 'Bo Li', first_name: 'Bo', picture: { data: { url: 'http://pic/200', is_silhouette: false } } }";
 
 		public readonly GameRun Game = new GameRun();
 
