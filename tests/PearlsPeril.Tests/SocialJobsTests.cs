@@ -15,12 +15,12 @@ using Xunit;
 
 namespace PearlsPeril.Tests
 {
-	// One Facebook player's game as it starts: the served config has the social features on, the player has played the
-	// first scene, so the Facebook login on the login screen goes straight to the home island, where the bootstrap has
-	// started the club services and their socket. Friend 200 plays too.
+	// One Facebook player's game as it starts: the served config has the social features on and an event running, the
+	// player has played the first scene, so the Facebook login on the login screen goes straight to the home island, where
+	// the bootstrap has started the club services and their socket. Friend 200 plays too.
 	public sealed class SocialIslandGame : IDisposable
 	{
-		public const string Friend = "{ id: '200', name: 'Bo Li', first_name: 'Bo', picture: { data: { url: 'http://pic/200', is_silhouette: false } } }";
+		const string Friend = "{ id: '200', name: 'Bo Li', first_name: 'Bo', picture: { data: { url: 'http://pic/200', is_silhouette: false } } }";
 
 		public readonly GameRun Game = new GameRun();
 
@@ -30,8 +30,22 @@ namespace PearlsPeril.Tests
 		public SocialIslandGame()
 		{
 			var features = (JArray)Game.Server.Config["features"]["standard"];
-			foreach (var feature in new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS })
+			foreach (var feature in new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS, FeatureType.ELLARIX, FeatureType.EVENTS })
 				features.Add(new JObject { ["id"] = feature.FeatureId, ["enabled"] = true });
+			// A summer event runs this week: shells and stars to find, two milestones.
+			var day = TimeSpan.FromDays(1);
+			Game.Server.Config["events_android"]["standard"] = JObject.FromObject(new
+			{
+				events = new[]
+				{
+					new
+					{
+						id = "ev1", theme = "summer", start = DateTime.UtcNow - day, end = DateTime.UtcNow + 6 * day, max_rewards = 2,
+						items = new[] { new { type = "shell", probability = 5, points = 10 }, new { type = "star", probability = 1, points = 25 } },
+						milestones = new[] { new { points = 50, points_trade = 0, rewards = new Dictionary<string, int> { ["coins"] = 100 } }, new { points = 100, points_trade = 0, rewards = new Dictionary<string, int> { ["cash"] = 5 } } },
+					},
+				},
+			});
 			Game.Server.Player["scenes"][0]["mastery"] = 1;
 			Game.Server.Friends["200"] = new JObject { ["badges"] = 3 };
 			Game.Boot();
@@ -60,7 +74,6 @@ namespace PearlsPeril.Tests
 		public SocialJobsTests(SocialIslandGame social)
 		{
 			game = social.Game;
-			Engine.Logged += (m, t) => { if (t != LogType.Log) System.IO.File.AppendAllText("/tmp/social.log", t + ": " + m + "\n"); };
 			// What these scenes' files hold under their roots.
 			foreach (string scene in PlainScenes)
 				UnityEngine.SceneManagement.SceneManager.SceneContent[scene] = root => Fill(root.GetComponents<MonoBehaviour>().First(), 0);
@@ -75,14 +88,24 @@ namespace PearlsPeril.Tests
 				snap.scrollablePanel = snap.GetComponent<UnityEngine.UI.ScrollRect>().content;
 				Set(tournament, "milestonesContainer", snap.scrollablePanel.gameObject);
 				Set(tournament, "milestonePrefab", PlaquePrefab());
-				// The leaderboard scrolls its table, whose rows are made from the leaderboard cell prefab.
-				var leaderboard = (PearlsPeril.Tournament.TournamentLeaderboardPanel)Field(tournament, "leaderboard");
-				leaderboard.scrollRect = leaderboard.tableView.GetComponent<UnityEngine.UI.ScrollRect>();
-				leaderboard.cellPrefab = LeaderboardCellPrefab();
+				Leaderboard((PearlsPeril.Tournament.TournamentLeaderboardPanel)Field(tournament, "leaderboard"));
 				var play = (UnityEngine.UI.Button)Field(tournament, "playSceneButton");
 				play.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
 				Set(tournament.TournamentTutorial, "playButton", play);
 				((GameObject)Field(tournament.TournamentTutorial, "darkLayer")).AddComponent<UnityEngine.UI.Button>();
+			};
+			UnityEngine.SceneManagement.SceneManager.SceneContent["TournamentRewardsUI"] = root =>
+			{
+				var results = root.GetComponent<PearlsPeril.Tournament.TournamentRewardsUIRoot>();
+				Fill(results, 0);
+				foreach (string slot in new[] { "cashReward", "energyReward", "ticketReward" })
+				{
+					var reward = SceneFiles.Child(root, slot);
+					Set(results, slot, new PearlsPeril.Tournament.TournamentRewardUiComponent { gameObject = reward, amount = reward.AddComponent<TMPro.TextMeshProUGUI>() });
+				}
+				var leaderboard = (PearlsPeril.Tournament.TournamentLeaderboardPanel)Field(results, "leaderboardPanel");
+				SceneFiles.Scrolling(leaderboard.tableView);
+				Leaderboard(leaderboard);
 			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["TutorialOverlay"] = root =>
 			{
@@ -111,6 +134,145 @@ namespace PearlsPeril.Tests
 				Fill(overlay, 0);
 				overlay.FeatureButton.AddComponent<UnityEngine.UI.Button>();
 			};
+		}
+
+		[Fact]
+		public void C19_OpeningTheAlbumTakesInTheItemsFriendsSentOfThoseAskedForAndTheDueDeliveryAndSendsItToTheServer()
+		{
+			PlayChapters(3);
+			var model = Get<PearlsPeril.Collections.CollectionsModel>();
+			var items = Get<PearlsPeril.Collections.CollectionsItemController>();
+			// Earlier the player asked friends for a shell and a coral, of which a friend sent the shell, and had a pearl
+			// and a coral delivered, of which one delivery, the pearl's, is due.
+			items.StoreRequestedItem("shell");
+			items.StoreRequestedItem("coral");
+			Get<IGameStateService>().GameData.collection_inventory.items["shell"] = 1;
+			items.ScheduleCollectionItemDelivery("pearl", "sea");
+			items.ScheduleCollectionItemDelivery("coral", "sea");
+			model.GetPendingDelivery().delivery_at -= 1;
+			Island();
+
+			Get<PearlsPeril.Collections.CollectionsController>().OpenCollectionsUI();
+			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
+			Assert.Equal(new[] { true, false, true }, new[] { "shell", "coral", "pearl" }.Select(model.IsNewItem));
+			Assert.Equal(new[] { "coral" }, Get<IPlayerPrefsService>().Data.collectionsInfo.requestedItems);
+			Assert.Equal((false, 1), (model.HasPendingDelivery, Get<IGameStateService>().GameData.collection_inventory.items["pearl"]));
+			Assert.True(game.RunUntil(() => (int?)game.Server.Player["collection_inventory"]["items"]["pearl"] == 1));
+			album.onBackButtonSignal.Dispatch();
+			HudTakesInput();
+			Get<IPlayerPrefsService>().Save(data => data.collectionsInfo.requestedItems.Clear());
+			model.ClearNewItems();
+		}
+
+		// A friend picker's grid scrolls its table, whose rows are made from the row prefab with its toggle.
+		static void FriendGrid(PearlsPeril.MultiFriendSelector.MFSSendGrid grid)
+		{
+			SceneFiles.Scrolling((Component)Field(grid, "tableView"));
+			var cell = Prefab<PearlsPeril.MultiFriendSelector.MFSSendGridCell>();
+			cell.toggle = cell.gameObject.AddComponent<UnityEngine.UI.Toggle>();
+			Set(grid, "cellPrefab", cell);
+		}
+
+		[Fact]
+		public void C17_TheHudsInboxOpensTheFriendPickerWhoseSendTabListsTheFriendWhoPlays()
+		{
+			Screen("NotificationsInboxPopup", 0, fill: Fill, after: root =>
+			{
+				var popup = root.GetComponent<PearlsPeril.MultiFriendSelector.NotificationsInboxPopupRoot>();
+				FriendGrid((PearlsPeril.MultiFriendSelector.MFSSendGrid)Field(popup, "sendGrid"));
+				var inbox = (Component)Field(popup, "inboxGrid");
+				SceneFiles.Scrolling((Component)Field(inbox, "tableView"));
+				Set(inbox, "cellPrefab", Prefab<PearlsPeril.MultiFriendSelector.MFSInboxGridCell>());
+				// The tabs are toggles of the tab group, named after the content they show.
+				var group = (UnityEngine.UI.ToggleGroup)Field(popup, "tabsGroup");
+				foreach (var (field, name) in new[] { ("sendTab", "Send"), ("inboxTab", "Inbox") })
+				{
+					var tab = (Component)Field(popup, field);
+					tab.name = name;
+					tab.transform.SetParent(group.transform, false);
+				}
+			});
+			Island();
+			var hud = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>();
+			Click(hud.islandUIView.notificationInboxBtn);
+			var picker = Shown<PearlsPeril.MultiFriendSelector.NotificationsInboxPopupRoot>();
+			Click((Component)Field(picker, "sendTab"));
+			Assert.True(game.RunUntil(() => ((GameObject)Field(picker, "contentSend")).activeSelf));
+			var grid = (Component)Field(picker, "sendGrid");
+			PearlsPeril.MultiFriendSelector.MFSSendGridCell[] rows = null;
+			Assert.True(game.RunUntil(() => (rows = grid.GetComponentsInChildren<PearlsPeril.MultiFriendSelector.MFSSendGridCell>()).Length == 1));
+			Assert.Equal("Bo", ((UnityEngine.UI.Text)Field(rows[0], "nameLabel")).text);
+			picker.CloseView();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("NotificationsInboxPopup")));
+		}
+
+		// The leaderboard scrolls its table, whose rows are made from the leaderboard cell prefab.
+		static void Leaderboard(PearlsPeril.Tournament.TournamentLeaderboardPanel leaderboard)
+		{
+			leaderboard.scrollRect = leaderboard.tableView.GetComponent<UnityEngine.UI.ScrollRect>();
+			leaderboard.cellPrefab = LeaderboardCellPrefab();
+		}
+
+		[Fact]
+		public void C15_TheShipShowsTheLastTournamentsPlaceAmongFriendAndRivalsAndClaimingGrantsItsRewardAndOpensTheTournament()
+		{
+			PlayChapters(3);
+			var gameData = Get<IGameStateService>().GameData;
+			int flags = gameData.flags;
+			gameData.MarkTournamentTutorialCompleted();
+			// The player played two rounds of the tournament that ended, as did friend 200, who scored higher.
+			game.Server.Player["tournament"] = JObject.Parse("{ id: 1, hscore: 1300, rounds: 2, medals: [ 0, 1, 0 ] }");
+			game.Server.Friends["200"]["tournament"] = JObject.Parse("{ id: 1, hscore: 1400, rounds: 3 }");
+			gameData.tournament.id = 1;
+			gameData.tournament.hscore = 1300;
+			gameData.tournament.rounds = 2;
+			int cash = gameData.cash;
+			Time.timeScale = 1f;
+
+			Click((Component)Field(IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>(), "featureIsoButton"));
+			var results = Shown<PearlsPeril.Tournament.TournamentRewardsUIRoot>();
+			var claim = (UnityEngine.UI.Button)Field(results, "claimButton");
+			Assert.True(game.RunUntil(() => claim.enabled));
+			// Behind the friend's 1400 and rival Thomas's 1500: third, the bronze reward.
+			Assert.Equal("3", ((TMPro.TMP_Text)Field(results, "positionNumberLabel")).text);
+			var cashReward = (PearlsPeril.Tournament.TournamentRewardUiComponent)Field(results, "cashReward");
+			Assert.Equal(("3", true), (cashReward.amount.text, cashReward.gameObject.activeSelf));
+			Assert.False(((PearlsPeril.Tournament.TournamentRewardUiComponent)Field(results, "ticketReward")).gameObject.activeSelf);
+			Assert.Equal(new[] { 0, 1, 0 }, gameData.tournament.medals);
+
+			Click(claim);
+			Assert.Equal(cash + 3, gameData.cash);
+			Assert.Null(gameData.tournament.id);
+			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
+			Assert.False(game.SceneLoaded("TournamentRewardsUI"));
+			BackToIsland(screen);
+			gameData.flags = flags;
+			game.Server.Friends["200"].Remove("tournament");
+		}
+
+		[Fact]
+		public void C21_EachArrivalCountsAVisitAndFromTheSecondALowEnergyPlayerGetsTheEllaRixFlyInOnTheSidebarWhichHandsControlBack()
+		{
+			PlayChapters(3);
+			var energy = Get<IGameStateService>().GameData.energy;
+			int amount = energy.amount;
+			energy.amount = 1;
+			var session = Get<SessionService>();
+			int visits = session.IslandVisits;
+			Assert.True(visits >= 1);
+			var ellaRix = Get<PearlsPeril.EllaRix.IEllaRixInterstitialService>();
+			MoPub.StandIn.FillNextRequest();
+			var hud = ArriveOnIsland(typeof(PearlsPeril.EllaRix.EllaRixTrigger));
+			Assert.Equal(visits + 1, session.IslandVisits);
+
+			var flyIn = hud.islandLeftSidebar.ellaRixButton;
+			Assert.True(game.RunUntil(() => flyIn.gameObject.activeSelf));
+			Assert.True(game.RunUntil(() => !hud.islandUIView.blockingPanel.activeSelf));
+			Click(flyIn);
+			Assert.True(game.RunUntil(() => ellaRix.IsDismissed));
+			Assert.False(flyIn.gameObject.activeSelf);
+			Assert.False(hud.triggerManager.GetComponent<PearlsPeril.EllaRix.EllaRixTrigger>().IsPending);
+			energy.amount = amount;
 		}
 
 		// A tournament leaderboard row as its prefab holds it: a send-tickets button and no send-energy button, the medal
@@ -194,9 +356,9 @@ namespace PearlsPeril.Tests
 						continue;
 					if (field.GetValue(component) is Component existing && existing && existing.transform.parent == component.transform && depth <= 6 && !(existing is Transform))
 						Fill(existing, depth + 1);
-					// A club's crest prefab holds its crest view.
-					if (field.Name == "crestPrefab" && field.GetValue(component) is GameObject crest && !crest.GetComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsCrestView>())
-						Fill(crest.AddComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsCrestView>(), depth + 1);
+					// A prefab of the screen's own is a screen object, not the blank object of the scene loader.
+					if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && field.GetValue(component) is GameObject blank && !blank.GetComponent<RectTransform>())
+						field.SetValue(component, null);
 					if (field.GetValue(component) != null)
 						continue;
 					Type type = field.FieldType;
@@ -365,7 +527,7 @@ namespace PearlsPeril.Tests
 
 		static void Set(object owner, string name, object value) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
 
-		// The clubs screen as its scene holds it: a tab per kind in the tab bar, each with the content it shows (the quest
+		// The clubs screen as its scene holds it: a tab per kind in the tab bar's toggle group, each with the content it shows (the quest
 		// tab the team quest screen, the club's tab its profile with its member list, the community its list of clubs, the
 		// chat its view, the new club its form), and the landing page with its view.
 		void HandInClubsScreen()
@@ -374,7 +536,20 @@ namespace PearlsPeril.Tests
 			{
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest] = OpenQuestScreenPrefab().gameObject,
 				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub] = ClubProfilePrefab().gameObject,
+				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.NewClub] = ClubCreationPrefab().gameObject,
+				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Chat] = ChatPrefab().gameObject,
+				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub] = CommunityPrefab().gameObject,
+				[PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Community] = CommunityPrefab().gameObject,
 			};
+			Screen("AdventureClubsMFSUI", 0, fill: Fill, after: root => FriendGrid((PearlsPeril.MultiFriendSelector.MFSSendGrid)Field(root.GetComponent<AdventureClubsMFSUIRoot>(), "inviteSendGrid")));
+			foreach (string popup in new[] { "GenericNotificationPopup", "AdventureClubsGenericDialoguePopupUI", "AdventureClubsClubStartedPopupUnlockUI" })
+				Screen(popup, 0, fill: Fill);
+			Screen("AdventureClubsProfilePopupUI", 0, fill: Fill, after: root =>
+			{
+				var popup = root.GetComponent<PearlsPeril.AdventureClubs.Profile.AdventureClubsProfilePopupUIRoot>();
+				Set(popup, "clubProfilePrefab", ClubProfilePrefab());
+				Set(popup, "memberProfilePrefab", Prefab<AdventureClubsMemberProfileView>());
+			});
 			UnityEngine.SceneManagement.SceneManager.SceneContent["AdventureClubsUI"] = root =>
 			{
 				var clubsRoot = root.GetComponent<AdventureClubsUIRoot>();
@@ -385,8 +560,9 @@ namespace PearlsPeril.Tests
 				foreach (PearlsPeril.AdventureClubs.Components.AdventureClubTabType type in Enum.GetValues(typeof(PearlsPeril.AdventureClubs.Components.AdventureClubTabType)))
 				{
 					var tabObject = new GameObject(type + "Tab", typeof(RectTransform));
-					tabObject.transform.SetParent(navigation.transform, false);
+					tabObject.transform.SetParent(group.transform, false);
 					var tab = tabObject.AddComponent<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>();
+					Set(tab, "toggle", tabObject.AddComponent<UnityEngine.UI.Toggle>());
 					Fill(tab, 2);
 					Set(tab, "tabType", type);
 					((UnityEngine.UI.Toggle)Field(tab, "toggle")).group = group;
@@ -406,6 +582,231 @@ namespace PearlsPeril.Tests
 			return profile;
 		}
 
+		// The club creation form as its prefab holds it: the crest strip with a crest per allowed crest, snapping.
+		static PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreationView ClubCreationPrefab()
+		{
+			var form = Prefab<PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreationView>();
+			var crests = (Alsanor.UI.TableView)Field(form, "crestTableView");
+			SceneFiles.Scrolling(crests);
+			var snap = (HorizontalScrollRectSnap)Field(form, "horizontalScrollRectSnap");
+			SceneFiles.Scrolling(snap);
+			snap.scrollablePanel = crests.GetComponent<UnityEngine.UI.ScrollRect>().content;
+			var crest = Prefab<PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreatorCrestContainerView>();
+			crest.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
+			crest.gameObject.AddComponent<SnapItem>();
+			Set(form, "crestContainerPrefab", crest);
+			return form;
+		}
+
+		// The club chat as its prefab holds it: its scrolled content, an entry's container that fades, and the entries of
+		// each kind of message.
+		static PearlsPeril.AdventureClubs.Chat.AdventureClubsChatView ChatPrefab()
+		{
+			var chat = Prefab<PearlsPeril.AdventureClubs.Chat.AdventureClubsChatView>();
+			var scroll = (UnityEngine.UI.ScrollRect)Field(chat, "scrollRect");
+			scroll.content = (RectTransform)((Transform)Field(chat, "content"));
+			Set(chat, "snappableScrollRect", scroll.gameObject.AddComponent<SnappableScrollRect>());
+			var container = Prefab<PearlsPeril.AdventureClubs.Chat.ChatEntryContainer>();
+			container.gameObject.AddComponent<CanvasGroup>();
+			Set(chat, "messageContainerPrefab", container.gameObject);
+			Set(chat, "memberMessagePrefab", Prefab<PearlsPeril.AdventureClubs.Chat.MemberChatEntry>().gameObject);
+			Set(chat, "myMessagePrefab", Prefab<PearlsPeril.AdventureClubs.Chat.MemberChatEntry>().gameObject);
+			Set(chat, "systemMessagePrefab", Prefab<PearlsPeril.AdventureClubs.Chat.SystemChatEntry>().gameObject);
+			Set(chat, "welcomeMessagePrefab", Prefab<PearlsPeril.AdventureClubs.Chat.WelcomeChatEntry>().gameObject);
+			return chat;
+		}
+
+		[Fact]
+		public void C9_TheChatTabSendsTheTypedMessagesAndShowsThemAfterTheWelcomeAsTheOwnDeletableOnes()
+		{
+			CreateClub("Chatters");
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Chat);
+			var chat = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.Chat.AdventureClubsChatView>();
+			var input = (UnityEngine.UI.InputField)Field(chat, "inputField");
+			var send = (UnityEngine.UI.Button)Field(chat, "sendButton");
+			Assert.False(send.interactable);
+			foreach (string message in new[] { "Hello club", "Anyone here?" })
+			{
+				input.text = message;
+				Click(send);
+				Assert.True(game.RunUntil(() => input.interactable && input.text == ""));
+			}
+
+			Assert.Equal(new[] { "Hello club", "Anyone here?" }, game.Server.PlayersClub["chat_messages"].Select(m => (string)m["body"]));
+			PearlsPeril.AdventureClubs.Chat.MemberChatEntry[] own = null;
+			Assert.True(game.RunUntil(() => (own = chat.GetComponentsInChildren<PearlsPeril.AdventureClubs.Chat.MemberChatEntry>()).Length == 2));
+			Assert.Equal(new[] { "Hello club", "Anyone here?" }, own.Select(e => ((UnityEngine.UI.Text)Field(e, "content")).text));
+			Assert.All(own, e => Assert.True(((UnityEngine.UI.Button)Field(e, "optionsButton")).gameObject.activeSelf));
+			Assert.Single(chat.GetComponentsInChildren<PearlsPeril.AdventureClubs.Chat.WelcomeChatEntry>());
+			Assert.Equal(0, chat.GetComponentsInChildren<PearlsPeril.AdventureClubs.Chat.ChatEntryContainer>().Single(c => c.GetComponentInChildren<PearlsPeril.AdventureClubs.Chat.WelcomeChatEntry>()).transform.GetSiblingIndex());
+
+			BackToIsland(clubsScreen);
+			LeaveClub();
+		}
+
+		// The clubs list as its prefab holds it: its scrolled table and the club row prefab, which scrolls its mutual friends.
+		static PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityView CommunityPrefab()
+		{
+			var community = Prefab<PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityView>();
+			SceneFiles.Scrolling((Component)Field(community, "tableView"));
+			var row = Prefab<PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityItemView>();
+			SceneFiles.Scrolling((Component)Field(row, "tableView"));
+			Set(community, "clubItemPrefab", row);
+			return community;
+		}
+
+		PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityItemView ClubRow(AdventureClubsUIRoot clubsScreen, int club)
+		{
+			PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityItemView row = null;
+			Assert.True(game.RunUntil(() => (row = clubsScreen.GetComponentsInChildren<PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityItemView>().FirstOrDefault(r => ((AdventureClubModel)Field(r, "club"))?.ClubId == club)) != null));
+			game.RunUntil(() => false, 0.2f);
+			return row;
+		}
+
+		[Fact]
+		public void C5_APlayerWithoutAClubJoinsAnOpenClubFromTheClubsListThroughItsProfileAndLandsOnItsQuest()
+		{
+			int club = CreateClub("Open Doors");
+			game.Server.Player["adventure_clubs"]["club_id"] = null;
+			Get<AdventureClubsService>().MyClubId = 0;
+			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.lastSeenJoinClubPopup = Now);
+			var clubsScreen = OpenClubsScreenPastLanding();
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub, Field(clubsScreen.TabNavigation, "activeTab"));
+			var row = ClubRow(clubsScreen, club);
+			Assert.Equal("Open Doors", ((UnityEngine.UI.Text)Field(row, "clubNameLabel")).text);
+			Click((Component)Field(row, "itemButton"));
+			var profile = Shown<PearlsPeril.AdventureClubs.Profile.AdventureClubsProfilePopupUIRoot>().GetComponentInChildren<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>();
+			var join = (UnityEngine.UI.Button)Field(profile, "joinButton");
+			Assert.True(game.RunUntil(() => join.gameObject.activeSelf && join.interactable && ((CanvasGroup)Field(profile, "content")).alpha == 1f));
+			Click(join);
+			var done = Shown<PearlsPeril.AdventureClubs.Shared.AdventureClubsGenericDialoguePopupUIRoot>();
+			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(done, "confirmationButton")).gameObject.activeSelf));
+			Assert.Equal((club, club), (Get<AdventureClubsService>().MyClubId, (int)game.Server.Player["adventure_clubs"]["club_id"]));
+			done.CloseView();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsProfilePopupUI")));
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest, Field(clubsScreen.TabNavigation, "activeTab"));
+
+			BackToIsland(clubsScreen);
+			LeaveClub();
+		}
+
+		[Fact]
+		public void C4_TheClubsListShowsTheOwnClubFirstOpensItsTabAndItsInviteSendsTheChosenFriendAnInvite()
+		{
+			int club = CreateClub("Browsers");
+			game.Server.SentInvites.Clear();
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Community);
+			var row = ClubRow(clubsScreen, club);
+			Assert.True(((Component)Field(row, "myClubState")).gameObject.activeSelf);
+			Click((Component)Field(row, "myClubItemButton"));
+			Assert.True(game.RunUntil(() => PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub.Equals(Field(clubsScreen.TabNavigation, "activeTab"))));
+			PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView profile = null;
+			Assert.True(game.RunUntil(() => (profile = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>()) && ((CanvasGroup)Field(profile, "content")).alpha == 1f));
+			Assert.Equal("Browsers", ((UnityEngine.UI.Text)Field(profile, "clubNameLabel")).text);
+
+			Click((Component)Field(profile, "inviteButton"));
+			var invite = Shown<AdventureClubsMFSUIRoot>();
+			PearlsPeril.MultiFriendSelector.MFSSendGridCell bo = null;
+			Assert.True(game.RunUntil(() => (bo = invite.GetComponentsInChildren<PearlsPeril.MultiFriendSelector.MFSSendGridCell>().SingleOrDefault()) != null));
+			// The whole list chosen: the friend not yet in the club.
+			Click(((PearlsPeril.MultiFriendSelector.MFSSendGrid)Field(invite, "inviteSendGrid")).selectAllToggle);
+			Click((Component)Field(invite, "sendButton"));
+			Assert.True(game.RunUntil(() => game.Server.SentInvites.Count == 1));
+			Assert.Equal(("200", club), ((string)game.Server.SentInvites[0]["user_id"], (int)game.Server.SentInvites[0]["club_id"]));
+			invite.CloseView();
+
+			BackToIsland(clubsScreen);
+			LeaveClub();
+		}
+
+		void Tab(AdventureClubsUIRoot clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType type)
+		{
+			var tab = clubsScreen.TabNavigation.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>(true).Single(t => t.TabType == type);
+			Click((Component)Field(tab, "toggle"));
+			Assert.True(game.RunUntil(() => type.Equals(Field(clubsScreen.TabNavigation, "activeTab"))));
+		}
+
+		// The clubs screen past its landing page, for a player without a club.
+		AdventureClubsUIRoot OpenClubsScreenPastLanding()
+		{
+			var clubsScreen = OpenClubsScreen();
+			var landing = (GameObject)Field(clubsScreen, "landingPage");
+			Assert.True(game.RunUntil(() => landing.activeSelf));
+			((UnityEngine.UI.Button)Field(landing.GetComponent<PearlsPeril.AdventureClubs.Scripts.LandingPage.AdventureClubsLandingPageView>(), "okButton")).onClick.Invoke();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			return clubsScreen;
+		}
+
+		[Fact]
+		public void C6_TheNewClubFormCreatesTheClubOnTheServerChargesItsCostAfterwardsAndOpensItsQuest()
+		{
+			if (Get<AdventureClubsService>().HasClub)
+				LeaveClub();
+			var clubsScreen = OpenClubsScreenPastLanding();
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.NewClub);
+			var form = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreationView>();
+			((UnityEngine.UI.InputField)Field(form, "clubNameInputField")).text = "Pearl Divers";
+			((UnityEngine.UI.InputField)Field(form, "clubDescriptionInputField")).text = "We dive";
+			Click((Component)Field(form, "membershipTypeButtonRight"));
+			var gameData = Get<IGameStateService>().GameData;
+			int coins = gameData.coins;
+			Click((Component)Field(form, "createClubButton"));
+
+			var started = Shown<PearlsPeril.AdventureClubs.Community.AdventureClubsClubStartedPopupUnlockUIRoot>();
+			Assert.Equal("Pearl Divers", ((UnityEngine.UI.Text)Field(started, "clubNameTextField")).text);
+			Assert.Equal(coins - 100, gameData.coins);
+			var kept = game.Server.PlayersClub;
+			Assert.Equal(("Pearl Divers", "We dive", "open", "crest_1"), ((string)kept["name"], (string)kept["description"], (string)kept["membership_mode"], (string)kept["crest_id"]));
+			started.CloseView();
+			Assert.True(game.RunUntil(() => PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest.Equals(Field(clubsScreen.TabNavigation, "activeTab"))));
+
+			BackToIsland(clubsScreen);
+			LeaveClub();
+		}
+
+		[Fact]
+		public void C7_TheHeadExpelsAMemberFromTheClubsMemberListAndThenLeavesTheClub()
+		{
+			CreateClub("Expellers");
+			((JObject)game.Server.PlayersClub["members"])["200"] = new JObject { ["created_at"] = Now - 86400, ["badges"] = 3 };
+			game.Server.PlayersClub["current_members"] = 2;
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			var profile = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>();
+			PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView bo = null;
+			Assert.True(game.RunUntil(() => (bo = profile.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView>().FirstOrDefault(m => m.Member?.UID == "200")) != null));
+			((UnityEngine.UI.Button)Field(bo, "button")).onClick.Invoke();
+			var memberProfile = Shown<PearlsPeril.AdventureClubs.Profile.AdventureClubsProfilePopupUIRoot>().GetComponentInChildren<AdventureClubsMemberProfileView>();
+			Click((Component)Field(memberProfile, "expelButton"));
+			var confirm = Shown<GenericNotificationPopupRoot>();
+			Click((Component)Field(confirm, "rightButton"));
+			var done = Shown<PearlsPeril.AdventureClubs.Shared.AdventureClubsGenericDialoguePopupUIRoot>();
+			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(done, "confirmationButton")).gameObject.activeSelf));
+			Assert.Null(game.Server.PlayersClub["members"]["200"]);
+			Assert.Equal(1, (int)game.Server.PlayersClub["current_members"]);
+			done.CloseView();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsProfilePopupUI") && !game.SceneLoaded("GenericNotificationPopup")));
+
+			// The club's tab reloads its profile, which shows once the club's detail has come.
+			var expelled = profile;
+			Assert.True(game.RunUntil(() => (profile = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>()) != expelled && profile && ((CanvasGroup)Field(profile, "content")).alpha == 1f));
+			Click((Component)Field(profile, "leaveClubButton"));
+			confirm = Shown<GenericNotificationPopupRoot>();
+			Click((Component)Field(confirm, "rightButton"));
+			done = Shown<PearlsPeril.AdventureClubs.Shared.AdventureClubsGenericDialoguePopupUIRoot>();
+			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(done, "confirmationButton")).gameObject.activeSelf));
+			Assert.False(Get<AdventureClubsService>().HasClub);
+			Assert.Null(game.Server.Player["adventure_clubs"]["club_id"].ToObject<int?>());
+			done.CloseView();
+			Assert.True(game.RunUntil(() => PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub.Equals(Field(clubsScreen.TabNavigation, "activeTab"))));
+			BackToIsland(clubsScreen);
+		}
+
 		[Fact]
 		public void C1_PushesOnTheIslandKeepTheOwnClubsNoticesAckTheOthersAndMarkTheUnreadChatOnTheClubsScreen()
 		{
@@ -417,6 +818,10 @@ namespace PearlsPeril.Tests
 			game.Server.SocketReceived -= acks.Add;
 			Assert.Equal(new[] { "n1" }, JObject.Parse(acks[0])["request_ids"].Values<string>());
 			Assert.Equal(new[] { "n2", "n3" }, Get<AdventureClubsRequestService>().AdventureClubNotifications.Select(n => n.notificationId));
+			// A planned restart of the server closes the socket normally: the game connects again, so later pushes still come.
+			int opens = game.Server.SocketOpens;
+			game.Server.CloseSockets();
+			Assert.True(game.RunUntil(() => game.Server.SocketOpens == opens + 1));
 
 			Get<IGameStateService>().GameData.adventure_clubs.unlock_tutorial_completed_at = 1;
 			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
@@ -447,8 +852,10 @@ namespace PearlsPeril.Tests
 
 		void BackToIsland(Component screen)
 		{
+			string scene = screen.gameObject.scene.name;
 			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
-			Assert.True(game.RunUntil(() => !game.SceneLoaded(screen.gameObject.scene.name) && game.SceneLoaded("LoaderSceneUI")));
+			PearlsPeril.Island.IslandRoot island = null;
+			Assert.True(game.RunUntil(() => !game.SceneLoaded(scene) && (island = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && island.onFinishedLoading.WasDispatched));
 		}
 
 		[Fact]
@@ -530,10 +937,9 @@ namespace PearlsPeril.Tests
 			LeaveClub();
 		}
 
-		// The first chapter's six scenes played, and the clubs open from the second chapter.
+		// The first chapter's six scenes played (the clubs open from the second chapter).
 		static void PlayFirstChapter()
 		{
-			Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Config.AdventureClubsConfig>().min_chapter = 2;
 			PlayChapters(1);
 		}
 
@@ -547,14 +953,20 @@ namespace PearlsPeril.Tests
 		// The clubs building on the island, as the island's iso scene holds it.
 		PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton ClubsBuilding() => IslandBuilding<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>();
 
-		T IslandBuilding<T>() where T : Component
+		// The island a screen's back button went to, or else the island opened anew; up once it has finished loading
+		// and its loading screen (whose scene a new object would otherwise go to) has closed.
+		PearlsPeril.Island.IslandRoot Island()
 		{
-			// The island a screen's back button went to, or else the island opened anew; up once it has finished loading
-			// and its loading screen (whose scene a new object would otherwise go to) has closed.
 			if (!game.SceneLoaded("Island"))
 				PPAdapters.SceneManager.LoadScene<PearlsPeril.Island.IslandRoot>(false);
 			PearlsPeril.Island.IslandRoot root = null;
 			Assert.True(game.RunUntil(() => (root = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && root.onFinishedLoading.WasDispatched));
+			return root;
+		}
+
+		T IslandBuilding<T>() where T : Component
+		{
+			Island();
 			var island = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>();
 			var existing = island.GetComponentInChildren<T>(true);
 			if (existing)
@@ -569,24 +981,74 @@ namespace PearlsPeril.Tests
 			return button;
 		}
 
+		// The island the player comes back to, its scene files holding the clubs building and the tournament ship, a camera,
+		// the collections button in the HUD's sidebar and the given popup triggers on the HUD's trigger manager; up once
+		// its loading screen has closed.
+		PearlsPeril.Island.IslandUIRoot ArriveOnIsland(params Type[] triggers)
+		{
+			var left = Island();
+			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
+			content.TryGetValue("IslandIso", out var iso);
+			content.TryGetValue("IslandUI", out var hud);
+			content["IslandIso"] = root =>
+			{
+				iso?.Invoke(root);
+				SceneFiles.Child(root, "IslandCamera").AddComponent<Camera>().tag = "MainCamera";
+				foreach (var type in new[] { typeof(PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton), typeof(PearlsPeril.Tournament.Iso.TournamentIsoButton) })
+				{
+					var building = SceneFiles.Child(root, type.Name);
+					building.SetActive(false);
+					Fill(building.AddComponent(type), 0);
+					building.SetActive(true);
+				}
+			};
+			content["IslandUI"] = root =>
+			{
+				hud?.Invoke(root);
+				SceneFiles.Child(root, "CollectionsSidebarButton").tag = "feature - iso - collections";
+				foreach (var trigger in triggers)
+					root.GetComponent<PearlsPeril.Island.IslandUIRoot>().triggerManager.gameObject.AddComponent(trigger);
+			};
+			PPAdapters.SceneManager.ReloadScene<PearlsPeril.Island.IslandRoot>(false);
+			PearlsPeril.Island.IslandRoot island = null;
+			Assert.True(game.RunUntil(() => (island = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && island != left && island.onFinishedLoading.WasDispatched));
+			Restore(content, "IslandIso", iso);
+			Restore(content, "IslandUI", hud);
+			// An error popup that the island's blank content raised pauses the game's time.
+			Time.timeScale = 1f;
+			return PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>();
+		}
+
+		static void Restore(Dictionary<string, Action<Transform>> content, string scene, Action<Transform> was)
+		{
+			if (was == null)
+				content.Remove(scene);
+			else
+				content[scene] = was;
+		}
+
+		// Back on the island the HUD takes input once its popup triggers have run.
+		void HudTakesInput()
+		{
+			PearlsPeril.Island.IslandRoot island = null;
+			PearlsPeril.Island.IslandUIRoot hud = null;
+			Assert.True(game.RunUntil(() => (island = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && island.onFinishedLoading.WasDispatched
+				&& (hud = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>()) != null && !hud.triggerManager.IsExecuting && !hud.islandUIView.blockingPanel.activeSelf));
+		}
+
 		[Fact]
-		public void ClubsUnlockTutorialShowsTheUnlockPopupPointsAtTheBuildingAndOpensTheClubsScreenWithItsWelcome()
+		public void C2_OnArrivalTheClubsUnlockTutorialShowsItsPopupPointsAtTheBuildingOpensTheClubsScreenAndLeavesTheHudUsable()
 		{
 			if (Get<AdventureClubsService>().HasClub)
 				LeaveClub();
 			Get<IGameStateService>().GameData.adventure_clubs.unlock_tutorial_completed_at = null;
 			HandInClubsScreen();
-			var building = ClubsBuilding();
 			PlayFirstChapter();
-			if (!Camera.main)
-				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.AdventureClubs.Tutorial.AdventureClubsUnlockTutorialTrigger>();
-			PPContext.Root.Inject(trigger);
-			Assert.True(trigger.IsPending);
+			ArriveOnIsland(typeof(PearlsPeril.AdventureClubs.Tutorial.AdventureClubsUnlockTutorialTrigger));
 
-			trigger.Trigger();
 			Shown<PearlsPeril.AdventureClubs.Tutorial.AdventureClubsUnlockUIRoot>().CloseView();
 			var overlay = Shown<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
+			var building = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>().GetComponentInChildren<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>();
 			Assert.True(game.RunUntil(() => overlay.FeatureButton.activeSelf));
 			Assert.Equal(building.transform.position, overlay.FeatureButton.transform.position);
 			overlay.FeatureButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
@@ -597,35 +1059,17 @@ namespace PearlsPeril.Tests
 			var clubsScreen = Shown<AdventureClubsUIRoot>();
 			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
 			Assert.True(Get<AdventureClubsService>().HasSeenUnlockTutorial);
-			Assert.False(trigger.IsPending);
 			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.JoinClub, Field(clubsScreen.TabNavigation, "activeTab"));
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<AdventureClubsUIRoot>());
 
-			((UnityEngine.UI.Button)Field(clubsScreen, "backToIslandButton")).onClick.Invoke();
-			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI") && game.SceneLoaded("LoaderSceneUI")));
-			UnityEngine.Object.Destroy(trigger.gameObject);
+			BackToIsland(clubsScreen);
+			HudTakesInput();
 		}
 
 		[Fact]
-		public void ASeasonalEventLoadsItsBundleCountsItsPointsToTheMilestonesAndFinishesOnTheServer()
+		public void C20_TheSeasonalEventTheBootstrapStartedLoadsItsBundleCountsItsPointsToTheMilestonesAndFinishesOnTheServer()
 		{
-			// The event's text sprite asset, a resource of the game's build (art, not shipped).
-			System.IO.File.WriteAllText(System.IO.Path.Combine(Resources.Root, "EventSpriteAsset.json"), "{}");
-			var day = TimeSpan.FromDays(1);
-			var events = Newtonsoft.Json.JsonConvert.DeserializeObject<PearlsPeril.Config.EventConfig>(Newtonsoft.Json.JsonConvert.SerializeObject(new
-			{
-				events = new[]
-				{
-					new
-					{
-						id = "ev1", theme = "summer", start = DateTime.UtcNow - day, end = DateTime.UtcNow + 6 * day, max_rewards = 2,
-						items = new[] { new { type = "shell", probability = 5, points = 10 }, new { type = "star", probability = 1, points = 25 } },
-						milestones = new[] { new { points = 50, points_trade = 0, rewards = new Dictionary<string, int> { ["coins"] = 100 } }, new { points = 100, points_trade = 0, rewards = new Dictionary<string, int> { ["cash"] = 5 } } },
-					},
-				},
-			}));
 			var service = Get<PearlsPeril.Events.EventService>();
-			service.Init(events);
 			Assert.True(game.RunUntil(() => service.ActiveEventBundle != null));
 			Assert.Equal("ev1", service.ActiveEventState.id);
 			Assert.NotNull(service.ActiveEventBundle.GetSprite(PearlsPeril.Events.EventBundle.MAIN_ICON));
@@ -644,23 +1088,20 @@ namespace PearlsPeril.Tests
 		static void Click(Component button) => UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
 		[Fact]
-		public void TournamentTutorialGrantsTicketsLeadsToTheShipAndTheScreenAndCompletesOnlyOnPlay()
+		public void C13_OnArrivalTheTournamentTutorialGrantsTicketsLeadsToTheShipAndTheScreenCompletesOnlyOnPlayAndLeavesTheHudUsable()
 		{
+			ServeTournament();
+			HandInTournamentRound();
 			PlayChapters(3);
-			var ship = IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
-			if (!Camera.main)
-				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
 			var tournaments = Get<PearlsPeril.Tournament.Service.TournamentService>();
 			var resources = Get<IResourceManager>();
-			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.Tournament.Tutorial.TournamentTutorialTrigger>();
-			PPContext.Root.Inject(trigger);
-			Assert.True(trigger.IsPending);
 			int tickets = resources.Tickets;
+			ArriveOnIsland(typeof(PearlsPeril.Tournament.Tutorial.TournamentTutorialTrigger));
 
-			trigger.Trigger();
 			Shown<PearlsPeril.Tournament.TournamentUnlockUIRoot>().CloseView();
 			Assert.Equal(tickets + 5, resources.Tickets);
 			var overlay = Shown<PearlsPeril.Tutorial.SimpleTutorialOverlayRoot>();
+			var ship = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>().GetComponentInChildren<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
 			Assert.True(ship.gameObject.activeSelf);
 			Assert.Equal(ship.transform.position, overlay.FeatureButton.transform.position);
 			overlay.FeatureButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
@@ -673,47 +1114,43 @@ namespace PearlsPeril.Tests
 				if (step != "characterStep3")
 					darkLayer.onClick.Invoke();
 			}
-			Assert.True(trigger.IsPending);
+			Assert.False(tournaments.IsTournamentTutorialCompleted);
 
+			Time.timeScale = 1f;
 			((UnityEngine.UI.Button)Field(screen, "playSceneButton")).onClick.Invoke();
 			Assert.True(tournaments.IsTournamentTutorialCompleted);
-			Assert.False(trigger.IsPending);
 			Assert.Equal(tickets + 4, resources.Tickets);
-			foreach (Transform flying in ((GameObject)Field(screen, "blockingPanel")).transform)
-				DG.Tweening.DOTween.Kill(flying);
-			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
-			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
-			UnityEngine.Object.Destroy(trigger.gameObject);
+
+			// The round takes the island's place; quitting it leads back to the tournament screen and from there to the island.
+			var sceneManager = Get<Alsanor.UnityFramework.ISceneManager>();
+			PearlsPeril.HOScene.TapToStartPopupRoot tapToStart = null;
+			Assert.True(game.RunUntil(() => (tapToStart = sceneManager.Get<PearlsPeril.HOScene.TapToStartPopupRoot>()) != null && tapToStart.gameObject.activeSelf));
+			Assert.False(game.SceneLoaded("IslandIso"));
+			Click(((GameObject)Field(tapToStart, "standardPanel")).GetComponent<UnityEngine.UI.Button>());
+			Click(sceneManager.Get<PearlsPeril.Tournament.Game.TournamentHOSceneUIRoot>().pauseButton);
+			Click((Component)Field(Shown<PearlsPeril.HOScene.HOScenePauseUIRoot>(), "quitButton"));
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentHOSceneGame")));
+			BackToIsland(Shown<PearlsPeril.Tournament.TournamentUIRoot>());
+			HudTakesInput();
 		}
 
 		[Fact]
-		public void CollectionsTutorialShowsTheUnlockPopupPointsAtTheCollectionsButtonAndOpensTheAlbumWithItsIntroduction()
+		public void C18_OnArrivalTheCollectionsTutorialShowsItsPopupPointsAtTheCollectionsButtonAndOpensTheAlbumWithItsIntroduction()
 		{
 			PlayChapters(3);
-			IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
-			if (!Camera.main)
-				new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-			var sidebarButton = new GameObject("CollectionsSidebarButton", typeof(RectTransform)) { tag = "feature - iso - collections" };
-			sidebarButton.transform.SetParent(PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>().transform, false);
-			var trigger = new GameObject("Triggers").AddComponent<PearlsPeril.Collections.CollectionsTutorialTrigger>();
-			PPContext.Root.Inject(trigger);
-			Assert.True(trigger.IsPending);
-			bool completed = false;
-			trigger.CompletedSignal.AddListener(() => completed = true);
+			ArriveOnIsland(typeof(PearlsPeril.Collections.CollectionsTutorialTrigger));
 
-			trigger.Trigger();
 			Shown<PearlsPeril.Collections.CollectionsUnlockUIRoot>().CloseView();
 			var overlay = Shown<TutorialOverlayRoot>();
 			var highlighted = overlay.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name.StartsWith("collectionsButton("));
 			Assert.False(Get<PearlsPeril.Collections.CollectionsController>().HasSeenTutorial);
 			highlighted.onClick.Invoke();
-			Assert.True(game.RunUntil(() => completed));
-			Assert.True(Get<PearlsPeril.Collections.CollectionsController>().HasSeenTutorial);
-			Assert.False(trigger.IsPending);
 			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
 			Assert.True(game.RunUntil(() => album.introductionView.gameObject.activeSelf && game.SceneLoaded("CollectionsIntro")));
+			Assert.True(Get<PearlsPeril.Collections.CollectionsController>().HasSeenTutorial);
 			Assert.False(game.SceneLoaded("TutorialOverlay"));
-			UnityEngine.Object.Destroy(trigger.gameObject);
+			album.onBackButtonSignal.Dispatch();
+			HudTakesInput();
 		}
 
 		// A screen's scene: its root with the scene fields filled to the given depth.
@@ -836,8 +1273,10 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void TheTournamentLeaderboardTableShowsACellPerRowAndReusesItsCellsWhenTheyScrollBackIntoView()
+		public void C16_TheTournamentLeaderboardRanksTheFriendsScoreAmongTheRivalsWithACellPerRowReusedWhenTheyScrollBackIntoView()
 		{
+			// Friend 200 has played the running tournament.
+			game.Server.Friends["200"]["tournament"] = JObject.Parse("{ id: 2, hscore: 1250, rounds: 1 }");
 			ServeTournament();
 			PlayChapters(3);
 			var gameData = Get<IGameStateService>().GameData;
@@ -851,11 +1290,12 @@ namespace PearlsPeril.Tests
 			var leaderboard = (PearlsPeril.Tournament.TournamentLeaderboardPanel)Field(screen, "leaderboard");
 			var table = leaderboard.tableView;
 
-			// The player and the tournament's two rivals, highest score first: a cell for each, showing its row.
-			Assert.True(game.RunUntil(() => table.virtualCells.Count(c => c.IsActive) == 3));
-			Assert.Equal(3, table.virtualCells.Count);
+			// The player, the friend and the tournament's two rivals, highest score first: a cell for each, showing its row.
+			Assert.True(game.RunUntil(() => table.virtualCells.Count(c => c.IsActive) == 4));
+			Assert.Equal(4, table.virtualCells.Count);
 			var entries = (List<PearlsPeril.Leaderboard.LeaderboardEntry>)Field(leaderboard, "entries");
-			Assert.Equal(new[] { 1500, 1200, 0 }, entries.Select(e => e.highscore));
+			Assert.Equal(new[] { 1500, 1250, 1200, 0 }, entries.Select(e => e.highscore));
+			Assert.Equal("Bo", entries[1].user.first_name);
 			var cells = table.virtualCells.Select(c => c.DataCell).ToList();
 			Assert.Equal(entries, cells.Select(c => (PearlsPeril.Leaderboard.LeaderboardEntry)Field(c, "entry")));
 			Assert.All(cells.Zip(table.virtualCells), pair => Assert.Same(pair.Second.transform, pair.First.transform.parent));
@@ -869,10 +1309,11 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => table.virtualCells.All(c => c.IsActive)));
 			Assert.Equal(cells.ToHashSet(), table.virtualCells.Select(c => c.DataCell).ToHashSet());
 			Assert.Equal(entries, table.virtualCells.Select(c => (PearlsPeril.Leaderboard.LeaderboardEntry)Field(c.DataCell, "entry")));
-			Assert.Equal(3, (int)Field(leaderboard, "numInstancesCreated"));
+			Assert.Equal(4, (int)Field(leaderboard, "numInstancesCreated"));
 
 			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
 			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
+			game.Server.Friends["200"].Remove("tournament");
 			gameData.flags = flags;
 		}
 
