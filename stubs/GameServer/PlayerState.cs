@@ -182,6 +182,13 @@ namespace GameServer
 				case "event/finish":
 					EventEntry((string)d["event_id"])["finished_at"] = Now;
 					return Ok;
+				case "mission/claim_reward":
+					// The last claimed mission, and its reward of one kind as the game reads it: energy, else coins, else cash.
+					p["mission"] = (int)d["mission_id"];
+					var missionReward = (Section("missions_config") as JArray)?.FirstOrDefault(m => (int)m["id"] == (int)d["mission_id"])?["reward"];
+					string kind = new[] { "energy", "coins", "cash" }.FirstOrDefault(k => ((int?)missionReward?[k] ?? 0) > 0);
+					if (kind != null) Add(kind, (int)missionReward[kind]);
+					return Ok;
 				case "achievement/claim":
 					if (p["achievements"].Any(a => (string)a == (string)d["achievement_id"])) throw new Refusal(400, "achievement already claimed");
 					((JArray)p["achievements"]).Add(d["achievement_id"]);

@@ -401,6 +401,7 @@ namespace PearlsPeril.Tests
 				Assert.True(game.RunUntil(() => requests.Any(r => r.Contains("/mission/claim_reward 200"))));
 				Assert.Equal((1, 2, 1), (Context.Get<IGameStateService>().GameData.mission, next.Id, claimed.Id));
 				Assert.Equal(1050, Context.Get<IResourceManager>().Coins);
+				Assert.Equal((1, 1050), ((int)game.Server.Player["mission"], (int)game.Server.Player["coins"]));
 				missions.ClaimCurrentMission();
 				Assert.False(missions.HasMoreMissions);
 				Assert.Null(missions.CurrentMission);
