@@ -51,6 +51,7 @@ namespace GameServer
 			["chapters/01/journal/01-01-02_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
 			// Chapter 3's scene browser art and its first scene, with its items' names and clues.
 			["chapters/03/sbrowser/sbrowser_03.hd"] = "",
+			["chapters/06/sbrowser/sbrowser_06.hd"] = "",
 			["chapters/03/scenes/01-03-01.hd"] = "",
 			["chapters/03/scenes/01-03-01.localization"] = "{ \"assets/content/01-03-01/locale/en.json\": \"{ \\\"items\\\": {} }\" }",
 			["chapters/03/journal/01-03-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
@@ -76,7 +77,7 @@ namespace GameServer
 			"daily_puzzle_random_rewards": { "standard": { "small_random": {}, "big_random": {} } },
 			"journal_puzzle": { "standard": {} },
 			"energy_config": { "standard": { "default_energy_refill": 180, "max_energy": 100, "viral_cap": 150 } },
-			"packs": { "standard": { "packs": { "ticket": [], "unlimited_energy": [] }, "packs_frequency": {}, "building_timer_packs_frequency": {} } },
+			"packs": { "standard": { "packs": { "ticket": [], "unlimited_energy": [ { "id": "unlimited_energy_60", "duration": 3600, "costs": 10, "wday": 0 } ] }, "packs_frequency": {}, "building_timer_packs_frequency": {} } },
 			"fb_object_ids": { "standard": {} },
 			"missions_config": { "standard": [] },
 			"families": { "standard": { "family_creation_cost": 100, "family_creation_allowed_crests": [ "crest_1", "crest_2", "crest_3" ], "min_chapter": 2, "name_max_chars": 20, "description_max_chars": 100, "family_creation_badges_needed": 0, "max_members": 30 } },

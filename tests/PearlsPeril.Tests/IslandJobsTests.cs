@@ -526,7 +526,7 @@ namespace PearlsPeril.Tests
 					save["booster_token_inventory"]["unlimited_energy_5"] = 2;
 					save["iso_item_inventory"]["unlocked"] = true;
 					save["rewardable_iso_inventory"]["items"]["2"] = 1;
-				}, config => config["packs"]["standard"]["packs"]["unlimited_energy"] = JArray.Parse("""[ { "id": "unlimited_energy_60", "duration": 3600, "costs": 10, "wday": 0 } ]"""));
+				});
 				game.Press("inventoryBtn");
 				IslandInventoryRoot inventory = null;
 				Assert.True(game.RunUntil(() => (inventory = Object.FindObjectOfType<IslandInventoryRoot>()) != null && Object.FindObjectsOfType<InventoryTab>().Any(t => t.IsSelected)));
