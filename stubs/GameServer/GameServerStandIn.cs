@@ -243,6 +243,7 @@ namespace GameServer
 			player["server_time"] = Now;
 			player["days_since_install"] = days;
 			player["ab_tests"] = abTests;
+			player["adventure_clubs"]["quest_rewards"] = QuestPlan["rewards"].DeepClone();
 			return new JObject
 			{
 				["user"] = player, ["auto_sales"] = Sales, ["activity_segment"] = 0, ["ab_tests"] = abTests, ["buyer_segment"] = 0,

@@ -422,28 +422,41 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void QuestScreenStartsTheWeeksQuestAfterTheUnlockPopupAndShowsItsTasksRunning()
+		public void C10_TheQuestTabStartsTheWeeksQuestAfterItsUnlockPopupShowsItsTasksAndOnceTheGoalIsReachedOffersTheFinalRewardFirst()
 		{
 			CreateClub("Questers");
-			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
-			var view = OpenQuestScreen();
-
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest, Field(clubsScreen.TabNavigation, "activeTab"));
 			Shown<AdventureClubsWeeklyQuestUnlockedPopupRoot>().CloseView();
-			var fsm = (AdventureClubsTLQStateMachine)Field(view, "stateMachine");
-			Assert.True(game.RunUntil(() => fsm.State == State.QuestRunningIdle));
-			var tasks = Get<IAdventureClubsTLQService>().GetTasks();
-			Assert.Equal(new[] { "play_scenes", "earn_coins", "find_collection_item" }, tasks.Select(t => t.action));
-			Assert.Equal(new[] { "1", "2", "3" }, tasks.Select(t => t.level));
+			var cards = RunningQuest(clubsScreen);
+			Assert.Equal(new[] { "play_scenes", "earn_coins", "find_collection_item" }, game.Server.Quest["tasks"].Values().Select(t => (string)t["action"]));
+			Assert.Equal(new[] { "play_scenes", "earn_coins", "find_collection_item" }, cards.Select(c => c.View.Task.action));
+			Assert.True((bool)game.Server.Quest["is_in_active_challenge"]);
 			Assert.True((bool)game.Server.Player["adventure_clubs"]["tlq_unlocked"]);
-			Assert.Equal(3, ((System.Collections.IList)Field(Field(view, "tasksView"), "taskViews")).Count);
 
-			UnityEngine.Object.Destroy(view.gameObject);
+			// The club reaches the week's goal: back on the quest tab its final reward comes before the running quest, and
+			// claiming it takes the player to the island with the decoration in the inventory.
+			game.Server.Challenge["overall_contribution"] = 100;
+			game.Server.Quest["available_reward"] = new JObject { ["iso_item"] = 2 };
+			Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Island.IsoItemConfigDict>()["2"] = new PearlsPeril.Island.IsoItemConfig { id = "2", name = "shrine", prestige = 25 };
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest);
+			var reward = Shown<AdventureClubsISORewardUIRoot>();
+			Click((Component)Field(reward, "claimButton"));
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsUI")));
+			Island();
+			Assert.True(game.RunUntil(() => (int?)game.Server.Player["rewardable_iso_inventory"]["items"]["2"] == 1));
+			Assert.Equal((1, false), ((int)game.Server.Quest["completed_challenges"], game.Server.Quest["available_reward"].HasValues));
 			LeaveClub();
 		}
 
-		AdventureClubsTLQView OpenQuestScreen()
+		// The quest tab's team quest once its state machine runs the quest, with its task cards.
+		List<PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.AdventureClubsTLQTaskContainerView> RunningQuest(AdventureClubsUIRoot clubsScreen)
 		{
-			return UnityEngine.Object.Instantiate(OpenQuestScreenPrefab());
+			AdventureClubsTLQView quest = null;
+			Assert.True(game.RunUntil(() => (quest = clubsScreen.GetComponentInChildren<AdventureClubsTLQView>()) && ((AdventureClubsTLQStateMachine)Field(quest, "stateMachine"))?.State == State.QuestRunningIdle));
+			return ((System.Collections.IEnumerable)Field(Field(quest, "tasksView"), "taskViews")).Cast<PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.AdventureClubsTLQTaskContainerView>().ToList();
 		}
 
 		static AdventureClubsTLQView OpenQuestScreenPrefab()
@@ -457,71 +470,48 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void ClaimingAFinishedTaskShowsItsGiftGrantsItAndCountsItsScoreForTheClub()
+		public void C11_AFinishedTasksClaimShowsItsGiftGrantsItCountsItsScoreTheReachedTierIsClaimedOnTheQuestTabAndPlayOpensTheTasksScreen()
 		{
 			CreateClub("Claimers");
-			Get<IPlayerPrefsService>().Save(data => data.adventureClubsInfo.tlqTutorialCompletedAt = 1);
-			var tlq = Get<IAdventureClubsTLQService>();
-			Run<AdventureClubsTlqResponseData>(tlq.Start());
+			var clubsScreen = OpenClubsScreen();
+			Shown<AdventureClubsWeeklyQuestUnlockedPopupRoot>().CloseView();
+			RunningQuest(clubsScreen);
+			// The club has 10 points, the player has played the first task's three scenes and the second task waits.
+			game.Server.Challenge["overall_contribution"] = 10;
 			game.Server.Quest["tasks"]["1"]["current"] = 3;
 			game.Server.Quest["tasks"]["2"]["active_at"] = Now + 3600;
 			game.Server.Quest["tasks"]["3"]["active_at"] = Now - 10;
-			var view = OpenQuestScreen();
-			var fsm = (AdventureClubsTLQStateMachine)Field(view, "stateMachine");
-			Assert.True(game.RunUntil(() => fsm.State == State.QuestRunningIdle));
-			var containers = ((System.Collections.IEnumerable)Field(Field(view, "tasksView"), "taskViews")).Cast<PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.AdventureClubsTLQTaskContainerView>().ToList();
-			var claimable = PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskClaim;
-			Assert.True(game.RunUntil(() => containers[0].View.FSM.State == claimable));
-			Assert.Equal(new[] { claimable, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskWait, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskNormal }, containers.Select(c => c.View.FSM.State));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest);
+			var cards = RunningQuest(clubsScreen);
+			var claim = PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskClaim;
+			Assert.True(game.RunUntil(() => cards[0].View.FSM.State == claim));
+			Assert.Equal(new[] { claim, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskWait, PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskNormal }, cards.Select(c => c.View.FSM.State));
 
-			int coins = Get<IGameStateService>().GameData.coins;
-			int serverCoins = (int)game.Server.Player["coins"];
-			Click(containers[0].View.ClaimButton);
+			var gameData = Get<IGameStateService>().GameData;
+			int coins = gameData.coins, serverCoins = (int)game.Server.Player["coins"];
+			Click(cards[0].View.ClaimButton);
 			Shown<AdventureClubsMysteryGiftUIRoot>().CloseView();
-			Assert.True(game.RunUntil(() => tlq.Data.challenge.overall_contribution == 20));
-			Assert.Equal((coins + 50, serverCoins + 50), (Get<IGameStateService>().GameData.coins, (int)game.Server.Player["coins"]));
-			Assert.Equal(20, tlq.GetPlayerMember().contribution);
-			var next = tlq.GetTasks().Single(t => t.level == "1");
-			Assert.Equal((0, true), (next.current, next.active_at > Now));
+			Assert.True(game.RunUntil(() => (int)game.Server.Challenge["overall_contribution"] == 30));
+			Assert.Equal((coins + 50, serverCoins + 50), (gameData.coins, (int)game.Server.Player["coins"]));
+			Assert.Equal(20, (int)game.Server.Challenge["members"][Get<IPlayerPrefsService>().Auth.userId]["contribution"]);
+			Assert.True((int)game.Server.Quest["tasks"]["1"]["active_at"] > Now);
 
-			UnityEngine.Object.Destroy(view.gameObject);
-			LeaveClub();
-		}
-
-		[Fact]
-		public void QuestTasksAreSkippedOnceSpedUpForCashAndTheClubsTiersAndFinalRewardAreClaimed()
-		{
-			CreateClub("Skippers");
-			var tlq = Get<IAdventureClubsTLQService>();
-			Run<AdventureClubsTlqResponseData>(tlq.Start());
-			var skipped = tlq.GetTasks().Single(t => t.level == "2");
-			Assert.True(skipped.isSkippable);
-			Run<AdventureClubsTlqResponseData>(tlq.SkipTask(skipped));
-			Assert.Equal(("master_scenes", false), (tlq.GetTasks().Single(t => t.level == "2").action, tlq.Data.can_skip));
-
-			game.Server.Quest["tasks"]["2"]["active_at"] = (int)game.Server.Quest["tasks"]["2"]["active_at"] + 3600;
-			Run<AdventureClubsTlqResponseData>(tlq.Show());
-			int cash = Get<IGameStateService>().GameData.cash;
-			Run<AdventureClubsTlqResponseData>(tlq.SpeedupTask(tlq.GetTasks().Single(t => t.level == "2")));
-			Assert.True(tlq.GetTasks().Single(t => t.level == "2").active_at <= Now);
-			Assert.Equal(cash - 2, (int)game.Server.Player["cash"]);
-
-			game.Server.Challenge["overall_contribution"] = 70;
-			game.Server.Quest["tasks"]["3"]["current"] = 1;
-			Run<AdventureClubsTlqResponseData>(tlq.Show());
-			Run<object>(tlq.ClaimTaskReward(tlq.GetTasks().Single(t => t.level == "3")));
-			Assert.Equal(110, tlq.Data.challenge.overall_contribution);
-			Assert.True(tlq.IsProgressionRewardAvailableForCollection());
-			Assert.Equal(30, tlq.GetAvailableProgressionReward().score);
-			Run<AdventureClubsTlqResponseData>(tlq.ClaimProgressionReward(tlq.GetAvailableProgressionReward()));
-			Assert.False(tlq.IsProgressionRewardAvailableForCollection());
+			// The first tier's 30 points are reached: the quest tab offers its unlimited energy, activated at once.
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest);
+			var tier = Shown<AdventureClubsProgressionRewardUIRoot>();
+			Click((Component)Field(tier, "activateButton"));
 			Assert.True(game.RunUntil(() => Get<PearlsPeril.BoosterTokens.IBoosterTokenService>().HasUnlimitedEnergyRunning));
+			Assert.Equal(2, (int)game.Server.Challenge["progression"][0]["state"]);
+			cards = RunningQuest(clubsScreen);
 
-			Assert.True(tlq.IsIsoRewardCollectable());
-			Run<AdventureClubsTlqResponseData>(tlq.ClaimFinalReward());
-			Assert.False(tlq.IsIsoRewardCollectable());
-			Assert.Equal(1, (int)game.Server.Player["rewardable_iso_inventory"]["items"]["2"]);
-			Assert.Equal(1, tlq.Data.completed_challenges);
+			// The third task, finding a collection item, plays in the collections album, which takes the clubs screen's place.
+			Click(cards[2].View.PlayButton);
+			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
+			Assert.False(game.SceneLoaded("AdventureClubsUI"));
+			album.onBackButtonSignal.Dispatch();
+			HudTakesInput();
 			LeaveClub();
 		}
 

@@ -50,7 +50,7 @@ namespace PearlsPeril.AdventureClubs.TLQ.Flows
             // Rewardables tab with the item highlighted.
             AddRewardableIsoItem();
 
-            yield return sceneManager.LoadScene<LoaderSceneUIRoot>();
+            yield return sceneManager.LoadScene<LoaderSceneUIRoot>(false);
             yield return sceneManager.LoadSceneAndAwaitInitialization<IslandRoot>(true, true);
 
             SetUpInventoryNotification();

@@ -229,7 +229,7 @@ namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.States
         /// </summary>
         private IEnumerator LoadScene<T>(bool shouldCloseLoadingScreen = true) where T : Alsanor.UnityFramework.ASceneRoot
         {
-            yield return sceneManager.LoadScene<LoaderSceneUIRoot>();
+            yield return sceneManager.LoadScene<LoaderSceneUIRoot>(false);
             yield return sceneManager.LoadScene<T>(true);
 
             if (shouldCloseLoadingScreen)
