@@ -20,6 +20,8 @@ namespace PearlsPeril.Tests
 			// A seasonal event runs, with its feature on; it counts for a player who has come to chapter 3. Each event item
 			// found is worth 10 points, the first milestone 20.
 			Game.Server.Config["features"]["standard"] = Newtonsoft.Json.Linq.JArray.FromObject(new[] { new { id = "events", enabled = true } });
+			// An idle player of a hidden-object round gets the automated hint after a second.
+			Game.Server.Config["hints"]["standard"]["standard"]["automatedHints"][0]["cooldown"] = 1;
 			Game.Server.Config["events_android"]["standard"] = Newtonsoft.Json.Linq.JObject.FromObject(new
 			{
 				events = new[]
