@@ -165,9 +165,9 @@ namespace GameServer
 				case "daily_puzzle/reward":
 					p["daily_puzzle"] = new JObject { ["scene_id"] = d["scene_id"], ["day"] = d["day"], ["last_completion"] = Now };
 					// The day's served reward (days go round the list), as the game grants it: the material it names, else the day's currency.
-					var dayRewards = Section("daily_puzzle_rewards") as JArray ?? new JArray();
-					var dayReward = dayRewards.FirstOrDefault(r => (int)r["day"] == ((int)d["day"] - 1) % System.Math.Max(dayRewards.Count, 1) + 1);
-					Reward(d["reward"]?.Type == JTokenType.String ? "material" : "currency", (string)d["reward"] ?? (string)dayReward?["type"], (int?)dayReward?["amount"] ?? 0);
+					var dayRewards = (JArray)Section("daily_puzzle_rewards");
+					var dayReward = dayRewards.First(r => (int)r["day"] == ((int)d["day"] - 1) % dayRewards.Count + 1);
+					Reward(d["reward"]?.Type == JTokenType.String ? "material" : "currency", (string)d["reward"] ?? (string)dayReward["type"], (int)dayReward["amount"]);
 					return Ok;
 				case "material/buy":
 					AddMaterial((int)d["id"], (int)d["amount"]);
