@@ -13,12 +13,15 @@ namespace PearlsPeril.Tests
 	public sealed class BootedGame : System.IDisposable
 	{
 		public readonly GameRun Game = new GameRun();
+		const string ChapterSixArt = "chapters/06/sbrowser/sbrowser_06.hd";
 
 		public BootedGame()
 		{
 			// A seasonal event runs, with its feature on; it counts for a player who has come to chapter 3. Each event item
 			// found is worth 10 points, the first milestone 20.
 			Game.Server.Config["features"]["standard"] = Newtonsoft.Json.Linq.JArray.FromObject(new[] { new { id = "events", enabled = true } });
+			// An idle player of a hidden-object round gets the automated hint after a second.
+			Game.Server.Config["hints"]["standard"]["standard"]["automatedHints"][0]["cooldown"] = 1;
 			Game.Server.Config["events_android"]["standard"] = Newtonsoft.Json.Linq.JObject.FromObject(new
 			{
 				events = new[]
@@ -31,6 +34,8 @@ namespace PearlsPeril.Tests
 					},
 				},
 			});
+			// The daily jigsaw's preview shows its scene's thumbnail from chapter 6's scene browser art.
+			GameServer.ServerData.Assets[ChapterSixArt] = "";
 			Game.Boot();
 			Assert.True(Game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
 			Game.Press("playButton");
@@ -40,6 +45,7 @@ namespace PearlsPeril.Tests
 		public void Dispose()
 		{
 			Game.Dispose();
+			GameServer.ServerData.Assets.Remove(ChapterSixArt);
 		}
 	}
 }
