@@ -13,7 +13,6 @@ namespace PearlsPeril.Tests
 	public sealed class BootedGame : System.IDisposable
 	{
 		public readonly GameRun Game = new GameRun();
-		const string ChapterSixArt = "chapters/06/sbrowser/sbrowser_06.hd";
 
 		public BootedGame()
 		{
@@ -34,8 +33,6 @@ namespace PearlsPeril.Tests
 					},
 				},
 			});
-			// The daily jigsaw's preview shows its scene's thumbnail from chapter 6's scene browser art.
-			GameServer.ServerData.Assets[ChapterSixArt] = "";
 			Game.Boot();
 			Assert.True(Game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
 			Game.Press("playButton");
@@ -45,7 +42,6 @@ namespace PearlsPeril.Tests
 		public void Dispose()
 		{
 			Game.Dispose();
-			GameServer.ServerData.Assets.Remove(ChapterSixArt);
 		}
 	}
 }
