@@ -466,6 +466,11 @@ namespace PearlsPeril.Tests
 			var userPicture = new GameObject("picture", typeof(RectTransform));
 			userPicture.transform.SetParent(picture.transform, false);
 			Fill(userPicture.AddComponent<FacebookUserPicture>(), 2);
+			// A task card's animator sits on the card, whose controller's out and loading states play the clips it waits for.
+			var card = (Component)Field(Field(Field(prefab, "tasksView"), "taskContainerPrefab"), "taskPrefab");
+			var animator = card.gameObject.AddComponent<Animator>();
+			animator.runtimeAnimatorController = new RuntimeAnimatorController(new Dictionary<string, string> { ["ShowTaskWaitOutTrigger"] = "AdventureClubsTLQTaskWaitOutAnimation", ["ShowLoadTaskTrigger"] = "AdventureClubsTLQTaskLoadingAnimation", ["ShowTaskActiveOutTrigger"] = "AdventureClubsTLQTaskActiveOutAnimation" });
+			Set(card, "taskAnimator", animator);
 			return prefab;
 		}
 
@@ -505,6 +510,21 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => Get<PearlsPeril.BoosterTokens.IBoosterTokenService>().HasUnlimitedEnergyRunning));
 			Assert.Equal(2, (int)game.Server.Challenge["progression"][0]["state"]);
 			cards = RunningQuest(clubsScreen);
+
+			// The waiting second task, sped up for its served cost paid on the device and on the server, can be played; skipped,
+			// it gives way to the quest's spare task.
+			var normal = PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskNormal;
+			Assert.True(game.RunUntil(() => cards[1].View.FSM.State == PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskWait));
+			int cash = gameData.cash, serverCash = (int)game.Server.Player["cash"];
+			// An error popup that the island's blank content raised pauses the game's time, on which the card's cooldown runs.
+			Time.timeScale = 1f;
+			Click(cards[1].View.SpeedUpButton);
+			Assert.True(game.RunUntil(() => cards[1].View.FSM.State == normal && cards[1].View.PlayButton.interactable));
+			Assert.Equal((cash - 3, serverCash - 3), (gameData.cash, (int)game.Server.Player["cash"]));
+			Click(cards[1].View.SkipButtonTrigger);
+			Click((Component)Field(Shown<GenericNotificationPopupRoot>(), "rightButton"));
+			Assert.True(game.RunUntil(() => cards[1].View.Task.action == "master_scenes" && cards[1].View.FSM.State == normal));
+			Assert.Equal(("master_scenes", 0), ((string)game.Server.Quest["tasks"]["2"]["action"], (int)game.Server.Quest["skips"]));
 
 			// The third task, finding a collection item, plays in the collections album, which takes the clubs screen's place.
 			Click(cards[2].View.PlayButton);

@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine: animators and legacy animations. Nothing animates: parameters and states
 // are kept as set, clips are blank (length 0), every state is at its end and no animation is ever playing; an animation
-// that plays automatically sends its clip's events on the frame after it comes on.
+// that plays automatically, and a trigger that starts a state of the animator's controller, send the clip's events on
+// the frame after.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -23,11 +25,32 @@ namespace UnityEngine
 		public AnimationEvent[] events { get { return eventList.ToArray(); } }
 
 		public void AddEvent(AnimationEvent evt) { eventList.Add(evt); }
+
+		internal void Play(Behaviour player)
+		{
+			Engine.Delay(length, () =>
+			{
+				if (player != null && player.isActiveAndEnabled)
+					foreach (AnimationEvent evt in events)
+						player.SendMessage(evt.functionName, null, SendMessageOptions.DontRequireReceiver);
+			});
+		}
 	}
 
 	public class RuntimeAnimatorController : Object
 	{
-		public AnimationClip[] animationClips { get { return new AnimationClip[0]; } }
+		// The controller's states as its asset holds them: the trigger that starts each, with the state's clip, blank.
+		internal readonly Dictionary<string, AnimationClip> states = new Dictionary<string, AnimationClip>();
+
+		public RuntimeAnimatorController() { }
+
+		public RuntimeAnimatorController(IDictionary<string, string> clipByTrigger)
+		{
+			foreach (KeyValuePair<string, string> state in clipByTrigger)
+				states[state.Key] = new AnimationClip { name = state.Value };
+		}
+
+		public AnimationClip[] animationClips { get { return states.Values.ToArray(); } }
 	}
 
 	public struct AnimatorStateInfo
@@ -54,7 +77,12 @@ namespace UnityEngine
 			return (int)hash;
 		}
 
-		public void SetTrigger(string name) { flags[StringToHash(name)] = true; }
+		public void SetTrigger(string name)
+		{
+			flags[StringToHash(name)] = true;
+			if (runtimeAnimatorController != null && runtimeAnimatorController.states.TryGetValue(name, out AnimationClip clip))
+				clip.Play(this);
+		}
 
 		public void ResetTrigger(string name) { flags[StringToHash(name)] = false; }
 
@@ -96,12 +124,7 @@ namespace UnityEngine
 		internal void PlayAutomatically()
 		{
 			if (playAutomatically && clip != null)
-				Engine.Delay(clip.length, () =>
-				{
-					if (this != null && isActiveAndEnabled)
-						foreach (AnimationEvent evt in clip.events)
-							SendMessage(evt.functionName, null, SendMessageOptions.DontRequireReceiver);
-				});
+				clip.Play(this);
 		}
 
 		public AnimationState this[string name]
