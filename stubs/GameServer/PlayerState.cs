@@ -162,6 +162,13 @@ namespace GameServer
 					var chapter = Section("definitions_chapters")["chapters"]?.FirstOrDefault(c => (string)c["id"] == (string)d["chapter_id"]);
 					p["unlock_chapter_at"] = (int)d["time"] + 3600 * ((int?)chapter?["unlock_wait_time_nofb"] ?? 0);
 					return Ok;
+				case "scene/finish_puzzle":
+					// As the game grants the chapter's journal jigsaw: its adventure scene (scene 6) holds both its clues, and 2 cash.
+					var puzzleScene = ((JArray)p["scenes"]).FirstOrDefault(s => (string)s["id"] == (string)d["chapter_id"] + "-06");
+					if (puzzleScene == null) ((JArray)p["scenes"]).Add(puzzleScene = new JObject { ["id"] = (string)d["chapter_id"] + "-06", ["hscore"] = 0, ["mastery"] = 0, ["clues"] = 0 });
+					puzzleScene["clues"] = 2;
+					Add("cash", 2);
+					return Ok;
 				case "daily_puzzle/reward":
 					p["daily_puzzle"] = new JObject { ["scene_id"] = d["scene_id"], ["day"] = d["day"], ["last_completion"] = Now };
 					// The day's served reward (days go round the list), as the game grants it: the material it names, else the day's currency.
