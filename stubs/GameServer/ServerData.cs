@@ -49,6 +49,9 @@ namespace GameServer
 			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_5.hd"] = "",
 			["chapters/01/journal/01-01-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A torn map\\\", \\\"caption_2\\\": \\\"A brass key\\\", \\\"caption_3\\\": \\\"A letter\\\" }\" }",
 			["chapters/01/journal/01-01-02_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
+			// Chapter 1's journal jigsaw and the journal page of the adventure scene it belongs to.
+			["puzzle_journal/01-01-06_puzzle_journal.hd"] = "",
+			["chapters/01/journal/01-01-06_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A ship's log\\\", \\\"caption_2\\\": \\\"A wax seal\\\" }\" }",
 			// Chapter 3's scene browser art and its first scene, with its items' names and clues.
 			["chapters/03/sbrowser/sbrowser_03.hd"] = "",
 			["chapters/06/sbrowser/sbrowser_06.hd"] = "",
@@ -140,6 +143,8 @@ namespace GameServer
 					}
 					config[$"dailypuzzle_{pieces}_v{v}"] = new JObject { ["standard"] = puzzle };
 				}
+			// The journal's jigsaw, laid out as the daily one of 24 pieces.
+			config["journal_puzzle"]["standard"] = config["dailypuzzle_24_v1"]["standard"].DeepClone();
 			return config;
 		}
 

@@ -21,11 +21,6 @@ namespace PearlsPeril.Tests
 			Game.Server.Config["features"]["standard"] = Newtonsoft.Json.Linq.JArray.FromObject(new[] { new { id = "events", enabled = true } });
 			// An idle player of a hidden-object round gets the automated hint after a second.
 			Game.Server.Config["hints"]["standard"]["standard"]["automatedHints"][0]["cooldown"] = 1;
-			// Chapter 1's journal jigsaw: its bundle, its 24 pieces laid out as the daily jigsaw's, and the journal page of the
-			// adventure scene that it belongs to.
-			GameServer.ServerData.Assets["puzzle_journal/01-01-06_puzzle_journal.hd"] = "";
-			GameServer.ServerData.Assets["chapters/01/journal/01-01-06_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A ship's log\\\", \\\"caption_2\\\": \\\"A wax seal\\\" }\" }";
-			Game.Server.Config["journal_puzzle"]["standard"] = Game.Server.Config["dailypuzzle_24_v1"]["standard"];
 			Game.Server.Config["events_android"]["standard"] = Newtonsoft.Json.Linq.JObject.FromObject(new
 			{
 				events = new[]
