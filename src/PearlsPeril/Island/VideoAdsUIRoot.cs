@@ -23,7 +23,6 @@ namespace PearlsPeril.Island
         [Inject] public ILocalizationService localization;
         [Inject] public ILog log;
         [Inject] public DailyVideoAdsService dailyVideoAdsService;
-        [Inject] public IVideoAdsService videoAdsService;
         [Inject] public TrackingService trackingService;
         [Inject, HideInInspector] public AudioController audioController;
         public Button watchButton;
@@ -37,24 +36,6 @@ namespace PearlsPeril.Island
         public Image rewardIcon;
         public SpriteLibrary materials;
         public SpriteLibrary rewards;
-
-        public void ShowPanel()
-        {
-            var panelId = videoAdsService.NextPanelId;
-            videoAdsService.NextPanelId = VideoAds.AdPanelId.None;
-            switch (panelId)
-            {
-                case VideoAds.AdPanelId.HandleError:
-                    ShowErrorPanel();
-                    break;
-                case VideoAds.AdPanelId.Watch:
-                    ShowWatchVideoAdPanel(dailyVideoAdsService.ShowDailyAd);
-                    break;
-                default:
-                    ShowWatchNextAdPanel(dailyVideoAdsService.ShowDailyAd);
-                    break;
-            }
-        }
 
         public void ShowErrorPanel()
         {

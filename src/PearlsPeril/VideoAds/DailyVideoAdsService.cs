@@ -167,7 +167,7 @@ namespace PearlsPeril.VideoAds
             }
         }
 
-        public void ShowDailyAd()
+        private void ShowDailyAd()
         {
             // Checked again because caps may have changed since the panel was opened.
             if (ShouldSeeDailyAds)
@@ -197,7 +197,7 @@ namespace PearlsPeril.VideoAds
             }
         }
 
-        public IEnumerator GiveRewardRoutine()
+        private IEnumerator GiveRewardRoutine()
         {
             // Recorded before the reward and the backend call, so it counts toward today's cap
             // even if the request fails.

@@ -34,8 +34,5 @@ namespace PearlsPeril.VideoAds
         /// Name of the ad partner behind this adapter.
         /// </summary>
         string VideoAdPartner { get; }
-        bool HasRewardPending { get; }
-        AdPanelId NextPanelId { get; set; }
-        void GiveReward();
     }
 }

@@ -60,9 +60,6 @@ namespace PearlsPeril.VideoAds
 		[Inject]
         public ILog log;
 
-		[Inject]
-		public DailyVideoAdsService dailyVideoAdsService;
-
 		private VideoAdsProviderConfig Config {
 			get {
 				return configService.Get<VideoAdsProviderConfig> ();
@@ -70,10 +67,6 @@ namespace PearlsPeril.VideoAds
 		}
 
 		public string VideoAdPartner { get; private set; }
-
-		public bool HasRewardPending { get; private set; }
-
-		public AdPanelId NextPanelId { get; set; }
 
 		public const string DAILY_VIDEOS = "daily_videos";
 		public const string TOURNAMENT = "tournament";
@@ -90,9 +83,6 @@ namespace PearlsPeril.VideoAds
 		/// must route through that method or later requests are refused.
 		/// </summary>
 		private bool hasRequestedOrIsShowingVideoAd = false;
-
-		// An ad shown without a finish handler leaves its result to VideoAdRewardTrigger on the island.
-		private bool resultLeftForIsland;
 
 		public void RegisterCallbacks()
 		{
@@ -151,7 +141,6 @@ namespace PearlsPeril.VideoAds
             }
             hasRequestedOrIsShowingVideoAd = true;
             videoAdSource = source;
-            resultLeftForIsland = videoAdFinishHandler == null;
             trackingService.TrackAd ("ads__videoad_requested", videoAdSource);
             if (videoAdFinishHandler != null) {
                 // The handler is registered once and removed after the first dispatch, so each
@@ -259,17 +248,7 @@ namespace PearlsPeril.VideoAds
 		{
 			DestroyVideoAdsPlayer ();
 			hasRequestedOrIsShowingVideoAd = false;
-			if (resultLeftForIsland) {
-				HasRewardPending = result == VideoAdResult.Success;
-				NextPanelId = result == VideoAdResult.Success ? AdPanelId.None : result == VideoAdResult.Cancelled ? AdPanelId.Watch : AdPanelId.HandleError;
-			}
 			videoAdDidFinish.Dispatch (result);
-		}
-
-		public void GiveReward ()
-		{
-			HasRewardPending = false;
-			wooroutineRunner.StartCoroutine (dailyVideoAdsService.GiveRewardRoutine ());
 		}
 
 		private void DestroyVideoAdsPlayer ()
