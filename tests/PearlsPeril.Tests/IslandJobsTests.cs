@@ -70,7 +70,7 @@ namespace PearlsPeril.Tests
 		/// The island's scenes and the screens its jobs open, as their files hold them (the HUD's buttons, panels and
 		/// popup triggers, the iso items' prefabs and camera, the bubble prefab, the inventory's tabs, the tutorials'
 		/// popups and overlay); they go again when the test ends.
-		static System.IDisposable IslandSceneFiles()
+		internal static System.IDisposable IslandSceneFiles()
 		{
 			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
 			foreach (var scene in new[] { "LoaderSceneUI", "EnergyShopUI", "CurrencyShopUI" })
@@ -295,7 +295,7 @@ namespace PearlsPeril.Tests
 		/// Logs a new player in, gives the server's save the island that fill makes (the first scene mastered, so the
 		/// start goes to the island) and restarts the game, which opens the home island from that save; waits until
 		/// the island has loaded, with no exception on the way (its arrival popups start then).
-		static IslandRoot Arrive(GameRun game, System.Action<JObject> fill, System.Action<JObject> configure = null, System.Action<GameObject> hud = null)
+		internal static IslandRoot Arrive(GameRun game, System.Action<JObject> fill, System.Action<JObject> configure = null, System.Action<GameObject> hud = null)
 		{
 			// The popup triggers the HUD's trigger manager holds besides the scene file's.
 			var content = UnityEngine.SceneManagement.SceneManager.SceneContent["IslandUI"];
@@ -373,7 +373,7 @@ namespace PearlsPeril.Tests
 		}
 
 		/// A tap on the island at the middle of a tile, as the input module delivers it to the iso scene.
-		static void Tap(GameRun game, int x, int y)
+		internal static void Tap(GameRun game, int x, int y)
 		{
 			var screen = PPContext.Root.Get<IGridService>().GridToScreenPosition(x + 0.5f, y + 0.5f);
 			var iso = Object.FindObjectOfType<IslandIsoRoot>();
