@@ -386,25 +386,28 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F9_ClaimingAMissionTellsTheServerGivesItsRewardAndMovesToTheNext()
+		public void F9_ClaimingAMissionOnTheMissionsScreenTellsTheServerGivesItsRewardAndMovesToTheNext()
 		{
 			using (var game = new GameRun())
+			using (IslandJobsTests.IslandSceneFiles())
 			{
-				game.Server.Config["missions_config"]["standard"] = JArray.Parse("""[ { "id": 1, "reward": { "coins": 50 }, "tasks": [] }, { "id": 2, "reward": { "cash": 5 }, "tasks": [] } ]""");
-				game.LogIn();
+				// The sidebar's missions button shows the mission's progress.
+				IslandJobsTests.Arrive(game, save => { }, config => config["missions_config"]["standard"] = JArray.Parse("""[ { "id": 1, "reward": { "coins": 50 }, "tasks": [] }, { "id": 2, "reward": { "cash": 5 }, "tasks": [] } ]"""),
+					hud => hud.transform.root.GetComponent<IslandUIRoot>().islandLeftSidebar.missionsButton.gameObject.AddComponent<MissionsButton>());
 				var requests = Requests(game);
-				var missions = Context.Get<MissionService>();
-				Mission claimed = null, next = null;
-				missions.missionClaimed.AddListener((c, n) => { claimed = c; next = n; });
-				Assert.Equal(1, missions.CurrentMission.Id);
-				missions.ClaimCurrentMission();
+				game.Press("missionsButton");
+				Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Any(t => t.text == "popup.ios.missions.claim")));
+				game.Press("claimButton");
 				Assert.True(game.RunUntil(() => requests.Any(r => r.Contains("/mission/claim_reward 200"))));
-				Assert.Equal((1, 2, 1), (Context.Get<IGameStateService>().GameData.mission, next.Id, claimed.Id));
+				Assert.Equal(1, Context.Get<IGameStateService>().GameData.mission);
+				Assert.Equal(2, Context.Get<MissionService>().CurrentMission.Id);
 				Assert.Equal(1050, Context.Get<IResourceManager>().Coins);
 				Assert.Equal((1, 1050), ((int)game.Server.Player["mission"], (int)game.Server.Player["coins"]));
-				missions.ClaimCurrentMission();
-				Assert.False(missions.HasMoreMissions);
-				Assert.Null(missions.CurrentMission);
+				// The last mission claimed, the sidebar's button goes.
+				game.Press("claimButton");
+				Assert.True(game.RunUntil(() => requests.Count(r => r.Contains("/mission/claim_reward 200")) == 2));
+				Assert.False(UnityEngine.Object.FindObjectOfType<IslandUIRoot>().islandLeftSidebar.missionsButton.gameObject.activeSelf);
+				Assert.Equal((2, 25), ((int)game.Server.Player["mission"], (int)game.Server.Player["cash"]));
 			}
 		}
 
