@@ -125,16 +125,27 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B3_ARetrySendsTheRequestAgainWhileItsReplyFailsTheCheck()
+		public void B3_AMaintenanceReplyToTheFacebookSignInOpensTheMaintenancePage()
 		{
-			using (var game = new GameRun())
+			try
 			{
-				game.LogIn();
-				var requests = Requests(game);
-				game.Server.Config["features"]["standard"] = JArray.Parse("""[ { "id": "maintenance", "enabled": true } ]""");
-				Context.Get<IBootstrapBackendService>().FacebookInit("fb1", "token1", null, 1);
-				Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
-				Assert.Equal(2, requests.Count(r => r.StartsWith("POST /android/fbinit")));
+				using (var game = new GameRun())
+				{
+					var requests = Requests(game);
+					game.Boot();
+					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
+					// The server goes down for maintenance while the player signs in with Facebook.
+					game.Server.Config["features"]["standard"] = JArray.Parse("""[ { "id": "maintenance", "enabled": true } ]""");
+					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[]");
+					game.Press("facebookButton");
+					Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
+					// The sign-in asks for no retry of the reply's check: fbinit goes once, and fbsetup never.
+					Assert.Equal(new[] { "/android/fbinit" }, requests.Select(r => r.Split(' ')[1]).Where(r => r.StartsWith("/android/fb")));
+				}
+			}
+			finally
+			{
+				Facebook.Unity.FB.StandIn.SignOut();
 			}
 		}
 
