@@ -359,11 +359,14 @@ namespace PearlsPeril.Tests
 		public void B15_TheDebugMenuMovesTheGameClockAndTheDevOverlayStaysOverEveryScene()
 		{
 			using (var game = new GameRun())
+			using (IslandJobsTests.IslandSceneFiles())
 			{
-				game.LogIn();
+				IslandJobsTests.Arrive(game, save => { });
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<DevOverlayRoot>());
 				var time = Context.Get<IPPTime>();
-				PPAdapters.SceneManager.LoadScene<DebugMenuRoot>(true);
+				// A staging build's settings open the debug menu.
+				game.Press("settingsBtn");
+				game.Press("debugButton");
 				Assert.True(game.RunUntil(() => game.SceneLoaded("DebugMenu")));
 				int before = time.UtcNowEpoch;
 				game.Press("FwdOneHourButton");
