@@ -380,8 +380,10 @@ namespace PearlsPeril.Tests
 		public void B16_AStaleSessionShowsTheOtherDevicePopupWhoseButtonRestartsTheGame()
 		{
 			using (var game = new GameRun())
+			using (IslandJobsTests.IslandSceneFiles())
 			{
-				game.LogIn();
+				// A bakery whose contract is due.
+				IslandJobsTests.Arrive(game, save => ((JArray)save["iso_items"]).Add(JObject.Parse("""{ "type_id": 1, "x": 8, "y": 1, "level": 0, "finished_at": -1, "contract_finished_at": 5 }""")));
 				var context = Context;
 				var auth = context.Get<IPlayerPrefsService>().Auth;
 				// The same account logs in on another device, which gives it a new session.
@@ -390,7 +392,8 @@ namespace PearlsPeril.Tests
 					{
 						["user_id"] = auth.userId, ["sig"] = SignatureProvider.GetMd5Hash(auth.userId + "gnine" + auth.tokenId),
 					})).Wait();
-				context.Get<IGeneralBackendService>().FinishDailyPuzzle("s1", 1, "gold", "r");
+				// The player collects the contract, which the server is told of.
+				IslandJobsTests.Tap(game, 8, 1);
 				Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Any(t => t.text == "alert.android.other_device.desc")));
 				Assert.Equal(0f, Time.timeScale);
 				game.Press("leftButton");
