@@ -125,16 +125,27 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B3_ARetrySendsTheRequestAgainWhileItsReplyFailsTheCheck()
+		public void B3_AMaintenanceReplyToTheFacebookSignInOpensTheMaintenancePage()
 		{
-			using (var game = new GameRun())
+			try
 			{
-				game.LogIn();
-				var requests = Requests(game);
-				game.Server.Config["features"]["standard"] = JArray.Parse("""[ { "id": "maintenance", "enabled": true } ]""");
-				Context.Get<IBootstrapBackendService>().FacebookInit("fb1", "token1", null, 1);
-				Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
-				Assert.Equal(2, requests.Count(r => r.StartsWith("POST /android/fbinit")));
+				using (var game = new GameRun())
+				{
+					var requests = Requests(game);
+					game.Boot();
+					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
+					// The server goes down for maintenance while the player signs in with Facebook.
+					game.Server.Config["features"]["standard"] = JArray.Parse("""[ { "id": "maintenance", "enabled": true } ]""");
+					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[]");
+					game.Press("facebookButton");
+					Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
+					// The sign-in asks for no retry of the reply's check: fbinit goes once, and fbsetup never.
+					Assert.Equal(new[] { "/android/fbinit" }, requests.Select(r => r.Split(' ')[1]).Where(r => r.StartsWith("/android/fb")));
+				}
+			}
+			finally
+			{
+				Facebook.Unity.FB.StandIn.SignOut();
 			}
 		}
 
@@ -348,11 +359,14 @@ namespace PearlsPeril.Tests
 		public void B15_TheDebugMenuMovesTheGameClockAndTheDevOverlayStaysOverEveryScene()
 		{
 			using (var game = new GameRun())
+			using (IslandJobsTests.IslandSceneFiles())
 			{
-				game.LogIn();
+				IslandJobsTests.Arrive(game, save => { });
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<DevOverlayRoot>());
 				var time = Context.Get<IPPTime>();
-				PPAdapters.SceneManager.LoadScene<DebugMenuRoot>(true);
+				// A staging build's settings open the debug menu.
+				game.Press("settingsBtn");
+				game.Press("debugButton");
 				Assert.True(game.RunUntil(() => game.SceneLoaded("DebugMenu")));
 				int before = time.UtcNowEpoch;
 				game.Press("FwdOneHourButton");
@@ -366,8 +380,10 @@ namespace PearlsPeril.Tests
 		public void B16_AStaleSessionShowsTheOtherDevicePopupWhoseButtonRestartsTheGame()
 		{
 			using (var game = new GameRun())
+			using (IslandJobsTests.IslandSceneFiles())
 			{
-				game.LogIn();
+				// A bakery whose contract is due.
+				IslandJobsTests.Arrive(game, save => ((JArray)save["iso_items"]).Add(JObject.Parse("""{ "type_id": 1, "x": 8, "y": 1, "level": 0, "finished_at": -1, "contract_finished_at": 5 }""")));
 				var context = Context;
 				var auth = context.Get<IPlayerPrefsService>().Auth;
 				// The same account logs in on another device, which gives it a new session.
@@ -376,7 +392,8 @@ namespace PearlsPeril.Tests
 					{
 						["user_id"] = auth.userId, ["sig"] = SignatureProvider.GetMd5Hash(auth.userId + "gnine" + auth.tokenId),
 					})).Wait();
-				context.Get<IGeneralBackendService>().FinishDailyPuzzle("s1", 1, "gold", "r");
+				// The player collects the contract, which the server is told of.
+				IslandJobsTests.Tap(game, 8, 1);
 				Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Any(t => t.text == "alert.android.other_device.desc")));
 				Assert.Equal(0f, Time.timeScale);
 				game.Press("leftButton");
@@ -386,25 +403,28 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F9_ClaimingAMissionTellsTheServerGivesItsRewardAndMovesToTheNext()
+		public void F9_ClaimingAMissionOnTheMissionsScreenTellsTheServerGivesItsRewardAndMovesToTheNext()
 		{
 			using (var game = new GameRun())
+			using (IslandJobsTests.IslandSceneFiles())
 			{
-				game.Server.Config["missions_config"]["standard"] = JArray.Parse("""[ { "id": 1, "reward": { "coins": 50 }, "tasks": [] }, { "id": 2, "reward": { "cash": 5 }, "tasks": [] } ]""");
-				game.LogIn();
+				// The sidebar's missions button shows the mission's progress.
+				IslandJobsTests.Arrive(game, save => { }, config => config["missions_config"]["standard"] = JArray.Parse("""[ { "id": 1, "reward": { "coins": 50 }, "tasks": [] }, { "id": 2, "reward": { "cash": 5 }, "tasks": [] } ]"""),
+					hud => hud.transform.root.GetComponent<IslandUIRoot>().islandLeftSidebar.missionsButton.gameObject.AddComponent<MissionsButton>());
 				var requests = Requests(game);
-				var missions = Context.Get<MissionService>();
-				Mission claimed = null, next = null;
-				missions.missionClaimed.AddListener((c, n) => { claimed = c; next = n; });
-				Assert.Equal(1, missions.CurrentMission.Id);
-				missions.ClaimCurrentMission();
+				game.Press("missionsButton");
+				Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Any(t => t.text == "popup.ios.missions.claim")));
+				game.Press("claimButton");
 				Assert.True(game.RunUntil(() => requests.Any(r => r.Contains("/mission/claim_reward 200"))));
-				Assert.Equal((1, 2, 1), (Context.Get<IGameStateService>().GameData.mission, next.Id, claimed.Id));
+				Assert.Equal(1, Context.Get<IGameStateService>().GameData.mission);
+				Assert.Equal(2, Context.Get<MissionService>().CurrentMission.Id);
 				Assert.Equal(1050, Context.Get<IResourceManager>().Coins);
 				Assert.Equal((1, 1050), ((int)game.Server.Player["mission"], (int)game.Server.Player["coins"]));
-				missions.ClaimCurrentMission();
-				Assert.False(missions.HasMoreMissions);
-				Assert.Null(missions.CurrentMission);
+				// The last mission claimed, the sidebar's button goes.
+				game.Press("claimButton");
+				Assert.True(game.RunUntil(() => requests.Count(r => r.Contains("/mission/claim_reward 200")) == 2));
+				Assert.False(UnityEngine.Object.FindObjectOfType<IslandUIRoot>().islandLeftSidebar.missionsButton.gameObject.activeSelf);
+				Assert.Equal((2, 25), ((int)game.Server.Player["mission"], (int)game.Server.Player["cash"]));
 			}
 		}
 
