@@ -34,6 +34,8 @@ namespace GameServer
 			["chapters/01/scenes/01-01-06_cliffhanger.mp4"] = "",
 			["chapters/01/scenes/01-01-06_cliffhanger_texts.json"] = "[ { \"name\": \"left_npc_1\", \"x\": 100, \"y\": 100, \"duration\": 60, \"bubbleName\": \"shared.BubbleUp\", \"time\": 0 } ]",
 			["chapters/01/prologue/01-01-04_prologue.hd"] = "{ \"map.json\": \"{ \\\"chars\\\": [ \\\"pearl\\\", \\\"\\\", \\\"\\\", \\\"jack\\\" ], \\\"parts\\\": [ [ { \\\"character\\\": \\\"pearl\\\", \\\"animation\\\": \\\"normal\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p1\\\" } ], [ { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"appear\\\" }, { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p2\\\" }, { \\\"character\\\": \\\"pearl\\\", \\\"action\\\": \\\"disappear\\\" } ] ] }\" }",
+			["chapters/01/scenes/01-01-04.hd"] = "",
+			["chapters/01/scenes/01-01-04.localization"] = "{ \"assets/content/01-01-04/locale/en.json\": \"{ \\\"items\\\": {}, \\\"prologue\\\": { \\\"p1\\\": \\\"Where is the map?\\\", \\\"p2\\\": \\\"Gone!\\\" } }\" }",
 			["characters/pearl.hd"] = "",
 			["characters/jack.hd"] = "",
 			// The daily jigsaw of the first chapter's players, in each of its variations.

@@ -1,15 +1,10 @@
 using System.Collections.Generic;
-using System.Linq;
-using MinMVC;
-using PearlsPeril.GameStateServices;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace PearlsPeril.Tests
 {
-	// A new player's game, booted once through login into the intro tutorial: the game's context with its
-	// services, the config and the player's state from the server stand-in, shared by the gameplay job tests.
+	// A new player's game, booted once through login into the intro tutorial, which makes the player on the server
+	// stand-in; each gameplay job test then hands the server its save and restarts the game onto the island.
 	public sealed class BootedGame : System.IDisposable
 	{
 		public readonly GameRun Game = new GameRun();
@@ -33,10 +28,7 @@ namespace PearlsPeril.Tests
 					},
 				},
 			});
-			Game.Boot();
-			Assert.True(Game.RunUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
-			Game.Press("playButton");
-			Assert.True(Game.RunUntil(() => Game.SceneLoaded("AdvSceneCliffhanger") && Context.Root.Get<IGameStateService>().GameData != null));
+			Game.LogIn();
 		}
 
 		public void Dispose()
