@@ -91,7 +91,7 @@ namespace GameServer
 			"iso_item_inventory": { "standard": { "requirements": [] } },
 			"building_inventory": { "standard": { "requirements": [] } },
 			"achievement_config": { "standard": [] },
-			"sales_view_config": { "standard": {} },
+			"sales_view_config": { "standard": { "standard": { "localization": { "title": "popup.sale.title", "button": "button.buy_for" } }, "sales": [] } },
 			"rating_filter": { "standard": {} },
 			"video_ads_rewards": { "standard": {} },
 			"rewards_probabilities": { "standard": {} },
