@@ -167,7 +167,7 @@ namespace GameServer
 				int category = Category((string)item["category"]);
 				string sprite = $"{item["id"]}.{category}.{((string)item["name"])?.Replace(' ', '_')}";
 				if (category < 3)
-					shared[category.ToString()] += sprite + "\n";
+					shared[category.ToString()] += sprite + ".level0\n";
 				else
 				{
 					for (int level = 0; level < ((item["level"] as JArray)?.Count ?? 1); level++) bundles[$"{category}_{item["id"]}_level{level}"] = $"{sprite}.level{level}\n";

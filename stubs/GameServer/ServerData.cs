@@ -29,6 +29,8 @@ namespace GameServer
 			["events/summer.hd"] = "{ \"assets/content/events/hd/texts-en.json\": \"{ \\\"events.summer.title\\\": \\\"Summer\\\" }\", \"assets/content/events/hd/tmp_fonticon.png\": \"\", \"assets/content/events/hd/ev-main-icon.png\": \"\", \"assets/content/events/hd/ev-main-icon-small.png\": \"\", \"assets/content/events/hd/ev-popup-frame.png\": \"\", \"assets/content/events/hd/ev-item-icon-shell.png\": \"\", \"assets/content/events/hd/ev-item-icon-star.png\": \"\", \"assets/content/events/hd/ev-item-icon-1.png\": \"\", \"assets/content/events/hd/ev-item-icon-2.png\": \"\", \"assets/content/events/hd/ev-item-icon-3.png\": \"\", \"assets/content/events/hd/ev-item-icon-4.png\": \"\", \"assets/content/events/hd/ev-main-icon-scene-start.png\": \"\" }",
 			["tutorials/island_decoration_tutorial.mp4"] = "",
 			["seasonal_ui/seasonal_ui.hd"] = "seasonal_icon.png\nseasonal_teaser.png",
+			// The art of a collections set of the sea theme.
+			["collections/sea.hd"] = "",
 			["chapters/01/scenes/01-01-06.hd"] = "",
 			["chapters/01/scenes/01-01-06.localization"] = "{ \"assets/content/01-01-06/locale/en.json\": \"{ \\\"items\\\": { \\\"tutorial.pearlnew1\\\": \\\"Take a picture!\\\", \\\"tutorial.pearlnew2\\\": \\\"Make a juice.\\\" }, \\\"prologue\\\": { \\\"npc_1\\\": \\\"Who goes there?\\\" } }\" }",
 			["chapters/01/scenes/01-01-06_cliffhanger.mp4"] = "",
@@ -36,6 +38,7 @@ namespace GameServer
 			["chapters/01/prologue/01-01-04_prologue.hd"] = "{ \"map.json\": \"{ \\\"chars\\\": [ \\\"pearl\\\", \\\"\\\", \\\"\\\", \\\"jack\\\" ], \\\"parts\\\": [ [ { \\\"character\\\": \\\"pearl\\\", \\\"animation\\\": \\\"normal\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p1\\\" } ], [ { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"appear\\\" }, { \\\"character\\\": \\\"jack\\\", \\\"animation\\\": \\\"angry\\\", \\\"action\\\": \\\"speech\\\", \\\"speech\\\": \\\"p2\\\" }, { \\\"character\\\": \\\"pearl\\\", \\\"action\\\": \\\"disappear\\\" } ] ] }\" }",
 			["characters/pearl.hd"] = "",
 			["characters/jack.hd"] = "",
+			["characters/edwin.hd"] = "",
 			// The daily jigsaw of the first chapter's players, in each of its variations.
 			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_1.hd"] = "",
 			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_2.hd"] = "",
@@ -74,7 +77,7 @@ namespace GameServer
 			"extra_rewards_android": { "standard": { "slots": [ {} ], "probabilities": {} } },
 			"events_android": { "standard": {} },
 			"mastery_modifier": { "standard": {} },
-			"definitions_iso_items": { "standard": [] },
+			"definitions_iso_items": { "standard": [ { "id": "2", "name": "bench", "category": "decorations", "width": 1, "height": 1, "coins": 50, "sales_revenue": 20, "prestige": 5, "sellable": 1 } ] },
 			"visit_reward": { "standard": [] },
 			"daily_puzzle_rewards": { "standard": [ { "day": 1, "type": "coins", "amount": 10 }, { "day": 2, "type": "coins", "amount": 20 }, { "day": 3, "type": "coins", "amount": 30 }, { "day": 4, "type": "coins", "amount": 40 }, { "day": 5, "type": "coins", "amount": 50 } ] },
 			"daily_puzzle_random_rewards": { "standard": { "small_random": {}, "big_random": {} } },

@@ -46,8 +46,34 @@ namespace PearlsPeril.Tests
 					},
 				},
 			});
+			// The album's first set, a collection of a shell, a coral and a pearl; its mastery earns the bench.
+			Game.Server.Config["collections"]["standard"]["rewards"] = JArray.Parse("[ { mastery: 3, iso_item: 2 } ]");
+			Game.Server.Config["collections"]["standard"]["sets"] = JArray.Parse("[ { id: 'sea', theme: 'sea', min_mastery: 0, collections: [ { id: 'reef', mastery: 0, rewards: { coins: 100 }, collection_items: [ { id: 'shell', type: 'normal', quantity: 1 }, { id: 'coral', type: 'normal', quantity: 1 }, { id: 'pearl', type: 'normal', quantity: 1 } ] } ] } ]");
 			Game.Server.Player["scenes"][0]["mastery"] = 1;
 			Game.Server.Friends["200"] = new JObject { ["badges"] = 3 };
+			// What the island's scene files hold: the iso items' prefabs sort their sprites in a group, the info bubble is a
+			// button of the HUD's canvas, the friends bar's table scrolls its content and its cell, laid out in the bar, has a send
+			// energy button.
+			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
+			content["IslandIso"] = root =>
+			{
+				foreach (var prefab in root.GetComponentsInChildren<PearlsPeril.Island.IsoItems.IsoItemView>(true))
+					prefab.gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>();
+			};
+			content["IslandIsoUI"] = root =>
+			{
+				var bubble = root.GetComponentInChildren<PearlsPeril.Island.IslandIsoUIController>(true).PrefabInfoBubble.gameObject;
+				bubble.AddComponent<RectTransform>();
+				bubble.AddComponent<UnityEngine.UI.Button>();
+			};
+			content["IslandUI"] = root =>
+			{
+				foreach (var table in root.GetComponentsInChildren<Alsanor.UI.TableView>(true))
+					SceneFiles.Scrolling(table);
+				var cell = root.GetComponent<PearlsPeril.Island.IslandUIRoot>().islandUIView.panelFriends.islandFriendItemPrefab;
+				cell.gameObject.AddComponent<RectTransform>();
+				SceneFiles.Fill(cell.sendEnergyBtn.gameObject.AddComponent<PearlsPeril.Shared.SendEnergyButton>(), 1);
+			};
 			Game.Boot();
 			Assert.True(Game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
 			Facebook.Unity.FB.StandIn.SignIn("100", "Ann Lee", "token1", "[" + Friend + "]");
@@ -93,6 +119,24 @@ namespace PearlsPeril.Tests
 				play.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
 				Set(tournament.TournamentTutorial, "playButton", play);
 				((GameObject)Field(tournament.TournamentTutorial, "darkLayer")).AddComponent<UnityEngine.UI.Button>();
+			};
+			UnityEngine.SceneManagement.SceneManager.SceneContent["CollectionsUI"] = root =>
+			{
+				var album = root.GetComponent<PearlsPeril.Collections.CollectionsUIRoot>();
+				Fill(album, 0);
+				// The set browser's tabs, buttons made from the tab prefab, snap in its strip, whose content holds them.
+				var browser = Field(album, "browser");
+				var snap = (HorizontalScrollRectSnap)Field(browser, "browserSnapper");
+				SceneFiles.Scrolling(snap);
+				snap.scrollablePanel = snap.GetComponent<UnityEngine.UI.ScrollRect>().content;
+				Set(browser, "setBrowserContent", snap.scrollablePanel.gameObject);
+				var tab = Prefab<PearlsPeril.Collections.SetBrowserItemView>();
+				tab.gameObject.AddComponent<UnityEngine.UI.Button>();
+				Set(browser, "setBrowserItemPrefab", tab.gameObject);
+				// A set's collections are made from the collection prefab, whose items are buttons made from the item prefab.
+				var collection = Prefab<PearlsPeril.Collections.CollectionView>();
+				Set(collection, "collectionItemPrefab", Prefab<PearlsPeril.Collections.CollectionItemView>().gameObject);
+				Set(Field(album, "collectionsSetView"), "collectionPrefab", collection.gameObject);
 			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["TournamentRewardsUI"] = root =>
 			{
@@ -154,7 +198,10 @@ namespace PearlsPeril.Tests
 
 			Get<PearlsPeril.Collections.CollectionsController>().OpenCollectionsUI();
 			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
-			Assert.Equal(new[] { true, false, true }, new[] { "shell", "coral", "pearl" }.Select(model.IsNewItem));
+			// Its set shows the shell and the pearl as new.
+			PearlsPeril.Collections.CollectionItemView[] shown = null;
+			Assert.True(game.RunUntil(() => (shown = album.GetComponentsInChildren<PearlsPeril.Collections.CollectionItemView>()).Length == 3));
+			Assert.Equal(new[] { true, false, true }, shown.Select(item => ((GameObject)Field(item, "newMarker")).activeSelf));
 			Assert.Equal(new[] { "coral" }, Get<IPlayerPrefsService>().Data.collectionsInfo.requestedItems);
 			Assert.Equal((false, 1), (model.HasPendingDelivery, Get<IGameStateService>().GameData.collection_inventory.items["pearl"]));
 			Assert.True(game.RunUntil(() => (int?)game.Server.Player["collection_inventory"]["items"]["pearl"] == 1));
@@ -227,7 +274,6 @@ namespace PearlsPeril.Tests
 			gameData.tournament.hscore = 1300;
 			gameData.tournament.rounds = 2;
 			int cash = gameData.cash;
-			Time.timeScale = 1f;
 
 			Click((Component)Field(IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>(), "featureIsoButton"));
 			var results = Shown<PearlsPeril.Tournament.TournamentRewardsUIRoot>();
@@ -308,7 +354,7 @@ namespace PearlsPeril.Tests
 		}
 
 		// The scenes whose content only needs their scene fields filled.
-		static readonly string[] PlainScenes = { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "CollectionsUnlockUI", "CollectionsUI", "CollectionsIntro" };
+		static readonly string[] PlainScenes = { "LoaderSceneUI", "AdventureClubsMysteryGiftUI", "AdventureClubsUnlockUI", "AdventureClubsWelcomeUI", "CollectionsUnlockUI", "CollectionsIntro" };
 
 		static T Get<T>() => PPContext.Root.Get<T>();
 
@@ -354,9 +400,14 @@ namespace PearlsPeril.Tests
 				{
 					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly)
 						continue;
+					// A prefab of the screen's own is a screen object, not the blank object of the scene loader, nor a view of the scene.
+					if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && field.GetValue(component) is Component view && view && view.transform.parent == component.transform && !(view is Transform))
+					{
+						UnityEngine.Object.DestroyImmediate(view.gameObject);
+						field.SetValue(component, null);
+					}
 					if (field.GetValue(component) is Component existing && existing && existing.transform.parent == component.transform && depth <= 6 && !(existing is Transform))
 						Fill(existing, depth + 1);
-					// A prefab of the screen's own is a screen object, not the blank object of the scene loader.
 					if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && field.GetValue(component) is GameObject blank && !blank.GetComponent<RectTransform>())
 						field.SetValue(component, null);
 					if (field.GetValue(component) != null)
@@ -399,6 +450,9 @@ namespace PearlsPeril.Tests
 						var added = child.AddComponent(type);
 						Fill(added, depth + 1);
 						field.SetValue(component, added);
+						// A member's picture holds the user's picture.
+						if (added is PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemPictureView)
+							Fill(SceneFiles.Child(child.transform, "picture").AddComponent<FacebookUserPicture>(), depth + 2);
 					}
 				}
 		}
@@ -439,7 +493,6 @@ namespace PearlsPeril.Tests
 			// claiming it takes the player to the island with the decoration in the inventory.
 			game.Server.Challenge["overall_contribution"] = 100;
 			game.Server.Quest["available_reward"] = new JObject { ["iso_item"] = 2 };
-			Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Island.IsoItemConfigDict>()["2"] = new PearlsPeril.Island.IsoItemConfig { id = "2", name = "shrine", prestige = 25 };
 			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
 			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest);
 			var reward = Shown<AdventureClubsISORewardUIRoot>();
@@ -459,13 +512,11 @@ namespace PearlsPeril.Tests
 			return ((System.Collections.IEnumerable)Field(Field(quest, "tasksView"), "taskViews")).Cast<PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.AdventureClubsTLQTaskContainerView>().ToList();
 		}
 
+		// The team quest screen as its prefab holds it: its panels scroll in a snapping scroll view.
 		static AdventureClubsTLQView OpenQuestScreenPrefab()
 		{
 			var prefab = Prefab<AdventureClubsTLQView>();
-			var picture = (Component)Field(Field(prefab, "membersBarView"), "memberPicturePrefab");
-			var userPicture = new GameObject("picture", typeof(RectTransform));
-			userPicture.transform.SetParent(picture.transform, false);
-			Fill(userPicture.AddComponent<FacebookUserPicture>(), 2);
+			SceneFiles.Scrolling((Component)Field(prefab, "snappableScrollRect"));
 			// A task card's animator sits on the card, whose controller's out and loading states play the clips it waits for.
 			var card = (Component)Field(Field(Field(prefab, "tasksView"), "taskContainerPrefab"), "taskPrefab");
 			var animator = card.gameObject.AddComponent<Animator>();
@@ -516,8 +567,6 @@ namespace PearlsPeril.Tests
 			var normal = PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskNormal;
 			Assert.True(game.RunUntil(() => cards[1].View.FSM.State == PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks.State.TaskWait));
 			int cash = gameData.cash, serverCash = (int)game.Server.Player["cash"];
-			// An error popup that the island's blank content raised pauses the game's time, on which the card's cooldown runs.
-			Time.timeScale = 1f;
 			Click(cards[1].View.SpeedUpButton);
 			Assert.True(game.RunUntil(() => cards[1].View.FSM.State == normal && cards[1].View.PlayButton.interactable));
 			Assert.Equal((cash - 3, serverCash - 3), (gameData.cash, (int)game.Server.Player["cash"]));
@@ -592,7 +641,8 @@ namespace PearlsPeril.Tests
 			return profile;
 		}
 
-		// The club creation form as its prefab holds it: the crest strip with a crest per allowed crest, snapping.
+		// The club creation form as its prefab holds it: the crest strip with a crest per allowed crest, snapping, each sized by
+		// its curve as it scrolls.
 		static PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreationView ClubCreationPrefab()
 		{
 			var form = Prefab<PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreationView>();
@@ -604,6 +654,7 @@ namespace PearlsPeril.Tests
 			var crest = Prefab<PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreatorCrestContainerView>();
 			crest.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
 			crest.gameObject.AddComponent<SnapItem>();
+			Set(crest, "sizeChangeWhileScrollingCurve", new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1)));
 			Set(form, "crestContainerPrefab", crest);
 			return form;
 		}
@@ -656,11 +707,14 @@ namespace PearlsPeril.Tests
 			LeaveClub();
 		}
 
-		// The clubs list as its prefab holds it: its scrolled table and the club row prefab, which scrolls its mutual friends.
+		// The clubs list as its prefab holds it: its scrolled table, which its snapper snaps, and the club row prefab, which
+		// scrolls its mutual friends.
 		static PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityView CommunityPrefab()
 		{
 			var community = Prefab<PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityView>();
-			SceneFiles.Scrolling((Component)Field(community, "tableView"));
+			var table = (Component)Field(community, "tableView");
+			SceneFiles.Scrolling(table);
+			Set(community, "snapper", table.gameObject.AddComponent<EasySnapper>());
 			var row = Prefab<PearlsPeril.AdventureClubs.Community.AdventureClubsCommunityItemView>();
 			SceneFiles.Scrolling((Component)Field(row, "tableView"));
 			Set(community, "clubItemPrefab", row);
@@ -1024,8 +1078,6 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => (island = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && island != left && island.onFinishedLoading.WasDispatched));
 			Restore(content, "IslandIso", iso);
 			Restore(content, "IslandUI", hud);
-			// An error popup that the island's blank content raised pauses the game's time.
-			Time.timeScale = 1f;
 			return PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>();
 		}
 
@@ -1126,7 +1178,6 @@ namespace PearlsPeril.Tests
 			}
 			Assert.False(tournaments.IsTournamentTutorialCompleted);
 
-			Time.timeScale = 1f;
 			((UnityEngine.UI.Button)Field(screen, "playSceneButton")).onClick.Invoke();
 			Assert.True(tournaments.IsTournamentTutorialCompleted);
 			Assert.Equal(tickets + 4, resources.Tickets);
@@ -1144,9 +1195,38 @@ namespace PearlsPeril.Tests
 			HudTakesInput();
 		}
 
+		// The album's introduction: Edwin's and Pearl's scenes, each holding the character in its normal mood with its animation
+		// and sprite, and the dialogue screen, whose two speech bubbles, coloured in turn, are images laid out on its canvas.
+		static void HandInIntroduction()
+		{
+			foreach (string character in new[] { "edwin", "pearl" })
+				UnityEngine.SceneManagement.SceneManager.SceneContent[character] = holder =>
+				{
+					var mood = SceneFiles.Child(holder, "normal");
+					mood.AddComponent<Animation>();
+					SceneFiles.Child(mood.transform, "sprite").AddComponent<SpriteRenderer>();
+				};
+			Screen("PrologueUI", 3, after: root =>
+			{
+				var dialogue = root.GetComponent<PearlsPeril.Prologue.PrologueUIRoot>();
+				dialogue.balloonColors = new[] { Color.white, Color.gray };
+				// The shown bubble is one of the two, none before the first line.
+				UnityEngine.Object.DestroyImmediate(dialogue.activeBubble.gameObject);
+				dialogue.activeBubble = null;
+				foreach (var bubble in new[] { dialogue.leftBubble, dialogue.rightBubble })
+				{
+					bubble.gameObject.AddComponent<RectTransform>();
+					bubble.gameObject.AddComponent<CanvasGroup>();
+					foreach (string part in new[] { "innerContainer", "arrow" })
+						((Component)Field(bubble, part)).gameObject.AddComponent<UnityEngine.UI.Image>();
+				}
+			});
+		}
+
 		[Fact]
 		public void C18_OnArrivalTheCollectionsTutorialShowsItsPopupPointsAtTheCollectionsButtonAndOpensTheAlbumWithItsIntroduction()
 		{
+			HandInIntroduction();
 			PlayChapters(3);
 			ArriveOnIsland(typeof(PearlsPeril.Collections.CollectionsTutorialTrigger));
 
@@ -1292,8 +1372,6 @@ namespace PearlsPeril.Tests
 			var gameData = Get<IGameStateService>().GameData;
 			int flags = gameData.flags;
 			gameData.MarkTournamentTutorialCompleted();
-			// An error popup that the island's blank content raised pauses the game's time.
-			Time.timeScale = 1f;
 			var ship = IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
 			Click((Component)Field(ship, "featureIsoButton"));
 			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
@@ -1345,8 +1423,6 @@ namespace PearlsPeril.Tests
 				return tournaments.TournamentDifficultyPattern.id;
 			}));
 			tournaments.TournamentData.hscore = 0;
-			// An error popup that the island's blank content raised pauses the game's time.
-			Time.timeScale = 1f;
 
 			var ship = IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>();
 			Assert.True(ship.gameObject.activeSelf);

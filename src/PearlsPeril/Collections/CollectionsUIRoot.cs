@@ -44,6 +44,8 @@ namespace PearlsPeril.Collections
         {
             // Bundles must be loaded before any view asks the controller for sprites.
             yield return collectionsController.LoadUnlockedBundles();
+            // The island's item sprites went with the island; the mastery reward shows one of them.
+            yield return collectionsController.isoLoaderService.LoadBundlesForGameData(collectionsController.gameState.GameData);
             collectionsItemController.InitializeItems();
 
             var loaderSceneUiRoot = sceneManager.Get<LoaderSceneUIRoot>();
