@@ -987,9 +987,14 @@ namespace PearlsPeril.Tests
 			var tabs = clubsScreen.TabNavigation.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>(true);
 			Assert.Equal(new[] { "JoinClub", "NewClub" }, tabs.Where(t => t.IsVisible).Select(t => t.TabType.ToString()));
 
+			// With a club, the building opens the screen again on the club's quest.
 			CreateClub("Screeners");
-			clubsScreen.StartNavigation();
+			BackToIsland(clubsScreen);
+			Click((Component)Field(ClubsBuilding(), "featureIsoButton"));
+			clubsScreen = Shown<AdventureClubsUIRoot>();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
 			Assert.Equal(PearlsPeril.AdventureClubs.Components.AdventureClubTabType.Quest, Field(clubsScreen.TabNavigation, "activeTab"));
+			tabs = clubsScreen.TabNavigation.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>(true);
 			Assert.Equal(new[] { "Community", "MyClub", "Quest", "Chat" }, tabs.Where(t => t.IsVisible).Select(t => t.TabType.ToString()));
 			var quest = clubsScreen.GetComponentInChildren<AdventureClubsTLQView>();
 			Assert.NotNull(quest);
@@ -1017,12 +1022,10 @@ namespace PearlsPeril.Tests
 		// The clubs building on the island, as the island's iso scene holds it.
 		PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton ClubsBuilding() => IslandBuilding<PearlsPeril.AdventureClubs.Iso.AdventureClubsIsoButton>();
 
-		// The island a screen's back button went to, or else the island opened anew; up once it has finished loading
-		// and its loading screen (whose scene a new object would otherwise go to) has closed.
+		// The island a screen's back button went to, up once it has finished loading and its loading screen (whose scene
+		// a new object would otherwise go to) has closed.
 		PearlsPeril.Island.IslandRoot Island()
 		{
-			if (!game.SceneLoaded("Island"))
-				PPAdapters.SceneManager.LoadScene<PearlsPeril.Island.IslandRoot>(false);
 			PearlsPeril.Island.IslandRoot root = null;
 			Assert.True(game.RunUntil(() => (root = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && root.onFinishedLoading.WasDispatched));
 			return root;
