@@ -53,12 +53,21 @@ namespace PearlsPeril.Tests
 			Game.Server.Friends["200"] = new JObject { ["badges"] = 3 };
 			// What the island's scene files hold: the iso items' prefabs sort their sprites in a group, the info bubble is a
 			// button of the HUD's canvas, the friends bar's table scrolls its content and its cell, laid out in the bar, has a send
-			// energy button.
+			// energy button; the island holds the collections feature's button, whose tooltip prefab is a button with its icon.
 			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
 			content["IslandIso"] = root =>
 			{
 				foreach (var prefab in root.GetComponentsInChildren<PearlsPeril.Island.IsoItems.IsoItemView>(true))
 					prefab.gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>();
+				var collections = SceneFiles.Child(root, "collectionsButton");
+				collections.tag = "feature - iso - collections";
+				collections.AddComponent<PearlsPeril.Shared.Iso.FeatureIsoButton>();
+				var tooltip = SceneFiles.Child(SceneFiles.Child(root, "prefabs").transform, "tooltipPrefab");
+				tooltip.transform.parent.gameObject.SetActive(false);
+				tooltip.AddComponent<UnityEngine.UI.Button>();
+				SceneFiles.Child(tooltip.transform, "Icon").AddComponent<UnityEngine.UI.Image>();
+				typeof(PearlsPeril.Shared.Iso.FeatureIsoTooltipConfig).GetField("tooltipPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(collections.AddComponent<PearlsPeril.Collections.CollectionsIsoTooltipConfig>(), tooltip);
+				collections.AddComponent<PearlsPeril.Shared.Iso.FeatureIsoTooltip>();
 			};
 			content["IslandIsoUI"] = root =>
 			{
@@ -196,7 +205,7 @@ namespace PearlsPeril.Tests
 			model.GetPendingDelivery().delivery_at -= 1;
 			Island();
 
-			Get<PearlsPeril.Collections.CollectionsController>().OpenCollectionsUI();
+			game.Press("collectionsButton");
 			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
 			// Its set shows the shell and the pearl as new.
 			PearlsPeril.Collections.CollectionItemView[] shown = null;
@@ -1048,9 +1057,8 @@ namespace PearlsPeril.Tests
 			return button;
 		}
 
-		// The island the player comes back to, its scene files holding the clubs building and the tournament ship, a camera,
-		// the collections button in the HUD's sidebar and the given popup triggers on the HUD's trigger manager; up once
-		// its loading screen has closed.
+		// The island the player comes back to, its scene files holding the clubs building and the tournament ship, a camera
+		// and the given popup triggers on the HUD's trigger manager; up once its loading screen has closed.
 		PearlsPeril.Island.IslandUIRoot ArriveOnIsland(params Type[] triggers)
 		{
 			var left = Island();
@@ -1072,7 +1080,6 @@ namespace PearlsPeril.Tests
 			content["IslandUI"] = root =>
 			{
 				hud?.Invoke(root);
-				SceneFiles.Child(root, "CollectionsSidebarButton").tag = "feature - iso - collections";
 				foreach (var trigger in triggers)
 					root.GetComponent<PearlsPeril.Island.IslandUIRoot>().triggerManager.gameObject.AddComponent(trigger);
 			};

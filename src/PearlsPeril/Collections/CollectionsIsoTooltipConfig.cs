@@ -1,5 +1,4 @@
 using MinMVC;
-using PearlsPeril.Config;
 using PearlsPeril.Shared.Iso;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,7 +10,7 @@ namespace PearlsPeril.Collections
     {
 
         [Inject]
-        public ConfigService configService;
+        public CollectionsController collectionsController;
 
         [SerializeField]
         private Sprite tooltipIcon;
@@ -22,12 +21,12 @@ namespace PearlsPeril.Collections
 
         public bool IsVisible
         {
-            get { return configService.Get<FeaturesConfig>().IsFeatureEnabled("collections"); }
+            get { return collectionsController.IsFeatureAvailable; }
         }
 
         protected override void Awake()
         {
-            // Injection must run first because IsVisible reads configService.
+            // Injection must run first because IsVisible reads collectionsController.
             Context.Root.Inject(this);
 
             // Hides the tooltip object when the "collections" feature is off and returns before
@@ -37,6 +36,16 @@ namespace PearlsPeril.Collections
 
             base.Awake();
 
+            // A click on the button opens the album.
+            button = GetComponent<FeatureIsoButton>();
+            button.OnButtonClick.AddListener(collectionsController.OpenCollectionsUI);
+        }
+
+        /// <summary>
+        /// The tooltip calls this from its Start, once it has made its content.
+        /// </summary>
+        public override void Setup()
+        {
             FindComponents();
 
             tooltipPrefabIcon.SetSprite(tooltipIcon);            
