@@ -195,10 +195,9 @@ namespace PearlsPeril.Tests
 			PlayChapters(3);
 			var model = Get<PearlsPeril.Collections.CollectionsModel>();
 			var items = Get<PearlsPeril.Collections.CollectionsItemController>();
-			// Earlier the player asked friends for a shell and a coral, of which a friend sent the shell, and had a pearl
-			// and a coral delivered, of which one delivery, the pearl's, is due.
-			items.StoreRequestedItem("shell");
-			items.StoreRequestedItem("coral");
+			// Earlier the player asked friends for a shell and a coral, as this device keeps, of which a friend sent the shell,
+			// and had a pearl and a coral delivered, of which one delivery, the pearl's, is due.
+			Get<IPlayerPrefsService>().Save(data => data.collectionsInfo.requestedItems.AddRange(new[] { "shell", "coral" }));
 			Get<IGameStateService>().GameData.collection_inventory.items["shell"] = 1;
 			items.ScheduleCollectionItemDelivery("pearl", "sea");
 			items.ScheduleCollectionItemDelivery("coral", "sea");
