@@ -155,8 +155,8 @@ namespace GameServer
 
 		/// The files besides the config, with the island's blank bundles for the items of the served config, named as the
 		/// game asks for them, each naming its sprites (one per line, "id.category.name[.levelN|.locked]"): the shared
-		/// ones of plants and of decorations (and their first-session variants), and one per level of each building or
-		/// monument, plus a monument's locked one.
+		/// ones of plants and of decorations, at level 0 (and their first-session variants), and one per level of each
+		/// building or monument, plus a monument's locked one.
 		Dictionary<string, string> Assets()
 		{
 			var assets = new Dictionary<string, string>(ServerData.Assets);
