@@ -29,6 +29,8 @@ namespace GameServer
 			["events/summer.hd"] = "{ \"assets/content/events/hd/texts-en.json\": \"{ \\\"events.summer.title\\\": \\\"Summer\\\" }\", \"assets/content/events/hd/tmp_fonticon.png\": \"\", \"assets/content/events/hd/ev-main-icon.png\": \"\", \"assets/content/events/hd/ev-main-icon-small.png\": \"\", \"assets/content/events/hd/ev-popup-frame.png\": \"\", \"assets/content/events/hd/ev-item-icon-shell.png\": \"\", \"assets/content/events/hd/ev-item-icon-star.png\": \"\", \"assets/content/events/hd/ev-item-icon-1.png\": \"\", \"assets/content/events/hd/ev-item-icon-2.png\": \"\", \"assets/content/events/hd/ev-item-icon-3.png\": \"\", \"assets/content/events/hd/ev-item-icon-4.png\": \"\", \"assets/content/events/hd/ev-main-icon-scene-start.png\": \"\" }",
 			["tutorials/island_decoration_tutorial.mp4"] = "",
 			["seasonal_ui/seasonal_ui.hd"] = "seasonal_icon.png\nseasonal_teaser.png",
+			// The art of a sale of the spring theme: its icon and its character.
+			["sales/spring.hd"] = "spring_icon.png\nspring_character.png",
 			// The art of a collections set of the sea theme.
 			["collections/sea.hd"] = "",
 			["chapters/01/scenes/01-01-06.hd"] = "",
