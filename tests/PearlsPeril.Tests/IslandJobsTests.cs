@@ -842,8 +842,8 @@ namespace PearlsPeril.Tests
 				Assert.Empty(data.iso_item_inventory.items);
 				Assert.Contains(data.iso_items, i => i.type_id == 2 && i.x == placed.GridPosition.x && i.y == placed.GridPosition.y);
 				AssertBothHave(game, 1000, 20, 5);
-				Assert.True(game.RunUntil(() => game.Server.Player["iso_items"].Any(i => (int)i["x"] == placed.GridPosition.x && (int)i["y"] == placed.GridPosition.y)));
-				Assert.Empty(game.Server.Player["iso_item_inventory"]["items"]);
+				Assert.True(game.RunUntil(() => game.Server.Player["iso_items"].Any(i => (int)i["x"] == placed.GridPosition.x && (int)i["y"] == placed.GridPosition.y)
+					&& !game.Server.Player["iso_item_inventory"]["items"].Any()));
 			}
 		}
 

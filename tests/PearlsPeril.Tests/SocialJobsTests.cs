@@ -1475,8 +1475,7 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => endScore.isActiveAndEnabled));
 			int score = model.TotalScore;
 			Assert.True(score > 10 + 20);
-			Assert.True(game.RunUntil(() => (int)game.Server.Player["tournament"]["rounds"] == 1));
-			Assert.Equal((score, 1), ((int)game.Server.Player["tournament"]["hscore"], (int)game.Server.Player["tournament"]["rounds"]));
+			Assert.True(game.RunUntil(() => ((int)game.Server.Player["tournament"]["hscore"], (int)game.Server.Player["tournament"]["rounds"]) == (score, 1)));
 			Assert.Equal((score, 1), (tournaments.TournamentData.hscore, tournaments.TournamentData.rounds));
 			int coins = gameData.coins;
 			Click((Component)Field(endScore, "continueButton"));
