@@ -50,6 +50,8 @@ namespace PearlsPeril.Tests
 			Game.Server.Config["collections"]["standard"]["rewards"] = JArray.Parse("[ { mastery: 3, iso_item: 2 } ]");
 			Game.Server.Config["collections"]["standard"]["sets"] = JArray.Parse("[ { id: 'sea', theme: 'sea', min_mastery: 0, collections: [ { id: 'reef', mastery: 0, rewards: { coins: 100 }, collection_items: [ { id: 'shell', type: 'normal', quantity: 1 }, { id: 'coral', type: 'normal', quantity: 1 }, { id: 'pearl', type: 'normal', quantity: 1 } ] } ] } ]");
 			Game.Server.Player["scenes"][0]["mastery"] = 1;
+			// The scene config holds the first three chapters, which the tests have the player play.
+			Game.Server.Config["definitions_scenes"]["standard"]["scenes"] = JArray.FromObject(Enumerable.Range(0, 18).Select(i => new { id = SceneService.GetSceneId(i / 6 + 1, i % 6 + 1), unlock = 0, clues = new[] { 1, 2, 3 }, mastery = new[] { 1, 2, 3 } }));
 			Game.Server.Friends["200"] = new JObject { ["badges"] = 3 };
 			// What the island's scene files hold: the iso items' prefabs sort their sprites in a group, the info bubble is a
 			// button of the HUD's canvas, the friends bar's table scrolls its content and its cell, laid out in the bar, has a send
@@ -1039,28 +1041,19 @@ namespace PearlsPeril.Tests
 			return root;
 		}
 
+		// A feature's building on the island the player comes back to, whose scene files hold it.
 		T IslandBuilding<T>() where T : Component
 		{
-			Island();
-			var island = PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>();
-			var existing = island.GetComponentInChildren<T>(true);
-			if (existing)
-				return existing;
-			var building = new GameObject(typeof(T).Name);
-			building.SetActive(false);
-			var button = building.AddComponent<T>();
-			Fill(button, 0);
-			building.transform.SetParent(island.transform, false);
-			building.SetActive(true);
-			game.RunUntil(() => true);
-			return button;
+			ArriveOnIsland();
+			return PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandIsoRoot>().GetComponentInChildren<T>(true);
 		}
 
-		// The island the player comes back to, its scene files holding the clubs building and the tournament ship, a camera
-		// and the given popup triggers on the HUD's trigger manager; up once its loading screen has closed.
+		// The island the player comes back to by the HUD's play button and the scene browser's island button, its scene files
+		// holding the clubs building and the tournament ship, a camera and the given popup triggers on the HUD's trigger
+		// manager; up once its loading screen has closed.
 		PearlsPeril.Island.IslandUIRoot ArriveOnIsland(params Type[] triggers)
 		{
-			var left = Island();
+			HudTakesInput();
 			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
 			content.TryGetValue("IslandIso", out var iso);
 			content.TryGetValue("IslandUI", out var hud);
@@ -1082,9 +1075,7 @@ namespace PearlsPeril.Tests
 				foreach (var trigger in triggers)
 					root.GetComponent<PearlsPeril.Island.IslandUIRoot>().triggerManager.gameObject.AddComponent(trigger);
 			};
-			PPAdapters.SceneManager.ReloadScene<PearlsPeril.Island.IslandRoot>(false);
-			PearlsPeril.Island.IslandRoot island = null;
-			Assert.True(game.RunUntil(() => (island = UnityEngine.Object.FindObjectOfType<PearlsPeril.Island.IslandRoot>()) != null && island != left && island.onFinishedLoading.WasDispatched));
+			IslandPopupsTests.ReturnToIsland(game);
 			Restore(content, "IslandIso", iso);
 			Restore(content, "IslandUI", hud);
 			return PPAdapters.SceneManager.Get<PearlsPeril.Island.IslandUIRoot>();
