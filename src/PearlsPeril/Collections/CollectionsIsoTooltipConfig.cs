@@ -37,8 +37,7 @@ namespace PearlsPeril.Collections
             base.Awake();
 
             // A click on the button opens the album.
-            button = GetComponent<FeatureIsoButton>();
-            button.OnButtonClick.AddListener(collectionsController.OpenCollectionsUI);
+            GetComponent<FeatureIsoButton>().OnButtonClick.AddListener(collectionsController.OpenCollectionsUI);
         }
 
         /// <summary>
