@@ -38,7 +38,7 @@ namespace Alsanor.Downloads
 		LoadEntry GetLoadEntry(LoadUrl loadUrl, bool cacheData, bool forceReload, AssetVersionMode versionMode)
 		{
 			LoadEntry entry;
-			if (!forceReload && loadEntries.TryGetValue(loadUrl.relativePath, out entry) && !entry.IsFailed && !entry.IsUnloaded)
+			if (!forceReload && loadEntries.TryGetValue(loadUrl.relativePath, out entry) && !entry.IsFailed && !entry.IsUnloaded && !(entry.IsFinished && entry is AssetBundleLoadEntry bundleEntry && !bundleEntry.AssetBundle))
 			{
 				return entry;
 			}
