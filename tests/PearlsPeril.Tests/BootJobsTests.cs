@@ -157,9 +157,13 @@ namespace PearlsPeril.Tests
 				game.Server.Config["features"]["standard"] = JArray.Parse("""[ { "id": "maintenance", "enabled": true } ]""");
 				game.Boot();
 				Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
+				// The page's texts load from the bundled copy: no not-connected alert covers the page, and the game runs.
+				Assert.False(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Any(t => t.text == "alert.not_connected.desc"), 2f));
+				Assert.Equal(1f, Time.timeScale);
 				var context = Context;
 				game.Press("confirmButton");
 				Assert.True(game.RunUntil(() => Context != context && game.SceneLoaded("Maintenance")));
+				Assert.Equal(1f, Time.timeScale);
 			}
 		}
 

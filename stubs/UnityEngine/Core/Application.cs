@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the application, its paths and its log, under one data folder
-// (the GAME_DATA_DIR environment variable, or .data in the working directory).
+// (the GAME_DATA_DIR environment variable, or .data in the working directory); the streaming assets are
+// the files that the game ships (src/StreamingAssets, copied beside the program).
 using System;
 using System.IO;
 
@@ -34,7 +35,7 @@ namespace UnityEngine
 
 		public static string temporaryCachePath { get { return Folder("cache"); } }
 
-		public static string streamingAssetsPath { get { return Folder("streaming"); } }
+		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
 		public static string absoluteURL { get; set; } = "";
 
