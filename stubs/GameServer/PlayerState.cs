@@ -148,6 +148,13 @@ namespace GameServer
 					var scene = scenes.FirstOrDefault(s => (string)s["id"] == (string)d["scene_id"]);
 					if (scene == null) scenes.Add(scene = new JObject { ["id"] = d["scene_id"], ["hscore"] = 0, ["mastery"] = 0, ["clues"] = 0 });
 					scene["hscore"] = System.Math.Max((int)scene["hscore"], (int?)d["score"] ?? 0);
+					// As the game keeps a found clue: an adventure scene holds at least one; a hidden-object round offers the next
+					// clue while the mastery before it, in percent of the scene's fifth mastery, has reached the clue's served
+					// threshold, and a round that ends has found it.
+					int clues = (int)scene["clues"];
+					var sceneConfig = Section("definitions_scenes")["scenes"]?.FirstOrDefault(s => (string)s["id"] == (string)d["scene_id"]);
+					if (((string)d["scene_id"]).EndsWith("6")) scene["clues"] = System.Math.Max(1, clues);
+					else if (clues < sceneConfig["clues"].Count() && (int)sceneConfig["clues"][clues] <= 100 * (int)scene["mastery"] / (int)sceneConfig["mastery"][4]) scene["clues"] = clues + 1;
 					// As the game keeps it: an adventure scene (its id ends in 6) is mastered once, a hidden-object scene adds the gain.
 					scene["mastery"] = ((string)d["scene_id"]).EndsWith("6") ? 1 : (int)scene["mastery"] + ((int?)d["mastery"] ?? 0);
 					p["scenes_played"] = (int)p["scenes_played"] + 1;
