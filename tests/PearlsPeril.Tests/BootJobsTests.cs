@@ -373,6 +373,11 @@ namespace PearlsPeril.Tests
 				Assert.InRange(time.UtcNowEpoch - before, 3600, 3610);
 				game.Press("BackOneMinButton");
 				Assert.InRange(time.UtcNowEpoch - before, 3540, 3550);
+				// The clock override is switched on, then off, by its toggle.
+				game.Press("OverrideToggle");
+				Assert.InRange(DebugMiscView.OverrideTime - before, 3540, 3550);
+				game.Press("OverrideToggle");
+				Assert.Equal(0, DebugMiscView.OverrideTime);
 			}
 		}
 

@@ -230,13 +230,14 @@ namespace UnityEngine.SceneManagement
 		}
 
 		/// Gives each empty scene field of the root a blank object or asset of its type, or an empty list or text, as the
-		/// scene's content would, and so on for the blank objects down to the given depth; below it, no objects.
+		/// scene's content would, and so on for the blank objects down to the given depth; below it, no objects. A toggle's
+		/// group stays empty, as a lone toggle's in a scene does (the parts of a control, its graphic or content, are filled).
 		static void FillPlaceholders(Component root, int depth)
 		{
 			for (Type t = root.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.GetValue(root) != null)
+					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.GetValue(root) != null || t == typeof(UI.Toggle) && field.FieldType == typeof(UI.ToggleGroup))
 						continue;
 					Type type = field.FieldType;
 					if (type.IsAbstract && typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(Object).Assembly)
