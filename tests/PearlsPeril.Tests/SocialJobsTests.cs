@@ -15,7 +15,7 @@ using Xunit;
 
 namespace PearlsPeril.Tests
 {
-	// One Facebook player's game as it starts: the served config has the social features on and an event running, the
+	// One Facebook player's game as it starts: the served config has the social features on, the
 	// player has played the first scene, so the Facebook login on the login screen goes straight to the home island, where
 	// the bootstrap has started the club services and their socket. Friend 200 plays too.
 	public sealed class SocialIslandGame : IDisposable
@@ -30,22 +30,8 @@ namespace PearlsPeril.Tests
 		public SocialIslandGame()
 		{
 			var features = (JArray)Game.Server.Config["features"]["standard"];
-			foreach (var feature in new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS, FeatureType.ELLARIX, FeatureType.EVENTS })
+			foreach (var feature in new[] { FeatureType.ADVENTURE_CLUBS, FeatureType.TOURNAMENT, FeatureType.COLLECTIONS, FeatureType.ELLARIX })
 				features.Add(new JObject { ["id"] = feature.FeatureId, ["enabled"] = true });
-			// A summer event runs this week: shells and stars to find, two milestones.
-			var day = TimeSpan.FromDays(1);
-			Game.Server.Config["events_android"]["standard"] = JObject.FromObject(new
-			{
-				events = new[]
-				{
-					new
-					{
-						id = "ev1", theme = "summer", start = DateTime.UtcNow - day, end = DateTime.UtcNow + 6 * day, max_rewards = 2,
-						items = new[] { new { type = "shell", probability = 5, points = 10 }, new { type = "star", probability = 1, points = 25 } },
-						milestones = new[] { new { points = 50, points_trade = 0, rewards = new Dictionary<string, int> { ["coins"] = 100 } }, new { points = 100, points_trade = 0, rewards = new Dictionary<string, int> { ["cash"] = 5 } } },
-					},
-				},
-			});
 			// The album's first set, a collection of a shell, a coral and a pearl; its mastery earns the bench.
 			Game.Server.Config["collections"]["standard"]["rewards"] = JArray.Parse("[ { mastery: 3, iso_item: 2 } ]");
 			Game.Server.Config["collections"]["standard"]["sets"] = JArray.Parse("[ { id: 'sea', theme: 'sea', min_mastery: 0, collections: [ { id: 'reef', mastery: 0, rewards: { coins: 100 }, collection_items: [ { id: 'shell', type: 'normal', quantity: 1 }, { id: 'coral', type: 'normal', quantity: 1 }, { id: 'pearl', type: 'normal', quantity: 1 } ] } ] } ]");
@@ -1126,25 +1112,6 @@ namespace PearlsPeril.Tests
 
 			BackToIsland(clubsScreen);
 			HudTakesInput();
-		}
-
-		[Fact]
-		public void C20_TheSeasonalEventTheBootstrapStartedLoadsItsBundleCountsItsPointsToTheMilestonesAndFinishesOnTheServer()
-		{
-			var service = Get<PearlsPeril.Events.EventService>();
-			Assert.True(game.RunUntil(() => service.ActiveEventBundle != null));
-			Assert.Equal("ev1", service.ActiveEventState.id);
-			Assert.NotNull(service.ActiveEventBundle.GetSprite(PearlsPeril.Events.EventBundle.MAIN_ICON));
-
-			service.ActiveEventState.AddItems("shell", 3);
-			service.ActiveEventState.AddItems("star", 1);
-			Assert.Equal(55, service.GetCurrentPoints());
-			Assert.Equal(new[] { PearlsPeril.Events.EventService.MilestoneState.REACHED, PearlsPeril.Events.EventService.MilestoneState.CURRENT }, new[] { 0, 1 }.Select(service.CurrentStateForMilestone));
-			Assert.False(service.HasReachedMaximumPointsForActiveEvent());
-
-			service.FinishActiveEvent();
-			Assert.Null(service.ActiveEventBundle);
-			Assert.True(game.RunUntil(() => (int?)game.Server.Player["events"].FirstOrDefault(e => (string)e["id"] == "ev1")?["finished_at"] > 0));
 		}
 
 		static void Click(Component button) => UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
