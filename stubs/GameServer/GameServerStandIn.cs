@@ -247,7 +247,7 @@ namespace GameServer
 			return new JObject
 			{
 				["user"] = player, ["auto_sales"] = Sales, ["activity_segment"] = 0, ["ab_tests"] = abTests, ["buyer_segment"] = 0,
-				["days_since_install"] = days, ["last_purchase"] = 0, ["last_purchase_amount"] = 0, ["money_spent_total"] = 0,
+				["days_since_install"] = days, ["last_purchase"] = player["last_purchase"] ?? 0, ["last_purchase_amount"] = 0, ["money_spent_total"] = player["money_spent_total"] ?? 0,
 			};
 		}
 

@@ -315,6 +315,9 @@ namespace GameServer
 			var bundle = (Section("android_payment_bundles") as JArray)?.FirstOrDefault(b => (string)b["id"] == (string)d["product_id"]);
 			foreach (var entry in bundle?["bundle"] ?? new JArray())
 				Add((string)entry["type"], (int)entry["amount"]);
+			// The money the player spent and when, which the start reply hands the game.
+			Player["money_spent_total"] = ((float?)Player["money_spent_total"] ?? 0) + float.Parse((string)d["price"] ?? "0", System.Globalization.CultureInfo.InvariantCulture);
+			Player["last_purchase"] = Now;
 			return new { success = true, old_receipt = false, reservations = new object[0] };
 		}
 

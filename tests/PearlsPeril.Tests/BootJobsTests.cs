@@ -254,12 +254,18 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B10_ANewPlayerIsANonSpenderByTheServedSegments()
+		public void B10_ANewPlayerIsANonSpenderByTheServedSegmentsAndABuyerAfterAPurchaseAndARestart()
 		{
 			using (var game = new GameRun())
 			{
 				game.LogIn();
 				Assert.Equal("non_spender", Context.Get<IBuyerSegmentationService>().GetBuyerSegmentTag());
+				// A pack paid in the store: the server keeps the money spent, which the next start hands back.
+				UnityEngine.Purchasing.StandInStore.NextPurchaseSucceeds();
+				Context.Get<PearlsPeril.Shop.IIAPController>().PurchaseProduct("com.game.standin.coins_1", null);
+				Assert.True(game.RunUntil(() => Context.Get<IGameStateService>().GameData.UserBoughtDuringSession));
+				Restart(game);
+				Assert.Equal("buyer", Context.Get<IBuyerSegmentationService>().GetBuyerSegmentTag());
 			}
 		}
 
