@@ -355,7 +355,7 @@ namespace PearlsPeril.Tests
 					Assert.True(game.RunUntil(() => (start = calls.FirstOrDefault(c => c.StartsWith("call=pgr&"))) != null));
 					var data = JObject.Parse(start.Substring(start.IndexOf("data=") + 5));
 					Assert.Equal((int)Alsanor.Services.Tracking.Parameters.Environment.Staging, (int)data["env"]);
-					Assert.NotNull(data["native_device_id"]);
+					Assert.Equal(Context.Get<ISessionService>().DeviceUId, (string)data["native_device_id"]);
 					Assert.Equal(20, (int)data["cashct"]);
 				}
 			}

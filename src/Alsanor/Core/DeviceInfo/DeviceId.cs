@@ -8,7 +8,7 @@ namespace Alsanor.Core.DeviceInfo
 	/// </summary>
 	public static class DeviceId
 	{
-		const string PREFS_KEY = "alsanor_device_id";
+		const string PREFS_KEY = "Alsanor unique device id string";
 
 		public static string uniqueIdentifier
 		{
