@@ -129,6 +129,9 @@ namespace GameServer
 					var region = Section("definitions_regions")["regions"]?.FirstOrDefault(r => (int)r["x"] == (int)d["x"] && (int)r["y"] == (int)d["y"]);
 					Add("coins", -((int?)region?["coins"] ?? 0));
 					AddMaterial(1, -((int?)region?["materials"] ?? 0));
+					// A served monument of the region (its tiles 5 by 5, as the request names it) is kept unbuilt, as the game saves it.
+					foreach (JObject monument in Section("definitions_iso_config")["iso_items"] ?? new JArray())
+						if ((int)monument["x"] / 5 == (int)d["x"] && (int)monument["y"] / 5 == (int)d["y"]) items.Add(NewItem(monument, monument["type_id"]));
 					return Ok;
 				case "iso/deco_lite_tutorial_done":
 					SetFlag(12);

@@ -879,12 +879,12 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I15_ACloudNextToTheIslandOpensItsRegionWhoseButtonPaysAndUnlocksIt()
+		public void I15_ACloudNextToTheIslandOpensItsRegionWhoseButtonPaysAndUnlocksItAndItsMonumentForGood()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
 			{
-				Arrive(game, save => { });
+				Arrive(game, save => { }, config => config["definitions_iso_config"]["standard"]["iso_items"] = JArray.Parse("""[ { "type_id": "30", "x": 5, "y": 0, "level": 0 } ]"""));
 				Tap(game, 6, 1);
 				RegionUnlockRoot popup = null;
 				Assert.True(game.RunUntil(() => (popup = Object.FindObjectOfType<RegionUnlockRoot>()) != null && popup.isActiveAndEnabled));
@@ -894,6 +894,11 @@ namespace PearlsPeril.Tests
 				Assert.Null(PPContext.Root.Get<IGridMapService>().GetItemAt(5, 0, IsoCategory.CategoryNameToInt("clouds")));
 				AssertBothHave(game, 900, 20, 0);
 				Assert.Equal(1, (int)game.Server.Player["regions"][0][1]);
+
+				// After a restart the region's monument is still there to be built, no longer locked.
+				BootstrapRoot.Restart();
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandRoot>()?.onFinishedLoading.WasDispatched == true));
+				Assert.Equal(IsoItem.UNDER_CONSTRUCTION_LEVEL, PPContext.Root.Get<IGridMapService>().GetItemAt(5, 0, IsoCategory.CategoryNameToInt("monuments")).Level);
 			}
 		}
 	}
