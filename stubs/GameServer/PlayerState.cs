@@ -187,6 +187,8 @@ namespace GameServer
 					Reward(d["reward"]?.Type == JTokenType.String ? "material" : "currency", (string)d["reward"] ?? (string)dayReward["type"], (int)dayReward["amount"]);
 					return Ok;
 				case "material/buy":
+					// Bought for the material's cash each, as the game pays it.
+					Add("cash", -(int)d["amount"] * ((int?)((JArray)Section("definitions_materials")).FirstOrDefault(m => (int)m["id"] == (int)d["id"])?["cash"] ?? 0));
 					AddMaterial((int)d["id"], (int)d["amount"]);
 					return Ok;
 				case "collection/schedule_delivery":

@@ -879,20 +879,26 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I15_ACloudNextToTheIslandOpensItsRegionWhoseButtonPaysAndUnlocksItAndItsMonumentForGood()
+		public void I15_ACloudNextToTheIslandOpensItsRegionWhereTheMissingWoodIsBoughtAndWhoseButtonPaysAndUnlocksItAndItsMonumentForGood()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
 			{
-				Arrive(game, save => { }, config => config["definitions_iso_config"]["standard"]["iso_items"] = JArray.Parse("""[ { "type_id": "30", "x": 5, "y": 0, "level": 0 } ]"""));
+				// The region also takes two wood, which the player buys in its popup for 2 cash each.
+				Arrive(game, save => { }, config =>
+				{
+					config["definitions_iso_config"]["standard"]["iso_items"] = JArray.Parse("""[ { "type_id": "30", "x": 5, "y": 0, "level": 0 } ]""");
+					config["definitions_regions"]["standard"]["regions"][3]["materials"] = 2;
+				});
 				Tap(game, 6, 1);
 				RegionUnlockRoot popup = null;
 				Assert.True(game.RunUntil(() => (popup = Object.FindObjectOfType<RegionUnlockRoot>()) != null && popup.isActiveAndEnabled));
+				Click(Get<Button>(Get<PanelMaterial[]>(popup, "requirements")[2], "buttonBuy"));
 				Click(Get<Button>(popup, "buttonUpgrade"));
 				Assert.False(popup.gameObject.activeSelf);
 				Assert.Equal(1, PPContext.Root.Get<IGameStateService>().GameData.regions[0][1]);
 				Assert.Null(PPContext.Root.Get<IGridMapService>().GetItemAt(5, 0, IsoCategory.CategoryNameToInt("clouds")));
-				AssertBothHave(game, 900, 20, 0);
+				AssertBothHave(game, 900, 16, 0);
 				Assert.Equal(1, (int)game.Server.Player["regions"][0][1]);
 
 				// After a restart the region's monument is still there to be built, no longer locked.
