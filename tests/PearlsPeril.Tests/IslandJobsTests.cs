@@ -175,7 +175,7 @@ namespace PearlsPeril.Tests
 				var panels = Get<IslandIsoUIController>(root.GetComponent<IslandIsoUIRoot>(), "islandIsoUiController");
 				var items = Child(panels.transform, "panelSelectionMiscellaneous").AddComponent<PanelSelectionMiscellaneous>();
 				Child(panels.transform, "panelBuildingTimer").AddComponent<PanelBuildingTimer>();
-				Child(panels.transform, "panelSelectionMonuments").AddComponent<PanelSelectionMonuments>();
+				var monuments = Child(panels.transform, "panelSelectionMonuments").AddComponent<PanelSelectionMonuments>();
 				var preview = Child(panels.transform, "panelPreviewButtons").AddComponent<PanelPreviewButtons>();
 				root.gameObject.AddComponent<Canvas>();
 				SceneFile(root);
@@ -183,8 +183,9 @@ namespace PearlsPeril.Tests
 				var store = Child(panels.PanelSelectionBuildings.transform, "buildingStore").AddComponent<PanelStoreButtonRenderer>();
 				Set(store, "buildingInventory", true);
 				Set(store, "buttonStore", Child(store.transform, "buttonStore").AddComponent<Button>());
-				// The buildings' panel has an upgrade button; the other items' panel a sell and a store button.
+				// The buildings' and the monuments' panels have an upgrade button; the other items' panel a sell and a store button.
 				foreach (var renderer in new Component[] { Child(panels.PanelSelectionBuildings.transform, "buildingUpgrade").AddComponent<PanelUpgradeButtonRenderer>(),
+					Child(monuments.transform, "monumentUpgrade").AddComponent<PanelUpgradeButtonRenderer>(),
 					Child(items.transform, "itemSell").AddComponent<PanelSellButtonRenderer>(), Child(items.transform, "itemStore").AddComponent<PanelStoreButtonRenderer>() })
 					Blanks(renderer, 2);
 				foreach (var button in new[] { "buttonBuy", "buttonCancel" })
@@ -776,6 +777,26 @@ namespace PearlsPeril.Tests
 				Assert.Equal(1, bakery.Level);
 				AssertBothHave(game, 1000, 20, 15);
 				Assert.True(game.RunUntil(() => (int)game.Server.Player["iso_items"][0]["level"] == 1 && (int)game.Server.Player["inventory"][0]["amount"] == 0));
+			}
+		}
+
+		[Fact]
+		public void I7_AMonumentsUpgradeFinishesWithItsServedReward()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => Add(save, 30, 2, 2, 0));
+				var monument = PPContext.Root.Get<IGridMapService>().GetItemAt(2, 2);
+				Tap(game, 2, 2);
+				game.Press("buttonUpgrade");
+				BuildingUpgradeRoot popup = null;
+				Assert.True(game.RunUntil(() => (popup = Object.FindObjectOfType<BuildingUpgradeRoot>()) != null && popup.isActiveAndEnabled));
+				Click(Get<Button>(popup, "buttonUpgrade"));
+				Assert.True(game.RunUntil(() => monument.State == IsoItemState.UpgradeComplete));
+				Tap(game, 2, 2);
+				Assert.Equal(1, monument.Level);
+				AssertBothHave(game, 1050, 20, 30);
 			}
 		}
 
