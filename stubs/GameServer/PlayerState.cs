@@ -112,6 +112,8 @@ namespace GameServer
 					finished["level"] = level;
 					Add("prestige", PrestigeAt(finishedConfig, level) - PrestigeAt(finishedConfig, level - 1));
 					finished["finished_at"] = -1;
+					// A building's contract starts again with its new level, as the game restarts it.
+					if (finishedConfig?["contract"] != null) finished["contract_finished_at"] = Now + (int)finishedConfig["contract"]["time"] / 1000;
 					// A finished monument's reward, which the game names as it grants it.
 					Add((string)d["reward"], (int?)(Section("monument_reward") as JArray)?.FirstOrDefault(r => (string)r["type"] == (string)d["reward"])?["amount"] ?? 0);
 					return Ok;

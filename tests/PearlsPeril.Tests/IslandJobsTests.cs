@@ -753,7 +753,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I7_TheUpgradeButtonPaysTheMaterialsRunsTheTimerAndATapFinishesTheNextLevel()
+		public void I7_TheUpgradeButtonPaysTheMaterialsRunsTheTimerAndATapFinishesTheNextLevelWhoseContractRuns()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -777,6 +777,11 @@ namespace PearlsPeril.Tests
 				Assert.Equal(1, bakery.Level);
 				AssertBothHave(game, 1000, 20, 15);
 				Assert.True(game.RunUntil(() => (int)game.Server.Player["iso_items"][0]["level"] == 1 && (int)game.Server.Player["inventory"][0]["amount"] == 0));
+
+				// Its contract, started again with the new level, still runs after a restart.
+				BootstrapRoot.Restart();
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandRoot>()?.onFinishedLoading.WasDispatched == true));
+				Assert.True(PPContext.Root.Get<IIsoItemContractTimerService>().HasTimer(PPContext.Root.Get<IGridMapService>().GetItemAt(5, 1)));
 			}
 		}
 
