@@ -112,6 +112,10 @@ namespace GameServer
 					finished["level"] = level;
 					Add("prestige", PrestigeAt(finishedConfig, level) - PrestigeAt(finishedConfig, level - 1));
 					finished["finished_at"] = -1;
+					// A building's contract starts again with its new level, as the game restarts it.
+					if (finishedConfig?["contract"] != null) finished["contract_finished_at"] = Now + (int)finishedConfig["contract"]["time"] / 1000;
+					// A finished monument's reward, which the game names as it grants it.
+					Add((string)d["reward"], (int?)(Section("monument_reward") as JArray)?.FirstOrDefault(r => (string)r["type"] == (string)d["reward"])?["amount"] ?? 0);
 					return Ok;
 				case "iso/contract_finish":
 					var contracted = ItemAt(d);
@@ -129,6 +133,9 @@ namespace GameServer
 					var region = Section("definitions_regions")["regions"]?.FirstOrDefault(r => (int)r["x"] == (int)d["x"] && (int)r["y"] == (int)d["y"]);
 					Add("coins", -((int?)region?["coins"] ?? 0));
 					AddMaterial(1, -((int?)region?["materials"] ?? 0));
+					// A served monument of the region (its tiles 5 by 5, as the request names it) is kept unbuilt, as the game saves it.
+					foreach (JObject monument in Section("definitions_iso_config")["iso_items"] ?? new JArray())
+						if ((int)monument["x"] / 5 == (int)d["x"] && (int)monument["y"] / 5 == (int)d["y"]) items.Add(NewItem(monument, monument["type_id"]));
 					return Ok;
 				case "iso/deco_lite_tutorial_done":
 					SetFlag(12);
@@ -184,6 +191,8 @@ namespace GameServer
 					Reward(d["reward"]?.Type == JTokenType.String ? "material" : "currency", (string)d["reward"] ?? (string)dayReward["type"], (int)dayReward["amount"]);
 					return Ok;
 				case "material/buy":
+					// Bought for the material's cash each, as the game pays it.
+					Add("cash", -(int)d["amount"] * ((int?)((JArray)Section("definitions_materials")).FirstOrDefault(m => (int)m["id"] == (int)d["id"])?["cash"] ?? 0));
 					AddMaterial((int)d["id"], (int)d["amount"]);
 					return Ok;
 				case "collection/schedule_delivery":

@@ -175,7 +175,7 @@ namespace PearlsPeril.Tests
 				var panels = Get<IslandIsoUIController>(root.GetComponent<IslandIsoUIRoot>(), "islandIsoUiController");
 				var items = Child(panels.transform, "panelSelectionMiscellaneous").AddComponent<PanelSelectionMiscellaneous>();
 				Child(panels.transform, "panelBuildingTimer").AddComponent<PanelBuildingTimer>();
-				Child(panels.transform, "panelSelectionMonuments").AddComponent<PanelSelectionMonuments>();
+				var monuments = Child(panels.transform, "panelSelectionMonuments").AddComponent<PanelSelectionMonuments>();
 				var preview = Child(panels.transform, "panelPreviewButtons").AddComponent<PanelPreviewButtons>();
 				root.gameObject.AddComponent<Canvas>();
 				SceneFile(root);
@@ -183,8 +183,9 @@ namespace PearlsPeril.Tests
 				var store = Child(panels.PanelSelectionBuildings.transform, "buildingStore").AddComponent<PanelStoreButtonRenderer>();
 				Set(store, "buildingInventory", true);
 				Set(store, "buttonStore", Child(store.transform, "buttonStore").AddComponent<Button>());
-				// The buildings' panel has an upgrade button; the other items' panel a sell and a store button.
+				// The buildings' and the monuments' panels have an upgrade button; the other items' panel a sell and a store button.
 				foreach (var renderer in new Component[] { Child(panels.PanelSelectionBuildings.transform, "buildingUpgrade").AddComponent<PanelUpgradeButtonRenderer>(),
+					Child(monuments.transform, "monumentUpgrade").AddComponent<PanelUpgradeButtonRenderer>(),
 					Child(items.transform, "itemSell").AddComponent<PanelSellButtonRenderer>(), Child(items.transform, "itemStore").AddComponent<PanelStoreButtonRenderer>() })
 					Blanks(renderer, 2);
 				foreach (var button in new[] { "buttonBuy", "buttonCancel" })
@@ -752,7 +753,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I7_TheUpgradeButtonPaysTheMaterialsRunsTheTimerAndATapFinishesTheNextLevel()
+		public void I7_TheUpgradeButtonPaysTheMaterialsRunsTheTimerAndATapFinishesTheNextLevelWhoseContractRuns()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -776,6 +777,31 @@ namespace PearlsPeril.Tests
 				Assert.Equal(1, bakery.Level);
 				AssertBothHave(game, 1000, 20, 15);
 				Assert.True(game.RunUntil(() => (int)game.Server.Player["iso_items"][0]["level"] == 1 && (int)game.Server.Player["inventory"][0]["amount"] == 0));
+
+				// Its contract, started again with the new level, still runs after a restart.
+				BootstrapRoot.Restart();
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandRoot>()?.onFinishedLoading.WasDispatched == true));
+				Assert.True(PPContext.Root.Get<IIsoItemContractTimerService>().HasTimer(PPContext.Root.Get<IGridMapService>().GetItemAt(5, 1)));
+			}
+		}
+
+		[Fact]
+		public void I7_AMonumentsUpgradeFinishesWithItsServedReward()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => Add(save, 30, 2, 2, 0));
+				var monument = PPContext.Root.Get<IGridMapService>().GetItemAt(2, 2);
+				Tap(game, 2, 2);
+				game.Press("buttonUpgrade");
+				BuildingUpgradeRoot popup = null;
+				Assert.True(game.RunUntil(() => (popup = Object.FindObjectOfType<BuildingUpgradeRoot>()) != null && popup.isActiveAndEnabled));
+				Click(Get<Button>(popup, "buttonUpgrade"));
+				Assert.True(game.RunUntil(() => monument.State == IsoItemState.UpgradeComplete));
+				Tap(game, 2, 2);
+				Assert.Equal(1, monument.Level);
+				AssertBothHave(game, 1050, 20, 30);
 			}
 		}
 
@@ -879,21 +905,32 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I15_ACloudNextToTheIslandOpensItsRegionWhoseButtonPaysAndUnlocksIt()
+		public void I15_ACloudNextToTheIslandOpensItsRegionWhereTheMissingWoodIsBoughtAndWhoseButtonPaysAndUnlocksItAndItsMonumentForGood()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
 			{
-				Arrive(game, save => { });
+				// The region also takes two wood, which the player buys in its popup for 2 cash each.
+				Arrive(game, save => { }, config =>
+				{
+					config["definitions_iso_config"]["standard"]["iso_items"] = JArray.Parse("""[ { "type_id": "30", "x": 5, "y": 0, "level": 0 } ]""");
+					config["definitions_regions"]["standard"]["regions"][3]["materials"] = 2;
+				});
 				Tap(game, 6, 1);
 				RegionUnlockRoot popup = null;
 				Assert.True(game.RunUntil(() => (popup = Object.FindObjectOfType<RegionUnlockRoot>()) != null && popup.isActiveAndEnabled));
+				Click(Get<Button>(Get<PanelMaterial[]>(popup, "requirements")[2], "buttonBuy"));
 				Click(Get<Button>(popup, "buttonUpgrade"));
 				Assert.False(popup.gameObject.activeSelf);
 				Assert.Equal(1, PPContext.Root.Get<IGameStateService>().GameData.regions[0][1]);
 				Assert.Null(PPContext.Root.Get<IGridMapService>().GetItemAt(5, 0, IsoCategory.CategoryNameToInt("clouds")));
-				AssertBothHave(game, 900, 20, 0);
+				AssertBothHave(game, 900, 16, 0);
 				Assert.Equal(1, (int)game.Server.Player["regions"][0][1]);
+
+				// After a restart the region's monument is still there to be built, no longer locked.
+				BootstrapRoot.Restart();
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<IslandRoot>()?.onFinishedLoading.WasDispatched == true));
+				Assert.Equal(IsoItem.UNDER_CONSTRUCTION_LEVEL, PPContext.Root.Get<IGridMapService>().GetItemAt(5, 0, IsoCategory.CategoryNameToInt("monuments")).Level);
 			}
 		}
 	}
