@@ -235,6 +235,9 @@ namespace GameServer
 					var tokenType = (string)token?["type"] ?? (string)d["item"];
 					p["active_tokens"] = new JObject { [tokenType] = System.Math.Max((int?)p["active_tokens"][tokenType] ?? 0, Now) + ((int?)token?["duration"] ?? 0) };
 					return new { status = 200, success = true, active_tokens = p["active_tokens"] };
+				case "order_reservations/create":
+					reservations[(string)d["product_id"]] = (JArray)d["reservations"];
+					return Ok;
 				case "android/verify_receipt":
 					return VerifyReceipt(d);
 				case "gifts/claim":
@@ -298,9 +301,11 @@ namespace GameServer
 		}
 
 		readonly HashSet<string> verifiedOrders = new HashSet<string>();
+		readonly Dictionary<string, JArray> reservations = new Dictionary<string, JArray>();
 
 		/// A Google Play receipt counts when the store's signature of its purchase data holds; its bundle is then added
-		/// once, and a repeat of its order is an old receipt.
+		/// once, with the bonus reserved for its product (the daily deal's, which it marks bought), and a repeat of its
+		/// order is an old receipt.
 		object VerifyReceipt(JObject d)
 		{
 			var key = System.Security.Cryptography.RSA.Create();
@@ -315,7 +320,13 @@ namespace GameServer
 			var bundle = (Section("android_payment_bundles") as JArray)?.FirstOrDefault(b => (string)b["id"] == (string)d["product_id"]);
 			foreach (var entry in bundle?["bundle"] ?? new JArray())
 				Add((string)entry["type"], (int)entry["amount"]);
-			return new { success = true, old_receipt = false, reservations = new object[0] };
+			if (!reservations.Remove((string)d["product_id"], out var reserved))
+				return new { success = true, old_receipt = false, reservations = new JArray() };
+			// As the game grants a reservation: a material, a booster token or a "currency" entry by its subtype, another type is the currency it names.
+			foreach (var entry in reserved.Select(r => (type: (string)r["type"], subtype: (string)r["subtype"], amount: (int)r["amount"])))
+				Reward(entry.type is "material" or "booster_token" ? entry.type : "currency", entry.type is "currency" or "material" or "booster_token" ? entry.subtype : entry.type, entry.amount);
+			Player["daily_deals"]["last_purchased_at"] = Now;
+			return new { success = true, old_receipt = false, reservations = reserved };
 		}
 
 		object PurchaseEnergy(string[] parts)
