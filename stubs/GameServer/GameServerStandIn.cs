@@ -255,7 +255,7 @@ namespace GameServer
 		/// a test's own call may add one, as a sync on another device would.
 		public readonly HashSet<string> Merged = new HashSet<string>();
 
-		/// The sales it runs (the start reply's auto_sales); a test's own call may add them.
+		/// The sales it runs (the start reply's auto_sales), less the one the player bought in; a test's own call may add them.
 		public readonly JArray Sales = new JArray();
 
 		/// The prediction host's models for this player, name to value; a test's own call may set them.

@@ -304,8 +304,8 @@ namespace GameServer
 		readonly Dictionary<string, JArray> reservations = new Dictionary<string, JArray>();
 
 		/// A Google Play receipt counts when the store's signature of its purchase data holds; its bundle is then added
-		/// once, with the bonus reserved for its product (the daily deal's, which it marks bought), and a repeat of its
-		/// order is an old receipt.
+		/// once, with the bonus reserved for its product (the daily deal's, which it marks bought), the sale it was bought in
+		/// is no longer offered, and a repeat of its order is an old receipt.
 		object VerifyReceipt(JObject d)
 		{
 			var key = System.Security.Cryptography.RSA.Create();
@@ -320,6 +320,7 @@ namespace GameServer
 			var bundle = (Section("android_payment_bundles") as JArray)?.FirstOrDefault(b => (string)b["id"] == (string)d["product_id"]);
 			foreach (var entry in bundle?["bundle"] ?? new JArray())
 				Add((string)entry["type"], (int)entry["amount"]);
+			Sales.FirstOrDefault(sale => (string)sale["sale_id"] == (string)d["sale_id"])?.Remove();
 			if (!reservations.Remove((string)d["product_id"], out var reserved))
 				return new { success = true, old_receipt = false, reservations = new JArray() };
 			// As the game grants a reservation: a material, a booster token or a "currency" entry by its subtype, another type is the currency it names.
