@@ -214,6 +214,8 @@ namespace GameServer
 					Add("cash", (int?)achievement?["cash"] ?? 0);
 					return Ok;
 				case "video_ad/reward_user":
+					// The watched video counts toward the player's daily cap, which the game reads back at its start.
+					((JArray)p["ad_transactions"]).Add(Now);
 					Add((string)d["reward"], (int)d["amount"]);
 					return new { available = true };
 
