@@ -223,6 +223,8 @@ namespace GameServer
 					Add("cash", (int?)achievement?["cash"] ?? 0);
 					return Ok;
 				case "video_ad/reward_user":
+					// The watched video counts toward the player's daily cap, which the game reads back at its start.
+					((JArray)p["ad_transactions"]).Add(Now);
 					Add((string)d["reward"], (int)d["amount"]);
 					return new { available = true };
 
@@ -244,6 +246,9 @@ namespace GameServer
 					var tokenType = (string)token?["type"] ?? (string)d["item"];
 					p["active_tokens"] = new JObject { [tokenType] = System.Math.Max((int?)p["active_tokens"][tokenType] ?? 0, Now) + ((int?)token?["duration"] ?? 0) };
 					return new { status = 200, success = true, active_tokens = p["active_tokens"] };
+				case "order_reservations/create":
+					reservations[(string)d["product_id"]] = (JArray)d["reservations"];
+					return Ok;
 				case "android/verify_receipt":
 					return VerifyReceipt(d);
 				case "gifts/claim":
@@ -307,9 +312,11 @@ namespace GameServer
 		}
 
 		readonly HashSet<string> verifiedOrders = new HashSet<string>();
+		readonly Dictionary<string, JArray> reservations = new Dictionary<string, JArray>();
 
 		/// A Google Play receipt counts when the store's signature of its purchase data holds; its bundle is then added
-		/// once, and a repeat of its order is an old receipt.
+		/// once, with the bonus reserved for its product (the daily deal's, which it marks bought), the sale it was bought in
+		/// is no longer offered, and a repeat of its order is an old receipt.
 		object VerifyReceipt(JObject d)
 		{
 			var key = System.Security.Cryptography.RSA.Create();
@@ -327,7 +334,14 @@ namespace GameServer
 			// The money the player spent and when, which the start reply hands the game.
 			Player["money_spent_total"] = ((float?)Player["money_spent_total"] ?? 0) + float.Parse((string)d["price"] ?? "0", System.Globalization.CultureInfo.InvariantCulture);
 			Player["last_purchase"] = Now;
-			return new { success = true, old_receipt = false, reservations = new object[0] };
+			Sales.FirstOrDefault(sale => (string)sale["sale_id"] == (string)d["sale_id"])?.Remove();
+			if (!reservations.Remove((string)d["product_id"], out var reserved))
+				return new { success = true, old_receipt = false, reservations = new JArray() };
+			// As the game grants a reservation: a material, a booster token or a "currency" entry by its subtype, another type is the currency it names.
+			foreach (var entry in reserved.Select(r => (type: (string)r["type"], subtype: (string)r["subtype"], amount: (int)r["amount"])))
+				Reward(entry.type is "material" or "booster_token" ? entry.type : "currency", entry.type is "currency" or "material" or "booster_token" ? entry.subtype : entry.type, entry.amount);
+			Player["daily_deals"]["last_purchased_at"] = Now;
+			return new { success = true, old_receipt = false, reservations = reserved };
 		}
 
 		object PurchaseEnergy(string[] parts)
