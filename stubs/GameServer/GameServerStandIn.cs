@@ -26,6 +26,7 @@ namespace GameServer
 		JObject user;
 		string sessionId;
 		string playerId;
+		bool facebookPlayer;
 		int createdAt;
 
 		public string Url { get; private set; }
@@ -130,9 +131,9 @@ namespace GameServer
 			{
 				case "/android/bootstrap": return Bootstrap();
 				case "/android/init": return Init();
-				case "/android/setup": return Setup(form["user_id"], form["sig"]);
+				case "/android/setup": return Setup(form["user_id"], form["sig"], false);
 				case "/android/fbinit": return FacebookInit(form["facebook_id"], form["dev_user_id"]);
-				case "/android/fbsetup": return Setup(form["facebook_id"], form["sig"]);
+				case "/android/fbsetup": return Setup(form["facebook_id"], form["sig"], true);
 			}
 			var parts = path.TrimStart('/').Split('/', 3);
 			if (parts.Length < 3 || !int.TryParse(parts[1], out _)) throw new Refusal(404, "no such route");
@@ -217,7 +218,7 @@ namespace GameServer
 			return JsonConvert.SerializeObject(new { token = tokens[facebookId], dev_user_prestige = devicePrestige });
 		}
 
-		string Setup(string id, string sig)
+		string Setup(string id, string sig, bool facebook)
 		{
 			if (string.IsNullOrEmpty(id)) throw new Refusal(400, "user id missing");
 			if (Merged.Contains(id)) return JsonConvert.SerializeObject(new { error = "user_merged" });
@@ -226,6 +227,7 @@ namespace GameServer
 				return JsonConvert.SerializeObject(new { error = "invalid_signature" });
 			}
 			playerId = id;
+			facebookPlayer = facebook;
 			sessionId = Guid.NewGuid().ToString("N");
 			return JsonConvert.SerializeObject(new { session_id = sessionId });
 		}

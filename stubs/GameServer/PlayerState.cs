@@ -261,7 +261,15 @@ namespace GameServer
 					var played = (int?)p["tournament"]["id"] == (int?)d["tournament_id"] ? (int)p["tournament"]["hscore"] : 0;
 					var rivals = ((JArray)config["tournament"]["standard"]["tournament_dates"]).FirstOrDefault(t => (int)t["id"] == (int)d["tournament_id"])?["npcs"]?.Children<JProperty>().Select(npc => (int)npc.Value) ?? new int[0];
 					var friendScores = FriendScores(d["friends"], f => (int?)f["tournament"]?["id"] == (int?)d["tournament_id"] ? f["tournament"] : null);
-					return new { highscores = friendScores, position = friendScores.Count(s => (int)s["hscore"] > played) + rivals.Count(score => score > played), medals = p["tournament"]["medals"] };
+					int place = friendScores.Count(s => (int)s["hscore"] > played) + rivals.Count(score => score > played);
+					// The place's reward (the first three places, else the fourth tier) is the player's, as the game grants it
+					// and clears the tournament it was for.
+					if ((int?)p["tournament"]["id"] == (int?)d["tournament_id"])
+					{
+						Grant((JObject)Section("tournament")[facebookPlayer ? "tournament_rewards" : "tournament_rewards_nofb"][System.Math.Min(place, 3)]);
+						p["tournament"] = new JObject { ["hscore"] = 0, ["id"] = null, ["medals"] = p["tournament"]["medals"], ["rounds"] = 0 };
+					}
+					return new { highscores = friendScores, position = place, medals = p["tournament"]["medals"] };
 
 				case "game/friends":
 					return new { friends = (d["players"] ?? new JArray()).Select(id => (string)id).Where(Friends.ContainsKey).Select(id => new { uid = id, badges = (int?)Friends[id]["badges"] ?? 0, last_active = Now }).ToArray() };

@@ -269,7 +269,7 @@ namespace PearlsPeril.Tests
 			gameData.tournament.id = 1;
 			gameData.tournament.hscore = 1300;
 			gameData.tournament.rounds = 2;
-			int cash = gameData.cash;
+			int cash = gameData.cash, serverCash = (int)game.Server.Player["cash"];
 
 			Click((Component)Field(IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>(), "featureIsoButton"));
 			var results = Shown<PearlsPeril.Tournament.TournamentRewardsUIRoot>();
@@ -285,6 +285,8 @@ namespace PearlsPeril.Tests
 			Click(claim);
 			Assert.Equal(cash + 3, gameData.cash);
 			Assert.Null(gameData.tournament.id);
+			// The server keeps the claim, so a restart neither loses the reward nor offers it again.
+			Assert.Equal((serverCash + 3, null), ((int)game.Server.Player["cash"], (int?)game.Server.Player["tournament"]["id"]));
 			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
 			Assert.False(game.SceneLoaded("TournamentRewardsUI"));
 			BackToIsland(screen);
