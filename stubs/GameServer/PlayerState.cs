@@ -256,6 +256,9 @@ namespace GameServer
 					}
 					tournament["hscore"] = System.Math.Max((int)tournament["hscore"], (int?)d["score"] ?? 0);
 					tournament["rounds"] = (int)tournament["rounds"] + 1;
+					// The reward of the round reached, as the game grants it on its way back to the tournament.
+					var roundReward = Section("tournament")[facebookPlayer ? "tournament_round_rewards" : "tournament_round_rewards_nofb"]?.FirstOrDefault(r => (int)r["round"] == (int)tournament["rounds"]);
+					Grant((JObject)roundReward?["rewards"]);
 					return new { video_ads_available = false };
 				case "tournament/reward":
 					var played = (int?)p["tournament"]["id"] == (int?)d["tournament_id"] ? (int)p["tournament"]["hscore"] : 0;

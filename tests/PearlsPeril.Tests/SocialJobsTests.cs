@@ -1402,7 +1402,7 @@ namespace PearlsPeril.Tests
 				inventory.Add(new Newtonsoft.Json.Linq.JObject { ["cat"] = "material", ["id"] = 25, ["amount"] = 0 });
 			var serverEntry = inventory.First(e => (int)e["id"] == 25);
 			serverEntry["amount"] = (int)serverEntry["amount"] + 2;
-			int tickets = Get<IResourceManager>().Tickets, serverTickets = ServerTickets();
+			int tickets = Get<IResourceManager>().Tickets, serverTickets = ServerTickets(), serverCoins = (int)game.Server.Player["coins"];
 			Click((Component)Field(ship, "featureIsoButton"));
 			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
 			Assert.False(game.SceneLoaded("IslandIso"));
@@ -1439,9 +1439,10 @@ namespace PearlsPeril.Tests
 			Assert.Equal((score, 1), (tournaments.TournamentData.hscore, tournaments.TournamentData.rounds));
 			int coins = gameData.coins;
 			Click((Component)Field(endScore, "continueButton"));
-			// Back on the tournament screen the first round's reward is granted.
+			// Back on the tournament screen the first round's reward is granted, on the server too.
 			Assert.True(game.RunUntil(() => game.SceneLoaded("TournamentUI") && !game.SceneLoaded("TournamentHOSceneGame")));
 			Assert.True(game.RunUntil(() => gameData.coins == coins + 100));
+			Assert.Equal(serverCoins + 100, (int)game.Server.Player["coins"]);
 			screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
 			// Its plaque opens its chest and gets its checkmark.
 			var plaque = ((GameObject)Field(screen, "milestonesContainer")).GetComponentsInChildren<PearlsPeril.Tournament.TournamentRoundRewardUIPlaque>().Single(p => p.Reward.round == 1);
