@@ -194,6 +194,22 @@ namespace GameServer
 					if (collections["pending_delivery"] is JObject pending) Count((JObject)collections["items"], (string)pending["item_id"], 1);
 					collections["pending_delivery"] = null;
 					return Ok;
+				case "collection/claim_reward":
+					// As the game claims a full collection: one more completion, its items spent, its first reward granted.
+					var claimed = Section("collections")["sets"]?.FirstOrDefault(set => (string)set["id"] == (string)d["set_id"])?["collections"]?.FirstOrDefault(c => (string)c["id"] == (string)d["collection_id"]);
+					if (claimed == null) throw new Refusal(400, "no such collection");
+					Count((JObject)p["collection_inventory"]["completions"], (string)claimed["id"], 1);
+					foreach (var item in claimed["collection_items"]) p["collection_inventory"]["items"][(string)item["id"]] = 0;
+					Grant(new JObject(((JObject)claimed["rewards"]).Properties().First()));
+					return Ok;
+				case "collection/claim_mastery_reward":
+					// The first mastery reward not yet claimed that the completions (each counting up to three) reach.
+					int mastery = ((JObject)p["collection_inventory"]["completions"]).Properties().Sum(n => System.Math.Min(3, (int)n.Value));
+					var masteryReward = Section("collections")["rewards"]?.FirstOrDefault(r => (int)r["mastery"] <= mastery && !p["collection_inventory"]["rewards_claimed"].Any(c => (int?)c["iso_item"] == (int)r["iso_item"]));
+					if (masteryReward == null) throw new Refusal(400, "no mastery reward to claim");
+					((JArray)p["collection_inventory"]["rewards_claimed"]).Add(new JObject { ["iso_item"] = masteryReward["iso_item"] });
+					Grant(new JObject { ["iso_item"] = masteryReward["iso_item"] });
+					return Ok;
 				case "event/intro_shown":
 					EventEntry((string)d["event_id"])["intro_shown_at"] = Now;
 					return Ok;

@@ -132,6 +132,7 @@ namespace PearlsPeril.Tests
 				Set(browser, "setBrowserItemPrefab", tab.gameObject);
 				// A set's collections are made from the collection prefab, whose items are buttons made from the item prefab.
 				var collection = Prefab<PearlsPeril.Collections.CollectionView>();
+				Fill(collection.gameObject.AddComponent<PearlsPeril.Collections.CollectionsClaimAnimationController>(), 0);
 				Set(collection, "collectionItemPrefab", Prefab<PearlsPeril.Collections.CollectionItemView>().gameObject);
 				Set(Field(album, "collectionsSetView"), "collectionPrefab", collection.gameObject);
 			};
@@ -205,6 +206,39 @@ namespace PearlsPeril.Tests
 			HudTakesInput();
 			Get<IPlayerPrefsService>().Save(data => data.collectionsInfo.requestedItems.Clear());
 			model.ClearNewItems();
+		}
+
+		[Fact]
+		public void C19_ClaimingAFullCollectionAndTheMasteryItsThirdCompletionReachesIsKeptOnTheServer()
+		{
+			PlayChapters(3);
+			// The player holds the reef's shell, coral and pearl and has completed it twice, on the device as on the server.
+			var inventory = Get<IGameStateService>().GameData.collection_inventory;
+			var kept = game.Server.Player["collection_inventory"];
+			foreach (string item in new[] { "shell", "coral", "pearl" })
+				inventory.items[item] = (int)(kept["items"][item] = 1);
+			inventory.completions["reef"] = (int)(kept["completions"]["reef"] = 2);
+			int coins = (int)game.Server.Player["coins"], benches = (int?)game.Server.Player["rewardable_iso_inventory"]["items"]["2"] ?? 0;
+			Island();
+			game.Press("collectionsButton");
+			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
+			PearlsPeril.Collections.CollectionView card = null;
+			Assert.True(game.RunUntil(() => (card = album.GetComponentInChildren<PearlsPeril.Collections.CollectionView>()) != null && card.claimButton.gameObject.activeSelf));
+			game.RunUntil(() => false, 0.2f);
+			Click(card.claimButton);
+			var popup = (Component)Field(album, "masteryRewardPopup");
+			Assert.True(game.RunUntil(() => popup.gameObject.activeSelf));
+			Click((Component)Field(popup, "claimButton"));
+			Assert.True(game.RunUntil(() => kept["rewards_claimed"].Any()));
+			Assert.Equal((coins + 100, 3, 0, benches + 1), ((int)game.Server.Player["coins"], (int)kept["completions"]["reef"], (int)kept["items"]["shell"], (int)game.Server.Player["rewardable_iso_inventory"]["items"]["2"]));
+			album.onBackButtonSignal.Dispatch();
+			HudTakesInput();
+			inventory.items.Clear();
+			inventory.completions.Clear();
+			inventory.rewards_claimed.Clear();
+			game.Server.Player["collection_inventory"] = JObject.Parse("{ items: {}, completions: {}, rewards_claimed: [], pending_delivery: null, requested_collection_items: {} }");
+			Get<IGameStateService>().GameData.rewardable_iso_inventory.Remove("2");
+			((JObject)game.Server.Player["rewardable_iso_inventory"]["items"]).Remove("2");
 		}
 
 		// A friend picker's grid scrolls its table, whose rows are made from the row prefab with its toggle.
