@@ -90,6 +90,12 @@ namespace GameServer
 						results[(string)id] = request != null;
 						request?.Remove();
 						if (request != null && route.EndsWith("accept") && (string)request["type"] == "club_invite") membership["club_id"] = request["club_id"];
+						// An accepted join request makes its sender a member of the player's club.
+						if (request != null && route.EndsWith("accept") && (string)request["type"] == "club_join" && club != null)
+						{
+							club["members"][(string)request["sender_id"]] = new JObject { ["created_at"] = Now, ["badges"] = Friends.TryGetValue((string)request["sender_id"], out var joiner) ? joiner["badges"] : 0 };
+							club["current_members"] = ((JObject)club["members"]).Count;
+						}
 					}
 					return new { success = true, my_club_id = (int?)membership["club_id"], results };
 				case "adventure_clubs_requests/send_invites":

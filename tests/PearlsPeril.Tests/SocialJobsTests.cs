@@ -963,8 +963,6 @@ namespace PearlsPeril.Tests
 				game.Server.ClubRequests.Add(JObject.Parse($"{{ request_id: '{id}', club_id: {club}, club_name: 'Club {club}', sender_id: '200', type: 'club_invite' }}"));
 			game.Server.Push("{ user: 'changed' }");
 			Assert.True(game.RunUntil(() => Get<AdventureClubsRequestService>().AdventureClubRequests.Count == 2));
-			Screen("AdventureClubsInboxUI", 0, fill: Fill, after: root => Set(root.GetComponent<AdventureClubsInboxUIRoot>(), "requestCellPrefab", Prefab<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell>()));
-			Screen("AdventureClubsRequestDialoguePopupUI", 0, fill: Fill, after: root => Set(root.GetComponent<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot>(), "prefabSpinner", Prefab<RectTransform>().gameObject));
 
 			var clubsScreen = OpenClubsScreen();
 			var landing = (GameObject)Field(clubsScreen, "landingPage");
@@ -973,16 +971,10 @@ namespace PearlsPeril.Tests
 			var inboxButton = (PearlsPeril.AdventureClubs.Inbox.AdventureClubsInboxButton)Field(clubsScreen, "inboxButton");
 			Assert.True(game.RunUntil(() => inboxButton.gameObject.activeSelf));
 			Assert.Equal("2", ((TMPro.TextMeshProUGUI)Field(inboxButton, "counterLabel")).text);
-			((UnityEngine.UI.Button)Field(inboxButton, "button")).onClick.Invoke();
-			var inbox = Shown<AdventureClubsInboxUIRoot>();
-			var table = (Alsanor.UI.TableView)Field(inbox, "tableView");
-			PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell[] rows = null;
-			Assert.True(game.RunUntil(() => (rows = table.GetComponentsInChildren<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell>()).Length == 2));
+			var rows = InboxRows(clubsScreen, 2);
 			Assert.Equal(new[] { "Club 7", "Club 5" }, rows.Select(r => ((UnityEngine.UI.Text)Field(r, "headlineLabel")).text));
 
-			((UnityEngine.UI.Button)Field(rows[0], "acceptButton")).onClick.Invoke();
-			var dialogue = Shown<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot>();
-			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(dialogue, "confirmationButton")).gameObject.activeSelf));
+			var dialogue = Accept(rows[0]);
 			Assert.Equal(7, Get<AdventureClubsService>().MyClubId);
 			Assert.Equal(7, (int)game.Server.Player["adventure_clubs"]["club_id"]);
 			dialogue.CloseView();
@@ -993,6 +985,47 @@ namespace PearlsPeril.Tests
 			game.Server.ClubRequests.Clear();
 			game.Server.Player["adventure_clubs"]["club_id"] = null;
 			Get<AdventureClubsService>().MyClubId = 0;
+		}
+
+		// The inbox the clubs screen's button opens, its screens as their files hold them, once it lists the given number of requests.
+		PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell[] InboxRows(AdventureClubsUIRoot clubsScreen, int requests)
+		{
+			Screen("AdventureClubsInboxUI", 0, fill: Fill, after: root => Set(root.GetComponent<AdventureClubsInboxUIRoot>(), "requestCellPrefab", Prefab<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell>()));
+			Screen("AdventureClubsRequestDialoguePopupUI", 0, fill: Fill, after: root => Set(root.GetComponent<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot>(), "prefabSpinner", Prefab<RectTransform>().gameObject));
+			var inboxButton = (PearlsPeril.AdventureClubs.Inbox.AdventureClubsInboxButton)Field(clubsScreen, "inboxButton");
+			Assert.True(game.RunUntil(() => inboxButton.gameObject.activeSelf));
+			((UnityEngine.UI.Button)Field(inboxButton, "button")).onClick.Invoke();
+			var table = (Alsanor.UI.TableView)Field(Shown<AdventureClubsInboxUIRoot>(), "tableView");
+			PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell[] rows = null;
+			Assert.True(game.RunUntil(() => (rows = table.GetComponentsInChildren<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell>()).Length == requests));
+			return rows;
+		}
+
+		// A request's accept, whose dialogue shows once the server has answered.
+		PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot Accept(PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell row)
+		{
+			((UnityEngine.UI.Button)Field(row, "acceptButton")).onClick.Invoke();
+			var dialogue = Shown<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot>();
+			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(dialogue, "confirmationButton")).gameObject.activeSelf));
+			return dialogue;
+		}
+
+		[Fact]
+		public void C8_TheHeadAcceptsAFriendsJoinRequestInTheInboxAndTheClubsTabThenListsHimAsAMember()
+		{
+			int club = CreateClub("Heads");
+			game.Server.ClubRequests.Add(JObject.Parse($"{{ request_id: 'j1', club_id: {club}, club_name: 'Heads', sender_id: '200', type: 'club_join' }}"));
+			game.Server.Push("{ user: 'changed' }");
+			Assert.True(game.RunUntil(() => Get<AdventureClubsRequestService>().AdventureClubRequests.Count == 1));
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Accept(InboxRows(clubsScreen, 1)[0]).CloseView();
+			Shown<AdventureClubsInboxUIRoot>().CloseView();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsInboxUI")));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			Assert.True(game.RunUntil(() => clubsScreen.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView>().Any(m => m.Member?.UID == "200")));
+			BackToIsland(clubsScreen);
+			LeaveClub();
 		}
 
 		[Fact]
