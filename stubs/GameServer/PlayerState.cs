@@ -203,6 +203,22 @@ namespace GameServer
 					if (collections["pending_delivery"] is JObject pending) Count((JObject)collections["items"], (string)pending["item_id"], 1);
 					collections["pending_delivery"] = null;
 					return Ok;
+				case "collection/claim_reward":
+					// As the game claims a full collection: one more completion, its items spent, its first reward granted.
+					var claimed = Section("collections")["sets"]?.FirstOrDefault(set => (string)set["id"] == (string)d["set_id"])?["collections"]?.FirstOrDefault(c => (string)c["id"] == (string)d["collection_id"]);
+					if (claimed == null) throw new Refusal(400, "no such collection");
+					Count((JObject)p["collection_inventory"]["completions"], (string)claimed["id"], 1);
+					foreach (var item in claimed["collection_items"]) p["collection_inventory"]["items"][(string)item["id"]] = 0;
+					Grant(new JObject(((JObject)claimed["rewards"]).Properties().First()));
+					return Ok;
+				case "collection/claim_mastery_reward":
+					// The first mastery reward not yet claimed that the completions (each counting up to three) reach.
+					int mastery = ((JObject)p["collection_inventory"]["completions"]).Properties().Sum(n => System.Math.Min(3, (int)n.Value));
+					var masteryReward = Section("collections")["rewards"]?.FirstOrDefault(r => (int)r["mastery"] <= mastery && !p["collection_inventory"]["rewards_claimed"].Any(c => (int?)c["iso_item"] == (int)r["iso_item"]));
+					if (masteryReward == null) throw new Refusal(400, "no mastery reward to claim");
+					((JArray)p["collection_inventory"]["rewards_claimed"]).Add(new JObject { ["iso_item"] = masteryReward["iso_item"] });
+					Grant(new JObject { ["iso_item"] = masteryReward["iso_item"] });
+					return Ok;
 				case "event/intro_shown":
 					EventEntry((string)d["event_id"])["intro_shown_at"] = Now;
 					return Ok;
@@ -270,12 +286,23 @@ namespace GameServer
 					}
 					tournament["hscore"] = System.Math.Max((int)tournament["hscore"], (int?)d["score"] ?? 0);
 					tournament["rounds"] = (int)tournament["rounds"] + 1;
+					// The reward of the round reached, as the game grants it on its way back to the tournament.
+					var roundReward = Section("tournament")[facebookPlayer ? "tournament_round_rewards" : "tournament_round_rewards_nofb"]?.FirstOrDefault(r => (int)r["round"] == (int)tournament["rounds"]);
+					Grant((JObject)roundReward?["rewards"]);
 					return new { video_ads_available = false };
 				case "tournament/reward":
 					var played = (int?)p["tournament"]["id"] == (int?)d["tournament_id"] ? (int)p["tournament"]["hscore"] : 0;
 					var rivals = ((JArray)config["tournament"]["standard"]["tournament_dates"]).FirstOrDefault(t => (int)t["id"] == (int)d["tournament_id"])?["npcs"]?.Children<JProperty>().Select(npc => (int)npc.Value) ?? new int[0];
 					var friendScores = FriendScores(d["friends"], f => (int?)f["tournament"]?["id"] == (int?)d["tournament_id"] ? f["tournament"] : null);
-					return new { highscores = friendScores, position = friendScores.Count(s => (int)s["hscore"] > played) + rivals.Count(score => score > played), medals = p["tournament"]["medals"] };
+					int place = friendScores.Count(s => (int)s["hscore"] > played) + rivals.Count(score => score > played);
+					// The place's reward (the first three places, else the fourth tier) is the player's, as the game grants it
+					// and clears the tournament it was for.
+					if ((int?)p["tournament"]["id"] == (int?)d["tournament_id"])
+					{
+						Grant((JObject)Section("tournament")[facebookPlayer ? "tournament_rewards" : "tournament_rewards_nofb"][System.Math.Min(place, 3)]);
+						p["tournament"] = new JObject { ["hscore"] = 0, ["id"] = null, ["medals"] = p["tournament"]["medals"], ["rounds"] = 0 };
+					}
+					return new { highscores = friendScores, position = place, medals = p["tournament"]["medals"] };
 
 				case "game/friends":
 					return new { friends = (d["players"] ?? new JArray()).Select(id => (string)id).Where(Friends.ContainsKey).Select(id => new { uid = id, badges = (int?)Friends[id]["badges"] ?? 0, last_active = Now }).ToArray() };

@@ -132,6 +132,7 @@ namespace PearlsPeril.Tests
 				Set(browser, "setBrowserItemPrefab", tab.gameObject);
 				// A set's collections are made from the collection prefab, whose items are buttons made from the item prefab.
 				var collection = Prefab<PearlsPeril.Collections.CollectionView>();
+				Fill(collection.gameObject.AddComponent<PearlsPeril.Collections.CollectionsClaimAnimationController>(), 0);
 				Set(collection, "collectionItemPrefab", Prefab<PearlsPeril.Collections.CollectionItemView>().gameObject);
 				Set(Field(album, "collectionsSetView"), "collectionPrefab", collection.gameObject);
 			};
@@ -207,6 +208,39 @@ namespace PearlsPeril.Tests
 			model.ClearNewItems();
 		}
 
+		[Fact]
+		public void C19_ClaimingAFullCollectionAndTheMasteryItsThirdCompletionReachesIsKeptOnTheServer()
+		{
+			PlayChapters(3);
+			// The player holds the reef's shell, coral and pearl and has completed it twice, on the device as on the server.
+			var inventory = Get<IGameStateService>().GameData.collection_inventory;
+			var kept = game.Server.Player["collection_inventory"];
+			foreach (string item in new[] { "shell", "coral", "pearl" })
+				inventory.items[item] = (int)(kept["items"][item] = 1);
+			inventory.completions["reef"] = (int)(kept["completions"]["reef"] = 2);
+			int coins = (int)game.Server.Player["coins"], benches = (int?)game.Server.Player["rewardable_iso_inventory"]["items"]["2"] ?? 0;
+			Island();
+			game.Press("collectionsButton");
+			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
+			PearlsPeril.Collections.CollectionView card = null;
+			Assert.True(game.RunUntil(() => (card = album.GetComponentInChildren<PearlsPeril.Collections.CollectionView>()) != null && card.claimButton.gameObject.activeSelf));
+			game.RunUntil(() => false, 0.2f);
+			Click(card.claimButton);
+			var popup = (Component)Field(album, "masteryRewardPopup");
+			Assert.True(game.RunUntil(() => popup.gameObject.activeSelf));
+			Click((Component)Field(popup, "claimButton"));
+			Assert.True(game.RunUntil(() => kept["rewards_claimed"].Any()));
+			Assert.Equal((coins + 100, 3, 0, benches + 1), ((int)game.Server.Player["coins"], (int)kept["completions"]["reef"], (int)kept["items"]["shell"], (int)game.Server.Player["rewardable_iso_inventory"]["items"]["2"]));
+			album.onBackButtonSignal.Dispatch();
+			HudTakesInput();
+			inventory.items.Clear();
+			inventory.completions.Clear();
+			inventory.rewards_claimed.Clear();
+			game.Server.Player["collection_inventory"] = JObject.Parse("{ items: {}, completions: {}, rewards_claimed: [], pending_delivery: null, requested_collection_items: {} }");
+			Get<IGameStateService>().GameData.rewardable_iso_inventory.Remove("2");
+			((JObject)game.Server.Player["rewardable_iso_inventory"]["items"]).Remove("2");
+		}
+
 		// A friend picker's grid scrolls its table, whose rows are made from the row prefab with its toggle.
 		static void FriendGrid(PearlsPeril.MultiFriendSelector.MFSSendGrid grid)
 		{
@@ -269,7 +303,7 @@ namespace PearlsPeril.Tests
 			gameData.tournament.id = 1;
 			gameData.tournament.hscore = 1300;
 			gameData.tournament.rounds = 2;
-			int cash = gameData.cash;
+			int cash = gameData.cash, serverCash = (int)game.Server.Player["cash"];
 
 			Click((Component)Field(IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>(), "featureIsoButton"));
 			var results = Shown<PearlsPeril.Tournament.TournamentRewardsUIRoot>();
@@ -285,6 +319,8 @@ namespace PearlsPeril.Tests
 			Click(claim);
 			Assert.Equal(cash + 3, gameData.cash);
 			Assert.Null(gameData.tournament.id);
+			// The server keeps the claim, so a restart neither loses the reward nor offers it again.
+			Assert.Equal((serverCash + 3, null), ((int)game.Server.Player["cash"], (int?)game.Server.Player["tournament"]["id"]));
 			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
 			Assert.False(game.SceneLoaded("TournamentRewardsUI"));
 			BackToIsland(screen);
@@ -927,8 +963,6 @@ namespace PearlsPeril.Tests
 				game.Server.ClubRequests.Add(JObject.Parse($"{{ request_id: '{id}', club_id: {club}, club_name: 'Club {club}', sender_id: '200', type: 'club_invite' }}"));
 			game.Server.Push("{ user: 'changed' }");
 			Assert.True(game.RunUntil(() => Get<AdventureClubsRequestService>().AdventureClubRequests.Count == 2));
-			Screen("AdventureClubsInboxUI", 0, fill: Fill, after: root => Set(root.GetComponent<AdventureClubsInboxUIRoot>(), "requestCellPrefab", Prefab<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell>()));
-			Screen("AdventureClubsRequestDialoguePopupUI", 0, fill: Fill, after: root => Set(root.GetComponent<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot>(), "prefabSpinner", Prefab<RectTransform>().gameObject));
 
 			var clubsScreen = OpenClubsScreen();
 			var landing = (GameObject)Field(clubsScreen, "landingPage");
@@ -937,16 +971,10 @@ namespace PearlsPeril.Tests
 			var inboxButton = (PearlsPeril.AdventureClubs.Inbox.AdventureClubsInboxButton)Field(clubsScreen, "inboxButton");
 			Assert.True(game.RunUntil(() => inboxButton.gameObject.activeSelf));
 			Assert.Equal("2", ((TMPro.TextMeshProUGUI)Field(inboxButton, "counterLabel")).text);
-			((UnityEngine.UI.Button)Field(inboxButton, "button")).onClick.Invoke();
-			var inbox = Shown<AdventureClubsInboxUIRoot>();
-			var table = (Alsanor.UI.TableView)Field(inbox, "tableView");
-			PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell[] rows = null;
-			Assert.True(game.RunUntil(() => (rows = table.GetComponentsInChildren<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell>()).Length == 2));
+			var rows = InboxRows(clubsScreen, 2);
 			Assert.Equal(new[] { "Club 7", "Club 5" }, rows.Select(r => ((UnityEngine.UI.Text)Field(r, "headlineLabel")).text));
 
-			((UnityEngine.UI.Button)Field(rows[0], "acceptButton")).onClick.Invoke();
-			var dialogue = Shown<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot>();
-			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(dialogue, "confirmationButton")).gameObject.activeSelf));
+			var dialogue = Accept(rows[0]);
 			Assert.Equal(7, Get<AdventureClubsService>().MyClubId);
 			Assert.Equal(7, (int)game.Server.Player["adventure_clubs"]["club_id"]);
 			dialogue.CloseView();
@@ -957,6 +985,47 @@ namespace PearlsPeril.Tests
 			game.Server.ClubRequests.Clear();
 			game.Server.Player["adventure_clubs"]["club_id"] = null;
 			Get<AdventureClubsService>().MyClubId = 0;
+		}
+
+		// The inbox the clubs screen's button opens, its screens as their files hold them, once it lists the given number of requests.
+		PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell[] InboxRows(AdventureClubsUIRoot clubsScreen, int requests)
+		{
+			Screen("AdventureClubsInboxUI", 0, fill: Fill, after: root => Set(root.GetComponent<AdventureClubsInboxUIRoot>(), "requestCellPrefab", Prefab<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell>()));
+			Screen("AdventureClubsRequestDialoguePopupUI", 0, fill: Fill, after: root => Set(root.GetComponent<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot>(), "prefabSpinner", Prefab<RectTransform>().gameObject));
+			var inboxButton = (PearlsPeril.AdventureClubs.Inbox.AdventureClubsInboxButton)Field(clubsScreen, "inboxButton");
+			Assert.True(game.RunUntil(() => inboxButton.gameObject.activeSelf));
+			((UnityEngine.UI.Button)Field(inboxButton, "button")).onClick.Invoke();
+			var table = (Alsanor.UI.TableView)Field(Shown<AdventureClubsInboxUIRoot>(), "tableView");
+			PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell[] rows = null;
+			Assert.True(game.RunUntil(() => (rows = table.GetComponentsInChildren<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell>()).Length == requests));
+			return rows;
+		}
+
+		// A request's accept, whose dialogue shows once the server has answered.
+		PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot Accept(PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsInboxRequestCell row)
+		{
+			((UnityEngine.UI.Button)Field(row, "acceptButton")).onClick.Invoke();
+			var dialogue = Shown<PearlsPeril.AdventureClubs.Scripts.Inbox.AdventureClubsRequestDialoguePopupUIRoot>();
+			Assert.True(game.RunUntil(() => ((UnityEngine.UI.Button)Field(dialogue, "confirmationButton")).gameObject.activeSelf));
+			return dialogue;
+		}
+
+		[Fact]
+		public void C8_TheHeadAcceptsAFriendsJoinRequestInTheInboxAndTheClubsTabThenListsHimAsAMember()
+		{
+			int club = CreateClub("Heads");
+			game.Server.ClubRequests.Add(JObject.Parse($"{{ request_id: 'j1', club_id: {club}, club_name: 'Heads', sender_id: '200', type: 'club_join' }}"));
+			game.Server.Push("{ user: 'changed' }");
+			Assert.True(game.RunUntil(() => Get<AdventureClubsRequestService>().AdventureClubRequests.Count == 1));
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Accept(InboxRows(clubsScreen, 1)[0]).CloseView();
+			Shown<AdventureClubsInboxUIRoot>().CloseView();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("AdventureClubsInboxUI")));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			Assert.True(game.RunUntil(() => clubsScreen.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView>().Any(m => m.Member?.UID == "200")));
+			BackToIsland(clubsScreen);
+			LeaveClub();
 		}
 
 		[Fact]
@@ -1400,7 +1469,7 @@ namespace PearlsPeril.Tests
 				inventory.Add(new Newtonsoft.Json.Linq.JObject { ["cat"] = "material", ["id"] = 25, ["amount"] = 0 });
 			var serverEntry = inventory.First(e => (int)e["id"] == 25);
 			serverEntry["amount"] = (int)serverEntry["amount"] + 2;
-			int tickets = Get<IResourceManager>().Tickets, serverTickets = ServerTickets();
+			int tickets = Get<IResourceManager>().Tickets, serverTickets = ServerTickets(), serverCoins = (int)game.Server.Player["coins"];
 			Click((Component)Field(ship, "featureIsoButton"));
 			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
 			Assert.False(game.SceneLoaded("IslandIso"));
@@ -1437,9 +1506,10 @@ namespace PearlsPeril.Tests
 			Assert.Equal((score, 1), (tournaments.TournamentData.hscore, tournaments.TournamentData.rounds));
 			int coins = gameData.coins;
 			Click((Component)Field(endScore, "continueButton"));
-			// Back on the tournament screen the first round's reward is granted.
+			// Back on the tournament screen the first round's reward is granted, on the server too.
 			Assert.True(game.RunUntil(() => game.SceneLoaded("TournamentUI") && !game.SceneLoaded("TournamentHOSceneGame")));
 			Assert.True(game.RunUntil(() => gameData.coins == coins + 100));
+			Assert.Equal(serverCoins + 100, (int)game.Server.Player["coins"]);
 			screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
 			// Its plaque opens its chest and gets its checkmark.
 			var plaque = ((GameObject)Field(screen, "milestonesContainer")).GetComponentsInChildren<PearlsPeril.Tournament.TournamentRoundRewardUIPlaque>().Single(p => p.Reward.round == 1);
