@@ -81,13 +81,13 @@ namespace PearlsPeril.DailyPuzzle
             var indexes = DisplayIndexes();
 
             // Go backward, if we are showing already finishes scenes and 
-            // last finished day is in this time window.
+            // last finished day is in this time window; forward, if a new page starts after it.
             var diff = indexes[0] - dailyPuzzleState.day;
             string lastFinishedPuzzleScene = dailyPuzzleState.scene_id; 
             // A null or empty stored scene means no puzzle has been finished yet, so the sequence
             // is started from the most progressed scene instead.
-            if (!lastFinishedPuzzleScene.IsNullOrEmpty() && diff < 0) {
-                lastFinishedPuzzleScene = BackwardScene(dailyPuzzleState.scene_id, diff);
+            if (!lastFinishedPuzzleScene.IsNullOrEmpty()) {
+                lastFinishedPuzzleScene = diff < 0 ? BackwardScene(dailyPuzzleState.scene_id, diff) : ForwardScene(dailyPuzzleState.scene_id, diff);
 
             }
             var sceneIds = NextSceneIds(lastFinishedPuzzleScene, mostProgressedHoScene);
