@@ -159,6 +159,17 @@ namespace GameServer
 					scene["mastery"] = ((string)d["scene_id"]).EndsWith("6") ? 1 : (int)scene["mastery"] + ((int?)d["mastery"] ?? 0);
 					p["scenes_played"] = (int)p["scenes_played"] + 1;
 					foreach (var reward in d["ho_rewards"] ?? new JArray()) Reward((string)reward["type"], (string)reward["subtype"], (int)reward["amount"]);
+					// The round's event items count for the event; the first milestone they reach grants its currencies, as the score screen shows it.
+					if (d["event"] is JObject roundEvent)
+					{
+						var eventConfig = Section("events_android")["events"].First(e => (string)e["id"] == (string)roundEvent["event_id"]);
+						var eventItems = (JObject)EventEntry((string)roundEvent["event_id"])["items"];
+						System.Func<int> points = () => eventConfig["items"].Sum(i => (int)i["points"] * ((int?)eventItems[(string)i["type"]] ?? 0));
+						int pointsBefore = points();
+						foreach (var found in ((JObject)roundEvent["items"]).Properties()) Count(eventItems, found.Name, (int)found.Value);
+						var milestone = eventConfig["milestones"].FirstOrDefault(m => pointsBefore < (int)m["points"]);
+						if (milestone != null && points() >= (int)milestone["points"]) foreach (var reward in ((JObject)milestone["rewards"]).Properties()) Add(reward.Name, (int)reward.Value);
+					}
 					return Ok;
 				case "scene/unlock_chapter":
 					p["chapters_unlocked"] = (int)p["chapters_unlocked"] + 1;
