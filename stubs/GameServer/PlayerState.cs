@@ -176,6 +176,16 @@ namespace GameServer
 					p["unlock_chapter_at"] = null;
 					((JArray)p["viral_gate"]).Clear();
 					return Ok;
+				case "scene/purchase_chapter_friend":
+					// As the game buys the chapter's missing flight crew: the served price of each in cash, an NPC member (id "0") in each place.
+					var crewChapter = Section("definitions_chapters")["chapters"]?.FirstOrDefault(c => (string)c["id"] == (string)d["chapter_id"]);
+					var crew = (JArray)p["viral_gate"];
+					for (int missing = ((int?)crewChapter?["friends_required_mobile"] ?? 0) - crew.Count; missing > 0; missing--)
+					{
+						Add("cash", -(int)crewChapter["friend_price"]);
+						crew.Add("0");
+					}
+					return Ok;
 				case "scene/start_chapter_timer":
 					var chapter = Section("definitions_chapters")["chapters"]?.FirstOrDefault(c => (string)c["id"] == (string)d["chapter_id"]);
 					p["unlock_chapter_at"] = (int)d["time"] + 3600 * ((int?)chapter?["unlock_wait_time_nofb"] ?? 0);
