@@ -166,11 +166,32 @@ namespace GameServer
 					scene["mastery"] = ((string)d["scene_id"]).EndsWith("6") ? 1 : (int)scene["mastery"] + ((int?)d["mastery"] ?? 0);
 					p["scenes_played"] = (int)p["scenes_played"] + 1;
 					foreach (var reward in d["ho_rewards"] ?? new JArray()) Reward((string)reward["type"], (string)reward["subtype"], (int)reward["amount"]);
+					// The round's event items count for the event; the first milestone they reach grants its currencies, as the score screen shows it.
+					if (d["event"] is JObject roundEvent)
+					{
+						var eventConfig = Section("events_android")["events"].First(e => (string)e["id"] == (string)roundEvent["event_id"]);
+						var eventItems = (JObject)EventEntry((string)roundEvent["event_id"])["items"];
+						System.Func<int> points = () => eventConfig["items"].Sum(i => (int)i["points"] * ((int?)eventItems[(string)i["type"]] ?? 0));
+						int pointsBefore = points();
+						foreach (var found in ((JObject)roundEvent["items"]).Properties()) Count(eventItems, found.Name, (int)found.Value);
+						var milestone = eventConfig["milestones"].FirstOrDefault(m => pointsBefore < (int)m["points"]);
+						if (milestone != null && points() >= (int)milestone["points"]) foreach (var reward in ((JObject)milestone["rewards"]).Properties()) Add(reward.Name, (int)reward.Value);
+					}
 					return Ok;
 				case "scene/unlock_chapter":
 					p["chapters_unlocked"] = (int)p["chapters_unlocked"] + 1;
 					p["unlock_chapter_at"] = null;
 					((JArray)p["viral_gate"]).Clear();
+					return Ok;
+				case "scene/purchase_chapter_friend":
+					// As the game buys the chapter's missing flight crew: the served price of each in cash, an NPC member (id "0") in each place.
+					var crewChapter = Section("definitions_chapters")["chapters"]?.FirstOrDefault(c => (string)c["id"] == (string)d["chapter_id"]);
+					var crew = (JArray)p["viral_gate"];
+					for (int missing = ((int?)crewChapter?["friends_required_mobile"] ?? 0) - crew.Count; missing > 0; missing--)
+					{
+						Add("cash", -(int)crewChapter["friend_price"]);
+						crew.Add("0");
+					}
 					return Ok;
 				case "scene/start_chapter_timer":
 					var chapter = Section("definitions_chapters")["chapters"]?.FirstOrDefault(c => (string)c["id"] == (string)d["chapter_id"]);
