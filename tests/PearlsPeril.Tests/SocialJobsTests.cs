@@ -229,7 +229,7 @@ namespace PearlsPeril.Tests
 			var popup = (Component)Field(album, "masteryRewardPopup");
 			Assert.True(game.RunUntil(() => popup.gameObject.activeSelf));
 			Click((Component)Field(popup, "claimButton"));
-			Assert.True(game.RunUntil(() => kept["rewards_claimed"].Any()));
+			Assert.True(game.RunUntil(() => (int?)game.Server.Player["rewardable_iso_inventory"]["items"]["2"] == benches + 1));
 			Assert.Equal((coins + 100, 3, 0, benches + 1), ((int)game.Server.Player["coins"], (int)kept["completions"]["reef"], (int)kept["items"]["shell"], (int)game.Server.Player["rewardable_iso_inventory"]["items"]["2"]));
 			album.onBackButtonSignal.Dispatch();
 			HudTakesInput();
