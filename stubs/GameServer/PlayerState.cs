@@ -29,6 +29,7 @@ namespace GameServer
 			{
 				case "game/start":
 					p["session_count"] = (int)p["session_count"] + 1;
+					Energy(Now);
 					return StartReply(form);
 				case "android/sync":
 					Merged.Add((string)d["dev_user_id"]);
@@ -145,6 +146,8 @@ namespace GameServer
 					return Ok;
 
 				case "scene/start":
+					// The round's energy, as the game spends it: one point, none while unlimited energy runs.
+					Energy((int)d["time"], (int?)p["active_tokens"]["unlimited_energy"] > (int)d["time"] ? 0 : 1);
 					return new { highscores = new object[0] };
 				case "scene/highscores":
 					return new { highscores = FriendScores(d["friends"], f => f["scenes"]?.FirstOrDefault(s => (string)s["id"] == (string)d["scene_id"])) };
@@ -485,6 +488,20 @@ namespace GameServer
 			if (currency == "energy") p["energy"]["amount"] = (int)p["energy"]["amount"] + amount;
 			else if (currency != null && p[currency]?.Type == JTokenType.Integer) p[currency] = (int)p[currency] + amount;
 			if (currency == "prestige") p["max_prestige"] = System.Math.Max((int)p["max_prestige"], (int)p["prestige"]);
+		}
+
+		/// The player's energy by the given time, less what is spent then, as EnergyManager keeps it on the device: each refill
+		/// period ended brings a point up to the maximum; below it a period runs (a new one from then when none did), at it none.
+		void Energy(int time, int spent = 0)
+		{
+			var energy = Player["energy"];
+			var energyConfig = Section("energy_config");
+			int max = (int)energyConfig["max_energy"], period = (int)energyConfig["default_energy_refill"];
+			int amount = (int)energy["amount"], next = (int)energy["next_refill_at"];
+			for (; amount < max && next != 0 && next <= time; next += period) amount++;
+			if (amount >= max) next = 0;
+			energy["amount"] = amount -= spent;
+			energy["next_refill_at"] = amount >= max ? 0 : next == 0 ? time + period : next;
 		}
 
 		void AddMaterial(int id, int amount)
