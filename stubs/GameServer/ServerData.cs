@@ -11,6 +11,8 @@ namespace GameServer
 		public static readonly Dictionary<string, string> Assets = new Dictionary<string, string>
 		{
 			["locale/general.localization"] = "",
+			// The Japanese font, which the font map (Resources/FontMap) gives the default font as its fallback.
+			["locale/japanese.fonts"] = "notosansjp.asset",
 			// The tournament's hidden-object scene and its item names, and the chapter's scene browser art with its preview.
 			["chapters/01/sbrowser/sbrowser_01.hd"] = "",
 			["chapters/01/scenes/01-01-01.hd"] = "",

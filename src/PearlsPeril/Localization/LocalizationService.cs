@@ -33,6 +33,8 @@ namespace PearlsPeril.Localization
 		public IPlayerPrefsService playerPrefsService;
 		[Inject]
 		public IBootstrapModel bootstrapModel;
+		[Inject]
+		public FontService fontService;
 
 		private Dictionary<string, string> texts = new Dictionary<string, string>();
 
@@ -81,6 +83,7 @@ namespace PearlsPeril.Localization
 			var textAsset = request.GetAssetBundle(LOCALIZATION_BUNDLE).LoadWithContainsPattern<TextAsset>(language.ToTwoLetterIsoCode() + ".json");
 			var dict = textAsset == null ? null : PPAdapters.Json.ToObject<Dictionary<string, string>>(textAsset.text);
 			request.Unload(true);
+			yield return fontService.LoadFontsForLanguage(language);
 			Language = language;
 			Init(dict, false);
 		}

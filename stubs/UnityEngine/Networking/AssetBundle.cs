@@ -87,7 +87,8 @@ namespace UnityEngine
 			return request;
 		}
 
-		// What a bundle holds under a name, as its import makes it: images are sprites, text files text assets.
+		// What a bundle holds under a name, as its import makes it: images are sprites, text files text assets,
+		// .asset files (the font bundles') TextMeshPro fonts.
 		static Type TypeOf(string name)
 		{
 			switch (Path.GetExtension(name).ToLowerInvariant())
@@ -104,6 +105,8 @@ namespace UnityEngine
 				case ".xml":
 				case ".csv":
 					return typeof(TextAsset);
+				case ".asset":
+					return typeof(Object).Assembly.GetType("TMPro.TMP_FontAsset") ?? typeof(Object);
 				default:
 					return typeof(Object);
 			}
