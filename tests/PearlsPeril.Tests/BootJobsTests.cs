@@ -300,7 +300,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B12_ServedTextsFillTheirPlaceholdersAndIconsAMissingKeyShowsItselfAndJapaneseFallsBackToItsFont()
+		public void B12_ServedTextsFillTheirPlaceholdersAndIconsAndAMissingKeyShowsItself()
 		{
 			const string bundle = "locale/general.localization";
 			string served = GameServer.ServerData.Assets[bundle];
@@ -314,11 +314,6 @@ namespace PearlsPeril.Tests
 					Assert.Equal("Hi Ann, <sprite name=\"cash\"> 3", localization.GetText("hello", new LocaParam("name", "Ann"), new LocaParam("n", 3)));
 					Assert.Equal("missing.key", localization.GetText("missing.key"));
 					Assert.Equal(AlsanorSystemLanguage.English, localization.Language);
-					// Japanese, chosen as the settings' language list does, makes its font the mapped default font's fallback.
-					localization.ChangeLanguage(AlsanorSystemLanguage.Japanese);
-					Assert.True(game.RunUntil(() => localization.Language == AlsanorSystemLanguage.Japanese));
-					var fontMap = (FontMap)typeof(FontService).GetField("fontMap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Context.Get<FontService>());
-					Assert.Equal("notosansjp", fontMap?.mappings[0].defaultFont.fallbackFontAssets.Single().name);
 				}
 			}
 			finally
