@@ -266,13 +266,17 @@ namespace GameServer
 					return new { available = true };
 
 				case "purchase/add":
-					// An energy pack bought with cash (the purpose pack); other packs share the route and change nothing here.
+					// A pack bought with cash: an energy pack (the purpose pack) or a ticket pack, whose tickets are material 25.
+					// Both send only the pack's id, so their ids are kept apart (the game names its energy packs 2-4, 9 and 10).
 					var pack = (Section("energy_products")["regular"] as JArray)?.FirstOrDefault(e => (int)e["id"] == (int)d["id"]);
 					if (pack != null)
 					{
 						Add((string)pack["cost"]["currency"], -(int)pack["cost"]["amount"]);
 						Add((string)pack["reward"]["currency"], (int)pack["reward"]["amount"]);
 					}
+					var tickets = Section("packs")["packs"]?["ticket"]?.FirstOrDefault(e => (string)e["id"] == (string)d["id"]);
+					Add("cash", -((int?)tickets?["costs"] ?? 0));
+					AddMaterial(25, (int?)tickets?["amount"] ?? 0);
 					return Ok;
 				case "purchase/booster_token":
 					Count((JObject)p["booster_token_inventory"], (string)d["item"], 1);

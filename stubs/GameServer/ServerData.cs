@@ -87,7 +87,7 @@ namespace GameServer
 			"daily_puzzle_random_rewards": { "standard": { "small_random": {}, "big_random": {} } },
 			"journal_puzzle": { "standard": {} },
 			"energy_config": { "standard": { "default_energy_refill": 180, "max_energy": 100, "viral_cap": 150 } },
-			"packs": { "standard": { "packs": { "ticket": [], "unlimited_energy": [ { "id": "unlimited_energy_60", "duration": 3600, "costs": 10, "wday": 0 } ] }, "packs_frequency": {}, "building_timer_packs_frequency": {} } },
+			"packs": { "standard": { "packs": { "ticket": [ { "id": "6", "amount": 5, "costs": 3 }, { "id": "7", "amount": 12, "costs": 6 } ], "unlimited_energy": [ { "id": "unlimited_energy_60", "duration": 3600, "costs": 10, "wday": 0 } ] }, "packs_frequency": {}, "building_timer_packs_frequency": {} } },
 			"fb_object_ids": { "standard": {} },
 			"missions_config": { "standard": [] },
 			"families": { "standard": { "family_creation_cost": 100, "family_creation_allowed_crests": [ "crest_1", "crest_2", "crest_3" ], "min_chapter": 2, "name_max_chars": 20, "description_max_chars": 100, "family_creation_badges_needed": 0, "max_members": 30 } },

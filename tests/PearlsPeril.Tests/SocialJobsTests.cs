@@ -116,6 +116,7 @@ namespace PearlsPeril.Tests
 				play.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
 				Set(tournament.TournamentTutorial, "playButton", play);
 				((GameObject)Field(tournament.TournamentTutorial, "darkLayer")).AddComponent<UnityEngine.UI.Button>();
+				SceneFiles.Fill(SceneFiles.Child(root, "ticketsButton").AddComponent<PearlsPeril.Tournament.BuyTicketsButton>(), 1);
 			};
 			UnityEngine.SceneManagement.SceneManager.SceneContent["CollectionsUI"] = root =>
 			{
@@ -326,6 +327,40 @@ namespace PearlsPeril.Tests
 			BackToIsland(screen);
 			gameData.flags = flags;
 			game.Server.Friends["200"].Remove("tournament");
+		}
+
+		[Fact]
+		public void C15_TheTournamentsTicketButtonOpensTheTicketShopWhereAPackBoughtWithCashAddsItsTicketsOnTheDeviceAndTheServer()
+		{
+			// The shop's list scrolls its one card, which it copies for each pack.
+			Screen("TicketShopUI", 2, after: root =>
+			{
+				var list = (Component)Field(root.GetComponent<PearlsPeril.Tournament.Shop.TicketShopUIRoot>(), "shopContentView");
+				SceneFiles.Scrolling(list);
+				SceneFiles.Fill(SceneFiles.Child(list.GetComponent<UnityEngine.UI.ScrollRect>().content, "card").AddComponent<PearlsPeril.Tournament.Shop.TicketShopItemView>(), 1);
+			});
+			PlayChapters(3);
+			var gameData = Get<IGameStateService>().GameData;
+			int flags = gameData.flags;
+			gameData.MarkTournamentTutorialCompleted();
+			Click((Component)Field(IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>(), "featureIsoButton"));
+			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
+			int tickets = Get<IResourceManager>().Tickets, cash = gameData.cash, serverTickets = ServerTickets(), serverCash = (int)game.Server.Player["cash"];
+
+			Click((Component)Field(screen.GetComponentInChildren<PearlsPeril.Tournament.BuyTicketsButton>(), "button"));
+			var cards = Shown<PearlsPeril.Tournament.Shop.TicketShopUIRoot>().GetComponentsInChildren<PearlsPeril.Tournament.Shop.TicketShopItemView>();
+			Assert.Equal(new[] { "5", "12" }, cards.Select(card => card.transform.Find("amount").GetComponent<TMPro.TMP_Text>().text.Split(' ')[1]));
+			Click(cards[0].GetComponentInChildren<UnityEngine.UI.Button>());
+			Assert.Equal((tickets + 5, cash - 3), (Get<IResourceManager>().Tickets, gameData.cash));
+			// The server keeps the tickets and takes their price, so a restart neither loses them nor refunds it.
+			Assert.True(game.RunUntil(() => ServerTickets() == serverTickets + 5));
+			Assert.Equal(serverCash - 3, (int)game.Server.Player["cash"]);
+			Click((Component)Field(Shown<PearlsPeril.Shop.PurchaseSuccessUIRoot>(), "continueButton"));
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("TicketShopUI") && !game.SceneLoaded("PurchaseSuccessUI")));
+			BackToIsland(screen);
+			gameData.flags = flags;
+			gameData.cash = cash;
+			game.Server.Player["cash"] = serverCash;
 		}
 
 		[Fact]

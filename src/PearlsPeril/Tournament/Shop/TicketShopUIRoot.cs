@@ -31,12 +31,13 @@ namespace PearlsPeril.Tournament.Shop
         {
             base.Awake();
             InitializeAskForTicketShopCard();
-            InitializeBuyTicketShopCards();
         }
 
         protected override void Start()
         {
             base.Start();
+            // The list finds its card in its own Awake, which need not have run before this panel's.
+            InitializeBuyTicketShopCards();
             // Clicks send the pack id, which must be one of TicketPacks.
             shopContentView.productClickedSignal.AddListener(HandleBuyProduct);
         }
