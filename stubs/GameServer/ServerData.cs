@@ -118,7 +118,7 @@ namespace GameServer
 			"abtests": { "standard": {} },
 			"ellarix": { "standard": [ { "entryPoint": "flyin", "platformSpecificConfig": { "android": { "enabled": true, "adUnitIdsPhone": { "staging": "ellarix_flyin" }, "adUnitIdsTablet": { "staging": "ellarix_flyin" } } } } ] },
 			"ellarix_banner": { "standard": {} },
-			"energy_products": { "standard": { "regular": [ { "id": 2, "cost": { "currency": "cash", "amount": 5 }, "reward": { "currency": "energy", "amount": 50 } } ], "two_for_one": [], "free": [], "unlimited": [ { "id": 2, "cost": { "currency": "cash", "amount": 3 }, "duration": 300 } ], "video": [] } },
+			"energy_products": { "standard": { "regular": [ { "id": 2, "cost": { "currency": "cash", "amount": 5 }, "reward": { "currency": "energy", "amount": 50 } }, { "id": 3, "cost": { "currency": "cash", "amount": 9 }, "reward": { "currency": "energy", "amount": 100 } }, { "id": 4, "cost": { "currency": "cash", "amount": 20 }, "reward": { "currency": "energy", "amount": 250 } }, { "id": 9, "cost": { "currency": "cash", "amount": 4 }, "reward": { "currency": "energy", "amount": 50 } }, { "id": 10, "cost": { "currency": "cash", "amount": 8 }, "reward": { "currency": "energy", "amount": 100 } } ], "two_for_one": [], "free": [], "unlimited": [ { "id": 2, "cost": { "currency": "cash", "amount": 3 }, "duration": 300 } ], "video": [] } },
 			"shops": { "standard": { "energy": { "standard_offer": [ { "product": "regular", "id": 2 }, { "product": "unlimited", "id": 2 } ] } } },
 			"xpromos": { "standard": {} },
 			"daily_deal_offers": { "standard": [ { "offer_id": 1, "bundle_id": "coins_1", "bonus_type": "cash", "bonus_subtype": "cash", "bonus_amount": 5 } ] },
