@@ -43,17 +43,6 @@ namespace GameServer
 			["characters/pearl.hd"] = "",
 			["characters/jack.hd"] = "",
 			["characters/edwin.hd"] = "",
-			// The daily jigsaw of the first chapter's players, in each of its variations.
-			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_1.hd"] = "",
-			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_2.hd"] = "",
-			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_3.hd"] = "",
-			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_4.hd"] = "",
-			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_12_5.hd"] = "",
-			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_1.hd"] = "",
-			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_2.hd"] = "",
-			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_3.hd"] = "",
-			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_4.hd"] = "",
-			["puzzle_daily/01-06-01/01-06-01-puzzle_daily_24_5.hd"] = "",
 			["chapters/01/journal/01-01-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A torn map\\\", \\\"caption_2\\\": \\\"A brass key\\\", \\\"caption_3\\\": \\\"A letter\\\" }\" }",
 			["chapters/01/journal/01-01-02_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
 			// Chapter 1's journal jigsaw and the journal page of the adventure scene it belongs to.
@@ -66,6 +55,24 @@ namespace GameServer
 			["chapters/03/scenes/01-03-01.localization"] = "{ \"assets/content/01-03-01/locale/en.json\": \"{ \\\"items\\\": {} }\" }",
 			["chapters/03/journal/01-03-01_journal.hd"] = "{ \"en.json\": \"{ \\\"caption_1\\\": \\\"A compass\\\", \\\"caption_2\\\": \\\"A feather\\\", \\\"caption_3\\\": \\\"A coin\\\" }\" }",
 		};
+
+		/// Each scene's files that the list above lacks, the plainest of their kind: its chapter's scene browser art, its
+		/// bundle, its items' names, its journal page and jigsaw, and the daily jigsaws (scenes 1 to 5 of the puzzle loop's
+		/// 86 chapters) in each variation.
+		static ServerData()
+		{
+			for (int chapter = 1; chapter <= 86; chapter++)
+				for (int scene = 1; scene <= 6; scene++)
+				{
+					string c = chapter.ToString("D2"), id = $"01-{c}-{scene:D2}";
+					foreach (string blank in new[] { $"chapters/{c}/sbrowser/sbrowser_{c}.hd", $"chapters/{c}/scenes/{id}.hd", $"puzzle_journal/{id}_puzzle_journal.hd" })
+						Assets.TryAdd(blank, "");
+					Assets.TryAdd($"chapters/{c}/scenes/{id}.localization", $$"""{ "assets/content/{{id}}/locale/en.json": "{ \"items\": {} }" }""");
+					Assets.TryAdd($"chapters/{c}/journal/{id}_journal.hd", """{ "en.json": "{}" }""");
+					for (int v = 0; v < 10 && scene < 6; v++)
+						Assets.TryAdd($"puzzle_daily/{id}/{id}-puzzle_daily_{12 + v / 5 * 12}_{v % 5 + 1}.hd", "");
+				}
+		}
 
 		public const string Config = """
 		{
