@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): no account. Init succeeds; login answers cancelled and the
-// Graph API answers an error, unless a test's own call set a signed-in player with FB.StandIn.SignIn.
+// Graph API answers an error, unless a test's own call set a signed-in player with FB.StandIn.SignIn; a request
+// dialog is cancelled unless a test's own call has that player send it (FB.StandIn.SendNextRequest).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -98,18 +99,18 @@ namespace Facebook.Unity
 				: FacebookResult.Failure("An active access token must be used to query information about the current user."));
 		}
 
-		// The request dialog is closed without sending: the result is cancelled.
+		// The request dialog is closed without sending (the result is cancelled), unless a test's own call has the player send it.
 		public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to = null,
 			string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
 		{
-			callback?.Invoke(new FacebookResult(new JObject { ["cancelled"] = true }, true));
+			callback?.Invoke(StandIn.Dialog(to));
 		}
 
 		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
 			IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",
 			FacebookDelegate<IAppRequestResult> callback = null)
 		{
-			callback?.Invoke(new FacebookResult(new JObject { ["cancelled"] = true }, true));
+			callback?.Invoke(StandIn.Dialog(to));
 		}
 
 		// The account a test's own call sets up: its player, token and friends, which login and the Graph API answer with.
@@ -130,9 +131,26 @@ namespace Facebook.Unity
 				AccessToken.CurrentAccessToken = new AccessToken(token, userId, BasePermissions);
 			}
 
+			// The signed-in player sends the next request dialog to the friends it names.
+			public static void SendNextRequest()
+			{
+				sendsNext = true;
+			}
+
+			static bool sendsNext;
+
+			internal static FacebookResult Dialog(IEnumerable<string> to)
+			{
+				bool sends = sendsNext && Player != null;
+				sendsNext = false;
+				return sends ? new FacebookResult(new JObject { ["request"] = Guid.NewGuid().ToString("N"), ["to"] = string.Join(",", to ?? new string[0]) }, false)
+					: new FacebookResult(new JObject { ["cancelled"] = true }, true);
+			}
+
 			// Signs the test's player out again, so that the next run starts with no account.
 			public static void SignOut()
 			{
+				sendsNext = false;
 				Player = null;
 				Friends = null;
 				Token = null;

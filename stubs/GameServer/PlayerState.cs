@@ -333,7 +333,8 @@ namespace GameServer
 					return new { highscores = friendScores, position = place, medals = p["tournament"]["medals"] };
 
 				case "game/friends":
-					return new { friends = (d["players"] ?? new JArray()).Select(id => (string)id).Where(Friends.ContainsKey).Select(id => new { uid = id, badges = (int?)Friends[id]["badges"] ?? 0, last_active = Now }).ToArray() };
+					// Each with the times the player last sent it a request of a kind (energy_sent...), by which the game blocks a repeat.
+					return new { friends = (d["players"] ?? new JArray()).Select(id => (string)id).Where(Friends.ContainsKey).Select(id => new JObject(new JProperty("uid", id), new JProperty("badges", (int?)Friends[id]["badges"] ?? 0), new JProperty("last_active", Now), ((JObject)p["requests_sent"]?[id])?.Properties() ?? new JProperty[0])).ToArray() };
 				case "game/visit_friend":
 					if (!Friends.TryGetValue((string)d["friend_id"] ?? "", out var visited)) throw new Refusal(404, "unknown friend");
 					return new { regions = visited["regions"], iso_items = visited["iso_items"], friend_actions = visited["friend_actions"] ?? new JArray(), object_actions = visited["object_actions"] ?? new JObject() };
@@ -350,6 +351,9 @@ namespace GameServer
 				case "fb_request/prepare":
 					return new { data = new { created_at = Now, expire_at = 7 * 86400, sender = playerId, type = form["type"], spec = form["spec"], sig = Md5(form["type"] + form["spec"] + Now) } };
 				case "fb_request/create":
+					// The time the player sent each receiver a request of its type, under the friend list's name for it.
+					foreach (var receiver in (form["receivers"] ?? "").Split(',', System.StringSplitOptions.RemoveEmptyEntries))
+						((JObject)(((JObject)(p["requests_sent"] ??= new JObject()))[receiver] ??= new JObject()))[form["type"] switch { "send_energy" => "energy_sent", "ask_energy" => "energy_ask", var type => type }] = Now;
 					return new { status = "ok" };
 				case "fb_request/accept_all":
 					return new { changes = new { coins = 0, energy = 0, ticket = 0 } };

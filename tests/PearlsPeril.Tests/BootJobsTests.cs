@@ -476,6 +476,22 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void F11_EnergySentToAFriendFromTheFriendsBarStaysSentAfterARestart()
+		{
+			using (var social = new SocialIslandGame())
+			{
+				// The player sends energy to friend 200 from the friends bar: its button stays checked, also after a restart.
+				var game = social.Game;
+				Facebook.Unity.FB.StandIn.SendNextRequest();
+				game.Press("sendEnergyBtn");
+				Assert.True(game.RunUntil(() => !Context.Get<FriendsService>().NextRequestAvailable("200", FacebookRequestService.RequestType.send_energy)));
+				Restart(game);
+				UnityEngine.UI.Button send = null;
+				Assert.True(game.RunUntil(() => (send = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().LastOrDefault(b => b.name == "sendEnergyBtn")) != null && !send.interactable));
+			}
+		}
+
+		[Fact]
 		public void B17_TheOlderStartSceneSendsALoggedInDevicePlayerToTheIntro()
 		{
 			using (var game = new GameRun())
