@@ -353,7 +353,7 @@ namespace GameServer
 				case "fb_request/create":
 					// The time the player sent each receiver a request of its type, under the friend list's name for it.
 					foreach (var receiver in (form["receivers"] ?? "").Split(',', System.StringSplitOptions.RemoveEmptyEntries))
-						((JObject)(((JObject)(p["requests_sent"] ??= new JObject()))[receiver] ??= new JObject()))[form["type"] switch { "send_energy" => "energy_sent", "ask_energy" => "energy_ask", var type => type }] = Now;
+						((JObject)(((JObject)(p["requests_sent"] ??= new JObject()))[receiver] ??= new JObject()))[form["type"] switch { "send_energy" => "energy_sent", "ask_energy" => "energy_ask", "tournament_unlock" => "tournament_unlocked", var type => type }] = Now;
 					return new { status = "ok" };
 				case "fb_request/accept_all":
 					return new { changes = new { coins = 0, energy = 0, ticket = 0 } };
