@@ -100,7 +100,7 @@ namespace GameServer
 			"fb_object_ids": { "standard": {} },
 			"missions_config": { "standard": [] },
 			"families": { "standard": { "family_creation_cost": 100, "family_creation_allowed_crests": [ "crest_1", "crest_2", "crest_3" ], "min_chapter": 2, "name_max_chars": 20, "description_max_chars": 100, "family_creation_badges_needed": 0, "max_members": 30 } },
-			"android_payment_bundles": { "standard": [ { "id": "com.game.standin.coins_1", "currency_shop": "coins", "visible": true, "size": 1, "bundle": [ { "type": "coins", "amount": 500 } ] }, { "id": "com.game.standin.cash_1", "currency_shop": "cash", "visible": true, "size": 1, "bundle": [ { "type": "cash", "amount": 10 } ] }, { "id": "com.game.standin.bundle1a", "currency_shop": "", "visible": true, "size": 1, "bundle": [ { "type": "cash", "amount": 20 }, { "type": "energy", "amount": 50 }, { "type": "coins", "amount": 1000 } ] } ] },
+			"android_payment_bundles": { "standard": [ { "id": "com.game.standin.coins_1", "currency_shop": "coins", "visible": true, "size": 1, "bundle": [ { "type": "coins", "amount": 500 } ] }, { "id": "com.game.standin.cash_1", "currency_shop": "cash", "visible": true, "size": 1, "bundle": [ { "type": "cash", "amount": 10 } ] }, { "id": "com.game.standin.bundle1a", "currency_shop": "", "visible": true, "size": 1, "time_limit": 48, "bundle": [ { "type": "cash", "amount": 20 }, { "type": "energy", "amount": 50 }, { "type": "coins", "amount": 1000 } ] } ] },
 			"tracking_config": { "standard": [] },
 			"iso_item_inventory": { "standard": { "requirements": [] } },
 			"building_inventory": { "standard": { "requirements": [] } },
