@@ -466,12 +466,12 @@ namespace GameServer
 			else Add("coins", -((int?)itemConfig?["coins"] ?? 0));
 		}
 
-		/// The cash a speed-up takes: the offer's discount on the full cost (33% for a player who spent no money, as this
-		/// player is), else the full cost less a saving by the share of the timer left at the request's time.
-		static int SpeedUpCash(JToken itemConfig, int finishedAt, JObject d)
+		/// The cash a speed-up takes: the offer's discount on the full cost (20% for a player who spent money, else 33%, as
+		/// the game offers it), else the full cost less a saving by the share of the timer left at the request's time.
+		int SpeedUpCash(JToken itemConfig, int finishedAt, JObject d)
 		{
 			int cost = (int?)itemConfig?["complete_cost"] ?? 0;
-			if ((bool?)d["discount"] == true) return (int)System.Math.Floor(cost - cost * 33f / 100);
+			if ((bool?)d["discount"] == true) return (int)System.Math.Floor(cost - cost * (((float?)Player["money_spent_total"] ?? 0) > 0 ? 20f : 33f) / 100);
 			float left = (float)System.Math.Round((finishedAt - (int)d["time"]) * 1000f / ((int?)itemConfig?["complete_timer"] ?? 1), 2);
 			float saved = left <= 0.1f ? 0.75f : left <= 0.25f ? 0.4f : left <= 0.5f ? 0.3f : left <= 0.75f ? 0.1f : 0f;
 			return (int)System.Math.Ceiling(cost - cost * saved);

@@ -821,6 +821,37 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void I8_ABuyersTenMinuteUpgradeInTheThirdChapterOffersItsSpeedUpForTwentyPercentOff()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				// A player who spent money, in chapter 3, whose bakery's next level brings the prestige the next scene asks.
+				Arrive(game, save =>
+				{
+					Add(save, 1, 5, 1, 0);
+					save["inventory"] = JArray.Parse("""[ { "cat": "material", "id": 1, "amount": 3 } ]""");
+					save["money_spent_total"] = 5;
+					save["scenes"] = JArray.FromObject(Enumerable.Range(0, 13).Select(i => new { id = SceneService.GetSceneId(i / 6 + 1, i % 6 + 1), hscore = 100, mastery = 1, clues = 1 }));
+				}, config =>
+				{
+					config["definitions_iso_items"]["standard"][0]["complete_timer"] = 600000;
+					config["definitions_scenes"]["standard"]["scenes"] = JArray.FromObject(Enumerable.Range(0, 24).Select(i => new { id = SceneService.GetSceneId(i / 6 + 1, i % 6 + 1), unlock = i == 18 ? 20 : 0, clues = new[] { 1, 2, 3 }, mastery = new[] { 1, 2, 3 } }));
+				});
+				Tap(game, 5, 1);
+				game.Press("buttonUpgrade");
+				BuildingUpgradeRoot popup = null;
+				Assert.True(game.RunUntil(() => (popup = Object.FindObjectOfType<BuildingUpgradeRoot>()) != null && popup.isActiveAndEnabled));
+				Click(Get<Button>(popup, "buttonUpgrade"));
+				SpeedUpConstructionUIRoot offer = null;
+				Assert.True(game.RunUntil(() => (offer = Object.FindObjectOfType<SpeedUpConstructionUIRoot>())?.isActiveAndEnabled == true && Get<TMPro.TMP_Text>(offer, "labelDiscount").text == "-20%"));
+				Click(Get<Button>(offer, "buttonBuy"));
+				Assert.Equal(1, PPContext.Root.Get<IGridMapService>().GetItemAt(5, 1).Level);
+				AssertBothHave(game, 1000, 4, 15);
+			}
+		}
+
+		[Fact]
 		public void I10_TheSellButtonsPopupSellsTheItemForItsRevenueAndTakesItsPrestige()
 		{
 			using (var game = new GameRun())
