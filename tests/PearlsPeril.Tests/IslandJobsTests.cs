@@ -595,9 +595,13 @@ namespace PearlsPeril.Tests
 					Add(save, 1, 0, 0, 0, finishedAt: Now + 4);
 					Add(save, 1, 5, 1, 0, contractFinishedAt: Now - 5);
 					Add(save, 2, 2, 2, 0);
+					// An unbuilt bakery whose wood is there to build it.
+					Add(save, 1, 8, 1, IsoItem.UNDER_CONSTRUCTION_LEVEL);
+					save["inventory"] = JArray.Parse("""[ { "cat": "material", "id": 1, "amount": 2 } ]""");
 				});
 				var context = PPContext.Root;
 				var grid = context.Get<IGridMapService>();
+				Assert.Same(Get<Sprite>(Bubble(grid.GetItemAt(8, 1)), "upgradeSprite"), Get<Image>(Bubble(grid.GetItemAt(8, 1)), "icon").sprite);
 				var upgrading = grid.GetItemAt(0, 0);
 				var due = grid.GetItemAt(5, 1);
 				var cloud = grid.GetItemAt(5, 0, IsoCategory.CategoryNameToInt("clouds"));

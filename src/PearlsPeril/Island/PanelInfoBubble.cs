@@ -129,6 +129,7 @@ namespace PearlsPeril.Island
                     ShowContractFinished();
                     break;
 
+                case PanelInfoBubbleState.EligibleForConstruction:
                 case PanelInfoBubbleState.EligibleForUpgrade:
                     ShowUpgradeable();
                     break;

@@ -78,7 +78,7 @@ namespace PearlsPeril.Island
                     // upgrade resources available.
                     if (!isoItem.IsMaxLevel && resourceManager.HasAllResourcesToUpgrade(isoItem))
                     {
-                        return isoItem.IsUnderConstruction ? PanelInfoBubbleState.ConstructionInProgress : PanelInfoBubbleState.EligibleForUpgrade;
+                        return isoItem.IsUnderConstruction ? PanelInfoBubbleState.EligibleForConstruction : PanelInfoBubbleState.EligibleForUpgrade;
                     }
                     break;
             }
