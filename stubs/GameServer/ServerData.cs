@@ -59,8 +59,8 @@ namespace GameServer
 		};
 
 		/// Each scene's files that the list above lacks, the plainest of their kind: its chapter's scene browser art, its
-		/// bundle, its items' names, its journal page and jigsaw, and the daily jigsaws (scenes 1 to 5 of the puzzle loop's
-		/// 86 chapters) in each variation.
+		/// bundle, its items' names, its journal page and jigsaw, an adventure scene's cliffhanger movie and captions, and
+		/// the daily jigsaws (scenes 1 to 5 of the puzzle loop's 86 chapters) in each variation.
 		static ServerData()
 		{
 			for (int chapter = 1; chapter <= 86; chapter++)
@@ -71,6 +71,8 @@ namespace GameServer
 						Assets.TryAdd(blank, "");
 					Assets.TryAdd($"chapters/{c}/scenes/{id}.localization", $$"""{ "assets/content/{{id}}/locale/en.json": "{ \"items\": {} }" }""");
 					Assets.TryAdd($"chapters/{c}/journal/{id}_journal.hd", """{ "en.json": "{}" }""");
+					if (scene == 6) Assets.TryAdd($"chapters/{c}/scenes/{id}_cliffhanger.mp4", "");
+					if (scene == 6) Assets.TryAdd($"chapters/{c}/scenes/{id}_cliffhanger_texts.json", "[]");
 					for (int v = 0; v < 10 && scene < 6; v++)
 						Assets.TryAdd($"puzzle_daily/{id}/{id}-puzzle_daily_{12 + v / 5 * 12}_{v % 5 + 1}.hd", "");
 				}
@@ -81,7 +83,7 @@ namespace GameServer
 			"definitions_materials": { "standard": [] },
 			"definitions_regions": { "standard": { "regions": [ { "x": 0, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 0, "y": 1, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 0, "y": 2, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 1, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 1, "y": 1, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 1, "y": 2, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 0, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 1, "unlock": 0, "coins": 100, "materials": 0 }, { "x": 2, "y": 2, "unlock": 0, "coins": 100, "materials": 0 } ] } },
 			"definitions_iso_config": { "standard": { "iso_items": [] } },
-			"definitions_chapters": { "standard": { "chapters": [ { "id": "01-01", "cliffhanger_music": "epic_cinematic_intro.mp3" }, { "id": "01-06", "character": "pearl" } ] } },
+			"definitions_chapters": { "standard": { "chapters": [] } },
 			"definitions_scenes": { "standard": { "default_values": {}, "scenes": [ { "id": "01-01-01", "unlock": 0, "clues": [ 1, 2, 3 ], "mastery": [ 1, 2, 3, 4, 5 ] } ] } },
 			"collections": { "standard": { "rewards": [], "sets": [] } },
 			"monument_reward": { "standard": [ { "type": "coins", "amount": 50, "prob": 100 } ] },
@@ -159,6 +161,9 @@ namespace GameServer
 					}
 					config[$"dailypuzzle_{pieces}_v{v}"] = new JObject { ["standard"] = puzzle };
 				}
+			// Each chapter of the puzzle loop's 86, with its cliffhanger's music and the character of its daily jigsaw's popup.
+			for (int c = 1; c <= 86; c++)
+				((JArray)config["definitions_chapters"]["standard"]["chapters"]).Add(new JObject { ["id"] = $"01-{c:D2}", ["cliffhanger_music"] = "epic_cinematic_intro.mp3", ["character"] = "pearl" });
 			// The journal's jigsaw, laid out as the daily one of 24 pieces.
 			config["journal_puzzle"]["standard"] = config["dailypuzzle_24_v1"]["standard"].DeepClone();
 			return config;
