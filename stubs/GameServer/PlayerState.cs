@@ -301,6 +301,12 @@ namespace GameServer
 					foreach (var change in gift) Add(change.Key, change.Value);
 					return new { changes = gift };
 				case "tournament/start_scene":
+					// The first round is the tournament tutorial's: the tutorial is done and its five tickets are the player's, as the game grants them.
+					if (((int)p["flags"] & 1) == 0)
+					{
+						SetFlag(1);
+						AddMaterial(25, 5);
+					}
 					var medals = ((JArray)p["inventory"]).FirstOrDefault(e => (int)e["id"] == 25);
 					if (!((bool?)d["skip_ticket"] ?? false) && (int?)medals?["amount"] > 0) AddMaterial(25, -1);
 					return Ok;

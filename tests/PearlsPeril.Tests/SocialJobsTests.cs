@@ -1262,6 +1262,8 @@ namespace PearlsPeril.Tests
 			Click(sceneManager.Get<PearlsPeril.Tournament.Game.TournamentHOSceneUIRoot>().pauseButton);
 			Click((Component)Field(Shown<PearlsPeril.HOScene.HOScenePauseUIRoot>(), "quitButton"));
 			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentHOSceneGame")));
+			// The server keeps the tutorial done and its tickets, which a restart reads back.
+			Assert.Equal((1, tickets + 4), ((int)game.Server.Player["flags"] & 1, (int)game.Server.Player["inventory"].First(e => (int)e["id"] == 25)["amount"]));
 			BackToIsland(Shown<PearlsPeril.Tournament.TournamentUIRoot>());
 			HudTakesInput();
 		}
