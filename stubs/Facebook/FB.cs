@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): no account. Init succeeds; login answers cancelled and the
-// Graph API answers an error, unless a test's own call set a signed-in player with FB.StandIn.SignIn.
+// Graph API answers an error, unless a test's own call set a signed-in player with FB.StandIn.SignIn; a request dialog is
+// closed unsent unless a test's own call has the player send it (FB.StandIn.SendsRequests).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -98,18 +99,18 @@ namespace Facebook.Unity
 				: FacebookResult.Failure("An active access token must be used to query information about the current user."));
 		}
 
-		// The request dialog is closed without sending: the result is cancelled.
+		// The request dialog is closed without sending: the result is cancelled, unless a test's own call has the player send it.
 		public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to = null,
 			string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
 		{
-			callback?.Invoke(new FacebookResult(new JObject { ["cancelled"] = true }, true));
+			callback?.Invoke(StandIn.Requested(to));
 		}
 
 		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
 			IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",
 			FacebookDelegate<IAppRequestResult> callback = null)
 		{
-			callback?.Invoke(new FacebookResult(new JObject { ["cancelled"] = true }, true));
+			callback?.Invoke(StandIn.Requested(to));
 		}
 
 		// The account a test's own call sets up: its player, token and friends, which login and the Graph API answer with.
@@ -130,9 +131,18 @@ namespace Facebook.Unity
 				AccessToken.CurrentAccessToken = new AccessToken(token, userId, BasePermissions);
 			}
 
+			/// Whether the player sends a request dialog (to the friends it names) rather than closing it.
+			public static bool SendsRequests;
+
+			internal static FacebookResult Requested(IEnumerable<string> to)
+			{
+				return SendsRequests ? new FacebookResult(new JObject { ["request"] = "1", ["to"] = string.Join(",", to ?? new string[0]) }, false) : new FacebookResult(new JObject { ["cancelled"] = true }, true);
+			}
+
 			// Signs the test's player out again, so that the next run starts with no account.
 			public static void SignOut()
 			{
+				SendsRequests = false;
 				Player = null;
 				Friends = null;
 				Token = null;

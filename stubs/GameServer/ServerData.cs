@@ -97,7 +97,7 @@ namespace GameServer
 			"journal_puzzle": { "standard": {} },
 			"energy_config": { "standard": { "default_energy_refill": 180, "max_energy": 100, "viral_cap": 150 } },
 			"packs": { "standard": { "packs": { "ticket": [ { "id": "6", "amount": 5, "costs": 3 }, { "id": "7", "amount": 12, "costs": 6 } ], "unlimited_energy": [ { "id": "unlimited_energy_60", "duration": 3600, "costs": 10, "wday": 0 } ] }, "packs_frequency": {}, "building_timer_packs_frequency": {} } },
-			"fb_object_ids": { "standard": {} },
+			"fb_object_ids": { "standard": { "ci": { "energy": 101, "ticket": 102, "gift": 103, "collection_item": 104 }, "staging": { "energy": 101, "ticket": 102, "gift": 103, "collection_item": 104 }, "production": { "energy": 101, "ticket": 102, "gift": 103, "collection_item": 104 } } },
 			"missions_config": { "standard": [] },
 			"families": { "standard": { "family_creation_cost": 100, "family_creation_allowed_crests": [ "crest_1", "crest_2", "crest_3" ], "min_chapter": 2, "name_max_chars": 20, "description_max_chars": 100, "family_creation_badges_needed": 0, "max_members": 30 } },
 			"android_payment_bundles": { "standard": [ { "id": "com.game.standin.coins_1", "currency_shop": "coins", "visible": true, "size": 1, "bundle": [ { "type": "coins", "amount": 500 } ] }, { "id": "com.game.standin.cash_1", "currency_shop": "cash", "visible": true, "size": 1, "bundle": [ { "type": "cash", "amount": 10 } ] }, { "id": "com.game.standin.bundle1a", "currency_shop": "", "visible": true, "size": 1, "bundle": [ { "type": "cash", "amount": 20 }, { "type": "energy", "amount": 50 }, { "type": "coins", "amount": 1000 } ] } ] },

@@ -252,7 +252,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C17_TheHudsInboxOpensTheFriendPickerWhoseSendTabListsTheFriendWhoPlays()
+		public void C17_TheHudsInboxOpensTheFriendPickerWhoseSendTabListsTheFriendWhoPlaysUntilHeIsSentItsRequest()
 		{
 			Screen("NotificationsInboxPopup", 0, fill: Fill, after: root =>
 			{
@@ -280,6 +280,19 @@ namespace PearlsPeril.Tests
 			PearlsPeril.MultiFriendSelector.MFSSendGridCell[] rows = null;
 			Assert.True(game.RunUntil(() => (rows = grid.GetComponentsInChildren<PearlsPeril.MultiFriendSelector.MFSSendGridCell>()).Length == 1));
 			Assert.Equal("Bo", ((UnityEngine.UI.Text)Field(rows[0], "nameLabel")).text);
+			// The player sends him the request, whose Facebook object the served config names; the picker then offers him no more.
+			Facebook.Unity.FB.StandIn.SendsRequests = true;
+			((PearlsPeril.MultiFriendSelector.MFSSendGrid)grid).selectAllToggle.isOn = true;
+			Click(picker.SendButton);
+			Assert.True(game.RunUntil(() => !Get<FriendsService>().NextRequestAvailable("200", ((PearlsPeril.MultiFriendSelector.MFSFacebookSendGrid)grid).RequestType)));
+			Facebook.Unity.FB.StandIn.SendsRequests = false;
+			picker.CloseView();
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("NotificationsInboxPopup")));
+			Click(hud.islandUIView.notificationInboxBtn);
+			picker = Shown<PearlsPeril.MultiFriendSelector.NotificationsInboxPopupRoot>();
+			Click((Component)Field(picker, "sendTab"));
+			game.RunUntil(() => false, 1f);
+			Assert.Empty(((Component)Field(picker, "sendGrid")).GetComponentsInChildren<PearlsPeril.MultiFriendSelector.MFSSendGridCell>());
 			picker.CloseView();
 			Assert.True(game.RunUntil(() => !game.SceneLoaded("NotificationsInboxPopup")));
 		}
