@@ -11,6 +11,7 @@ namespace Alsanor.Coroutines {
         private IEnumerator _enumerator;
         protected object _current;
         protected bool _probed;
+        private bool _lookahead;
 
         public CastEnumerator(IEnumerator head) {
             _enumerator = head ?? Coroutines.Empty();
@@ -36,7 +37,8 @@ namespace Alsanor.Coroutines {
                 _probed = false;
                 return true;
             }
-            if (Coroutines.FlattenMoveNext(ref _stack, ref _enumerator)) {
+            if (_lookahead || Coroutines.FlattenMoveNext(ref _stack, ref _enumerator)) {
+                _lookahead = false;
                 _current = _enumerator.Current;
                 return true;
             }
@@ -53,7 +55,7 @@ namespace Alsanor.Coroutines {
         public override bool Probe() {
             _probed = true;
 
-            var probe = _enumerator as YieldSyncSupport;
+            var probe = _lookahead ? null : _enumerator as YieldSyncSupport;
             if (probe != null) {
                 if (probe.Probe()) {
                     _current = _enumerator.Current;
@@ -70,7 +72,8 @@ namespace Alsanor.Coroutines {
                 }
             }
 
-            var moveNext = Coroutines.FlattenMoveNext(ref _stack, ref _enumerator);
+            var moveNext = _lookahead || Coroutines.FlattenMoveNext(ref _stack, ref _enumerator);
+            _lookahead = false;
 
             if (moveNext) {
                 _current = _enumerator.Current;
@@ -81,9 +84,9 @@ namespace Alsanor.Coroutines {
                 }
 
                 // A second step checks whether the value just read was the last one; if more
-                // remain, Current holds the newest value.
+                // remain, the next value is held for the following step.
                 if (Coroutines.FlattenMoveNext(ref _stack, ref _enumerator)) {
-                    _current = _enumerator.Current;
+                    _lookahead = true;
                     return false;
                 }
                 _enumerator = null;

@@ -13,6 +13,7 @@ namespace Alsanor.Coroutines {
     public abstract class ATryCatchOperation<TOut> : AYieldOperation, IEnumerator<TOut> {
         private IEnumerator _enumerator;
         private bool _probed;
+        private bool _lookahead;
         private bool _exceptionHandled;
         protected object _current;
 
@@ -81,7 +82,7 @@ namespace Alsanor.Coroutines {
             _probed = true;
 
             try {
-                var probe = _enumerator as YieldSyncSupport;
+                var probe = _lookahead ? null : _enumerator as YieldSyncSupport;
                 if (probe != null) {
                     if (probe.Probe()) {
                         _current = _enumerator.Current;
@@ -98,7 +99,8 @@ namespace Alsanor.Coroutines {
 
                 // If a nested probe finished and an outer enumerator was popped, stepping
                 // continues on that outer one.
-                var moveNext = Coroutines.FlattenMoveNext(ref _stack, ref _enumerator);
+                var moveNext = _lookahead || Coroutines.FlattenMoveNext(ref _stack, ref _enumerator);
+                _lookahead = false;
 
                 if (moveNext) {
                     _current = _enumerator.Current;
@@ -107,7 +109,7 @@ namespace Alsanor.Coroutines {
                     }
 
                     if (Coroutines.FlattenMoveNext(ref _stack, ref _enumerator)) {
-                        _current = _enumerator.Current;
+                        _lookahead = true;
                         return false;
                     }
                     _enumerator = null;
@@ -216,6 +218,7 @@ namespace Alsanor.Coroutines {
         private IEnumerator _enumerator;
         protected object _current;
 		protected bool _probed;
+        private bool _lookahead;
 
         protected AYieldWithPostActionOperation(IEnumerator head) {
             _enumerator = head ?? Coroutines.Empty();
@@ -256,7 +259,7 @@ namespace Alsanor.Coroutines {
             }
 			_probed = true;
 
-            var probe = _enumerator as YieldSyncSupport;
+            var probe = _lookahead ? null : _enumerator as YieldSyncSupport;
             if (probe != null) {
                 if (probe.Probe()) {
                     _current = _enumerator.Current;
@@ -273,8 +276,9 @@ namespace Alsanor.Coroutines {
                 }
             }
 
-            var moveNext = Coroutines.FlattenMoveNext(ref _stack,
+            var moveNext = _lookahead || Coroutines.FlattenMoveNext(ref _stack,
                                                       ref _enumerator);
+            _lookahead = false;
             if (moveNext) {
                 _current = _enumerator.Current;
                 if (_current is YieldInstruction) {
@@ -283,7 +287,7 @@ namespace Alsanor.Coroutines {
 
                 if (Coroutines.FlattenMoveNext(ref _stack,
                                                ref _enumerator)) {
-                    _current = _enumerator.Current;
+                    _lookahead = true;
                     return false;
                 }
                 else {
@@ -319,6 +323,7 @@ namespace Alsanor.Coroutines {
         private IEnumerator _enumerator;
         protected object _current;
         protected bool _probed;
+        private bool _lookahead;
 
         protected AYieldWithTailOperation(IEnumerator head) {
             _enumerator = head ?? Coroutines.Empty();
@@ -364,7 +369,7 @@ namespace Alsanor.Coroutines {
             _probed = true;
 
             while (_enumerator != null) {
-                var probe = _enumerator as YieldSyncSupport;
+                var probe = _lookahead ? null : _enumerator as YieldSyncSupport;
                 if (probe != null) {
                     if (probe.Probe()) {
                         _current = _enumerator.Current;
@@ -378,7 +383,8 @@ namespace Alsanor.Coroutines {
                     }
                 }
                 else {
-                    var moveNext = Coroutines.FlattenMoveNext(ref _stack, ref _enumerator);
+                    var moveNext = _lookahead || Coroutines.FlattenMoveNext(ref _stack, ref _enumerator);
+                    _lookahead = false;
                     if (moveNext) {
                         _current = _enumerator.Current;
                         if (_current is YieldInstruction) {
@@ -386,7 +392,7 @@ namespace Alsanor.Coroutines {
                         }
 
                         if (Coroutines.FlattenMoveNext(ref _stack, ref _enumerator)) {
-                            _current = _enumerator.Current;
+                            _lookahead = true;
                             return false;
                         }
                         _enumerator = GetContinuation();
@@ -426,6 +432,7 @@ namespace Alsanor.Coroutines {
         private IEnumerator _enumerator;
         protected object _current;
         protected bool _probed;
+        private bool _lookahead;
 
         protected AYieldWithToeOperation(IEnumerator head) {
             _enumerator = head ?? Coroutines.Empty();
@@ -465,7 +472,7 @@ namespace Alsanor.Coroutines {
             }
             _probed = true;
 
-            var probe = _enumerator as YieldSyncSupport;
+            var probe = _lookahead ? null : _enumerator as YieldSyncSupport;
             if (probe != null) {
                 if (probe.Probe()) {
                     _current = _enumerator.Current;
@@ -481,7 +488,8 @@ namespace Alsanor.Coroutines {
                 }
             }
 
-            var moveNext = Coroutines.FlattenMoveNext(ref _stack, ref _enumerator);
+            var moveNext = _lookahead || Coroutines.FlattenMoveNext(ref _stack, ref _enumerator);
+            _lookahead = false;
             if (moveNext) {
                 _current = _enumerator.Current;
                 if (_current is YieldInstruction) {
@@ -489,7 +497,7 @@ namespace Alsanor.Coroutines {
                 }
 
                 if (Coroutines.FlattenMoveNext(ref _stack, ref _enumerator)) {
-                    _current = _enumerator.Current;
+                    _lookahead = true;
                     return false;
                 }
                 else {
@@ -534,6 +542,7 @@ namespace Alsanor.Coroutines {
         private IEnumerator _enumerator;
         private Action _finallyBlock;
         private bool _probed;
+        private bool _lookahead;
         protected object _current;
 
         public FinallyOperation(IEnumerator head, Action finallyBlock) {
@@ -586,7 +595,7 @@ namespace Alsanor.Coroutines {
             
             try {
                 _probed = true;
-                var probe = _enumerator as YieldSyncSupport;
+                var probe = _lookahead ? null : _enumerator as YieldSyncSupport;
                 if (probe != null) {
                     if (probe.Probe()) {
                         _current = _enumerator.Current;
@@ -603,7 +612,8 @@ namespace Alsanor.Coroutines {
                     }
                 }
 
-                var moveNext = Coroutines.FlattenMoveNext(ref _stack, ref _enumerator);
+                var moveNext = _lookahead || Coroutines.FlattenMoveNext(ref _stack, ref _enumerator);
+                _lookahead = false;
 
                 if (moveNext) {
                     _current = _enumerator.Current;
@@ -612,7 +622,7 @@ namespace Alsanor.Coroutines {
                     }
 
                     if (Coroutines.FlattenMoveNext(ref _stack, ref _enumerator)) {
-                        _current = _enumerator.Current;
+                        _lookahead = true;
                         return false;
                     }
                     _finallyBlock();
