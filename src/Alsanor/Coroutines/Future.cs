@@ -20,11 +20,14 @@ namespace Alsanor.Coroutines {
     /// </summary>
     public class ThreadedFuture<T> : Future<T> {
         private int _frame;
+        private readonly Action<Exception> _threadErrorHandler;
 
         public ThreadedFuture(IEnumerator<T> enumerator,
                               Action<Exception> errorHandler = null,
                               ICancellationToken cancellationToken = null) :
-                              base(enumerator, errorHandler, cancellationToken) { }
+                              base(enumerator, errorHandler, cancellationToken) {
+            _threadErrorHandler = errorHandler;
+        }
 
         /// <summary>
         /// The runner is stored but not used to schedule; the thread starts immediately.
@@ -61,9 +64,12 @@ namespace Alsanor.Coroutines {
                 Thread.Sleep(10);
             }
 
-            // This throws on the worker thread, not to the caller of Start.
+            // This ends the future and reports the timeout to the error handler on the worker thread.
             if (that.MoveNext()) {
-                throw new TimeoutException("Enumerator did not end in time");
+                Cancel();
+                if (_threadErrorHandler != null) {
+                    _threadErrorHandler(new TimeoutException("Enumerator did not end in time"));
+                }
             }
         }
     }
