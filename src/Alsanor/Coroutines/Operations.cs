@@ -116,8 +116,9 @@ namespace Alsanor.Coroutines {
                     return true;
                 }
                 else {
-                    // Unlike the flag-based success path, this leaves _enumerator set, so a later
-                    // probe steps it again.
+                    // As on the success path, _enumerator is cleared so a later MoveNext reports
+                    // completion.
+                    _enumerator = null;
                     return true;
                 }
             }
@@ -298,8 +299,8 @@ namespace Alsanor.Coroutines {
                 }
             }
             else {
-                // The head produced nothing before finishing here, so OnComplete receives null.
-                OnComplete(null);
+                // OnComplete receives the last value the head produced, or null if it produced none.
+                OnComplete(_current);
                 _enumerator = null;
                 _current = null;
                 return true;
@@ -631,6 +632,7 @@ namespace Alsanor.Coroutines {
                 }
                 else {
                     _finallyBlock();
+                    _enumerator = null;
                     return true;
                 }
             }
