@@ -112,8 +112,6 @@ namespace Alsanor.Downloads {
 			// failures just retry.
 			while (result == null && NoneOrConnectionError(error) && HasAttemptToGive(attempts))
 			{
-				lastProgressTime = Time.time;
-
 				// Only retries wait: with a connection check the loop stops at once when it fails,
 				// without one the wait grows by 5 seconds per attempt (5s, then 10s).
 				if (attempts > 0)
@@ -139,6 +137,9 @@ namespace Alsanor.Downloads {
 					}
 				}
 				
+				lastProgressTime = Time.time;
+				progress = 0f;
+
 				// On a retry the old WWW for the same url may be reused from the handler's dispose
 				// queue instead of starting a new download.
 				var www = GetWWWInternal(url);
