@@ -50,7 +50,7 @@ namespace Alsanor.Signals
 
 		public void AddListener(Action callback)
 		{
-			if (this.fastInvocationListener == null)
+			if (this.fastInvocationListener == null && (listeners == null || !listeners.Contains(callback)))
 			{
 				this.fastInvocationListener = callback;
 				return;
@@ -150,7 +150,7 @@ namespace Alsanor.Signals
 
 		public void AddListener(Action<T0> callback)
 		{
-			if (this.fastInvocationListener == null)
+			if (this.fastInvocationListener == null && (listeners == null || !listeners.Contains(callback)))
 			{
 				this.fastInvocationListener = callback;
 				return;

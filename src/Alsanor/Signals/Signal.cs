@@ -87,7 +87,7 @@ namespace Alsanor.Signals
 		/// </summary>
 		public void AddListener(Action<T0, T1> callback)
 		{
-			if (this.fastInvocationListener == null)
+			if (this.fastInvocationListener == null && (listeners == null || !listeners.Contains(callback)))
 			{
 				this.fastInvocationListener = callback;
 				return;
@@ -218,7 +218,7 @@ namespace Alsanor.Signals
 		
 		public void AddListener(Action<T0, T1, T2> callback)
 		{
-			if (this.fastInvocationListener == null)
+			if (this.fastInvocationListener == null && (listeners == null || !listeners.Contains(callback)))
 			{
 				this.fastInvocationListener = callback;
 				return;
