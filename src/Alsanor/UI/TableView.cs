@@ -148,7 +148,10 @@ namespace Alsanor.UI
 
 				if (cell.gameObject && cell.transform.childCount > 0)
 				{
-					Destroy (cell.transform.GetChild(0).gameObject); //destroy child cell
+					for (int i = cell.transform.childCount - 1; i >= 0; i--)
+					{
+						Destroy (cell.transform.GetChild(i).gameObject); //destroy child cell
+					}
 				}								
 
 				cell.DataCell = null;				
