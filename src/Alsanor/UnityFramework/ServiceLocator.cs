@@ -118,9 +118,10 @@ namespace Alsanor.UnityFramework {
         }
 
         public void UnregisterInternal(IService service) {
-            // Removal uses the runtime type, so a service registered under a base or interface
-            // type is not removed by this call.
-            services.Remove(service.GetType());
+            // Removes every entry that holds this instance, whatever type it was registered under.
+            foreach (Type key in services.Where(kvp => kvp.Value == service).Select(kvp => kvp.Key).ToList()) {
+                services.Remove(key);
+            }
         }
 
         public void UnregisterAllInternal() {
