@@ -105,7 +105,10 @@ namespace Alsanor.UnityFramework
 		
 		public void UnregisterInternal(IService service)
 		{
-			services.Remove(service.GetType());
+			foreach (var key in services.Where(kvp => ReferenceEquals(kvp.Value, service)).Select(kvp => kvp.Key).ToList())
+			{
+				services.Remove(key);
+			}
 		}
 		
 		public void UnregisterAllInternal()
