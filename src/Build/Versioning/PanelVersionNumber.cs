@@ -15,9 +15,9 @@ namespace Build.Versioning {
         {
             sbsEnvironment = Context.Get<PearlsPeril.Environment.IEnvironment>().Config.sbsEnvironment;
 
-            // The label shows outside production and on iPhone builds even in production.
+            // The label shows outside production and on tvOS builds even in production.
             bool isProduction = sbsEnvironment == "production";
-            bool isTv = Application.platform == RuntimePlatform.IPhonePlayer;
+            bool isTv = Application.platform == RuntimePlatform.tvOS;
 
             if ( !isProduction || isTv ) {
                 UpdateVersionNumber( Application.targetFrameRate );

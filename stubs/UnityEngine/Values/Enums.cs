@@ -14,6 +14,7 @@ namespace UnityEngine
         LinuxPlayer = 13,
         LinuxEditor = 16,
         WebGLPlayer = 17,
+        tvOS = 31,
     }
 
     public enum NetworkReachability
