@@ -57,9 +57,9 @@ public class CurrencyTextController : MonoBehaviour
         // Fading starts at lifeTime - fadeOutTime, 1.5s with the defaults.
         if (elapsedLifeTime >= lifeTime - fadeOutTime)
         {
-            // Alpha drops by fadeOutTime per second, only 0.25 over the last 0.5s with the
-            // defaults, so the label is still visible when it is destroyed.
-            TMPRenderer.alpha -= Time.deltaTime * fadeOutTime;
+            // Alpha drops by 1/fadeOutTime per second, so it reaches zero over the last
+            // fadeOutTime seconds, just as the label is destroyed.
+            TMPRenderer.alpha -= Time.deltaTime / fadeOutTime;
         }
 
         if (elapsedLifeTime >= lifeTime)
