@@ -71,6 +71,7 @@ public class EventNextRewardPanel : ContextBehaviour
                 StartCoroutine(LoadSpriteRoutine(res.Name, images));
             } else {
                 var iconName = string.Format("icon_{0}", res.Name);
+                images[0].gameObject.SetActive(true);
                 images[0].SetSprite(spriteLibrary[iconName]);
             }
 
