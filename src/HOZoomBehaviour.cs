@@ -149,9 +149,9 @@ public class HOZoomBehaviour : MonoBehaviour, IScrollHandler, IPinchHandler, IDr
     {
         Framerate.DeactivateModifier(this.GetInstanceID());
 
-        // This uses the upper limit, not the size captured by Setup; the two only match when they
-        // are equal.
-        targetCamera.orthographicSize = orthographicSizeLimit.y;
+        // This restores the size captured by Setup, which is also the zoom-out cap and the basis
+        // of the pan bounds.
+        targetCamera.orthographicSize = maxOrthographicSize;
         targetCamera.transform.position = cameraStartPosition;
 
         OnZoomChanged();
