@@ -103,10 +103,21 @@ public class LerpToSolidColor : MonoBehaviour
         }
     }
 
+    private Material materialInstance;
+
     public void Refresh()
     {
         if (Material != null)
         {
+            if (Material != materialInstance)
+            {
+                if (materialInstance != null)
+                {
+                    Destroy(materialInstance);
+                }
+                materialInstance = new Material(Material);
+                GraphicComponent.material = materialInstance;
+            }
             Material.SetColor(ShaderTintPropertyId, GraphicComponent.color);
             Material.SetColor(ShaderLerpPropertyId, lerpColor);
         }
@@ -118,5 +129,9 @@ public class LerpToSolidColor : MonoBehaviour
         // values.
         lerpColor = startLerpColor;
         GraphicComponent.color = startTintColor;
+        if (materialInstance != null)
+        {
+            Destroy(materialInstance);
+        }
     }
 }
