@@ -120,7 +120,9 @@ namespace PearlsPeril.AdvScene
 				SpriteRenderer[] renderers = mini.gameObject.GetComponentsInChildren<SpriteRenderer> ();
 				foreach (var renderer in renderers) {
 					// Bounds start at the origin with zero size, so the origin is always included.
-					bounds.Encapsulate (renderer.sprite.bounds);
+					Bounds spriteBounds = renderer.sprite.bounds;
+					spriteBounds.center += mini.transform.InverseTransformPoint (renderer.transform.position);
+					bounds.Encapsulate (spriteBounds);
 				}
 				miniSceneBounds [mini] = bounds;
 				// Layer 8 must match the culling layer given to the mini scene camera below.
