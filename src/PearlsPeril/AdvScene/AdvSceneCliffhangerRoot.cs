@@ -59,6 +59,7 @@ namespace PearlsPeril.AdvScene
 
 		private string musicFileName;
 		private int uid;
+		private bool mediaEnded;
 
 		protected override void Awake()
 		{
@@ -202,6 +203,10 @@ namespace PearlsPeril.AdvScene
 
 		void OnMediaEnd(VideoPlayer player)
 		{
+			if (mediaEnded) {
+				return;
+			}
+			mediaEnded = true;
 			// Unsubscribed so a skip followed by the real end does not signal completion twice.
 			player.loopPointReached -= OnMediaEnd;
 			audioController.StopMusic ();
