@@ -51,7 +51,7 @@ namespace PearlsPeril.AdvScene
             // The video is fitted to screen width at 16:9, so the blockers cover the letterbox
             // bars above and below it; e.g. a 1920x1200 screen gives a 1080 video and 60-pixel
             // bars.
-            var offset = GetVideoOffset();
+            var offset = GetVideoOffset() * (rectTransform.rect.height / Screen.height);
             topBlocker.GetComponent<RectTransform>().sizeDelta = new Vector2(rectTransform.rect.width, offset);
             bottomBlocker.GetComponent<RectTransform>().sizeDelta = new Vector2(rectTransform.rect.width, offset);
         }
