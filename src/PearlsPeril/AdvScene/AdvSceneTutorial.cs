@@ -24,10 +24,10 @@ namespace PearlsPeril.AdvScene
 		private AdvSceneController controller;
 		private readonly Vector2 dragHandPivot = new Vector2(.2f, .65f);
 		/// <summary>
-		/// Read when the component is created, so later screen size changes do not move the hand
+		/// Read in Awake, so later screen size changes do not move the hand
 		/// start point.
 		/// </summary>
-		private readonly Vector3 dragHandStartposition = new Vector3(Screen.width * .75f, Screen.height * .25f, 0);
+		private Vector3 dragHandStartposition;
 
 		private AdvSceneHintDialogueController hintController;
 		private GameSceneLocalization localization;
@@ -45,6 +45,7 @@ namespace PearlsPeril.AdvScene
 
 		private void Awake()
 		{
+			dragHandStartposition = new Vector3(Screen.width * .75f, Screen.height * .25f, 0);
 			Context.Inject(this);
 		}
 

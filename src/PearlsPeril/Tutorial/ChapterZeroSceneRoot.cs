@@ -48,11 +48,11 @@ public class ChapterZeroSceneRoot : ABaseSceneRoot, IPointerClickHandler
     private GameObject draggedItem;
     private readonly List<AssetBundleAdvObject> found = new List<AssetBundleAdvObject>();
     /// <summary>
-    /// Screen size is read once, when the scene root is constructed, so the spawn point is three
+    /// Screen size is read once, in Awake, so the spawn point is three
     /// quarters across and one quarter up the screen at that moment. For example, on a 1920x1080
     /// screen it is (1440, 270). A later resolution change does not move it.
     /// </summary>
-    private readonly Vector3 dragHandSpawnPosition = new Vector3(Screen.width * 0.75f, Screen.height * 0.25f, 0);
+    private Vector3 dragHandSpawnPosition;
 
     private AdvSceneUIRoot uiRoot;
     private AdvSceneHelper model;
@@ -64,6 +64,7 @@ public class ChapterZeroSceneRoot : ABaseSceneRoot, IPointerClickHandler
     /// </summary>
     protected override void Awake()
     {
+        dragHandSpawnPosition = new Vector3(Screen.width * 0.75f, Screen.height * 0.25f, 0);
         arrowManager.ShowArrow(false, null);
         dragHand.gameObject.SetActive(false);
         telegramm.gameObject.SetActive(false);
