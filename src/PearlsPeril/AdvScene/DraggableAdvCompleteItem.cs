@@ -57,6 +57,7 @@ namespace PearlsPeril.AdvScene
 
 		Vector2 accumulator;
 		float verticalOffsetWhenDragged;
+		bool dragStarted;
 
 		void Start()
 		{
@@ -73,6 +74,7 @@ namespace PearlsPeril.AdvScene
 				return;
 			}
 
+			dragStarted = true;
 			accumulator = Vector2.zero;
 			rectTransform.anchoredPosition = accumulator;
 			// Moves the parent last among its siblings so the item draws on top of other slots.
@@ -119,12 +121,17 @@ namespace PearlsPeril.AdvScene
 		}
 		
 		/// <summary>
-		/// Unlike the other handlers this has no draggable check, so it always releases the touch
-		/// and hides the item.
+		/// Always releases the touch; it hides the item only when OnBeginDrag started a drag, even
+		/// if draggability changed meanwhile.
 		/// </summary>
 		public void OnEndDrag(PointerEventData eventData)
 		{
 			multiTouchSystem.ToggleFirstTouch(false, null);
+
+			if (!dragStarted) {
+				return;
+			}
+			dragStarted = false;
 
 			Vector2 endPosition = eventData.position;
 
