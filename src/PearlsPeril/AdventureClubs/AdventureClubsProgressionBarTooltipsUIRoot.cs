@@ -100,17 +100,27 @@ namespace PearlsPeril.AdventureClubs
 		
 		private void DisableAll()
 		{
-			// If any one of the four references is null, nothing is hidden and objects from a
-			// previous tooltip stay active.
-			if (isoRewardTooltip == null || progressionRewardMissed == null || progressionRewardClaimed == null || progressionRewardLocked == null)
+			// Each of the four references is checked on its own, so a missing one does not keep
+			// the others from being hidden.
+			if (isoRewardTooltip != null)
 			{
-				return;
+				isoRewardTooltip.gameObject.SetActive(false);
 			}
 			
-			isoRewardTooltip.gameObject.SetActive(false);
-			progressionRewardMissed.SetActive(false);
-			progressionRewardClaimed.SetActive(false);
-			progressionRewardLocked.gameObject.SetActive(false);
+			if (progressionRewardMissed != null)
+			{
+				progressionRewardMissed.SetActive(false);
+			}
+			
+			if (progressionRewardClaimed != null)
+			{
+				progressionRewardClaimed.SetActive(false);
+			}
+			
+			if (progressionRewardLocked != null)
+			{
+				progressionRewardLocked.gameObject.SetActive(false);
+			}
 		}
 	}
 }
