@@ -95,7 +95,7 @@ namespace PearlsPeril.AdventureClubs
         {
             log.Info("Websocket connection established.");
 
-            StartHeartbeat();
+            Scheduler.ExecuteOnMainThread(() => StartHeartbeat());
 
             while (webSocketSendQueue.Count > 0)
             {
