@@ -425,7 +425,8 @@ namespace PearlsPeril.Backend
 
 		public bool WasSuccessful()
 		{
-			return SuccessResponseData != null;
+			// An error reply ({ status, error }) also parses as show data, but without a club.
+			return SuccessResponseData != null && SuccessResponseData.club != null;
 		}
 	}
 

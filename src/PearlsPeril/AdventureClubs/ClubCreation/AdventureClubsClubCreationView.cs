@@ -267,6 +267,11 @@ namespace PearlsPeril.AdventureClubs.ClubCreation
                     });
                 });
             }
+            else
+            {
+                createClubButton.gameObject.SetActive(true);
+                createClubPreloader.SetActive(false);
+            }
 
             createClubWooroutine = null;
         }
