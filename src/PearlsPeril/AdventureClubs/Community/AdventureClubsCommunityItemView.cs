@@ -82,6 +82,8 @@ namespace PearlsPeril.AdventureClubs.Community
 
 		private int numInstancesCreated;
 
+		private GameObject crestInstance;
+
 		#endregion
 
 		#region Monobehaviour Methods
@@ -147,11 +149,13 @@ namespace PearlsPeril.AdventureClubs.Community
 
 		private void SetCrest()
 		{
-			// Each call adds another crest instance under crestContainer; nothing here removes the
-			// previous one.
-			GameObject crest = Instantiate(crestPrefab);
-			crest.GetComponent<AdventureClubsCrestView>().SetCrest(club.CrestId);
-			crest.transform.SetParent(crestContainer, false);
+			// The crest instance under crestContainer is created once and reused on later calls.
+			if (crestInstance == null)
+			{
+				crestInstance = Instantiate(crestPrefab);
+				crestInstance.transform.SetParent(crestContainer, false);
+			}
+			crestInstance.GetComponent<AdventureClubsCrestView>().SetCrest(club.CrestId);
 		}
 
 		private void SetMyClubState()
