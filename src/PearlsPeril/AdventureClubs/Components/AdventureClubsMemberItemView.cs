@@ -75,6 +75,11 @@ namespace PearlsPeril.AdventureClubs.Components
 			// Before Start only the member is stored; drawing is deferred to Start.
 			if (!isStarted) return;
 
+			memberPanel.gameObject.SetActive(false);
+			memberHeadPanel.gameObject.SetActive(false);
+			memberMePanel.gameObject.SetActive(false);
+			memberMeHeadPanel.gameObject.SetActive(false);
+
 			// A null member shows the empty slot.
 			if (Member == null)
 			{
@@ -99,8 +104,7 @@ namespace PearlsPeril.AdventureClubs.Components
 					: memberPanel;
 			}
 
-			// Earlier panels are not hidden here, so reusing a slot for a different role can leave
-			// two panels active.
+			// Earlier panels are hidden above, so only the chosen panel is active.
 			panel.gameObject.SetActive(true);
 			panel.Setup(Member);
 		}
