@@ -157,8 +157,7 @@ namespace PearlsPeril.AdventureClubs
 
         /// <summary>
         /// Coroutine that yields the backend call, then yields its response so a caller can read
-        /// the per-request results. The results lookup assumes the response contains this request's
-        /// id.
+        /// the per-request results. A missing response or a missing id counts as not accepted.
         /// </summary>
         public IEnumerator AcceptAdventureClubRequest(AdventureClubRequest request)
         {
@@ -166,7 +165,8 @@ namespace PearlsPeril.AdventureClubs
                 backendService.AcceptAdventureClubRequests(new List<AdventureClubRequest> { request });
             yield return wooRoutine;
 
-            if (wooRoutine.ReturnValue.results[request.request_id])
+            bool accepted;
+            if (wooRoutine.ReturnValue != null && wooRoutine.ReturnValue.results != null && wooRoutine.ReturnValue.results.TryGetValue(request.request_id, out accepted) && accepted)
             {
                 AdventureClubRequests.Remove(request);
                 // Accepting an invite makes the inviting club the player's club.

@@ -97,9 +97,11 @@ namespace PearlsPeril.AdventureClubs.Scripts.Inbox {
 
             Wooroutine<Backend.AdventureClubAcceptRequestsResponseData> acceptRequestRoutine = wooroutineRunner.StartWooroutine<Backend.AdventureClubAcceptRequestsResponseData>(adventureClubsRequestService.AcceptAdventureClubRequest(adventureClubsRequest));
             yield return acceptRequestRoutine;
-            // The response maps request ids to success flags. The indexer expects this request's
-            // id to be present in the results.
-            if (acceptRequestRoutine.ReturnValue.results[adventureClubsRequest.request_id]) {
+            // The response maps request ids to success flags. A missing response or a missing id
+            // counts as a failure.
+            Backend.AdventureClubAcceptRequestsResponseData response = acceptRequestRoutine.ReturnValue;
+            bool accepted;
+            if (response != null && response.results != null && response.results.TryGetValue(adventureClubsRequest.request_id, out accepted) && accepted) {
                 wasAcceptRequestSuccessfull = true;
                 ShowSuccessState();
             } else {
