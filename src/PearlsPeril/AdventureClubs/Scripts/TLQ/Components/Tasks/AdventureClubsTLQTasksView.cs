@@ -66,6 +66,10 @@ namespace PearlsPeril.AdventureClubs.Scripts.TLQ.Components.Tasks
 				// that changed.
 				container.Init(taskIndex, task, () => questStateMachine.Fire(questStateMachine.ClaimTaskTrigger, task, container.View), Show);
 			}
+			for (int i = tasks.Count; i < taskViews.Count; i++)
+			{
+				taskViews[i].gameObject.SetActive(false);
+			}
         }
 
 		/// <summary>
