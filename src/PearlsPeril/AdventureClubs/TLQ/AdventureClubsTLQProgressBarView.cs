@@ -246,7 +246,12 @@ namespace PearlsPeril.AdventureClubs.TLQ
 
         private void RecycleRewardViews()
         {
+            foreach (AdventureClubsProgressionRewardIconView shownView in currentlyShownProgressionRewardViews)
+            {
+                shownView.gameObject.SetActive(false);
+            }
             unusedProgressionRewardViews.AddRange(currentlyShownProgressionRewardViews);
+            currentlyShownProgressionRewardViews.Clear();
         }
 
         private AdventureClubsProgressionRewardIconView GetOrCreateProgressionRewardView()
@@ -254,13 +259,16 @@ namespace PearlsPeril.AdventureClubs.TLQ
             if (unusedProgressionRewardViews.Count > 0)
             {
                 // Reused views are taken from the front of the unused list.
-                return unusedProgressionRewardViews.RemoveAndGetAt(0);
+                AdventureClubsProgressionRewardIconView reusedView = unusedProgressionRewardViews.RemoveAndGetAt(0);
+                reusedView.gameObject.SetActive(true);
+                currentlyShownProgressionRewardViews.Add(reusedView);
+                return reusedView;
             }
 
             AdventureClubsProgressionRewardIconView progressionRewardIconView = Object.Instantiate(progressionRewardViewPrefab);
             progressionRewardIconView.transform.SetParent(progressionRewardsContainer, false);
             progressionRewardIconView.transform.localPosition = Vector3.zero;
-            // Only newly created views are added to the shown list.
+            // Newly created views are added to the shown list as well.
             currentlyShownProgressionRewardViews.Add(progressionRewardIconView);
             return progressionRewardIconView;
         }
