@@ -84,7 +84,7 @@ namespace PearlsPeril.AdventureClubs.TLQ.Flows
             sequence
                 .Insert(delay, particle.transform.DOMove(target, duration))
                 .Insert(delay, particle.transform.DOScale(0.75f, duration))
-                .Insert(duration * 0.8f, image.DOFade(0f, duration * 0.2f));
+                .Insert(delay + duration * 0.8f, image.DOFade(0f, duration * 0.2f));
             return particle;
         }
     }
