@@ -172,12 +172,12 @@ namespace PearlsPeril.Backend
                 try
                 {
                     routineResponseCallback.Invoke();
+                    ex = null;
                 }
                 catch (Exception e)
                 {
-                    // Each new failure overwrites ex, and a later success does not clear it. So an
-                    // exception from an earlier attempt is still dispatched.
-                    ex = e;
+                    // Only the first failure is kept in ex, and a later success clears it.
+                    ex = ex ?? e;
 
                     if (retries > 0)
                     {
