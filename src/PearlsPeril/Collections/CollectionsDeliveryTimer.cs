@@ -42,12 +42,13 @@ namespace PearlsPeril.Collections
             {
                 deliveryTimeInSeconds = collectionsModel.ItemDeliveryTimeInSeconds();
                 secondsLeft = collectionsModel.GetPendingDeliveryTimeLeft();
+                sentNotification = false;
             }
         }
 
         void Update()
         {
-            // sentNotification is never reset here, so each instance refreshes only once.
+            // sentNotification is reset only when a pending delivery is loaded, so each delivery refreshes only once.
             if (secondsLeft <= 0)
             {
                 if (sentNotification)
