@@ -109,12 +109,26 @@ namespace PearlsPeril.Config
 		public bool HasConfig<T>()
 			where T : class
 		{
-			return config != null && Get<T>() != null;
+			if (config == null)
+			{
+				return false;
+			}
+
+			string configName = Path.GetFileNameWithoutExtension(GetName<T>());
+			if (!Has(configName))
+			{
+				return false;
+			}
+
+			Dictionary<string, T> configs = config.GetType().GetField(configName).GetValue(config) as Dictionary<string, T>;
+			T value;
+			return configs != null && configs.TryGetValue(GetVariantForConfig(configName), out value) && value != null;
 		}
 
 		public void Init(string configJson)
 		{
 			config = CreateConfigData(configJson);
+			fieldNameToConfigMap.Clear();
 		}
 			
 		public Coroutine Load(string url)
@@ -141,6 +155,7 @@ namespace PearlsPeril.Config
 			yield return configWoo;
 
 			config = configWoo.ReturnValue;
+			fieldNameToConfigMap.Clear();
 		}
 
 		private string GetVariantForConfig(string configName)
