@@ -74,7 +74,17 @@ namespace PearlsPeril.Events
             foreach (var name in names)
             {
                 // Keys are lowercased to match the lowercased paths built in Get.
-                cachedAssetBundle[name.ToLower()] = loadedAssetBundle.LoadAsset(name);
+                UnityEngine.Object asset = loadedAssetBundle.LoadAsset(name);
+                if (asset is Texture2D)
+                {
+                    // Image assets are cached as their sprite sub-asset when one exists.
+                    Sprite sprite = loadedAssetBundle.LoadAsset<Sprite>(name);
+                    if (sprite != null)
+                    {
+                        asset = sprite;
+                    }
+                }
+                cachedAssetBundle[name.ToLower()] = asset;
             }
         }
 

@@ -84,7 +84,9 @@ namespace PearlsPeril.Island
 			foreach (var name in names)
 			{
 				// Keys are lowercased here and also in Get, which makes lookups case-insensitive.
-				cachedAssetBundle[name.ToLower()] = assetBundle.LoadAsset(name);
+				Object asset = assetBundle.LoadAsset(name);
+				// Image assets are cached as their sprite sub-asset when one exists.
+				cachedAssetBundle[name.ToLower()] = asset is Texture2D ? assetBundle.LoadAsset<Sprite>(name) ?? asset : asset;
 			}
 		}
 

@@ -53,7 +53,9 @@ namespace PearlsPeril.Shared
             {
                 // Lower-cased keys make lookup case-insensitive; a duplicate name after
                 // lower-casing overwrites the earlier entry.
-                cachedAssetBundle[assetName.ToLower()] = assetBundle.LoadAsset(assetName);
+                UnityEngine.Object asset = assetBundle.LoadAsset(assetName);
+                // Image assets are cached as their sprite sub-asset when one exists.
+                cachedAssetBundle[assetName.ToLower()] = asset is Texture2D ? assetBundle.LoadAsset<Sprite>(assetName) ?? asset : asset;
             }
         }
 

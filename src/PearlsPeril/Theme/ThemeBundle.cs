@@ -52,7 +52,9 @@ namespace PearlsPeril.Theme
       foreach (var asset in bundleNames)
       {
         // Keys are lower-cased so that lookups by name ignore case.
-        cachedAssetBundle[asset.ToLower()] = assetBundle.LoadAsset(asset);
+        UnityEngine.Object loaded = assetBundle.LoadAsset(asset);
+        // Image assets are cached as their sprite sub-asset when one exists.
+        cachedAssetBundle[asset.ToLower()] = loaded is Texture2D ? assetBundle.LoadAsset<Sprite>(asset) ?? loaded : loaded;
       }
     }
 
