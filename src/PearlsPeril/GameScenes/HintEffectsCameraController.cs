@@ -19,9 +19,9 @@ namespace PearlsPeril.GameScenes
             defaultSpriteShader         = Shader.Find("Sprites/Default");
             hintRendTexCamera           = transform.GetComponent<Camera>();
             InitMainCamera();
-            // The camera object is kept inactive so it never renders on its own; RenderWithShader
+            // The camera component is kept disabled so it never renders on its own; RenderWithShader
             // in LateUpdate still draws it.
-            hintRendTexCamera.gameObject.SetActive(false);
+            hintRendTexCamera.enabled = false;
         }
 
         void Start()
