@@ -59,6 +59,10 @@ namespace PearlsPeril.GameState
 		// Token: 0x0600111B RID: 4379 RVA: 0x00059F08 File Offset: 0x00058308
 		private IsoItemSaveData FindItemById(int itemId)
 		{
+			if (this.items == null)
+			{
+				return null;
+			}
 			return this.items.FirstOrDefault((IsoItemSaveData it) => {
 				return it.type_id == itemId;
 			});
