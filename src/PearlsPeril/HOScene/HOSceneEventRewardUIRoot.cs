@@ -197,6 +197,10 @@ namespace PearlsPeril.HOScene
 
         private void HandleBackButton()
         {
+            if (!this.animator.enabled)
+            {
+                return;
+            }
             this.StartCoroutine(this.ClaimAndClosePopupRoutine());
         }
     }
