@@ -128,7 +128,7 @@ namespace PearlsPeril.HelpShift
 
 		private string FormatMessageBody(string messageBody)
 		{
-			return IsTruncated() ? string.Format("{0}...", messageBody.Substring(0, MAX_CHARS_BEFORE_TRUNCATE)) : messageBody;
+			return messageBody.Length > MAX_CHARS_BEFORE_TRUNCATE ? string.Format("{0}...", messageBody.Substring(0, MAX_CHARS_BEFORE_TRUNCATE)) : messageBody;
 		}
 
 		private bool IsTruncated()
