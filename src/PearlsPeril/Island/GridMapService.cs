@@ -286,13 +286,14 @@ namespace PearlsPeril.Island
 			var yStart = isoItem.GridPosition.y;
 			var yEnd = yStart + isoItem.Config.height;
 
-			// Cells past Width or Height are skipped, but negative positions are not checked here,
-			// unlike RemoveItem.
+			// Cells past Width or Height are skipped, and negative positions are skipped as in
+			// RemoveItem.
 			for (int x = xStart; x < Width && x < xEnd; x++)
 			{
 				for (int y = yStart; y < Height && y < yEnd; y++)
 				{
-					grid[x, y].AddIsoItem(isoItem);
+					if (x >= 0 && y >= 0)
+						grid[x, y].AddIsoItem(isoItem);
 				}
 			}
 		}
@@ -320,7 +321,8 @@ namespace PearlsPeril.Island
 		public void RemoveItemFromCell(IntVector2 gridPosition)
 		{
 			var isoItem = GetItemAt(gridPosition.x, gridPosition.y);
-			RemoveItem(isoItem);
+			if (isoItem != null)
+				RemoveItem(isoItem);
 		}
 
 		public void MoveItemToDisplayedPosition(IsoItem isoItem)
