@@ -134,6 +134,10 @@ namespace PearlsPeril.Island
 				// Saved items whose config was missing were skipped during generation, so this
 				// lookup may find no item at their position.
 				var isoItem = map.GetItemAt(savedItem.x, savedItem.y);
+				if (isoItem == null)
+				{
+					continue;
+				}
 				SetupState(isoItem, savedItem);
 				setupContract.Execute(isoItem, savedItem);
 
