@@ -74,8 +74,8 @@ namespace PearlsPeril.Island
             switch (user.userType)
             {
                 case UserItemVO.UserType.PLAYER:
-                    // The player row hides the action and energy buttons. It never turns
-                    // masteryBar back on, so an invite cell reused here keeps its bar hidden.
+                    // The player row hides the action and energy buttons. SetBadge turns
+                    // masteryBar back on, as an invite cell may be reused here.
                     actionBtn.gameObject.SetActive(false);
                     sendEnergyBtn.gameObject.SetActive(false);
                     masteryCount.text = user.backendUser.badges.ToString();
@@ -135,6 +135,7 @@ namespace PearlsPeril.Island
 
         private void SetBadge(Color color)
         {
+            masteryBar.SetActive(true);
             badgesBackground.gameObject.SetActive(true);
             badgesBackground.color = color;
         }
