@@ -156,6 +156,7 @@ namespace PearlsPeril.Island
             // up across opens.
             if (isoItemManager.HasItem(25))
             {
+                buttonClose.gameObject.SetActive(true);
                 onBackButtonSignal.AddListener(Deactivate);
             }
             else
