@@ -127,6 +127,7 @@ namespace PearlsPeril.Island.IsoItems
 		protected virtual void OnDeselected()
 		{
 			SetMainSpriteRendererAlpha(1);
+			SetAnimationAlpha(1);
 		}
 
 		void SetViewSortingLayerName(string sortingLayerName)
@@ -466,7 +467,10 @@ namespace PearlsPeril.Island.IsoItems
 
 			if (animationRenderer)
 			{
-				animationViewOutline.SetCutoff(alpha);
+				if (animationViewOutline != null)
+				{
+					animationViewOutline.SetCutoff(alpha);
+				}
 				animationRenderer.SetAlpha(alpha);
 			}
 		}
