@@ -354,10 +354,9 @@ namespace PearlsPeril.Island
             //loop through assets and search for ones which fit to the category and id
             var assetNames = bundle
                 .GetAllAssetNames().Select(a => Path.GetFileName(a))
-                .Where(a => a.StartsWith(isoItemConfig.id));
+                .Where(a => a.StartsWith(isoItemConfig.id + "."));
             
-            // Only assets whose file name starts with the item id are checked, so id 1 also
-            // matches names beginning with 10 or 11.
+            // Only assets whose file name starts with the item id followed by a dot are checked.
             foreach (string name in assetNames)
             {
                 // int.Parse on the level group throws if a matching name carries no level part.
@@ -537,7 +536,7 @@ namespace PearlsPeril.Island
         private IEnumerator GetPreviewSpriteRoutine(IsoItemConfig config, int level)
         {
             //wait until the bundle is loaded
-            while (!assetCache.HasBundleAndSprite(config, level))
+            while (assetCache == null || !assetCache.HasBundleAndSprite(config, level))
             {
                 // Polls once per frame with no timeout; if the bundle never arrives the routine
                 // never ends.
