@@ -63,10 +63,7 @@ namespace PearlsPeril.Island
 
         private void HandlePlaceableChanged(IsoItem isoItem)
         {
-            if (IsTutorialItem(isoItem, whiteFountainBuildingIdAsString))
-            {
-                SetCancelButtonInteractive(false);
-            }
+            SetCancelButtonInteractive(!IsTutorialItem(isoItem, whiteFountainBuildingIdAsString));
         }
 
         private static bool IsTutorialItem(IsoItem isoItem, string tutorialIsoItemId)
