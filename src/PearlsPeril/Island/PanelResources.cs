@@ -269,7 +269,7 @@ namespace PearlsPeril.Island
                 return;
             }
 
-            if (HasBoosterTokenFeatureEnabled)
+            if (!HasBoosterTokenFeatureEnabled)
             {
                 // Fill is the share of the configured duration left, e.g. 900 s remaining of 3600
                 // gives 0.25.
