@@ -157,7 +157,7 @@ namespace PearlsPeril.Island
 		{
 			// Starting from now means past finish times never move the notification earlier than
 			// now.
-			DateTime latest = DateTime.Now;
+			DateTime latest = ppTime.UtcNow;
 
 			foreach (KeyValuePair<IsoItem, UnityTimer> timer in contracts)
 			{
