@@ -490,6 +490,7 @@ namespace PearlsPeril.Journal
 		{
 			if (canCloseJournal)
 			{
+				CanCloseJournal = false;
 				SetButtonsInteractable(false);
 				UnloadPuzzleScene();
 				// During the intro tutorial, a funnel event tagged with the last played scene
