@@ -240,11 +240,11 @@ namespace PearlsPeril.Shared
 			character.Init(0);
 
 			ShowCharacterWithMood(mood);
-			UpdateCharacterPositionAndScale();
 
-			// Parenting with worldPositionStays false happens after scaling, so the character
-			// keeps the local scale from SetHeight.
+			// Parenting happens before scaling, so SetHeight measures and places the character
+			// within its final hierarchy.
 			charObj.transform.SetParent(transform, false);
+			UpdateCharacterPositionAndScale();
 		}
 
 		void ShowCharacterWithMood(string mood)
@@ -280,10 +280,10 @@ namespace PearlsPeril.Shared
 		//This calculates the bounds of the characters Sprites of the active mood
 		Bounds CalculateCharacterBounds()
 		{
-			// Starts at the origin with zero size, so the result always includes the origin.
-			Bounds bounds = new Bounds();
 			var charChild = character.ActiveMoodGameObject;
 			var characterSprites = charChild.GetComponentsInChildren<SpriteRenderer>();
+			// Starts from the first sprite's bounds, or zero size at the origin when there are none.
+			Bounds bounds = characterSprites.Length > 0 ? characterSprites[0].bounds : new Bounds();
 			foreach (var sprite in characterSprites)
 			{
 				bounds.Encapsulate(sprite.bounds);
