@@ -50,7 +50,7 @@ namespace PearlsPeril.Shared
 
 		public void			StartQueueProcessor()
 		{
-			if(queueProcessorRoutine == null)
+			if(queueProcessorRoutine == null && WifiLoadEntries.Count > 0)
 			{
 				// Only one processor runs at a time; the field is cleared when the routine ends.
 				queueProcessorRoutine = wooroutineRunner.StartCoroutine(ProcessQueueRoutine());
