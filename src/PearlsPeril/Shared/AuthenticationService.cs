@@ -203,7 +203,9 @@ namespace PearlsPeril.Shared
                 }
                 // The retry's result is yielded, and yield break skips the session and start calls
                 // for the failed account.
-                yield return DetermineLoginRoutine();
+                var retryRoutine = DetermineLoginRoutine();
+                yield return retryRoutine;
+                yield return retryRoutine.ReturnValue;
                 yield break;
             }
 
@@ -230,7 +232,7 @@ namespace PearlsPeril.Shared
                 log.Warn(new object[] { "Facebook Login Attempt has errors." });
 
                 //couldnt login, remove fb data
-                yield return Logout();
+                yield return Logout(true);
 
                 //a eneral notification popup that says something went wrong on the FB side (not network, but fb) and restarts the app upon clicking continue
                 sceneManager.LoadScene<GenericNotificationPopupRoot>(true, (GenericNotificationPopupRoot root) =>
@@ -264,7 +266,7 @@ namespace PearlsPeril.Shared
                     log.Warn(new object[] { "fb backend error", bfbCo.Exception });
 
                     //couldnt login with fb after init, remove fb data
-                    yield return Logout();
+                    yield return Logout(true);
                     // The restart follows a logout, so on the next launch the Facebook session is
                     // gone and login falls into a different case.
                     BootstrapRoot.Restart();
