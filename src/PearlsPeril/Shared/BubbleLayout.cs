@@ -65,8 +65,7 @@ namespace PearlsPeril.Shared
                 return
                     bubbleMinHeight > 0 &&
                     bubbleMinHeight > bubbleMaxHeight &&
-                    outerContainerSizeFitter.verticalFit == ContentSizeFitter.FitMode.PreferredSize &&
-                    bubbleMinHeight > outerContainer.sizeDelta.y;
+                    bubbleMinHeight > LayoutUtility.GetPreferredHeight(outerContainer);
             }
         }
 
@@ -78,8 +77,7 @@ namespace PearlsPeril.Shared
                 return
                     bubbleMaxHeight > 0 &&
                     bubbleMaxHeight >= bubbleMinHeight &&
-                    outerContainerSizeFitter.verticalFit == ContentSizeFitter.FitMode.PreferredSize &&
-                    bubbleMaxHeight < outerContainer.sizeDelta.y;
+                    bubbleMaxHeight < LayoutUtility.GetPreferredHeight(outerContainer);
             }
         }
 

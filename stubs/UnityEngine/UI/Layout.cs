@@ -111,4 +111,15 @@ namespace UnityEngine.UI
 
 		public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
 	}
+
+	public static class LayoutUtility
+	{
+		public static float GetPreferredHeight(RectTransform rect)
+		{
+			float height = 0;
+			foreach (ILayoutElement element in rect.GetComponents<ILayoutElement>())
+				height = Mathf.Max(height, Mathf.Max(element.minHeight, element.preferredHeight));
+			return height;
+		}
+	}
 }
