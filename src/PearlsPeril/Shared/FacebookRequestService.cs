@@ -365,8 +365,13 @@ namespace PearlsPeril.Shared
             var acceptAllCo = backendService.AcceptAllRequestsRoutine(requests);
             yield return acceptAllCo;
 
-            // There is no status check here, unlike request creation. Rewards are granted from
-            // whatever changes the backend returned.
+            // A failed reply comes without changes; then nothing is granted or deleted.
+            if (acceptAllCo.ReturnValue == null || acceptAllCo.ReturnValue.changes == null)
+            {
+                ErrorAnalytics.Log.Error("fb_request/accept_all failed");
+                yield return null;
+                yield break;
+            }
             AcceptAllRequestsResponseChanges changes = acceptAllCo.ReturnValue.changes;
 
             fbTrackingService.TrackInboxRequests(changes.coins, changes.energy, changes.ticket);

@@ -308,6 +308,10 @@ namespace PearlsPeril.Shared
             // The backend accept runs first, and its changes are what the caller receives.
             Wooroutine<AcceptAllRequestsResponse> acceptAllCo = BackendService.AcceptAllRequestsRoutine(requests);
             yield return acceptAllCo;
+            // Without the backend's changes the accept failed, and the requests stay.
+            if (acceptAllCo.ReturnValue == null || acceptAllCo.ReturnValue.changes == null) {
+                yield break;
+            }
                 
             var result = acceptAllCo.ReturnValue.changes;
             // Facebook deletion and gifting back run only after the backend accept.
