@@ -164,13 +164,21 @@ namespace PearlsPeril.Shared
             string message = LocalizationService.GetText("fb.request." + type);
             string data = JSON.Serialize(requestData);
             Facebook.Unity.OGActionType actionType = GetActionType(type);
-            string objectId = GetObjectId(type).ToString();
+            string objectId = GetObjectId(type) as string;
 
             Facebook.Unity.IAppRequestResult fbResult = null;
             // The callback fills fbResult; the loop below waits one frame at a time until it does.
-            Facebook.Unity.FB.AppRequest(message, actionType, objectId, receivers, data, null, result => {
-                fbResult = result;
-            });
+            // Types with no object id, such as chapter_unlock and tournament_unlock, take the plain
+            // request overload, since an action type needs an object id.
+            if (objectId != null) {
+                Facebook.Unity.FB.AppRequest(message, actionType, objectId, receivers, data, null, result => {
+                    fbResult = result;
+                });
+            } else {
+                Facebook.Unity.FB.AppRequest(message, receivers, null, null, null, data, null, result => {
+                    fbResult = result;
+                });
+            }
             while (fbResult == null) {
                 yield return null;
             }
