@@ -46,8 +46,8 @@ namespace PearlsPeril.Shared
         private static readonly FeatureType NONE = new FeatureType("none");
 
         /// <summary>
-        /// BOOSTER_TOKENS is declared but not in this table, so
-        /// GetFeatureTypeById("booster_tokens") returns NONE.
+        /// Every declared feature is in this table, so GetFeatureTypeById returns NONE only for
+        /// unknown ids.
         /// </summary>
         private static readonly Dictionary<string, FeatureType> featureTypes = new Dictionary<string, FeatureType>()
         {
@@ -67,6 +67,7 @@ namespace PearlsPeril.Shared
             { XPROMOS.FeatureId, XPROMOS },
             { DAILY_DEALS.FeatureId, DAILY_DEALS },
             { BUILDING_INVENTORY.FeatureId, BUILDING_INVENTORY },
+            { BOOSTER_TOKENS.FeatureId, BOOSTER_TOKENS },
             { HIGH_QUALITY_GRAPHICS.FeatureId, HIGH_QUALITY_GRAPHICS }
         };
 
