@@ -351,9 +351,10 @@ namespace PearlsPeril.Shared
 			FBBackendUser friend = _facebookBackendFriends.FirstOrDefault(f => f.uid == friendId);
 			var now = ppTime.UtcNowEpoch;
 
-			// Expects the friend to be among the backend friends; an unknown id leaves friend null
-			// here.
-			friend.adventure_club_invite = now;
+			// An unknown id leaves friend null here, and then nothing is stored.
+			if (friend != null) {
+				friend.adventure_club_invite = now;
+			}
 		}
 
 		public bool NextRequestAvailable(string friendId, FacebookRequestService.RequestType requestType)
