@@ -18,7 +18,7 @@ namespace PearlsPeril.Shared
             {
                 var item = isoItemManager.GetPlayerIsoItem(Config.infoAsInt);
 
-                return localizationService.GetText("iso.items." + item.Config.id);
+                return localizationService.GetText("iso.items." + (item != null ? item.Config.id.ToString() : Config.info.ToString()));
             }
         }
         public override string IconName
