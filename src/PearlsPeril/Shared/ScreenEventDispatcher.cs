@@ -39,8 +39,8 @@ namespace PearlsPeril.Shared
 			screenHeight = Screen.height;
 
 			isFullscreen = screen.IsFullscreen;
-			// Polling starts only once checkForEventsRoutine is set; nothing in Init starts it.
-			checkForEventsRoutine = null;
+			// Polling starts here and runs until cleanup.
+			checkForEventsRoutine = routines.StartCoroutine(CheckForEvents());
 		}
 
 		private IEnumerator CheckForEvents()
