@@ -612,7 +612,7 @@ namespace PearlsPeril.Shared
 		public void TrackAdventureClubTlqTaskSpeedup(AdventureClubsTlqTask task)
 		{
 
-			int leftTime = task.active_at  - ppTime.UtcNow.Millisecond;
+			int leftTime = task.active_at  - ppTime.UtcNowEpoch;
 			TrackPurchase("family", "cash", "timer", task.level, null, task.SpeedupCost.Amount.ToString(), null, null, leftTime.ToString());
 		}
 
@@ -626,7 +626,7 @@ namespace PearlsPeril.Shared
 			var parameters = new Dictionary<string, object>();
 			parameters["chid"] = challengeId;
 			parameters["r1"] = "energy";
-			parameters["ra1"] = tokenConfigEntry;
+			parameters["ra1"] = reward.Item.Amount;
 
 			TrackAdventureClub("challenge_complete__", parameters);
 		}
