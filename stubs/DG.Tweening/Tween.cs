@@ -30,7 +30,7 @@ namespace DG.Tweening
 		internal int completedLoops;
 		internal float position;
 		internal TweenCallback onUpdate;
-		internal TweenCallback onComplete;
+		public TweenCallback onComplete;
 		internal TweenCallback onRewind;
 
 		internal float Length { get { return loops < 0 ? float.PositiveInfinity : duration * loops; } }

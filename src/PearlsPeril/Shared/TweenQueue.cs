@@ -1,4 +1,5 @@
 using System;
+using Alsanor.Core.ThreadSafe;
 using DG.Tweening;
 
 namespace PearlsPeril.Shared
@@ -29,8 +30,13 @@ namespace PearlsPeril.Shared
             public void OnComplete(Action callback)
             {
                 // DOTween replaces any OnComplete set earlier on this tween, so a caller's own
-                // completion handler is lost.
-                _tween.OnComplete(callback.Invoke);
+                // completion handler is kept and run first.
+                TweenCallback previous = _tween.onComplete;
+                _tween.OnComplete(() =>
+                {
+                    if (previous != null) previous.Invoke();
+                    callback.Invoke();
+                });
             }
 
             public void Execute()
@@ -78,8 +84,8 @@ namespace PearlsPeril.Shared
             {
                 // The interval is in seconds, and the timer wants milliseconds: 1.5 gives 1500.
                 executionTimer = new System.Timers.Timer(_interval * 1000);
-                // System.Timers fires on a thread-pool thread, so the completion, and the next
-                // element it starts, runs off Unity's main thread.
+                // System.Timers fires on a thread-pool thread, so the completion is handed to the
+                // main-thread queue and runs in its next Update, on Unity's main thread.
                 executionTimer.Elapsed += OnTimedEvent;
                 // AutoReset is off, so it fires once.
                 executionTimer.AutoReset = false;
@@ -89,7 +95,7 @@ namespace PearlsPeril.Shared
             private void OnTimedEvent(System.Object source, System.Timers.ElapsedEventArgs e)
             {
                 executionTimer = null;
-                _completeCallback.Invoke();
+                Scheduler.ExecuteOnMainThread(_completeCallback);
             }
 
             public void OnComplete(Action callback)
