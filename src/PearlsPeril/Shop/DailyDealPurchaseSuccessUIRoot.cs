@@ -117,7 +117,7 @@ namespace PearlsPeril.Shop
 		{
 			// Kills running fades so a close fade cannot race a fade-in still running.
 			ShortcutExtensions.DOKill(canvasGroup);
-			yield return canvasGroup.DOFade(target, FADE_DURATION);
+			yield return canvasGroup.DOFade(target, FADE_DURATION).WaitForCompletion();
 		}
 
 		private void StartAnimation(DailyDealData data)
