@@ -246,7 +246,7 @@ namespace PearlsPeril.Shop
             yield return showDailyDealPurchaseAnimation.Execute(previousDeal);
 
             // An iso_item bonus closes the shop and opens the rewardables tab of the inventory.
-            if (previousDeal.Bonus.ItemType == "iso_item")
+            if (previousDeal.Bonus != null && previousDeal.Bonus.ItemType == "iso_item")
             {
                 currencyShopUiRoot.Deactivate();
                 Context.Get<OpenInventory>().Execute(InventoryTabType.Rewardables);

@@ -28,7 +28,7 @@ namespace PearlsPeril.Shop
             var DealBonus = dailyDeal.Bonus;
             // Only iso_item bonuses are added to the recently added rewardables and badge the
             // inventory.
-            if (DealBonus.ItemType == "iso_item")
+            if (DealBonus != null && DealBonus.ItemType == "iso_item")
             {
                 recentlyAddedRewardables.AddRewardableId(DealBonus.ItemSubtype);
                 sceneManager.Get<IslandUIRoot>().islandUIView.SetupInventoryNotification();
