@@ -146,7 +146,7 @@ namespace PearlsPeril.Shop
         /// <summary>
         /// currencyMap keys are lowercase codes. Without an entry for the user's currency, the
         /// "usd" entry is converted, for example usd "4.99" with usd_exchange_inverse 0.9 gives
-        /// "4.49 EUR". float.Parse and ToString("0.00") use the current culture.
+        /// "4.49 EUR". float.Parse uses the invariant culture; ToString("0.00") uses the current culture.
         /// </summary>
         public string GetWebGLPriceText(Dictionary<string, string> currencyMap, FBPreferredCurrency currency)
         {
@@ -155,7 +155,7 @@ namespace PearlsPeril.Shop
             if (currencyMap.ContainsKey(userCurrency.ToLower()))
             {
                 var validCurrency = AlsanorSystemLanguageExtensions.GetCultureInfoFromCurrencyCode(userCurrency);
-                var price = float.Parse(currencyMap[userCurrency.ToLower()]);
+                var price = float.Parse(currencyMap[userCurrency.ToLower()], CultureInfo.InvariantCulture);
 
                 // Example: 1234.5 becomes "RM 1,234.50", using invariant separators.
                 if (userCurrency == "MYR")
@@ -167,7 +167,7 @@ namespace PearlsPeril.Shop
                 return price.ToString("C", validCurrency);
             }
 
-            var baseUsdPrice = float.Parse(currencyMap["usd"]);
+            var baseUsdPrice = float.Parse(currencyMap["usd"], CultureInfo.InvariantCulture);
             return (baseUsdPrice * currency.usd_exchange_inverse).ToString("0.00") + " " + userCurrency;
         }
 
