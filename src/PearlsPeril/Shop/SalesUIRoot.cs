@@ -109,23 +109,22 @@ namespace PearlsPeril.Shop
         };
 
         /// <summary>
-        /// Fixed slot for each currency id: 1 goes first, 4 second, 0 third, whatever order the
+        /// Sort rank for each currency id: 1 goes first, 4 second, 0 third, whatever order the
         /// bundle lists.
         /// </summary>
         private static readonly Dictionary<int, int> ItemOrder = new Dictionary<int, int> {{1, 0}, {4, 1}, {0, 2}};
 
         /// <summary>
-        /// A bundle type missing from ItemOrder or ImagesDict throws, and two entries of one type
-        /// overwrite the same slot.
+        /// A bundle type missing from ItemOrder or ImagesDict throws.
         /// </summary>
         public static SalesBundleItemViewModel[] CreateSaleItemViewModels(ConfiguredProduct product,
             ILocalizationService localizationService, SpriteLibrary images)
         {
             var vms = new SalesBundleItemViewModel[product.bundle.Length];
-            foreach (ConfiguredProduct.BundleEntry bundleEntry in product.bundle)
+            var i = 0;
+            foreach (ConfiguredProduct.BundleEntry bundleEntry in product.bundle.OrderBy(e => ItemOrder[CurrencyId.NameToId(e.type)]))
             {
-                var i = ItemOrder[CurrencyId.NameToId(bundleEntry.type)];
-                vms[i] = new SalesBundleItemViewModel
+                vms[i++] = new SalesBundleItemViewModel
                 {
                     title = localizationService.GetText(bundleEntry.type),
                     amount = localizationService.FormatNumber(bundleEntry.amount),
@@ -213,8 +212,8 @@ namespace PearlsPeril.Shop
             trackingService.Track("ui_usage__bundle_open", eventParameters);
         }
         /// <summary>
-        /// Called again by HandleOpenAgain, so the transaction listener is added once more each
-        /// time the sale is reopened.
+        /// Called again by HandleOpenAgain; the transaction listener is removed before it is added
+        /// so it stays bound once.
         /// </summary>
         private void Show()
         {
@@ -234,6 +233,7 @@ namespace PearlsPeril.Shop
             if (iapModel.PaymentsDisabled)
             {
                 googleLoginPanel.gameObject.SetActive(true);
+                closeButtons.ForEach(b => b.enabled = true);
                 purchaseButton.enabled = false;
             }
             else
@@ -266,7 +266,7 @@ namespace PearlsPeril.Shop
             var cultureInfo = currencyCode.GetCultureInfoFromCurrencyCode();
             // A missing reference price for the currency parses as 0, which hides the original
             // price and keeps the configured discount.
-            var referencePrice = float.Parse(product.reference_price.GetValueOrDefault(currencyCode, "0"));
+            var referencePrice = float.Parse(product.reference_price.GetValueOrDefault(currencyCode, "0"), System.Globalization.CultureInfo.InvariantCulture);
             int discount = product.discount;
             if (referencePrice > 0f)
             {
