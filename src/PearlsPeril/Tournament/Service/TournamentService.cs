@@ -228,6 +228,8 @@ namespace PearlsPeril.Tournament.Service
             tournamentScoringConfig = configService.Get<TournamentScoringConfig>();
             // Config must be loaded first because CurrentTournament reads it.
             var currentTournament = CurrentTournament;
+            if (currentTournament == null)
+                return;
 
             // Data from the current or the previous round is kept, so the previous round's rewards
             // can still be claimed.
