@@ -259,7 +259,7 @@ namespace PearlsPeril.Tournament
 			}
 		}
 
-		private void onDestroy()
+		protected override void OnDestroy()
 		{
 			if (loader != null)
 			{
@@ -267,6 +267,8 @@ namespace PearlsPeril.Tournament
 			}
 
 			backToIslandButton.onClick.RemoveListener(HandleBackToIslandClick);
+
+			base.OnDestroy();
 		}
 
 		private IEnumerator LoadAndShowPreviewRoutine(string sceneId)
