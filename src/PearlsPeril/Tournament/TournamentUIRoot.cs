@@ -502,7 +502,7 @@ namespace PearlsPeril.Tournament
                 case VideoAdResult.Success:
                     tournamentVideoAdsService.VideoAdWatchComplete();
                     LoadTournamentHoScene(true);
-                    break;
+                    return;
                 case VideoAdResult.Unavailable:
                 case VideoAdResult.Error:
                     sceneManager.LoadSceneAndAwaitInitialization<VideoAdsUIRoot>(true, true).OnComplete += (r) => { r.ReturnValue.ShowErrorPanel(); };
@@ -512,7 +512,7 @@ namespace PearlsPeril.Tournament
                     break;
             }
 
-            // Runs for every result, including after the game scene load has started on success.
+            // Runs for every result except success, where the game scene load keeps the screen blocked.
             BlockInteraction(false);
         }
 
