@@ -313,8 +313,8 @@ namespace Shared.Audio {
 
 			//fade out playing music
 			foreach (AudioSource playingAS in playingAsSet) {
-				// Fades out from full volume 1 regardless of each source's current volume.
-				StartCoroutine(FadeAudioSourceVolume(playingAS, 1f, 0f, crossFadeDuration));
+				// Fades out from each source's current volume.
+				StartCoroutine(FadeAudioSourceVolume(playingAS, playingAS.volume, 0f, crossFadeDuration));
 			}
 
 			yield return new WaitForSeconds(crossFadeDuration);
