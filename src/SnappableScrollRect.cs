@@ -224,9 +224,9 @@ public class SnappableScrollRect : MonoBehaviour
 
     private ContentMovementData CalculateContentMovementStart(RectTransform element)
     {
-        // The element's min corner is interpreted in viewport space here, so both points share the
+        // The viewport's min corner is brought into content space here, so both points share the
         // same local coordinates before the delta is taken.
-        var viewportCenter = TransformPoint(content, viewport, new Vector2(element.rect.xMin, element.rect.yMin));
+        var viewportCenter = TransformPoint(content, viewport, new Vector2(viewport.rect.xMin, viewport.rect.yMin));
 
         Vector2 elementCenter = TransformPoint(content, element, new Vector2(element.rect.xMin, element.rect.yMin));
 
