@@ -124,9 +124,12 @@ public class TutorialOverlayRoot : BaseTutorialOverlayRoot
 
     private void AdjustToPositionChange(GameObject element, GameObject fakeElement, Tutorial.TutorialArrowInstruction arrowInstruction)
     {
-        if (fakeElement.transform.position != element.transform.position)
+        Canvas parentCanvas = element.GetComponentsInParent<Canvas>(true)[0];
+        Vector3 positionOnCanvas = canvas.WorldToCanvasWorldSpace(element.transform.position, parentCanvas.worldCamera);
+        positionOnCanvas.z = canvas.transform.position.z;
+        if (fakeElement.transform.position != positionOnCanvas)
         {
-            fakeElement.transform.position = element.transform.position;
+            fakeElement.transform.position = positionOnCanvas;
             arrowManager.ShowArrow(arrowInstruction.show, fakeElement.GetComponent<RectTransform>(), arrowInstruction.orientation, arrowInstruction.pointToCenter);
         }
     }
