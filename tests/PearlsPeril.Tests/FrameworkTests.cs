@@ -122,6 +122,27 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void AListenerAddedAgainAfterTheFirstOneLeftIsCalledOncePerDispatch()
+		{
+			var pair = new Signal<int, int>();
+			var plain = new Signal();
+			var heard = new List<string>();
+			Action<int, int> firstPair = (x, y) => heard.Add("first"), secondPair = (x, y) => heard.Add("pair" + x + y);
+			Action first = () => heard.Add("first"), second = () => heard.Add("plain");
+			pair.AddListener(firstPair);
+			pair.AddListener(secondPair);
+			pair.RemoveListener(firstPair);
+			pair.AddListener(secondPair);
+			plain.AddListener(first);
+			plain.AddListener(second);
+			plain.RemoveListener(first);
+			plain.AddListener(second);
+			pair.Dispatch(1, 2);
+			plain.Dispatch();
+			Assert.Equal(new[] { "pair12", "plain" }, heard);
+		}
+
+		[Fact]
 		public void F3_TheGameContextKeepsOneInjectedInstancePerServiceUnlessRegisteredWithoutCache()
 		{
 			using (var game = new GameRun())
