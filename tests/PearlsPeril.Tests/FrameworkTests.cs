@@ -143,6 +143,29 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void TheScreenEventDispatcherSignalsTheNewSizeWhenTheWindowIsResized()
+		{
+			int width = Screen.width;
+			try
+			{
+				using (var game = new GameRun())
+				{
+					game.Boot();
+					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Button>().Any(b => b.name == "playButton")));
+					var heard = new List<(int, int)>();
+					PPContext.Root.Get<IScreenEventDispatcher>().OnResize.AddListener((w, h) => heard.Add((w, h)));
+					Screen.width = 1280;
+					Assert.True(game.RunUntil(() => heard.Count > 0, 3f));
+					Assert.Equal((1280, Screen.height), heard.Single());
+				}
+			}
+			finally
+			{
+				Screen.width = width;
+			}
+		}
+
+		[Fact]
 		public void F3_TheGameContextKeepsOneInjectedInstancePerServiceUnlessRegisteredWithoutCache()
 		{
 			using (var game = new GameRun())
