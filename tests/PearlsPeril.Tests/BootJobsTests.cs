@@ -105,6 +105,31 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void B2_AFailedFacebookSignInForgetsTheCachedFacebookAccountSoTheRestartOffersBothLogins()
+		{
+			try
+			{
+				using (var game = new GameRun())
+				{
+					PPrefs.SetObject("fb-cache", new FacebookAuthData { userId = "fb1", tokenId = "t1" });
+					Facebook.Unity.FB.StandIn.SignIn("fb1", "Ann Lee", "token1", "[]");
+					// The session's token stays, but Facebook no longer answers for its player.
+					typeof(Facebook.Unity.FB.StandIn).GetField("Player", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+					game.Boot();
+					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Any(t => t.text == "alert.general_facebook_error.desc")));
+					Assert.Null(PPrefs.GetObject<FacebookAuthData>("fb-cache").userId);
+					game.Press("leftButton");
+					Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "facebookButton")));
+					Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>(), b => b.name == "playButton");
+				}
+			}
+			finally
+			{
+				Facebook.Unity.FB.StandIn.SignOut();
+			}
+		}
+
+		[Fact]
 		public void B3_RequestsAreSignedAndSentOneAfterAnother()
 		{
 			using (var game = new GameRun())
