@@ -517,6 +517,49 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void B18_ASupportMessageWithEmojiJustPastTheShortLengthShowsWholeInTheInbox()
+		{
+			Helpshift.HelpshiftInbox.StandIn.Clear();
+			// The inbox tab as its scene holds it: a scroll view, and the message entry it clones.
+			UnityEngine.SceneManagement.SceneManager.SceneContent["NotificationsInboxPopup"] = root =>
+			{
+				var popup = root.GetComponent<PearlsPeril.MultiFriendSelector.NotificationsInboxPopupRoot>();
+				var inbox = (PearlsPeril.HelpShift.HelpshiftInboxView)typeof(PearlsPeril.MultiFriendSelector.NotificationsInboxPopupRoot).GetField("messagesView", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
+				var fields = typeof(PearlsPeril.HelpShift.HelpshiftInboxView);
+				var scroll = SceneFiles.Add(inbox.transform, "scrollRect", typeof(UnityEngine.UI.ScrollRect), 0);
+				SceneFiles.Scrolling(scroll);
+				fields.GetField("scrollRect", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(inbox, scroll);
+				var assets = SceneFiles.Child(root, "Assets");
+				assets.SetActive(false);
+				fields.GetField("messageListPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+					.SetValue(inbox, SceneFiles.Add(assets.transform, "message", typeof(PearlsPeril.HelpShift.HelpshiftInboxMessageListView), 2));
+			};
+			try
+			{
+				using (var game = new GameRun())
+				{
+					// 50 letters and three emoji: longer than the short text in UTF-16, shorter once the emoji are dropped.
+					string body = new string('a', 50) + "\U0001F600\U0001F600\U0001F600";
+					Helpshift.HelpshiftInbox.StandIn.Deliver("m1", "Welcome", body);
+					game.LogIn();
+					var opened = Context.Get<Alsanor.UnityFramework.ISceneManager>().LoadSceneAndAwaitInitialization<PearlsPeril.MultiFriendSelector.NotificationsInboxPopupRoot>(true);
+					Assert.True(game.RunUntil(() => opened.Completed));
+					opened.ReturnValue.Init(FacebookRequestService.RequestType.send_energy);
+					Func<PearlsPeril.HelpShift.HelpshiftInboxMessageListView, string, string> text = (view, field) =>
+						((UnityEngine.UI.Text)typeof(PearlsPeril.HelpShift.HelpshiftInboxMessageListView).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view)).text;
+					var shown = UnityEngine.Object.FindObjectsOfType<PearlsPeril.HelpShift.HelpshiftInboxMessageListView>().Where(v => text(v, "title") == "Welcome").ToArray();
+					Assert.Single(shown);
+					Assert.Equal(new string('a', 50), text(shown[0], "bodyShort"));
+				}
+			}
+			finally
+			{
+				UnityEngine.SceneManagement.SceneManager.SceneContent.Remove("NotificationsInboxPopup");
+				Helpshift.HelpshiftInbox.StandIn.Clear();
+			}
+		}
+
+		[Fact]
 		public void B17_TheOlderStartSceneSendsALoggedInDevicePlayerToTheIntro()
 		{
 			using (var game = new GameRun())
