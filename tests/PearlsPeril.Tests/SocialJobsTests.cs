@@ -230,6 +230,50 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void TheTournamentsWatchedAdStartsAFreeRoundWithTheScreenBlockedWhileItLoads()
+		{
+			ServeTournament();
+			HandInTournamentRound();
+			PlayChapters(3);
+			var gameData = Get<IGameStateService>().GameData;
+			int flags = gameData.flags;
+			gameData.MarkTournamentTutorialCompleted();
+			// The player is in the tournament ads test, video ads are on and the server offers one ad a day for a free round.
+			var config = Get<PearlsPeril.Config.IConfigService>();
+			var videoAds = new PearlsPeril.Config.FeatureConfigEntry { id = FeatureType.VIDEO_ADS.FeatureId, enabled = true };
+			config.Get<PearlsPeril.Config.FeaturesConfig>().Add(videoAds);
+			config.Get<PearlsPeril.Config.VideoAdsRewardsConfig>().maxTournamentVideos = 1;
+			gameData.ab_tests["tournament_ads"] = "on";
+			gameData.tournament_video_ads = true;
+			int tickets = Get<IResourceManager>().Tickets, watched = gameData.tournament_ad_transactions.Count;
+			Click((Component)Field(IslandBuilding<PearlsPeril.Tournament.Iso.TournamentIsoButton>(), "featureIsoButton"));
+			var screen = Shown<PearlsPeril.Tournament.TournamentUIRoot>();
+			var watch = (UnityEngine.UI.Button)Field(screen, "watchAdButton");
+			Assert.True(watch.gameObject.activeSelf && watch.interactable);
+
+			// The ad plays to its end and the round it pays for starts loading, the screen still blocked.
+			FyberPlugin.Fyber.StandIn.FillNextRequest();
+			watch.onClick.Invoke();
+			Assert.True(game.RunUntil(() => gameData.tournament_ad_transactions.Count == watched + 1));
+			Assert.True(((GameObject)Field(screen, "blockingPanel")).activeSelf);
+			var sceneManager = Get<Alsanor.UnityFramework.ISceneManager>();
+			PearlsPeril.HOScene.TapToStartPopupRoot tapToStart = null;
+			Assert.True(game.RunUntil(() => (tapToStart = sceneManager.Get<PearlsPeril.HOScene.TapToStartPopupRoot>()) != null && tapToStart.gameObject.activeSelf));
+			Assert.Equal(tickets, Get<IResourceManager>().Tickets);
+
+			Click(((GameObject)Field(tapToStart, "standardPanel")).GetComponent<UnityEngine.UI.Button>());
+			Click(sceneManager.Get<PearlsPeril.Tournament.Game.TournamentHOSceneUIRoot>().pauseButton);
+			Click((Component)Field(Shown<PearlsPeril.HOScene.HOScenePauseUIRoot>(), "quitButton"));
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentHOSceneGame")));
+			BackToIsland(Shown<PearlsPeril.Tournament.TournamentUIRoot>());
+			HudTakesInput();
+			config.Get<PearlsPeril.Config.FeaturesConfig>().Remove(videoAds);
+			gameData.ab_tests.Remove("tournament_ads");
+			gameData.tournament_video_ads = false;
+			gameData.flags = flags;
+		}
+
+		[Fact]
 		public void C19_ClaimingAFullCollectionAndTheMasteryItsThirdCompletionReachesIsKeptOnTheServer()
 		{
 			PlayChapters(3);
