@@ -1631,5 +1631,28 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
 			gameData.flags = flags;
 		}
+
+		[Fact]
+		public void C6_ANewClubTheServerRefusesGivesTheFormsCreateButtonBackWithoutChargingItsCost()
+		{
+			if (Get<AdventureClubsService>().HasClub)
+				LeaveClub();
+			var clubsScreen = OpenClubsScreenPastLanding();
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.NewClub);
+			var form = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.ClubCreation.AdventureClubsClubCreationView>();
+			((UnityEngine.UI.InputField)Field(form, "clubNameInputField")).text = "Late Divers";
+			((UnityEngine.UI.InputField)Field(form, "clubDescriptionInputField")).text = "We dive";
+			// Meanwhile the player has joined a club on another device, so the server refuses the new one.
+			game.Server.Player["adventure_clubs"]["club_id"] = 7;
+			int coins = Get<IGameStateService>().GameData.coins;
+			var create = (UnityEngine.UI.Button)Field(form, "createClubButton");
+			var preloader = (GameObject)Field(form, "createClubPreloader");
+			Click(create);
+			Assert.True(preloader.activeSelf);
+			Assert.True(game.RunUntil(() => create.gameObject.activeSelf && !preloader.activeSelf));
+			Assert.Equal(coins, Get<IGameStateService>().GameData.coins);
+			game.Server.Player["adventure_clubs"]["club_id"] = null;
+			BackToIsland(clubsScreen);
+		}
 	}
 }
