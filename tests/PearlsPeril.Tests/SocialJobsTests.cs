@@ -1654,5 +1654,44 @@ namespace PearlsPeril.Tests
 			game.Server.Player["adventure_clubs"]["club_id"] = null;
 			BackToIsland(clubsScreen);
 		}
+
+		[Fact]
+		public void C7_TheClubsMemberRowsScrolledAwayAndBackShowOnePanelInEachCell()
+		{
+			CreateClub("Scrollers");
+			((JObject)game.Server.PlayersClub["members"])["200"] = new JObject { ["created_at"] = Now - 86400, ["badges"] = 3 };
+			game.Server.PlayersClub["current_members"] = 2;
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			// The member row prefab as its file holds it: its reuse id, and its panels hidden until a row shows one.
+			var clubTab = clubsScreen.TabNavigation.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsTab>(true).Single(t => t.TabType == PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			var rowPrefab = (PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView)Field(((GameObject)Field(clubTab, "contentPrefab")).GetComponent<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>(), "memberPrefab");
+			rowPrefab.reusableId = "member_item";
+			string[] panels = { "memberPanel", "memberHeadPanel", "memberMePanel", "memberMeHeadPanel", "memberEmptyPanel" };
+			foreach (string panel in panels)
+				((Component)Field(rowPrefab, panel)).gameObject.SetActive(false);
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			var profile = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>();
+			var table = (Alsanor.UI.TableView)Field(profile, "tableView");
+			Func<List<PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView>> rows = () => table.virtualCells.Where(c => c.IsActive && c.DataCell).Select(c => (PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView)c.DataCell).ToList();
+			Func<PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView, int> panelsShown = row => panels.Count(panel => ((Component)Field(row, panel)).gameObject.activeSelf);
+			Assert.True(game.RunUntil(() => rows().Count(r => r.Member != null) == 2 && rows().All(r => panelsShown(r) > 0)));
+			int shown = rows().Count;
+			Assert.True(shown > 2);
+			Assert.All(rows(), row => Assert.Equal(1, panelsShown(row)));
+
+			// Scrolled far away, the rows give their cells to the pool; springing back, each row takes a cell that showed another.
+			var scroll = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { scrollDelta = new Vector2(0, -1000) };
+			game.RunUntil(() => true);
+			UnityEngine.EventSystems.ExecuteEvents.Execute(table.gameObject, scroll, UnityEngine.EventSystems.ExecuteEvents.scrollHandler);
+			Assert.True(game.RunUntil(() => table.virtualCells.All(c => !c.IsActive && c.DataCell == null)));
+			Assert.True(game.RunUntil(() => rows().Count == shown));
+			Assert.Equal(30, (int)Field(profile, "numInstancesCreated"));
+			Assert.All(rows(), row => Assert.Equal(1, panelsShown(row)));
+			Assert.Equal(2, rows().Count(r => r.Member != null));
+
+			BackToIsland(clubsScreen);
+			LeaveClub();
+		}
 	}
 }
