@@ -373,6 +373,23 @@ namespace PearlsPeril.Tests
 			}
 		}
 
+		[Fact]
+		public void I1_TheHomeIslandOpensFromASaveHoldingAnItemTheConfigNoLongerHas()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save =>
+				{
+					Add(save, 99, 3, 3, 0);
+					Add(save, 2, 2, 2, 0);
+				});
+				var grid = PPContext.Root.Get<IGridMapService>();
+				Assert.Null(grid.GetItemAt(3, 3));
+				Assert.Equal("2", grid.GetItemAt(2, 2).Config.id);
+			}
+		}
+
 		/// A tap on the island at the middle of a tile, as the input module delivers it to the iso scene.
 		internal static void Tap(GameRun game, int x, int y)
 		{
