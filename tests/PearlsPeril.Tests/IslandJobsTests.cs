@@ -564,6 +564,10 @@ namespace PearlsPeril.Tests
 				Click(Get<Button>(tokens[3], "buttonActivate"));
 				Assert.True(game.RunUntil(() => Get<TMPro.TextMeshProUGUI>(tokens[3], "labelTokenAmount").text == "1"));
 				Assert.True(PPContext.Root.Get<PearlsPeril.BoosterTokens.IBoosterTokenService>().HasUnlimitedEnergyRunning);
+				// The HUD shows the running unlimited energy in its panel, whose progress shows the five minutes left of the hour.
+				var resources = Object.FindObjectOfType<IslandUIRoot>().islandUIView.panelResources;
+				Assert.True(Get<GameObject>(resources, "unlimitedEnergyActivePanelOLD").activeSelf);
+				Assert.True(game.RunUntil(() => Get<Image>(resources, "unlimitedEnergyActiveTimerProgressImageOLD").fillAmount < 0.1f));
 				Assert.Equal(1, (int)game.Server.Player["booster_token_inventory"]["unlimited_energy_5"]);
 
 				game.Press("closeButton");
