@@ -778,6 +778,43 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void I6_AfterTheTownHallIsPlacedTheShopHasItsCloseButtonAndAnotherItemsPreviewCanBeCancelled()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				// Before the town hall (the tutorial's item) stands, the shop has no close button and its preview no cancel.
+				Arrive(game, save => { });
+				game.Press("buttonShop");
+				IslandShopRoot shop = null;
+				Assert.True(game.RunUntil(() => (shop = Object.FindObjectOfType<IslandShopRoot>()) != null && shop.contentLoadedSignal.WasDispatched));
+				var close = Get<Button>(shop, "buttonClose");
+				Assert.False(close.gameObject.activeSelf);
+				game.Press("Button - Buildings");
+				ShopItemView hall = null;
+				Assert.True(game.RunUntil(() => (hall = Object.FindObjectsOfType<ShopItemView>().FirstOrDefault(v => v.Config?.id == "25")) != null));
+				Click(hall.buyButton);
+				var preview = Object.FindObjectOfType<PanelPreviewButtons>();
+				var cancel = Get<Button>(preview, "buttonCancel").GetComponent<CanvasGroup>();
+				Assert.True(game.RunUntil(() => PPContext.Root.Get<IIslandModel>().SelectedIsoItem?.IsInPreviewMode == true));
+				Assert.False(cancel.interactable);
+				ConfirmPreview(game);
+
+				game.Press("buttonShop");
+				var decorations = Get<Toggle[]>(shop, "toggles").Single(t => t.name == "Button - Decorations");
+				Assert.True(game.RunUntil(() => shop.gameObject.activeSelf && decorations.interactable));
+				Assert.True(close.gameObject.activeSelf);
+				Click(decorations);
+				ShopItemView bench = null;
+				Assert.True(game.RunUntil(() => (bench = Object.FindObjectsOfType<ShopItemView>().FirstOrDefault(v => v.Config?.id == "2")) != null));
+				Click(bench.buyButton);
+				Assert.True(game.RunUntil(() => PPContext.Root.Get<IIslandModel>().SelectedIsoItem?.Config.id == "2"));
+				Assert.True(cancel.interactable);
+				Assert.Equal(1f, cancel.alpha);
+			}
+		}
+
+		[Fact]
 		public void I7_TheUpgradeButtonPaysTheMaterialsRunsTheTimerAndATapFinishesTheNextLevelWhoseContractRuns()
 		{
 			using (var game = new GameRun())
