@@ -393,15 +393,15 @@ namespace PearlsPeril.Tests
 		[Fact]
 		public void I1_TheMissionsScreenShowsATaskWantingABuildingAtItsTopLevelBeforeThePlayerOwnsIt()
 		{
+			// The missions screen has a slot for the mission's task (gone with the island's scene files).
+			UnityEngine.SceneManagement.SceneManager.SceneContent["MissionsUI"] = root =>
+			{
+				Set(root.GetComponent<MissionsUIRoot>(), "missionTasks", new[] { Child(root, "task").AddComponent<MissionTaskItem>() });
+				SceneFile(root);
+			};
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
 			{
-				// The missions screen has a slot for the mission's task.
-				UnityEngine.SceneManagement.SceneManager.SceneContent["MissionsUI"] = root =>
-				{
-					Set(root.GetComponent<MissionsUIRoot>(), "missionTasks", new[] { Child(root, "task").AddComponent<MissionTaskItem>() });
-					SceneFile(root);
-				};
 				Arrive(game, save => { }, config => config["missions_config"]["standard"] = JArray.Parse("""[ { "id": 1, "reward": { "coins": 50 }, "tasks": [ { "type": 13, "amount": 1, "info": "1" } ] } ]"""),
 					hud => hud.transform.root.GetComponent<IslandUIRoot>().islandLeftSidebar.missionsButton.gameObject.AddComponent<MissionsButton>());
 				game.Press("missionsButton");
