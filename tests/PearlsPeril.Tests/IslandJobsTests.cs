@@ -835,6 +835,29 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void I6_AShopItemBoughtWhileTheCameraLooksPastTheIslandsCornerEntersThePreview()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				Arrive(game, save => Add(save, 25, 10, 10, 0));
+				// The camera pans as far as its box around the island lets it, where the screen's middle is off the grid.
+				var camera = Camera.main.transform;
+				var corner = PPContext.Root.Get<IGridService>().GridToWorldPosition(-10, 10);
+				camera.position = new Vector3(corner.x, corner.y, camera.position.z);
+				Assert.Equal(camera.position, camera.GetComponent<PositionClamper>().Clamp(camera.position));
+				game.Press("buttonShop");
+				IslandShopRoot shop = null;
+				Assert.True(game.RunUntil(() => (shop = Object.FindObjectOfType<IslandShopRoot>()) != null && shop.contentLoadedSignal.WasDispatched));
+				game.Press("Button - Decorations");
+				ShopItemView bench = null;
+				Assert.True(game.RunUntil(() => (bench = Object.FindObjectsOfType<ShopItemView>().FirstOrDefault(v => v.Config?.id == "2")) != null));
+				Click(bench.buyButton);
+				Assert.True(game.RunUntil(() => PPContext.Root.Get<IIslandModel>().SelectedIsoItem?.IsInPreviewMode == true));
+			}
+		}
+
+		[Fact]
 		public void I7_TheUpgradeButtonPaysTheMaterialsRunsTheTimerAndATapFinishesTheNextLevelWhoseContractRuns()
 		{
 			using (var game = new GameRun())
