@@ -238,6 +238,9 @@ namespace PearlsPeril.Tests
 			var gameData = Get<IGameStateService>().GameData;
 			int flags = gameData.flags;
 			gameData.MarkTournamentTutorialCompleted();
+			// Done on the server too, whose first round would grant the tutorial's tickets instead of taking one.
+			int serverFlags = (int)game.Server.Player["flags"];
+			game.Server.Player["flags"] = serverFlags | 1;
 			// The player is in the tournament ads test, video ads are on and the server offers one ad a day for a free round.
 			var config = Get<PearlsPeril.Config.IConfigService>();
 			var videoAds = new PearlsPeril.Config.FeatureConfigEntry { id = FeatureType.VIDEO_ADS.FeatureId, enabled = true };
@@ -271,6 +274,7 @@ namespace PearlsPeril.Tests
 			gameData.ab_tests.Remove("tournament_ads");
 			gameData.tournament_video_ads = false;
 			gameData.flags = flags;
+			game.Server.Player["flags"] = serverFlags;
 		}
 
 		[Fact]
@@ -722,6 +726,8 @@ namespace PearlsPeril.Tests
 			Click(cards[2].View.PlayButton);
 			var album = Shown<PearlsPeril.Collections.CollectionsUIRoot>();
 			Assert.False(game.SceneLoaded("AdventureClubsUI"));
+			// Back once the album has loaded and closed the loading screen, as a player sees it.
+			Assert.True(game.RunUntil(() => !game.SceneLoaded("LoaderSceneUI")));
 			album.onBackButtonSignal.Dispatch();
 			HudTakesInput();
 			LeaveClub();
@@ -1565,6 +1571,9 @@ namespace PearlsPeril.Tests
 			var gameData = Get<IGameStateService>().GameData;
 			int flags = gameData.flags;
 			gameData.MarkTournamentTutorialCompleted();
+			// Done on the server too, whose first round would grant the tutorial's tickets instead of taking one.
+			int serverFlags = (int)game.Server.Player["flags"];
+			game.Server.Player["flags"] = serverFlags | 1;
 			var tournaments = Get<PearlsPeril.Tournament.Service.TournamentService>();
 			Assert.Equal(new[] { "easy", "hard", "hard" }, new[] { 0, 700, 5000 }.Select(hscore =>
 			{
@@ -1630,6 +1639,7 @@ namespace PearlsPeril.Tests
 			((UnityEngine.UI.Button)Field(screen, "backToIslandButton")).onClick.Invoke();
 			Assert.True(game.RunUntil(() => !game.SceneLoaded("TournamentUI")));
 			gameData.flags = flags;
+			game.Server.Player["flags"] = serverFlags;
 		}
 
 		[Fact]
