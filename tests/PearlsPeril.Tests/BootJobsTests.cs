@@ -40,7 +40,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B2_TheFacebookButtonLogsTheFacebookPlayerInThroughFbinitAndFbsetup()
+		public void TheFacebookButtonLogsTheFacebookPlayerInThroughFbinitAndFbsetup()
 		{
 			try
 			{
@@ -67,7 +67,7 @@ namespace PearlsPeril.Tests
 		[InlineData(4, 3, true)]
 		[InlineData(0, 3, false)]
 		[InlineData(4, 0, false)]
-		public void B2_ADevicePlayerSignedInToFacebookIsOfferedAMergeOnlyWhenBothHaveProgress(int scenesPlayed, int devicePrestige, bool merge)
+		public void ADevicePlayerSignedInToFacebookIsOfferedAMergeOnlyWhenBothHaveProgress(int scenesPlayed, int devicePrestige, bool merge)
 		{
 			try
 			{
@@ -90,7 +90,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B2_ADeviceAccountMergedElsewhereIsDroppedAndThePlayerLogsInAgain()
+		public void ADeviceAccountMergedElsewhereIsDroppedAndThePlayerLogsInAgain()
 		{
 			using (var game = new GameRun())
 			{
@@ -105,7 +105,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B2_AFailedFacebookSignInForgetsTheCachedFacebookAccountSoTheRestartOffersBothLogins()
+		public void AFailedFacebookSignInForgetsTheCachedFacebookAccountSoTheRestartOffersBothLogins()
 		{
 			try
 			{
@@ -130,7 +130,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B3_RequestsAreSignedAndSentOneAfterAnother()
+		public void RequestsAreSignedAndSentOneAfterAnother()
 		{
 			using (var game = new GameRun())
 			{
@@ -150,7 +150,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B3_AMaintenanceReplyToTheFacebookSignInOpensTheMaintenancePage()
+		public void AMaintenanceReplyToTheFacebookSignInOpensTheMaintenancePage()
 		{
 			try
 			{
@@ -175,7 +175,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B4_B5_InMaintenanceThePageShowsAndItsButtonRestartsTheGame()
+		public void InMaintenanceThePageShowsAndItsButtonRestartsTheGame()
 		{
 			using (var game = new GameRun())
 			{
@@ -193,7 +193,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B6_AnABVariantChosenForThePlayerReplacesTheStandardSection()
+		public void AnABVariantChosenForThePlayerReplacesTheStandardSection()
 		{
 			using (var game = new GameRun())
 			{
@@ -207,7 +207,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B7_OldPrefsMigrateIntoTheSignedInUsersSave()
+		public void OldPrefsMigrateIntoTheSignedInUsersSave()
 		{
 			using (var game = new GameRun())
 			{
@@ -225,7 +225,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B7_RemoveUserAndClearCacheFlagsActOnceAndKeepTheDeviceAccount()
+		public void RemoveUserAndClearCacheFlagsActOnceAndKeepTheDeviceAccount()
 		{
 			using (var game = new GameRun())
 			{
@@ -243,7 +243,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B8_PayingTakesCurrenciesAndTicketsButNeverBadgesAndACashShortfallOffersCurrency()
+		public void PayingTakesCurrenciesAndTicketsButNeverBadgesAndACashShortfallOffersCurrency()
 		{
 			using (var game = new GameRun())
 			{
@@ -261,7 +261,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B9_AnOverdueRefillGrantsOnePointPerElapsedPeriodAndFullEnergyClearsTheSchedule()
+		public void AnOverdueRefillGrantsOnePointPerElapsedPeriodAndFullEnergyClearsTheSchedule()
 		{
 			using (var game = new GameRun())
 			{
@@ -279,7 +279,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B10_ANewPlayerIsANonSpenderByTheServedSegmentsAndABuyerAfterAPurchaseAndARestart()
+		public void ANewPlayerIsANonSpenderByTheServedSegmentsAndABuyerAfterAPurchaseAndARestart()
 		{
 			using (var game = new GameRun())
 			{
@@ -295,7 +295,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B11_TheFirstActiveSeasonalThemeIsDownloadedOnlyAsAReturningPlayerBoots()
+		public void TheFirstActiveSeasonalThemeIsDownloadedOnlyAsAReturningPlayerBoots()
 		{
 			using (var game = new GameRun())
 			{
@@ -325,7 +325,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B12_ServedTextsFillTheirPlaceholdersAndIconsAndAMissingKeyShowsItself()
+		public void ServedTextsFillTheirPlaceholdersAndIconsAndAMissingKeyShowsItself()
 		{
 			const string bundle = "locale/general.localization";
 			string served = GameServer.ServerData.Assets[bundle];
@@ -348,7 +348,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B14_TheSessionStartCarriesTheSharedParametersAndTheEnvironment()
+		public void TheSessionStartCarriesTheSharedParametersAndTheEnvironment()
 		{
 			var listener = new HttpListener();
 			var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -391,7 +391,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B15_TheDebugMenuMovesTheGameClockAndTheDevOverlayStaysOverEveryScene()
+		public void TheDebugMenuMovesTheGameClockAndTheDevOverlayStaysOverEveryScene()
 		{
 			using (var game = new GameRun())
 			using (IslandJobsTests.IslandSceneFiles())
@@ -417,7 +417,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B16_AStaleSessionShowsTheOtherDevicePopupWhoseButtonRestartsTheGame()
+		public void AStaleSessionShowsTheOtherDevicePopupWhoseButtonRestartsTheGame()
 		{
 			using (var game = new GameRun())
 			using (IslandJobsTests.IslandSceneFiles())
@@ -443,7 +443,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F9_ClaimingAMissionOnTheMissionsScreenTellsTheServerGivesItsRewardAndMovesToTheNext()
+		public void ClaimingAMissionOnTheMissionsScreenTellsTheServerGivesItsRewardAndMovesToTheNext()
 		{
 			using (var game = new GameRun())
 			using (IslandJobsTests.IslandSceneFiles())
@@ -469,7 +469,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F11_AFacebookPlayersFriendsLoadOnceAndUnknownIdsAreAskedOfTheGraph()
+		public void AFacebookPlayersFriendsLoadOnceAndUnknownIdsAreAskedOfTheGraph()
 		{
 			try
 			{
@@ -501,7 +501,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F11_EnergySentToAFriendFromTheFriendsBarStaysSentAfterARestart()
+		public void EnergySentToAFriendFromTheFriendsBarStaysSentAfterARestart()
 		{
 			using (var social = new SocialIslandGame())
 			{
@@ -517,7 +517,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B18_ASupportMessageWithEmojiJustPastTheShortLengthShowsWholeInTheInbox()
+		public void ASupportMessageWithEmojiJustPastTheShortLengthShowsWholeInTheInbox()
 		{
 			Helpshift.HelpshiftInbox.StandIn.Clear();
 			// The inbox tab as its scene holds it: a scroll view, and the message entry it clones.
@@ -560,7 +560,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void B17_TheOlderStartSceneSendsALoggedInDevicePlayerToTheIntro()
+		public void TheOlderStartSceneSendsALoggedInDevicePlayerToTheIntro()
 		{
 			using (var game = new GameRun())
 			{

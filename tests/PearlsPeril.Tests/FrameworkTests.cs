@@ -166,7 +166,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F3_TheGameContextKeepsOneInjectedInstancePerServiceUnlessRegisteredWithoutCache()
+		public void TheGameContextKeepsOneInjectedInstancePerServiceUnlessRegisteredWithoutCache()
 		{
 			using (var game = new GameRun())
 			{
@@ -179,7 +179,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F4_ConcurrentLoadsOfAScreenShareOneRootWhichTheBackButtonCloses()
+		public void ConcurrentLoadsOfAScreenShareOneRootWhichTheBackButtonCloses()
 		{
 			using (var game = new GameRun())
 			{
@@ -200,7 +200,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F5_AMissingFileFailsWithItsOwnErrorOnceTheConnectionChecksReachTheAddressTheSettingsName()
+		public void AMissingFileFailsWithItsOwnErrorOnceTheConnectionChecksReachTheAddressTheSettingsName()
 		{
 			using (var game = new GameRun())
 			{
@@ -216,7 +216,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F6_TheIslandsTriggerManagerRunsUnconfiguredTriggersFirstThenConfiguredOnesUpToTheCap()
+		public void TheIslandsTriggerManagerRunsUnconfiguredTriggersFirstThenConfiguredOnesUpToTheCap()
 		{
 			var content = UnityEngine.SceneManagement.SceneManager.SceneContent;
 			string bundle = "whats_new/castle." + new MobileDevice().Resolution, files = "assets/content/whats_new/" + new MobileDevice().Resolution + "/";
@@ -311,7 +311,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F10_RewardsMapToTheirResourcesAndAnUnknownTypeThrows()
+		public void RewardsMapToTheirResourcesAndAnUnknownTypeThrows()
 		{
 			using (var game = new GameRun())
 			{
@@ -326,7 +326,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F13_AGiftLinkAfterTheIntroHasLoadedReachesTheGiftingService()
+		public void AGiftLinkAfterTheIntroHasLoadedReachesTheGiftingService()
 		{
 			using (var game = new GameRun())
 			{
@@ -350,7 +350,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F12_IntroMusicFromTheServerLoopsOnTheMusicGroupAndSavedSettingsMuteIt()
+		public void IntroMusicFromTheServerLoopsOnTheMusicGroupAndSavedSettingsMuteIt()
 		{
 			using (var game = LoggedIn())
 			{
@@ -368,7 +368,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void F14_IslandPrestigeProgressRunsToTheNextHiddenObjectSceneAndIsFullPastTheLast()
+		public void IslandPrestigeProgressRunsToTheNextHiddenObjectSceneAndIsFullPastTheLast()
 		{
 			using (var game = LoggedIn("""[ { "id": "01-01-01", "unlock": 0 }, { "id": "01-01-06", "unlock": 10, "type": "adventure" }, { "id": "01-02-01", "unlock": 40 } ]"""))
 			{

@@ -325,7 +325,7 @@ namespace PearlsPeril.Tests
 		static int Now => (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
 		[Fact]
-		public void I1_TheHomeIslandOpensFromTheSaveWithItsTimersContractsCloudsBlockersAndMonuments()
+		public void TheHomeIslandOpensFromTheSaveWithItsTimersContractsCloudsBlockersAndMonuments()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -374,7 +374,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I1_TheHomeIslandOpensFromASaveHoldingAnItemTheConfigNoLongerHas()
+		public void TheHomeIslandOpensFromASaveHoldingAnItemTheConfigNoLongerHas()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -391,7 +391,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I1_TheMissionsScreenShowsATaskWantingABuildingAtItsTopLevelBeforeThePlayerOwnsIt()
+		public void TheMissionsScreenShowsATaskWantingABuildingAtItsTopLevelBeforeThePlayerOwnsIt()
 		{
 			// The missions screen has a slot for the mission's task (gone with the island's scene files).
 			UnityEngine.SceneManagement.SceneManager.SceneContent["MissionsUI"] = root =>
@@ -440,7 +440,7 @@ namespace PearlsPeril.Tests
 		static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
 
 		[Fact]
-		public void I2_TheHudShowsTheResourcesAndItsButtonsOpenTheirScreens()
+		public void TheHudShowsTheResourcesAndItsButtonsOpenTheirScreens()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -463,7 +463,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I3_TapsSelectChangeAndDeselectItemsShowTheirPanelAndCentreTheCamera()
+		public void TapsSelectChangeAndDeselectItemsShowTheirPanelAndCentreTheCamera()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -496,7 +496,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I9_ATapOnADueContractCollectsItsCoinsAndRestartsIt()
+		public void ATapOnADueContractCollectsItsCoinsAndRestartsIt()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -515,7 +515,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I5_ADraggedItemMovesWhereItFitsOnDeselectAndGoesBackWhereItDoesNot()
+		public void ADraggedItemMovesWhereItFitsOnDeselectAndGoesBackWhereItDoesNot()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -554,7 +554,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I12_TheInventoryShowsTheUnlockedTabsAndItsUnlimitedEnergyTabActivatesAToken()
+		public void TheInventoryShowsTheUnlockedTabsAndItsUnlimitedEnergyTabActivatesAToken()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -596,7 +596,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I13_WithEnoughBadgesTheInventoryTutorialUnlocksTheInventoryWhileTheHudWaits()
+		public void WithEnoughBadgesTheInventoryTutorialUnlocksTheInventoryWhileTheHudWaits()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -626,7 +626,7 @@ namespace PearlsPeril.Tests
 		static PanelInfoBubble Bubble(IsoItem item) => Object.FindObjectsOfType<PanelInfoBubble>().SingleOrDefault(b => Get<IsoItem>(b, "isoItem") == item);
 
 		[Fact]
-		public void I16_BubblesShowTimersFinishedWorkContractsAndUnlockableRegionsAndATapOnOneActsOnItsItem()
+		public void BubblesShowTimersFinishedWorkContractsAndUnlockableRegionsAndATapOnOneActsOnItsItem()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -667,7 +667,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I13_WithEnoughPrestigeAndAMaxedBuildingTheBuildingInventoryTutorialUnlocksItAndStoresTheBuilding()
+		public void WithEnoughPrestigeAndAMaxedBuildingTheBuildingInventoryTutorialUnlocksItAndStoresTheBuilding()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -705,7 +705,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I3_TappingACloudNextToTheIslandOrAnUnbuiltBuildingOpensItsPopup()
+		public void TappingACloudNextToTheIslandOrAnUnbuiltBuildingOpensItsPopup()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -740,7 +740,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I4_DraggingTheGroundPansTheCameraAndScrollingZoomsItNoNearerOrFartherThanItsBounds()
+		public void DraggingTheGroundPansTheCameraAndScrollingZoomsItNoNearerOrFartherThanItsBounds()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -772,7 +772,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I6_AShopItemEntersThePreviewWhoseBuyButtonPaysAndPlacesItAndATapFinishesIt()
+		public void AShopItemEntersThePreviewWhoseBuyButtonPaysAndPlacesItAndATapFinishesIt()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -798,7 +798,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I6_AfterTheTownHallIsPlacedTheShopHasItsCloseButtonAndAnotherItemsPreviewCanBeCancelled()
+		public void AfterTheTownHallIsPlacedTheShopHasItsCloseButtonAndAnotherItemsPreviewCanBeCancelled()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -835,7 +835,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I6_AShopItemBoughtWhileTheCameraLooksPastTheIslandsCornerEntersThePreview()
+		public void AShopItemBoughtWhileTheCameraLooksPastTheIslandsCornerEntersThePreview()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -858,7 +858,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I7_TheUpgradeButtonPaysTheMaterialsRunsTheTimerAndATapFinishesTheNextLevelWhoseContractRuns()
+		public void TheUpgradeButtonPaysTheMaterialsRunsTheTimerAndATapFinishesTheNextLevelWhoseContractRuns()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -891,7 +891,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I7_AMonumentsUpgradeFinishesWithItsServedReward()
+		public void AMonumentsUpgradeFinishesWithItsServedReward()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -911,7 +911,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I8_TheTimerPanelsFinishButtonPaysTheSpeedUpByTheTimeLeftAndFinishesTheUpgrade()
+		public void TheTimerPanelsFinishButtonPaysTheSpeedUpByTheTimeLeftAndFinishesTheUpgrade()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -926,7 +926,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I8_ABuyersTenMinuteUpgradeInTheThirdChapterOffersItsSpeedUpForTwentyPercentOff()
+		public void ABuyersTenMinuteUpgradeInTheThirdChapterOffersItsSpeedUpForTwentyPercentOff()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -957,7 +957,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I10_TheSellButtonsPopupSellsTheItemForItsRevenueAndTakesItsPrestige()
+		public void TheSellButtonsPopupSellsTheItemForItsRevenueAndTakesItsPrestige()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -979,7 +979,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I11_TheStoreButtonStoresTheItemAndItsInventoryButtonPlacesItBack()
+		public void TheStoreButtonStoresTheItemAndItsInventoryButtonPlacesItBack()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -1010,7 +1010,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I14_TheRewardPopupPassesOverAnItemNoLongerHeldAndLeadsToItsInventoryWhoseButtonPlacesTheItem()
+		public void TheRewardPopupPassesOverAnItemNoLongerHeldAndLeadsToItsInventoryWhoseButtonPlacesTheItem()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())
@@ -1041,7 +1041,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void I15_ACloudNextToTheIslandOpensItsRegionWhereTheMissingWoodIsBoughtAndWhoseButtonPaysAndUnlocksItAndItsMonumentForGood()
+		public void ACloudNextToTheIslandOpensItsRegionWhereTheMissingWoodIsBoughtAndWhoseButtonPaysAndUnlocksItAndItsMonumentForGood()
 		{
 			using (var game = new GameRun())
 			using (IslandSceneFiles())

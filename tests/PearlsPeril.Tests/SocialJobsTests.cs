@@ -180,7 +180,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C19_OpeningTheAlbumTakesInTheItemsFriendsSentOfThoseAskedForAndTheDueDeliveryAndSendsItToTheServer()
+		public void OpeningTheAlbumTakesInTheItemsFriendsSentOfThoseAskedForAndTheDueDeliveryAndSendsItToTheServer()
 		{
 			PlayChapters(3);
 			var model = Get<PearlsPeril.Collections.CollectionsModel>();
@@ -278,7 +278,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C19_ClaimingAFullCollectionAndTheMasteryItsThirdCompletionReachesIsKeptOnTheServer()
+		public void ClaimingAFullCollectionAndTheMasteryItsThirdCompletionReachesIsKeptOnTheServer()
 		{
 			PlayChapters(3);
 			// The player holds the reef's shell, coral and pearl and has completed it twice, on the device as on the server.
@@ -320,7 +320,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C17_TheHudsInboxOpensTheFriendPickerWhoseSendTabListsTheFriendWhoPlaysUntilHeIsSentItsRequest()
+		public void TheHudsInboxOpensTheFriendPickerWhoseSendTabListsTheFriendWhoPlaysUntilHeIsSentItsRequest()
 		{
 			Screen("NotificationsInboxPopup", 0, fill: Fill, after: root =>
 			{
@@ -372,7 +372,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C15_TheShipShowsTheLastTournamentsPlaceAmongFriendAndRivalsAndClaimingGrantsItsRewardAndOpensTheTournament()
+		public void TheShipShowsTheLastTournamentsPlaceAmongFriendAndRivalsAndClaimingGrantsItsRewardAndOpensTheTournament()
 		{
 			PlayChapters(3);
 			var gameData = Get<IGameStateService>().GameData;
@@ -410,7 +410,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C15_TheTournamentsTicketButtonOpensTheTicketShopWhereAPackBoughtWithCashAddsItsTicketsOnTheDeviceAndTheServer()
+		public void TheTournamentsTicketButtonOpensTheTicketShopWhereAPackBoughtWithCashAddsItsTicketsOnTheDeviceAndTheServer()
 		{
 			// The shop's list scrolls its one card, which it copies for each pack.
 			Screen("TicketShopUI", 2, after: root =>
@@ -444,7 +444,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C21_EachArrivalCountsAVisitAndFromTheSecondALowEnergyPlayerGetsTheEllaRixFlyInOnTheSidebarWhichHandsControlBack()
+		public void EachArrivalCountsAVisitAndFromTheSecondALowEnergyPlayerGetsTheEllaRixFlyInOnTheSidebarWhichHandsControlBack()
 		{
 			PlayChapters(3);
 			var energy = Get<IGameStateService>().GameData.energy;
@@ -623,7 +623,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C10_TheQuestTabStartsTheWeeksQuestAfterItsUnlockPopupShowsItsTasksAndOnceTheGoalIsReachedOffersTheFinalRewardFirst()
+		public void TheQuestTabStartsTheWeeksQuestAfterItsUnlockPopupShowsItsTasksAndOnceTheGoalIsReachedOffersTheFinalRewardFirst()
 		{
 			CreateClub("Questers");
 			var clubsScreen = OpenClubsScreen();
@@ -673,7 +673,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C11_AFinishedTasksClaimShowsItsGiftGrantsItCountsItsScoreTheReachedTierIsClaimedOnTheQuestTabAndPlayOpensTheTasksScreen()
+		public void AFinishedTasksClaimShowsItsGiftGrantsItCountsItsScoreTheReachedTierIsClaimedOnTheQuestTabAndPlayOpensTheTasksScreen()
 		{
 			CreateClub("Claimers");
 			var clubsScreen = OpenClubsScreen();
@@ -827,7 +827,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C9_TheChatTabSendsTheTypedMessagesAndShowsThemAfterTheWelcomeAsTheOwnDeletableOnes()
+		public void TheChatTabSendsTheTypedMessagesAndShowsThemAfterTheWelcomeAsTheOwnDeletableOnes()
 		{
 			CreateClub("Chatters");
 			var clubsScreen = OpenClubsScreen();
@@ -879,7 +879,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C5_APlayerWithoutAClubJoinsAnOpenClubFromTheClubsListThroughItsProfileAndLandsOnItsQuest()
+		public void APlayerWithoutAClubJoinsAnOpenClubFromTheClubsListThroughItsProfileAndLandsOnItsQuest()
 		{
 			int club = CreateClub("Open Doors");
 			game.Server.Player["adventure_clubs"]["club_id"] = null;
@@ -906,7 +906,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C4_TheClubsListShowsTheOwnClubFirstOpensItsTabAndItsInviteSendsTheChosenFriendAnInvite()
+		public void TheClubsListShowsTheOwnClubFirstOpensItsTabAndItsInviteSendsTheChosenFriendAnInvite()
 		{
 			int club = CreateClub("Browsers");
 			game.Server.SentInvites.Clear();
@@ -955,7 +955,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C6_TheNewClubFormCreatesTheClubOnTheServerChargesItsCostAfterwardsAndOpensItsQuest()
+		public void TheNewClubFormCreatesTheClubOnTheServerChargesItsCostAfterwardsAndOpensItsQuest()
 		{
 			if (Get<AdventureClubsService>().HasClub)
 				LeaveClub();
@@ -982,7 +982,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C7_TheHeadExpelsAMemberFromTheClubsMemberListAndThenLeavesTheClub()
+		public void TheHeadExpelsAMemberFromTheClubsMemberListAndThenLeavesTheClub()
 		{
 			CreateClub("Expellers");
 			((JObject)game.Server.PlayersClub["members"])["200"] = new JObject { ["created_at"] = Now - 86400, ["badges"] = 3 };
@@ -1021,7 +1021,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C1_PushesOnTheIslandKeepTheOwnClubsNoticesAckTheOthersAndMarkTheUnreadChatOnTheClubsScreen()
+		public void PushesOnTheIslandKeepTheOwnClubsNoticesAckTheOthersAndMarkTheUnreadChatOnTheClubsScreen()
 		{
 			int club = CreateClub("Pushers");
 			var acks = new List<string>();
@@ -1072,7 +1072,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C8_InvitesPushedOnTheIslandShowInTheInboxOncePerClubAndAcceptingOneMakesItThePlayersClub()
+		public void InvitesPushedOnTheIslandShowInTheInboxOncePerClubAndAcceptingOneMakesItThePlayersClub()
 		{
 			if (Get<AdventureClubsService>().HasClub)
 				LeaveClub();
@@ -1128,7 +1128,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C8_TheHeadAcceptsAFriendsJoinRequestInTheInboxAndTheClubsTabThenListsHimAsAMember()
+		public void TheHeadAcceptsAFriendsJoinRequestInTheInboxAndTheClubsTabThenListsHimAsAMember()
 		{
 			int club = CreateClub("Heads");
 			game.Server.ClubRequests.Add(JObject.Parse($"{{ request_id: 'j1', club_id: {club}, club_name: 'Heads', sender_id: '200', type: 'club_join' }}"));
@@ -1271,7 +1271,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C2_OnArrivalTheClubsUnlockTutorialShowsItsPopupPointsAtTheBuildingOpensTheClubsScreenAndLeavesTheHudUsable()
+		public void OnArrivalTheClubsUnlockTutorialShowsItsPopupPointsAtTheBuildingOpensTheClubsScreenAndLeavesTheHudUsable()
 		{
 			if (Get<AdventureClubsService>().HasClub)
 				LeaveClub();
@@ -1303,7 +1303,7 @@ namespace PearlsPeril.Tests
 		static void Click(Component button) => UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
 		[Fact]
-		public void C13_OnArrivalTheTournamentTutorialGrantsTicketsLeadsToTheShipAndTheScreenCompletesOnlyOnPlayAndLeavesTheHudUsable()
+		public void OnArrivalTheTournamentTutorialGrantsTicketsLeadsToTheShipAndTheScreenCompletesOnlyOnPlayAndLeavesTheHudUsable()
 		{
 			ServeTournament();
 			HandInTournamentRound();
@@ -1379,7 +1379,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C18_OnArrivalTheCollectionsTutorialShowsItsPopupPointsAtTheCollectionsButtonAndOpensTheAlbumWithItsIntroduction()
+		public void OnArrivalTheCollectionsTutorialShowsItsPopupPointsAtTheCollectionsButtonAndOpensTheAlbumWithItsIntroduction()
 		{
 			HandInIntroduction();
 			PlayChapters(3);
@@ -1518,7 +1518,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C16_TheTournamentLeaderboardRanksTheFriendsScoreAmongTheRivalsWithACellPerRowReusedWhenTheyScrollBackIntoView()
+		public void TheTournamentLeaderboardRanksTheFriendsScoreAmongTheRivalsWithACellPerRowReusedWhenTheyScrollBackIntoView()
 		{
 			// Friend 200 has played the running tournament.
 			game.Server.Friends["200"]["tournament"] = JObject.Parse("{ id: 2, hscore: 1250, rounds: 1 }");
@@ -1643,7 +1643,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C6_ANewClubTheServerRefusesGivesTheFormsCreateButtonBackWithoutChargingItsCost()
+		public void ANewClubTheServerRefusesGivesTheFormsCreateButtonBackWithoutChargingItsCost()
 		{
 			if (Get<AdventureClubsService>().HasClub)
 				LeaveClub();
@@ -1666,7 +1666,7 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void C7_TheClubsMemberRowsScrolledAwayAndBackShowOnePanelInEachCell()
+		public void TheClubsMemberRowsScrolledAwayAndBackShowOnePanelInEachCell()
 		{
 			CreateClub("Scrollers");
 			((JObject)game.Server.PlayersClub["members"])["200"] = new JObject { ["created_at"] = Now - 86400, ["badges"] = 3 };
