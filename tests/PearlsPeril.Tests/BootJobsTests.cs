@@ -105,6 +105,20 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void WhenEveryServedTournamentHasEndedTheStartStillRunsItsLaterSteps()
+		{
+			using (var game = new GameRun())
+			{
+				foreach (var tournament in game.Server.Config["tournament"]["standard"]["tournament_dates"])
+					tournament["end_date"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60;
+				game.Server.Predictions["spender_segments"] = "whale";
+				game.LogIn();
+				// The predictions are asked for after the tournaments are set up.
+				Assert.True(game.RunUntil(() => Context.Get<PearlsPeril.Magic8Ball.IBuyerSegmentationModel>().RawSegmentationData == "whale"));
+			}
+		}
+
+		[Fact]
 		public void AFailedFacebookSignInForgetsTheCachedFacebookAccountSoTheRestartOffersBothLogins()
 		{
 			try

@@ -210,26 +210,6 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
-		public void TheTournamentServiceStartsAsTheBootstrapStartsItWhenEveryTournamentOfTheConfigHasEnded()
-		{
-			var tournaments = Get<PearlsPeril.Tournament.Service.TournamentService>();
-			var definitions = Get<PearlsPeril.Config.IConfigService>().Get<PearlsPeril.Tournament.Config.TournamentConfig>().TournamentDefinitions;
-			var ends = definitions.Select(t => t.end_date).ToList();
-			// The served tournaments have all ended.
-			definitions.ForEach(t => t.end_date = Now - 60);
-			try
-			{
-				Assert.Null(tournaments.CurrentTournament);
-				tournaments.Init();
-			}
-			finally
-			{
-				for (int i = 0; i < definitions.Count; i++)
-					definitions[i].end_date = ends[i];
-			}
-		}
-
-		[Fact]
 		public void TheTournamentsWatchedAdStartsAFreeRoundWithTheScreenBlockedWhileItLoads()
 		{
 			ServeTournament();
