@@ -287,6 +287,7 @@ namespace PearlsPeril.Island
 			}
 
 			ToggleLiftUp(item);
+			IsSelected = state;
 
 			if (IsoCategory.NeedsSelectionMarker(item.Config.category))
 			{
@@ -303,8 +304,6 @@ namespace PearlsPeril.Island
 				UpdateConnections(item, state);
 				SetupSortingLayer(item, state);
 			}
-
-			IsSelected = state;
 		}
 
 		protected virtual bool NeedsOutline(IsoItem item)
