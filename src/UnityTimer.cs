@@ -167,6 +167,7 @@ public partial class UnityTimer : IUnityTimer {
 	public void Start(TimeSpan timeSpan, Func<DateTime> timeSource = null) {
 
 		_timeSource = timeSource ?? PPAdapters.Time.GetUtcNow;
+		forceFinish = false;
 		duration = timeSpan;
 		// The finish time is fixed here. For example, now plus 90 s gives a finish at now+90 s,
 		// and a tick 30 s later reports 60 s left.

@@ -143,6 +143,23 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void ATimerFinishedEarlyCountsDownAndFinishesAgainWhenStartedAgain()
+		{
+			var timer = new UnityTimer(null, 0.01f);
+			DateTime now = DateTime.UtcNow;
+			int finished = 0, ticks = 0;
+			timer.Finished += () => finished++;
+			timer.Start(TimeSpan.FromSeconds(10), () => now);
+			timer.Finish();
+			Assert.True(StepUntil(() => !timer.IsRunning));
+			timer.Updated += left => ticks++;
+			timer.Start(TimeSpan.FromSeconds(10), () => now);
+			Assert.True(StepUntil(() => ticks > 0));
+			now = now.AddSeconds(11);
+			Assert.True(StepUntil(() => finished == 2));
+		}
+
+		[Fact]
 		public void TheScreenEventDispatcherSignalsTheNewSizeWhenTheWindowIsResized()
 		{
 			int width = Screen.width;
