@@ -926,6 +926,53 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void ASpeedUpIsTrackedAsTheUpgradeOfItsLevelWithTheTimeItHadLeft()
+		{
+			// The tracking endpoint on this machine, where the settings point.
+			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			var listener = new System.Net.HttpListener();
+			listener.Prefixes.Add(url);
+			listener.Start();
+			var calls = new System.Collections.Concurrent.ConcurrentQueue<string>();
+			System.Threading.Tasks.Task.Run(() =>
+			{
+				while (listener.IsListening)
+				{
+					var call = listener.GetContext();
+					calls.Enqueue(System.Net.WebUtility.UrlDecode(new System.IO.StreamReader(call.Request.InputStream).ReadToEnd()));
+					call.Response.Close();
+				}
+			});
+			try
+			{
+				using (var game = new GameRun())
+				using (IslandSceneFiles())
+				{
+					string file = System.IO.Path.Combine(Resources.Root, "EnvironmentConfig.json");
+					var settings = JObject.Parse(System.IO.File.ReadAllText(file));
+					settings["trackingUrl"] = url + "{0}";
+					System.IO.File.WriteAllText(file, settings.ToString());
+					Arrive(game, save => Add(save, 1, 5, 1, 0, finishedAt: Now + 12),
+						config => config["tracking_config"]["standard"] = JArray.Parse("""[ { "table": "purchases", "action_name": "" } ]"""));
+					Tap(game, 5, 1);
+					game.Press("buttonFinish");
+					JObject speedUp = null;
+					Assert.True(game.RunUntil(() => (speedUp = calls.Where(c => c.StartsWith("call=purchases&")).Select(c => JObject.Parse(c.Substring(c.IndexOf("data=") + 5)))
+						.FirstOrDefault(d => (string)d["type"] == "timer")) != null));
+					Assert.Equal("upgrade0", (string)speedUp["cat"]);
+					Assert.InRange(double.Parse((string)speedUp["tv"], System.Globalization.CultureInfo.InvariantCulture), 1, 12);
+				}
+			}
+			finally
+			{
+				listener.Close();
+			}
+		}
+
+		[Fact]
 		public void ABuyersTenMinuteUpgradeInTheThirdChapterOffersItsSpeedUpForTwentyPercentOff()
 		{
 			using (var game = new GameRun())

@@ -68,13 +68,13 @@ namespace PearlsPeril.Island.IsoItems
 			var didPay = resourceManager.Pay(price, null, TrackingSource.FROM_SPEEDUP);
 			if (didPay)
 			{
+				// Runs before the state change, while the item still holds its running state, level
+				// and timer.
+				SendSpeedupTrackingCall(isoItem, price, isDiscounted);
 				// State must move to a Complete value before UpgradeIsoItem runs, which only
 				// advances items whose CanAdvanceLevel allows it.
 				UpdateIsoItemState(isoItem);
 				context.Get<UpgradeIsoItem>().Execute(isoItem, isDiscounted, true);
-				// Runs after the state change, so GetTrackingCategoryForItem sees a Complete state
-				// and falls to its default branch.
-				SendSpeedupTrackingCall(isoItem, price, isDiscounted);
 			}
 		}
 
