@@ -1004,6 +1004,26 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void APreviewAskedForWhileTheIslandLoadsWaitsForItsSprites()
+		{
+			using (var game = new GameRun())
+			using (IslandSceneFiles())
+			{
+				// The HUD comes while the island's bundles are still loading.
+				Alsanor.Coroutines.Wooroutine<SpritePair> preview = null;
+				Arrive(game, save => { }, hud: triggers =>
+				{
+					var loader = PPContext.Root.Get<IIsoLoaderService>();
+					loader.TryGetConfigById("2", out var bench);
+					preview = loader.GetPreviewSprites(bench, 0);
+				});
+				Assert.True(game.RunUntil(() => preview.Completed));
+				Assert.Null(preview.Exception);
+				Assert.NotNull(preview.ReturnValue.firstSprite);
+			}
+		}
+
+		[Fact]
 		public void TheSellButtonsPopupSellsTheItemForItsRevenueAndTakesItsPrestige()
 		{
 			using (var game = new GameRun())

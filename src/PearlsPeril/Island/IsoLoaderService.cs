@@ -374,9 +374,9 @@ namespace PearlsPeril.Island
 
 		IEnumerator GetPreviewSpriteRoutine(string id, int level)
 		{
-			// Polls once per frame until the cache holds the bundle and sprite; it never returns
-			// if they never arrive.
-			while (!this.assetCache.HasBundleAndSprite(id, level))
+			// Polls once per frame until a load has built the cache and it holds the bundle and
+			// sprite; it never returns if they never arrive.
+			while (this.assetCache == null || !this.assetCache.HasBundleAndSprite(id, level))
 			{
 				yield return null;
 			}
