@@ -253,9 +253,8 @@ namespace PearlsPeril.Island
 				.Where(a => a.StartsWith(isoItemConfig.id + "."));
 			foreach (var assetName in assetNames) {
 				var spriteMatch = rexSpriteName.Match(assetName);
-				// Assumes every matching asset name carries a level; a name without one makes
-				// int.Parse throw.
-				var spriteLevel = int.Parse(spriteMatch.Groups["level"].Value);
+				// A name without a level is a level 0 sprite, as the asset cache reads it.
+				var spriteLevel = spriteMatch.Groups["level"].Value.IsNullOrEmpty() ? 0 : int.Parse(spriteMatch.Groups["level"].Value);
 				if (spriteLevel != level)
 					continue;
 				// Among framed assets only frame 1 is kept as the second sprite; an unframed asset
