@@ -244,7 +244,7 @@ namespace PearlsPeril.BoosterTokens
 		{
 			if (resource.Id == 1)
 			{
-				notificationService.AddUnlimitedEnergyExpiresNotification(boosterTokenTimer.FinishedAt);
+				notificationService.AddUnlimitedEnergyExpiresNotification(TokenTimerFinishedAt);
 			}
 		}
 
