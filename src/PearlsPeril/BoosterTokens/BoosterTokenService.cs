@@ -260,7 +260,7 @@ namespace PearlsPeril.BoosterTokens
 		{
 			if (boosterTokenTimer != null && boosterTokenTimer.IsRunning)
 			{
-				boosterTokenTimer.Cancel();
+				boosterTokenTimer.Cancel(false);
 				InitTimer();
 			}
 		}
