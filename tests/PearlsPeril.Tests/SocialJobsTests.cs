@@ -185,10 +185,12 @@ namespace PearlsPeril.Tests
 			PlayChapters(3);
 			var model = Get<PearlsPeril.Collections.CollectionsModel>();
 			var items = Get<PearlsPeril.Collections.CollectionsItemController>();
-			// Earlier the player asked friends for a shell and a coral, as this device keeps, of which a friend sent the shell,
-			// and had a pearl and a coral delivered, of which one delivery, the pearl's, is due.
+			// Earlier the player asked friends for a shell and a coral, as this device keeps, of which a friend sent the shell
+			// (the coral, collected before, is at none since its collection was claimed), and had a pearl and a coral
+			// delivered, of which one delivery, the pearl's, is due.
 			Get<IPlayerPrefsService>().Save(data => data.collectionsInfo.requestedItems.AddRange(new[] { "shell", "coral" }));
 			Get<IGameStateService>().GameData.collection_inventory.items["shell"] = 1;
+			Get<IGameStateService>().GameData.collection_inventory.items["coral"] = 0;
 			items.ScheduleCollectionItemDelivery("pearl", "sea");
 			items.ScheduleCollectionItemDelivery("coral", "sea");
 			model.GetPendingDelivery().delivery_at -= 1;

@@ -50,11 +50,11 @@ namespace PearlsPeril.Collections
 				return;
 			}
 
-			// A requested id counts as arrived once it exists in the inventory; it is marked new
-			// but not added again.
+			// A requested id counts as arrived once the inventory holds at least one of it; it is
+			// marked new but not added again.
 			foreach (var id in requestedItems)
 			{
-				if (collectionsModel.HasItem(id))
+				if (collectionsModel.GetItemAmount(id) > 0)
 				{
 					collectionsModel.AddNewItem(id);
 					newItems.Add(id);
