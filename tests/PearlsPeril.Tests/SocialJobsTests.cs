@@ -964,6 +964,36 @@ namespace PearlsPeril.Tests
 		}
 
 		[Fact]
+		public void AnExpelTheServerDoesNotTakeShowsNoSuccessAndKeepsTheMember()
+		{
+			int club = CreateClub("Keepers");
+			((JObject)game.Server.PlayersClub["members"])["200"] = new JObject { ["created_at"] = Now - 86400, ["badges"] = 3 };
+			game.Server.PlayersClub["current_members"] = 2;
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView bo = null;
+			Assert.True(game.RunUntil(() => (bo = clubsScreen.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView>().FirstOrDefault(m => m.Member?.UID == "200")) != null));
+			((UnityEngine.UI.Button)Field(bo, "button")).onClick.Invoke();
+			Click((Component)Field(Shown<PearlsPeril.AdventureClubs.Profile.AdventureClubsProfilePopupUIRoot>().GetComponentInChildren<AdventureClubsMemberProfileView>(), "expelButton"));
+			var confirm = Shown<GenericNotificationPopupRoot>();
+			// The server goes down for maintenance as the player confirms: the game says so instead of the success.
+			var maintenance = new JObject { ["id"] = "maintenance", ["enabled"] = true };
+			((JArray)game.Server.Config["features"]["standard"]).Add(maintenance);
+			Click((Component)Field(confirm, "rightButton"));
+			Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
+			Assert.Contains(Get<AdventureClubsService>().GetClub(club).Members, m => m.UID == "200");
+			Assert.NotNull(game.Server.PlayersClub["members"]["200"]);
+			// The page's button restarts the game, which takes from the server the quest's unlock this device has not shown yet.
+			bool unlocked = Get<IGameStateService>().GameData.adventure_clubs.tlq_unlocked;
+			maintenance.Remove();
+			game.Press("confirmButton");
+			HudTakesInput();
+			Get<IGameStateService>().GameData.adventure_clubs.tlq_unlocked = unlocked;
+			LeaveClub();
+		}
+
+		[Fact]
 		public void TheHeadExpelsAMemberFromTheClubsMemberListAndThenLeavesTheClub()
 		{
 			CreateClub("Expellers");

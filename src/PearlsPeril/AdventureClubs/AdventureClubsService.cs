@@ -317,8 +317,8 @@ namespace PearlsPeril.AdventureClubs
 
 		public IEnumerator ExpelMember (AdventureClubModel club, AdventureClubMemberModel member)
 		{
-			// The local state changes below run after the backend call completes, whatever its
-			// result.
+			// The local state changes below run only after the backend has confirmed the removal;
+			// a failed call never completes.
 			yield return backendService.AdventureClubsExpel (club.ClubId, member.UID);	
 
 			trackingService.TrackAdventureClubExpelMember (member.UID);

@@ -191,7 +191,8 @@ namespace PearlsPeril.Backend
 
 		/// <summary>
 		/// Sends the same remove_member request as AdventureClubsLeaveClub. The two differ only in
-		/// whose user id the caller passes. The answer is awaited but not checked.
+		/// whose user id the caller passes. A failed answer is reported as an error and the call
+		/// never finishes, so the caller goes on only after the removal is confirmed.
 		/// </summary>
 		public IEnumerator AdventureClubsExpel(int clubId, string userId)
 		{
@@ -204,7 +205,7 @@ namespace PearlsPeril.Backend
 				{ "user_id", userId }
 			};
 			Wooroutine<RequestResponse> routine = CallRoutine("/[SESSION_ID_PLACEHOLDER]/[TRANSACTION_ID]/adventure_clubs/remove_member", BackendRequestAction.ReadAndWrite, data);
-			yield return wooroutineRunner.StartCoroutine(routine);
+			yield return CheckResponse(routine);
 		}
 
 		/// <summary>

@@ -94,8 +94,8 @@ namespace PearlsPeril.AdventureClubs.Expel
 			popup.SetTitleText(localizationService.GetText("popup.families.ask_to_join.please_wait"));
 			popup.SetPreloaderVisibility(true);
 
-			// The success text is shown once this call finishes; this flow does not inspect its
-			// outcome.
+			// The success text is shown once this call finishes, which it does only when the
+			// server has confirmed the removal.
 			yield return adventureClubsService.ExpelMember(club, member);
 
 			popup.SetTitleText(localizationService.GetText("popup.families.success_title"));
