@@ -976,21 +976,40 @@ namespace PearlsPeril.Tests
 			Assert.True(game.RunUntil(() => (bo = clubsScreen.GetComponentsInChildren<PearlsPeril.AdventureClubs.Components.AdventureClubsMemberItemView>().FirstOrDefault(m => m.Member?.UID == "200")) != null));
 			((UnityEngine.UI.Button)Field(bo, "button")).onClick.Invoke();
 			Click((Component)Field(Shown<PearlsPeril.AdventureClubs.Profile.AdventureClubsProfilePopupUIRoot>().GetComponentInChildren<AdventureClubsMemberProfileView>(), "expelButton"));
+			ConfirmWhileTheServerIsDown(() => Get<AdventureClubsService>().GetClub(club).Members.Any(m => m.UID == "200") && game.Server.PlayersClub["members"]["200"] != null);
+			LeaveClub();
+		}
+
+		[Fact]
+		public void LeavingAClubTheServerDoesNotTakeShowsNoSuccessAndKeepsTheClub()
+		{
+			int club = CreateClub("Stayers");
+			var clubsScreen = OpenClubsScreen();
+			Assert.True(game.RunUntil(() => clubsScreen.TabNavigation.IsVisible));
+			Tab(clubsScreen, PearlsPeril.AdventureClubs.Components.AdventureClubTabType.MyClub);
+			PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView profile = null;
+			Assert.True(game.RunUntil(() => (profile = clubsScreen.GetComponentInChildren<PearlsPeril.AdventureClubs.Profile.AdventureClubsClubProfileView>()) && ((CanvasGroup)Field(profile, "content")).alpha == 1f));
+			Click((Component)Field(profile, "leaveClubButton"));
+			ConfirmWhileTheServerIsDown(() => Get<AdventureClubsService>().MyClubId == club && (int?)game.Server.Player["adventure_clubs"]["club_id"] == club);
+			LeaveClub();
+		}
+
+		// The server goes down for maintenance as the player confirms the shown dialog: the game shows its page instead of
+		// the success, and the page's button restarts the game (which takes from the server the quest's unlock this device
+		// has not shown yet).
+		void ConfirmWhileTheServerIsDown(Func<bool> kept)
+		{
 			var confirm = Shown<GenericNotificationPopupRoot>();
-			// The server goes down for maintenance as the player confirms: the game says so instead of the success.
 			var maintenance = new JObject { ["id"] = "maintenance", ["enabled"] = true };
 			((JArray)game.Server.Config["features"]["standard"]).Add(maintenance);
 			Click((Component)Field(confirm, "rightButton"));
 			Assert.True(game.RunUntil(() => game.SceneLoaded("Maintenance")));
-			Assert.Contains(Get<AdventureClubsService>().GetClub(club).Members, m => m.UID == "200");
-			Assert.NotNull(game.Server.PlayersClub["members"]["200"]);
-			// The page's button restarts the game, which takes from the server the quest's unlock this device has not shown yet.
+			Assert.True(kept());
 			bool unlocked = Get<IGameStateService>().GameData.adventure_clubs.tlq_unlocked;
 			maintenance.Remove();
 			game.Press("confirmButton");
 			HudTakesInput();
 			Get<IGameStateService>().GameData.adventure_clubs.tlq_unlocked = unlocked;
-			LeaveClub();
 		}
 
 		[Fact]

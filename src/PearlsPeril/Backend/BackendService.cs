@@ -263,7 +263,7 @@ namespace PearlsPeril.Backend
 				{ "user_id", userId }
 			};
 			Wooroutine<RequestResponse> routine = CallRoutine("/[SESSION_ID_PLACEHOLDER]/[TRANSACTION_ID]/adventure_clubs/remove_member", BackendRequestAction.ReadAndWrite, data);
-			yield return wooroutineRunner.StartCoroutine(routine);
+			yield return CheckResponse(routine);
 		}
 
 		public Wooroutine<AdventureClubsInviteRequestResponseData> AdventureClubsInviteMembers(string[] ids)

@@ -46,8 +46,8 @@ namespace PearlsPeril.AdventureClubs.Leave {
             popup.SetTitleText(localizationService.GetText("popup.families.family.leave"));
             popup.SetPreloaderVisibility(true);
 
-            // The success text follows unconditionally once LeaveClub finishes; no result is
-            // checked.
+            // The success text follows once LeaveClub finishes, which it does only when the
+            // server has confirmed the leave.
             yield return adventureClubsService.LeaveClub(club, member);
 
             popup.SetTitleText(localizationService.GetText("popup.families.success_title"));
